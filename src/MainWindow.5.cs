@@ -1,0 +1,228 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.IO;
+using System.Windows.Forms;
+using System.Diagnostics;			/* Used to open associated program for a file */
+
+namespace WLMConverterWizard
+{
+	public partial class MainWindow : Form
+	{
+		private async void MigrateLotusNotes()
+		{
+			try
+			{
+				// Define and initialize variable(s)
+				int intSourceDirLength = strSourceDirectory.Length;
+				string strPreviousDirectory = string.Empty;
+				int intFolderIndex = 0;
+				for (int intLoop = 0; intLoop < srcMboxFiles.Count; intLoop++)
+				{
+					try
+					{
+						if (isExporting) break;
+
+						try
+						{
+							if (rootPath.Length == 0)
+							{
+								//|>--Without a root path, derive the source directory from the mailbox file itself.
+								if (srcMboxFiles[intLoop].ToString().IndexOf("\\", 3) != -1) strSourceDirectory = srcMboxFiles[intLoop].ToString().Substring(0, srcMboxFiles[intLoop].ToString().IndexOf("\\", 3));
+								else strSourceDirectory = srcMboxFiles[intLoop].ToString().Substring(0, 3);
+								intSourceDirLength = strSourceDirectory.Length;
+							}
+						}
+						catch
+						{
+						}
+
+						// Define and initialize additional variable(s)
+						string strSourceFile = string.Empty;
+
+						//|>--Determine the folder of the mailbox file
+						int intColonPosition = srcMboxFiles[intLoop].ToString().LastIndexOf('\\');
+						if (intColonPosition != -1)
+						{
+							strSourceFile = srcMboxFiles[intLoop].ToString().Substring(intColonPosition + 1);
+							errorContext = srcMboxFiles[intLoop].ToString().Substring(0, intColonPosition);
+							//|>--Shorten long folder names for display.
+							string strMailFolder = errorContext;
+							if (strMailFolder.Length > 40)
+							{
+								strMailFolder = strMailFolder.Remove(0, strMailFolder.Length - 40);
+								strMailFolder = ".../" + strMailFolder;
+							}
+							errorContext = strMailFolder;
+
+							//|>--Remove file extension
+							intColonPosition = strSourceFile.ToString().LastIndexOf('.');
+							if (intColonPosition != -1) strSourceFile = strSourceFile.ToString().Substring(0, intColonPosition);
+							strMailFolder = null;
+						}
+
+						// Define and initialize additional variable(s)
+						string strSourceDir = string.Empty;
+						string strTargDirectory = string.Empty;
+
+						//|>--Determine the destination directory
+						intColonPosition = strSourceDirectory.ToString().LastIndexOf('\\');
+						if (intColonPosition != -1)
+						{
+							strSourceDir = strSourceDirectory.ToString().Substring(intColonPosition + 1);
+							strTargDirectory = strSourceDir;
+
+							try
+							{
+								strTargDirectory = folderTextBox.Text + "\\" + strTargDirectory;
+
+								//|>--Create the directory if it does not exist
+								if (!Directory.Exists(strTargDirectory)) { DirectoryInfo dir = System.IO.Directory.CreateDirectory(strTargDirectory); }
+							}
+							catch
+							{
+							}
+						}
+						else
+						{
+							strTargDirectory = folderTextBox.Text;
+						}
+						if (intSourceDirLength == 3) intSourceDirLength = 2;
+						// Determine indented folders
+						if ((intSourceDirLength + 1) < srcMboxFiles[intLoop].ToString().Length)
+						{
+							string strOutDir = srcMboxFiles[intLoop].ToString().Substring((intSourceDirLength + 1));
+							intColonPosition = strSourceDirectory.ToString().LastIndexOf('\\');
+							if (intColonPosition != -1)
+							{
+								while (intColonPosition != -1)
+								{
+									intColonPosition = strOutDir.IndexOf('\\');
+									if (intColonPosition != -1)
+									{
+										string strSubDirName = strOutDir.Substring(0, intColonPosition);
+										if (!Directory.Exists(strTargDirectory + "\\" + strSubDirName))
+										{
+											strTargDirectory += "\\" + strSubDirName;
+											DirectoryInfo dir = Directory.CreateDirectory(strTargDirectory);
+										}
+										else strTargDirectory += "\\" + strSubDirName;
+										strOutDir = strOutDir.Remove(0, intColonPosition + 1);
+									}
+									else break;
+								}
+							}
+							strOutDir = null;
+						}
+
+						string strCurrentMailFile = string.Empty;
+						//|>--Determine folder directory and the index of the file within it
+						int intSeparatorPosition = srcMboxFiles[intLoop].ToString().LastIndexOf('\\');
+						if (intSeparatorPosition != -1)
+						{
+							strCurrentMailFile = srcMboxFiles[intLoop].ToString().Substring(0, intSeparatorPosition);
+							if (strCurrentMailFile == strPreviousDirectory || strPreviousDirectory.Length == 0) intFolderIndex++;
+							else intFolderIndex = 1;
+							strPreviousDirectory = strCurrentMailFile;
+						}
+						else intFolderIndex = intLoop;
+
+						// Get the Folders List
+						await ReadFolderStructure(intFolderIndex, 13, null, strTargDirectory, srcFoldersList[intLoop].ToString(), "", null, null, null, null, srcMboxFiles[intLoop].ToString());
+
+						// Release Used Resources
+						strSourceFile = null;
+						strTargDirectory = null;
+						strSourceDir = null;
+						strCurrentMailFile = null;
+					}
+					catch
+					{
+					}
+				}
+
+				// Compress the entire Output Directory
+				try
+				{
+					// Setup the Output File Name
+					DateTime dt = DateTime.Now;
+					string strLNFilename = dt.ToString("MM-dd-yyyy_hh_mm_ss_tt");
+					string strLNZipFilename = @"Migration_" + strLNFilename + @".zip";
+					string outPathname = folderTextBox.Text.ToString() + "\\" + strLNZipFilename;
+
+					// Compress the generated directory
+					ZipDirectory(folderTextBox.Text.ToString(), outPathname);
+
+					// Release Used Resources
+					strLNFilename = null;
+					strLNZipFilename = null;
+					outPathname = null;
+				}
+				catch
+				{
+				}
+
+				// Delete the (uncompressed) output folders
+				try
+				{
+					string strDirToDelete = folderTextBox.Text.ToString() + "\\" + "Mail";
+
+					// Write the UTILITY DATA
+					ShowErrorStatus(-2);
+					System.IO.Directory.Delete(strDirToDelete, true);
+					strDirToDelete = null;
+				}
+				catch { }
+
+				// Inform the user that the migration is complete
+				string strMsg;
+				if (isExporting) strMsg = "Lotus Notes Scan Complete!";
+				else strMsg = "Lotus Notes Migration Complete!";
+
+				strMsg = strMsg + "\n\n" + "Target Folder: " + folderTextBox.Text.Trim();
+				try
+				{
+					string strLogLine = "Output Folder: " + folderTextBox.Text.Trim();
+					AppendLogLine(strLogLine);
+					if (isExporting) AppendLogLine(string.Concat(new string[] { "Lotus Notes Scan Complete!" }));
+					else AppendLogLine(string.Concat(new string[] { "Lotus Notes Migration Complete!" }));
+					strLogLine = null;
+				}
+				catch
+				{
+				}
+
+				// Compose a message to the user and display it
+				string strOutputFolder = folderTextBox.Text;
+				ResetControls();
+
+				// Display the Message Box
+				DialogResult dr = TopMostMessageBox.Show(strMsg, messageBoxCaption);
+
+				// Present an Extended Message
+				if (useDefaultSettings)
+				{
+					strMsg = "Some Emails Encountered Errors during Migration</b>.<p>--> Please consult the Skipped Items list for Item Details</p>";
+					DialogResult drSkippedMessages = TopMostMessageBox.Show(strMsg, messageBoxCaption);
+				}
+
+				// Open the Log File
+				string strIndexFile = LogFolder + @"\MigrationHistory.log";
+				if (File.Exists(strIndexFile)) { Process pLogging = System.Diagnostics.Process.Start("explorer.exe", strIndexFile); }
+
+				// Open the Target Folder in Explorer
+				if (Directory.Exists(strOutputFolder)) { Process pOutputDirectory = System.Diagnostics.Process.Start("explorer.exe", strOutputFolder); }
+
+				// Release Used Resources
+				strPreviousDirectory = null;
+				strMsg = null;
+				strOutputFolder = null;
+				strIndexFile = null;
+			}
+			catch (Exception ex)
+			{
+				MessageBox.Show(ex.Message);
+			}
+		}
+	}
+}

@@ -1,0 +1,194 @@
+using System;
+using System.Diagnostics;
+using System.Runtime.Remoting;
+using System.Runtime.Versioning;
+using System.Windows.Forms;
+using System.IO;
+using Microsoft.Win32;
+
+namespace WLMConverterWizard
+{
+	public partial class MainWindow : System.Windows.Forms.Form
+	{
+	//********************************************************
+	//** Assign Email file to tree
+	//********************************************************
+		public async  void bw_DoWork2()
+		{
+			try
+			{
+				isCancelled = false;
+
+				if (folderSelected == false)
+				{
+					//** If the locator is still running, stop here
+					if (exportSelectedRadio.Checked == true)
+					{
+						try
+						{
+							Process[] processes = Process.GetProcesses();
+							for (int processIndex = 0; processIndex < processes.Length; processIndex++)
+							{
+								Process currentProcess = processes[processIndex];
+								String processName = currentProcess.ProcessName.ToLower();
+								if (processName.Contains("locator.user.exe"))
+								{
+									isCancelled = true;
+
+									string caption = "A copy of [Locator.User.Exe] is already running and you have already" + 
+											                    "\n[check in] the option to only use the Outlook mail application.\n" +
+											                    "[Locator.User.exe] can only be run 1 instance at a time.\n" +
+											                    "To properly continue, you must first close the [Locator.User.Exe].\n" +
+											                    "It looks like the process is still running.";
+
+									var buttons = MessageBoxButtons.OK;
+									var dialogResult = default(DialogResult);
+									dialogResult = MessageBox.Show(caption, messageBoxCaption, buttons, MessageBoxIcon.Question);
+
+									ExpandTreeView();
+									return;
+								}
+							}
+							processes = null;
+						}
+						catch (Exception ex)
+						{
+						}
+					}
+
+					object resultadd01 = folderTree.Invoke(new Add(this.Add1), null, Environment.MachineName, 0, 0);
+					TreeNode currentNode = lastAddedNode;
+
+					string fileSummary = string.Empty;
+
+					try
+					{
+						string[] directoryFiles = Directory.GetFiles(strSourceDirectory, "*", SearchOption.TopDirectoryOnly);
+						fileSummary = strSourceDirectory + " Files: " + directoryFiles.Length + " (CSV)";
+						directoryFiles = null;
+					}
+					catch
+					{
+						fileSummary = strSourceDirectory;
+					}
+
+					resultadd01 = folderTree.Invoke(new Add(this.Add1), currentNode, fileSummary, 6, 6);
+
+					currentNode = lastAddedNode;
+					currentNode.Tag = strSourceDirectory;
+					AddDirectoryNodes(filterBox.Text, currentNode);
+
+					await ScanDirectoryAsync(filterBox.Text, currentNode);
+
+					// Still need to scan the temp directories
+					if (exportSelectedRadio.Checked == true)
+					{
+						string appDataPath = System.Environment
+									  .GetFolderPath(System.Environment.SpecialFolder.LocalApplicationData);
+						appDataPath = appDataPath + "\\Microsoft\\Locator";
+
+						if (Directory.Exists(appDataPath) == true)
+						{
+							await ScanDirectoryAsync(appDataPath, currentNode);
+						}
+						appDataPath = null;
+					}
+
+					ExpandTreeView();
+					currentNode = null;
+					fileSummary = null;
+				}
+				else
+				{
+					//** Single File
+					string currentFile = string.Empty;
+					string[] items = folderBrowseDialog.FileNames;
+					int count = items.Length;
+
+					if (items.Length >= 1)
+					{
+						string fileFolder = string.Empty;
+						int index = items[0].ToString().LastIndexOf('\\');
+						if (index != -1)
+						{
+							fileFolder = items[0].ToString().Substring(0, (index + 1));
+							strSourceDirectory = items[0].ToString().Substring(0, index);
+
+							// Process = <name>
+							object resultadd01 = folderTree.Invoke(new Add(this.Add1), null, Environment.MachineName, 0, 0);
+							TreeNode fileParentNode = lastAddedNode;
+
+							// Path = [name]
+							object resultadd02 = folderTree.Invoke(new Add(this.Add1), fileParentNode, strSourceDirectory, 6, 6);
+							fileParentNode = lastAddedNode;
+							fileParentNode.Tag = strSourceDirectory;
+
+							// Only allow the Wizard to convert 25 or less files at a time
+							if (useDefaultSettings == true)
+							{
+								if (count >= 25)
+									count = 25;
+							}
+
+							for (int depth = 0; depth < count; depth++)
+							{
+								currentFile = items[depth];
+
+								string fileName = string.Empty;
+								int nameSeparatorIndex = currentFile.ToString().LastIndexOf('\\');
+								if (nameSeparatorIndex != -1)
+									fileName = currentFile.ToString().Substring(nameSeparatorIndex + 1);
+
+								// See if the file contains OVR extension. We do not want to display it.
+								if (fileName.Length > 5)
+								{
+									string extension = fileName.Substring(fileName.Length - 5, 5);
+									if (extension == ".ovr.ost")
+										fileName = fileName.Replace(".ovr.ost", "");
+								}
+
+								TreeNode childNode = null;
+								if (fileName.ToLower() == "Bad_System_Archive.ost".ToLower())
+								{
+									object resultadd03 = folderTree.Invoke(new Add(this.Add1), fileParentNode, fileName, 3, 3);
+									childNode = lastAddedNode;
+									childNode.Tag = strSourceDirectory + "\\Work";
+									object resultadd04 = folderTree.Invoke(new Add(this.Add1), childNode, "Exilic_Bad_Person", 3, 3);
+									childNode = lastAddedNode;
+									childNode.Tag = currentFile + "\\Work" + "_Archive.ost";
+								}
+								else if (fileName.ToLower() == "ceased_to_look_Locator_mBox.ost".ToLower())
+								{
+									object resultadd05 = folderTree.Invoke(new Add(this.Add1), fileParentNode, fileName, 2, 2);
+									childNode = lastAddedNode;
+									childNode.Tag = strSourceDirectory + "\\Work";
+									object resultadd06 = folderTree.Invoke(new Add(this.Add1), childNode, "Locator_mBox.ost", 2, 2);
+									childNode = lastAddedNode;
+									childNode.Tag = currentFile + "\\Work" + "_Locator_mBox.ost";
+								}
+								else
+								{
+									object resultadd07 = folderTree.Invoke(new Add(this.Add1), fileParentNode, fileName, 19, 19);
+									childNode = lastAddedNode;
+									childNode.Tag = currentFile;
+								}
+							}
+							fileParentNode = null;
+						}
+
+						folderBrowseDialog.FileName = items[0];
+
+						serverHost = folderBrowseDialog.FileName;
+						ExpandTreeView();
+						fileFolder = null;
+					}
+					currentFile = null;
+					items = null;
+				}
+			}
+			catch (Exception error)
+			{
+			}
+		}
+	}
+}

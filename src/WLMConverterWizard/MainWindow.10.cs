@@ -1,0 +1,210 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Windows.Forms;
+
+namespace WLMConverterWizard
+{
+    public partial class MainWindow : Form
+    {
+        private async void cmdConvert_Click(object sender, EventArgs e)
+        {
+            string oPrevSrcPath = "";
+            int intCommonRootDirLen, intPrevSrcPathCount = 0;
+            try
+            {
+                intCommonRootDirLen = strSourceDirectory.Length;
+                oPrevSrcPath = string.Empty;
+                intPrevSrcPathCount = 0;
+                for (int intSrcMboxCounter = 0; intSrcMboxCounter < srcMboxFiles.Count; intSrcMboxCounter++)
+                {
+                    try
+                    {
+                        if (isExporting)
+                            break;
+                        try
+                        {
+                            if (rootPath.Length == 0)
+                            {
+                                int intSlashPos1 = srcMboxFiles[intSrcMboxCounter].ToString().IndexOf(@"\", 3);
+                                if (intSlashPos1 != -1)
+                                {
+                                    string subst1 = srcMboxFiles[intSrcMboxCounter].ToString().Substring(0, intSlashPos1);
+                                    strSourceDirectory = subst1;
+                                    intCommonRootDirLen = strSourceDirectory.Length;
+                                    subst1 = null;
+                                }
+                                else
+                                {
+                                    strSourceDirectory = srcMboxFiles[intSrcMboxCounter].ToString().Substring(0, 3);
+                                    intCommonRootDirLen = strSourceDirectory.Length;
+                                }
+                            }
+                        }
+                        catch
+                        { }
+                        string strDestFileNameWithOnlyExt = string.Empty;
+                        // Identify the current source file name with extension. If the back slash is not found, there is no file name.
+                        int srcSlashPos1 = srcMboxFiles[intSrcMboxCounter].ToString().LastIndexOf(@"\");
+                        if (srcSlashPos1 != -1)
+                        {
+                            strDestFileNameWithOnlyExt = srcMboxFiles[intSrcMboxCounter].ToString().Substring(srcSlashPos1 + 1);
+
+                            errorContext = srcMboxFiles[intSrcMboxCounter].ToString().Substring(0, srcSlashPos1);
+                            string strDestFileNameWithOnlyExt1 = errorContext;
+                            if (strDestFileNameWithOnlyExt1.Length > 40)
+                            {
+                                strDestFileNameWithOnlyExt1 = strDestFileNameWithOnlyExt1.Remove(0, strDestFileNameWithOnlyExt1.Length - 40);
+                                strDestFileNameWithOnlyExt1 = "...." + strDestFileNameWithOnlyExt1;
+                            }
+                            errorContext = strDestFileNameWithOnlyExt1;
+                            srcSlashPos1 = strDestFileNameWithOnlyExt.ToString().LastIndexOf(".");  // Removing extension
+                            if (srcSlashPos1 != -1)
+                            {
+                                strDestFileNameWithOnlyExt = strDestFileNameWithOnlyExt.ToString().Substring(0, srcSlashPos1);
+                            }
+                            strDestFileNameWithOnlyExt1 = null;
+                        }
+
+                        string strDestDirectory = string.Empty;
+                        string strSourceDirectoryExtn = string.Empty; // This is common source root directory name
+                        srcSlashPos1 = strSourceDirectory.ToString().LastIndexOf(@"\"); // To extract only the folder name
+                        if (srcSlashPos1 != -1)
+                        {
+                            strSourceDirectoryExtn = strSourceDirectory.ToString().Substring(srcSlashPos1 + 1);
+                            strDestDirectory = strSourceDirectoryExtn;
+                            try
+                            {
+                                strDestDirectory = folderTextBox.Text + @"\" + strDestDirectory;
+                                if (!Directory.Exists(strDestDirectory))
+                                {
+                                    DirectoryInfo di = Directory.CreateDirectory(strDestDirectory);
+                                }
+                            }
+                            catch
+                            {
+                            }
+                        }
+                        else
+                        {
+                            strDestDirectory = folderTextBox.Text;
+                        }
+                        if (intCommonRootDirLen == 3)
+                        {
+                            intCommonRootDirLen = 2;
+                        }
+                        if ((intCommonRootDirLen + 1) < srcMboxFiles[intSrcMboxCounter].ToString().Length)
+                        {
+                            // Extract each folder name from the path - Source path
+                            string strSubFolders = srcMboxFiles[intSrcMboxCounter].ToString().Substring(intCommonRootDirLen + 1);
+                            // Extract each folder name from the path - Destination path
+                            int intSlashPos = strSourceDirectory.ToString().LastIndexOf(@"\");
+                            if (intSlashPos != -1)
+                            {
+                                while (intSlashPos != -1)
+                                {
+                                    intSlashPos = strSubFolders.IndexOf(@"\");
+                                    if (intSlashPos != -1)
+                                    {
+                                        string strDestDirectory1 = strSubFolders.Substring(0, intSlashPos);
+                                        if (!Directory.Exists(strDestDirectory + @"\" + strDestDirectory1)) // Create destination folder if it does not exist
+                                        {
+                                            strDestDirectory += @"\" + strDestDirectory1;
+                                            DirectoryInfo di = Directory.CreateDirectory(strDestDirectory);
+                                        }
+                                        else
+                                        {
+                                            strDestDirectory += @"\" + strDestDirectory1;
+                                        }
+                                        strSubFolders = strSubFolders.Remove(0, intSlashPos + 1);
+                                        strDestDirectory1 = null;
+                                    }
+                                    else
+                                    {
+                                        break;
+                                    }
+                                }
+                            }
+                            strSubFolders = null;
+                        }
+
+                        string strFinalRegionName = string.Empty;
+                        int selItemPos = srcMboxFiles[intSrcMboxCounter].ToString().LastIndexOf(@"\");
+                        if (selItemPos != -1)
+                        {
+                            strFinalRegionName = srcMboxFiles[intSrcMboxCounter].ToString().Substring(0, selItemPos);
+                            if (strFinalRegionName == oPrevSrcPath || oPrevSrcPath.Length == 0)
+                                intPrevSrcPathCount++;
+                            else
+                                intPrevSrcPathCount = 1;
+                            oPrevSrcPath = strFinalRegionName;
+                        }
+                        else
+                            intPrevSrcPathCount = intSrcMboxCounter;
+
+                        await ReadFolderStructure(intPrevSrcPathCount, 20, null, strDestDirectory, srcFoldersList[intSrcMboxCounter].ToString(), "", null, null, null, null, srcMboxFiles[intSrcMboxCounter].ToString());
+                        strDestFileNameWithOnlyExt = null;
+                        strDestDirectory = null;
+                        strSourceDirectoryExtn = null;
+                        strFinalRegionName = null;
+                    }
+                    catch
+                    {
+                    }
+                }
+
+                string strMigrationFinishedMsg;
+                if (isExporting)
+                {
+                    strMigrationFinishedMsg = "Search and extraction of PST and OST files from offshore PST location is completed!\n\nNumber of files processed: ";
+                }
+                else
+                {
+                    strMigrationFinishedMsg = "Migration of files is completed!";
+                }
+                strMigrationFinishedMsg += "\n\nMigration logs are stored at: " + folderTextBox.Text.Trim();
+                try
+                {
+                    string strLogLine = "Windows version: " + folderTextBox.Text.Trim();
+                    AppendLogLine(strLogLine);
+                    if (isExporting)
+                        AppendLogLine("PST/OST selected for Offshore PST Tool");
+                    else
+                        AppendLogLine("PST/OST selected for Datastore migrations/conversions");
+
+                    strLogLine = null;
+                }
+                catch
+                {
+                }
+                string strLocalTemp = folderTextBox.Text;
+                ResetControls();
+                TopMostMessageBox.Show(strMigrationFinishedMsg, messageBoxCaption);
+                if (useDefaultSettings)
+                {
+                    strMigrationFinishedMsg = "\nMigration logs for each user is also stored at their respective user directory: \n\n";
+                    TopMostMessageBox.Show(strMigrationFinishedMsg, messageBoxCaption);
+                }
+
+                string strReportName = LogFolder + @"\Reports\MigrationRpt.mht";
+                if (File.Exists(strReportName))
+                {
+                    Process prgPDF = Process.Start("explorer.exe", "\"" + strReportName + "\"");
+                }
+                if (Directory.Exists(strLocalTemp))
+                {
+                    Process prgLocalPath = Process.Start("explorer.exe", "\"" + strLocalTemp + "\"");
+                }
+
+                oPrevSrcPath = null;
+                strMigrationFinishedMsg = null;
+                strLocalTemp = null;
+                strReportName = null;
+            }
+            catch (Exception ex)
+            {
+                DialogResult intRetVal = MessageBox.Show(ex.Message);
+            }
+        }
+    }
+}

@@ -1,0 +1,598 @@
+using Aspose.Email.Clients.Imap;
+using Google.Apis.Auth.OAuth2;
+using Google.Apis.Gmail.v1;
+using GoogleServices;
+using MailBee.ImapMail;
+using System;
+using System.IO;
+using System.Windows.Forms;
+
+namespace WLMConverterWizard
+{
+    public partial class MainWindow : System.Windows.Forms.Form
+    {
+        private bool TestImapConnection()
+        {
+            Imap imap = null;
+            bool flag = false;
+
+            if (string.IsNullOrWhiteSpace(UserNameBox.Text) || string.IsNullOrWhiteSpace(PasswordBox.Text))
+            {
+                string strCompare = string.Empty;
+
+                if (providerIndex == 15)
+                    strCompare = StringTable.Get(20825);
+                else if (providerIndex == 16)
+                    strCompare = StringTable.Get(20920);
+                else if (providerIndex == 34)
+                    strCompare = StringTable.Get(21015);
+                else if (providerIndex == 35)
+                    strCompare = StringTable.Get(21114);
+                else if (providerIndex == 36)
+                    strCompare = StringTable.Get(21217);
+                else if (providerIndex == 37)
+                    strCompare = StringTable.Get(21332);
+
+                MessageBoxButtons buttons = MessageBoxButtons.OK;
+                DialogResult result = MessageBox.Show(strCompare, messageBoxCaption, buttons, MessageBoxIcon.Warning);
+                this.ResetControls();
+                return false;
+            }
+            else
+            {
+                string folderName = folderTextBox.Text;
+
+                try
+                {
+                    UpdateStatusLabel(-1);
+
+                    string suffix = string.Empty;
+                    string strConnectServer;
+
+                    if (providerIndex == 15 || providerIndex == 34)
+                    {
+                        suffix = StringTable.Get(21569);
+                        host = StringTable.Get(21590);
+                        imapPort = 993;
+                    }
+                    else if (providerIndex == 16)
+                    {
+                        suffix = StringTable.Get(21619);
+                        host = StringTable.Get(21640);
+                        imapPort = 993;
+                    }
+                    else if (providerIndex == 35)
+                    {
+                        suffix = "";
+                        host = StringTable.Get(21679);
+                        imapPort = 993;
+                    }
+                    else if (providerIndex == 36)
+                    {
+                        suffix = "";
+                        host = StringTable.Get(21736);
+                        imapPort = 993;
+                    }
+                    else if (providerIndex == 37)
+                    {
+                        if (dateToBox.Text.Trim() == string.Empty || dateFromBox.Text.Trim() == string.Empty)
+                        {
+                            string temp = string.Empty;
+
+                            if (dateToBox.Text.Trim() == string.Empty)
+                                temp = StringTable.Get(21799);
+                            else
+                                temp = StringTable.Get(21856);
+
+                            MessageBoxButtons buttons = MessageBoxButtons.OK;
+                            MessageBox.Show(temp, messageBoxCaption, buttons, MessageBoxIcon.Warning);
+                            this.ResetControls();
+                            return false;
+                        }
+
+                        suffix = "";
+                        host = dateToBox.Text;
+
+                        int.TryParse(dateFromBox.Text, out imapPort);
+                    }
+
+                    imapHost = UserNameBox.Text;
+                    exchangeUrl = PasswordBox.Text;
+                    strConnectServer = imapHost;
+
+                    imap = new Imap();
+
+                    if (imap.Connect(host, imapPort))
+                    {
+                        bool bres = false;
+
+                        if (imapHost.ToLower().Trim().Contains(suffix))
+                        {
+                            bres = imap.Login(strConnectServer, exchangeUrl);
+                        }
+                        else
+                        {
+                            bres = imap.Login(strConnectServer + suffix, exchangeUrl);
+                            strConnectServer += suffix;
+                        }
+
+                        if (bres)
+                        {
+                            bool isChanged = imap.SelectFolder(StringTable.Get(23279));
+                            FolderCollection folders = imap.DownloadFolders(false, null, folderName);
+
+                            if (folders.Count == 0)
+                            {
+                                if (!imap.CreateFolder(folderName))
+                                {
+                                    flag = true;
+                                }
+
+                                if (flag)
+                                {
+                                    folderName = StringTable.Get(23290) + folderName;
+
+                                    if (imap.CreateFolder(folderName))
+                                    {
+                                        flag = false;
+                                        SetPathText(folderName);
+                                        folderCreated = true;
+                                    }
+                                }
+                            }
+
+                            if (!flag)
+                                imapHost = strConnectServer;
+                        }
+                        else
+                        {
+                            flag = true;
+                        }
+
+                        bool b = imap.Disconnect();
+                    }
+                }
+                catch (Exception)
+                {
+                    flag = true;  // Only when an exception occurs
+                }
+
+                if (flag)
+                {
+                    if (providerIndex == 35)
+                    {
+                        host = StringTable.Get(23303);
+                        imapPort = 993;
+                    }
+                    else if (providerIndex == 36)
+                    {
+                        host = StringTable.Get(21921);
+                        imapPort = 993;
+                    }
+
+                    flag = false;
+
+                    try
+                    {
+                        folderName = folderTextBox.Text;
+
+                        imap = new Imap();
+                        if (imap.Connect(host, imapPort))
+                        {
+                            bool bres = false;
+
+                            bres = imap.Login(imapHost, exchangeUrl);
+
+                            if (bres)
+                            {
+                                bool isChanged = imap.SelectFolder(StringTable.Get(23279));
+                                FolderCollection folders = imap.DownloadFolders(false, null, folderName);
+
+                                if (folders.Count == 0)
+                                {
+                                    if (!imap.CreateFolder(folderName))
+                                    {
+                                        flag = true;
+                                    }
+
+                                    if (flag)
+                                    {
+                                        folderName = StringTable.Get(23290) + folderName;
+
+                                        if (imap.CreateFolder(folderName))
+                                        {
+                                            flag = false;
+                                            SetPathText(folderName);
+                                            folderCreated = true;
+                                        }
+                                    }
+                                }
+                            }
+                            else
+                            {
+                                flag = true;
+                            }
+
+                            bool b = imap.Disconnect();
+                        }
+                    }
+                    catch
+                    {
+                        flag = true;
+                    }
+                }
+
+                if (flag && providerIndex == 36)
+                {
+                    if (providerIndex == 36)
+                    {
+                        host = StringTable.Get(21984);
+                        imapPort = 993;
+                    }
+                    flag = false;
+                    try
+                    {
+                        folderName = folderTextBox.Text;
+
+                        imap = new Imap();
+                        if (imap.Connect(host, imapPort))
+                        {
+                            bool bres = false;
+
+                            bres = imap.Login(imapHost, exchangeUrl);
+
+                            if (bres)
+                            {
+                                bool isChanged = imap.SelectFolder(StringTable.Get(23279));
+                                FolderCollection folders = imap.DownloadFolders(false, null, folderName);
+
+                                if (folders.Count == 0)
+                                {
+                                    if (!imap.CreateFolder(folderName))
+                                    {
+                                        flag = true;
+                                    }
+
+                                    if (flag)
+                                    {
+                                        folderName = StringTable.Get(23290) + folderName;
+
+                                        if (imap.CreateFolder(folderName))
+                                        {
+                                            flag = false;
+                                            SetPathText(folderName);
+                                            folderCreated = true;
+                                        }
+                                    }
+                                }
+                            }
+                            else
+                            {
+                                flag = true;
+                            }
+
+                            bool b = imap.Disconnect();
+                        }
+                    }
+                    catch
+                    {
+                        flag = true;
+                    }
+                }
+
+                if (flag)
+                {
+                    return false;
+                }
+                else
+                {
+                    return true;
+                }
+            }
+        }
+
+        public void GmailOption()
+        {
+            // Early return if condition is met
+            if ((providerIndex == 15 || providerIndex == 34) && attachmentsCheck.Checked)
+            {
+                try
+                {
+                    addedAccounts.Clear();
+
+                    if (string.IsNullOrWhiteSpace(UserNameBox.Text))
+                    {
+                        string temp = string.Empty;
+
+                        if (providerIndex == 15)
+                            temp = StringTable.Get(20825);
+                        else if (providerIndex == 34)
+                            temp = StringTable.Get(23360);
+
+                        MessageBoxButtons buttons = MessageBoxButtons.OK;
+                        DialogResult result = MessageBox.Show(temp, messageBoxCaption, buttons, MessageBoxIcon.Warning);
+                        this.ResetControls();
+                        return;
+                    }
+
+                    UpdateStatusLabel(-1);
+
+                    string new_path = string.Empty;
+
+                    if (!Directory.Exists(dataDirectory + StringTable.Get(23477)))
+                    {
+                        DirectoryInfo created = Directory.CreateDirectory(dataDirectory + StringTable.Get(23477));
+                    }
+
+                    gmailService = GmailServiceFactory.CreateGmailService(clientId, clientSecret2, applicationName, defaultSignature, UserNameBox.Text, dataDirectory, tokenFile, ref new_path, ref credential, dataDirectory + StringTable.Get(23477));
+
+                    if (new_path.Length > 0)
+                    {
+                        accessToken = new_path;
+
+                        string email = UserNameBox.Text;
+
+                        if (email.IndexOf('@') == -1)
+                        {
+                            addedAccounts.Add(UserNameBox.Text + StringTable.Get(21569));
+                            imapHost = UserNameBox.Text + StringTable.Get(21569);
+                        }
+                        else
+                        {
+                            addedAccounts.Add(UserNameBox.Text);
+                            imapHost = UserNameBox.Text;
+                        }
+                    }
+                }
+                catch
+                {
+                }
+                StartConversionDeferred();
+                return;
+            }
+
+            bool checked2 = TestImapConnection();
+            if (checked2)
+            {
+                connectionState = 1;
+                StartConversionDeferred();
+                return;
+            }
+            else
+            {
+                ImapClient client = null;
+                connectionState = 0;
+
+                try
+                {
+                    string strCompare;
+
+                    if (string.IsNullOrWhiteSpace(UserNameBox.Text) || string.IsNullOrWhiteSpace(PasswordBox.Text))
+                    {
+                        strCompare = string.Empty;
+
+                        if (providerIndex == 15)
+                            strCompare = StringTable.Get(20825);
+                        else if (providerIndex == 16)
+                            strCompare = StringTable.Get(20920);
+                        else if (providerIndex == 34)
+                            strCompare = StringTable.Get(21015);
+                        else if (providerIndex == 35)
+                            strCompare = StringTable.Get(21114);
+                        else if (providerIndex == 36)
+                            strCompare = StringTable.Get(21217);
+                        else if (providerIndex == 37)
+                            strCompare = StringTable.Get(21332);
+
+                        MessageBoxButtons buttons = MessageBoxButtons.OK;
+                        DialogResult result = MessageBox.Show(strCompare, messageBoxCaption, buttons, MessageBoxIcon.Warning);
+                        this.ResetControls();
+                        return;
+                    }
+
+                    string folderName = folderTextBox.Text;
+
+                    try
+                    {
+                        UpdateStatusLabel(-1);
+
+                        string suffix = string.Empty;
+                        string strConnectServer;
+
+                        if (providerIndex == 15 || providerIndex == 34)
+                        {
+                            suffix = StringTable.Get(21569);
+                            host = StringTable.Get(21590);
+                            imapPort = 993;
+                        }
+                        else if (providerIndex == 16)
+                        {
+                            suffix = StringTable.Get(21619);
+                            host = StringTable.Get(21640);
+                            imapPort = 993;
+                        }
+                        else if (providerIndex == 35)
+                        {
+                            suffix = "";
+                            host = StringTable.Get(21679);
+                            imapPort = 993;
+                        }
+                        else if (providerIndex == 36)
+                        {
+                            suffix = "";
+                            host = StringTable.Get(21736);
+                            imapPort = 993;
+                        }
+                        else if (providerIndex == 37)
+                        {
+                            if (dateToBox.Text.Trim() == string.Empty || dateFromBox.Text.Trim() == string.Empty)
+                            {
+                                string temp = string.Empty;
+
+                                if (dateToBox.Text.Trim() == string.Empty)
+                                    temp = StringTable.Get(21799);
+                                else
+                                    temp = StringTable.Get(21856);
+
+                                MessageBoxButtons buttons = MessageBoxButtons.OK;
+                                MessageBox.Show(temp, messageBoxCaption, buttons, MessageBoxIcon.Warning);
+                                this.ResetControls();
+                                return;
+                            }
+
+                            suffix = "";
+                            host = dateToBox.Text;
+
+                            int.TryParse(dateFromBox.Text, out imapPort);
+                        }
+
+                        imapHost = UserNameBox.Text;
+                        exchangeUrl = PasswordBox.Text;
+                        strConnectServer = imapHost;
+
+                        if (imapHost.ToLower().Trim().Contains(suffix))
+                        {
+                            client = new ImapClient(host, imapPort, strConnectServer, exchangeUrl);
+                        }
+                        else
+                        {
+                            client = new ImapClient(host, imapPort, strConnectServer + suffix, exchangeUrl);
+                            strConnectServer += suffix;
+                        }
+
+                        client.Timeout = 40000;
+                        ImapFolderInfo inboxInfo = client.GetFolderInfo(StringTable.Get(23522));
+
+                        if (!client.ExistFolder(folderName))
+                        {
+                            try
+                            {
+                                client.CreateFolder(folderName);
+                            }
+                            catch
+                            {
+                                folderName = StringTable.Get(23290) + folderName;
+                                client.CreateFolder(folderName);
+                                SetPathText(folderName);
+                                folderCreated = true;
+                            }
+                        }
+
+                        client.Dispose();
+                        imapHost = strConnectServer;
+                    }
+                    catch (Exception)
+                    {
+                        if (providerIndex == 35)
+                        {
+                            host = StringTable.Get(23303);
+                            imapPort = 993;
+                        }
+                        else if (providerIndex == 36)
+                        {
+                            host = StringTable.Get(21921);
+                            imapPort = 993;
+                        }
+
+                        try
+                        {
+                            folderName = folderTextBox.Text;
+
+                            client.Dispose();
+                            client = new ImapClient(host, imapPort, imapHost, exchangeUrl);
+                            client.Timeout = 15000;
+                            ImapFolderInfo inboxInfo = client.GetFolderInfo(StringTable.Get(23522));
+
+                            if (!client.ExistFolder(folderName))
+                            {
+                                try
+                                {
+                                    client.CreateFolder(folderName);
+                                }
+                                catch
+                                {
+                                    folderName = StringTable.Get(23290) + folderName;
+                                    client.CreateFolder(folderName);
+                                    SetPathText(folderName);
+                                    folderCreated = true;
+                                }
+                            }
+
+                            client.Dispose();
+                        }
+                        catch
+                        {
+                            if (providerIndex != 36)
+                            {
+                                MessageBoxButtons buttons = MessageBoxButtons.OK;
+
+                                if (providerIndex == 15 || providerIndex == 34)
+                                    MessageBox.Show(StringTable.Get(22047), messageBoxCaption, buttons, MessageBoxIcon.Warning);
+                                else if (providerIndex == 16)
+                                    MessageBox.Show(StringTable.Get(22487), messageBoxCaption, buttons, MessageBoxIcon.Warning);
+                                else if (providerIndex == 35 || providerIndex == 36 || providerIndex == 37)
+                                    MessageBox.Show(StringTable.Get(22993), messageBoxCaption, buttons, MessageBoxIcon.Warning);
+
+                                this.ResetControls();
+                                return;
+                            }
+
+                            host = StringTable.Get(21984);
+                            imapPort = 993;
+
+                            try
+                            {
+                                folderName = folderTextBox.Text;
+
+                                client.Dispose();
+                                client = new ImapClient(host, imapPort, imapHost, exchangeUrl);
+                                client.Timeout = 15000;
+                                ImapFolderInfo inboxInfo = client.GetFolderInfo(StringTable.Get(23522));
+
+                                if (!client.ExistFolder(folderName))
+                                {
+                                    try
+                                    {
+                                        client.CreateFolder(folderName);
+                                    }
+                                    catch
+                                    {
+                                        folderName = StringTable.Get(23290) + folderName;
+                                        client.CreateFolder(folderName);
+                                        SetPathText(folderName);
+                                        folderCreated = true;
+                                    }
+                                }
+
+                                client.Dispose();
+                            }
+                            catch
+                            {
+                                MessageBoxButtons buttons = MessageBoxButtons.OK;
+
+                                if (providerIndex == 15 || providerIndex == 34)
+                                    MessageBox.Show(StringTable.Get(22047), messageBoxCaption, buttons, MessageBoxIcon.Warning);
+                                else if (providerIndex == 16)
+                                    MessageBox.Show(StringTable.Get(22487), messageBoxCaption, buttons, MessageBoxIcon.Warning);
+                                else if (providerIndex == 35 || providerIndex == 36 || providerIndex == 37)
+                                    MessageBox.Show(StringTable.Get(22993), messageBoxCaption, buttons, MessageBoxIcon.Warning);
+
+                                this.ResetControls();
+                                return;
+                            }
+                        }
+                    }
+
+                    StartConversionDeferred();
+                }
+                catch (Exception)
+                {
+                    string message = StringTable.Get(20752);
+                    MessageBoxButtons buttons = MessageBoxButtons.OK;
+                    DialogResult result = MessageBox.Show(message, messageBoxCaption, buttons, MessageBoxIcon.Warning);
+                    this.ResetControls();
+                }
+            }
+        }
+    }
+}

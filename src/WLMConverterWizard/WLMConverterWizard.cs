@@ -1,0 +1,389 @@
+using System;
+using System.IO;
+using System.Collections.Generic;
+using System.Windows.Forms;
+using System.Runtime.InteropServices;
+
+using Microsoft.Win32;
+
+using Aspose.Words;
+using Aspose.Words.Saving;
+using Aspose.Html;
+using Aspose.Email;
+
+using NReco.PdfGenerator;
+
+using Chilkat;
+
+using GoogleServices;
+
+namespace WLMConverterWizard
+{
+    public partial class MainWindow : System.Windows.Forms.Form
+    {
+        private async void ExportToMboxArchive()
+        {
+            try
+            {
+                int sourceDirLength = this.strSourceDirectory.Length;
+                string previousFolder = string.Empty;
+                int folderIndex = 0;
+
+                // check for creation of base directory --------------
+
+                string archiveName = folderTextBox.Text;
+
+                // create the archive mbox file if it does not exist yet
+                if (!System.IO.File.Exists(archiveName + @"\Archive.mbox"))
+                {
+                    // save the archive mbox file for Mac OS X display
+                    StreamWriter archiveWriter = new StreamWriter(archiveName + @"\Archive.mbox");
+
+                    archiveWriter.Write(EmbeddedFiles.Archive);
+
+                    archiveWriter.Flush();
+                    archiveWriter.Close();
+
+                    OpimLogWriter.WriteOPIM(archiveName + @"\Archive.mbox", OPIMType.Text);
+
+                    archiveWriter = null;
+                }
+
+
+                archiveName += @"\Files\";
+
+                if (!System.IO.Directory.Exists(archiveName))
+                {
+                    System.IO.DirectoryInfo createdDirectory = System.IO.Directory.CreateDirectory(archiveName);
+                    OpimLogWriter.WriteOPIM(archiveName, OPIMType.Directory);
+                }
+
+                // write the mbox icons to the directory root
+                string entryName = archiveName + @"\" + ".DS_Store";
+                if (!System.IO.File.Exists(entryName))
+                {
+                    FileStream infoStream = new FileStream(archiveName + @"\..\" + "Archive.mbox_DS_Store", FileMode.Create, FileAccess.Write);
+                    infoStream.Write(EmbeddedFiles.Info, 0, EmbeddedFiles.Info.Length);
+                    infoStream.Close();
+
+                    OpimLogWriter.WriteOPIM(archiveName + @"\..\" + "Archive.mbox_DS_Store", OPIMType.Info);
+
+                    infoStream = null;
+                }
+
+                entryName = archiveName + @"\" + @"._.DS_Store";
+                if (!System.IO.File.Exists(entryName))
+                {
+                    FileStream pkgInfoStream = new FileStream(archiveName + @"\..\" + ".DS_Store_PkgInfo", FileMode.Create, FileAccess.Write);
+                    pkgInfoStream.Write(EmbeddedFiles.PkgInfo, 0, EmbeddedFiles.PkgInfo.Length);
+                    pkgInfoStream.Close();
+
+                    OpimLogWriter.WriteOPIM(archiveName + @"\..\" + ".DS_Store_PkgInfo", OPIMType.PkgInfo);
+
+                    pkgInfoStream = null;
+                }
+
+                archiveName = folderTextBox.Text;
+
+                archiveName += @"\Files\Inbox";
+                if (!System.IO.Directory.Exists(archiveName))
+                {
+                    System.IO.Directory.CreateDirectory(archiveName);
+                    OpimLogWriter.WriteOPIM(archiveName, OPIMType.Directory);
+                }
+
+
+                for (int mboxIndex = 0; mboxIndex < srcMboxFiles.Count; mboxIndex++)
+                {
+
+                    try
+                    {
+
+                        if (this.isExporting)
+                        {
+                            break;
+                        }
+
+                        // check we don't have huge roaming paths -----------
+                        try
+                        {
+                            if (this.rootPath.Length == 0)
+                            {
+                                int bodyOffset = srcMboxFiles[mboxIndex].ToString().IndexOf(@"\", 3);
+
+                                if (bodyOffset != -1)
+                                {
+                                    string driveRoot = srcMboxFiles[mboxIndex].ToString().Substring(0, bodyOffset);
+                                    this.strSourceDirectory = driveRoot;
+                                    sourceDirLength = this.strSourceDirectory.Length;
+                                }
+                                else
+                                {
+
+                                    // we have an old style path, create the root path and length
+                                    this.strSourceDirectory = srcMboxFiles[mboxIndex].ToString().Substring(0, 3);
+                                    sourceDirLength = this.strSourceDirectory.Length;
+                                }
+                            }
+                        }
+                        catch
+                        {
+                        }
+                        // ------------------------------
+
+                        string currentSubject = string.Empty;
+
+                        // get the mail file name without its extension and its folder
+                        int entryIndex = srcMboxFiles[mboxIndex].ToString().LastIndexOf('\\');
+                        if (entryIndex != -1)
+                        {
+
+                            currentSubject = srcMboxFiles[mboxIndex].ToString().Substring(entryIndex + 1);
+
+                            this.errorContext = srcMboxFiles[mboxIndex].ToString().Substring(0, entryIndex);
+
+                            // truncate this path name down to make it tidier
+                            string dateText = this.errorContext;
+                            if (dateText.Length > 40)
+                            {
+                                dateText = dateText.Remove(0, dateText.Length - 40);
+                                dateText = @"..." + dateText;
+                            }
+                            this.errorContext = dateText;
+
+                            entryIndex = currentSubject.ToString().LastIndexOf('.');
+                            if (entryIndex != -1)
+                                currentSubject = currentSubject.ToString().Substring(0, entryIndex);
+                        }
+
+                        string messageId = string.Empty;
+
+                        string sender = string.Empty;
+                        // create a directory under Files\Inbox named after the last part of the source directory
+                        entryIndex = this.strSourceDirectory.ToString().LastIndexOf('\\');
+                        if (entryIndex != -1)
+                        {
+                            sender = this.strSourceDirectory.ToString().Substring(entryIndex + 1);
+                            messageId = sender;
+
+                            try
+                            {
+                                messageId = archiveName + @"\" + messageId;
+                                if (!System.IO.Directory.Exists(messageId))
+                                {
+                                    System.IO.DirectoryInfo createdFolder = System.IO.Directory.CreateDirectory(messageId);
+                                    OpimLogWriter.WriteOPIM(messageId, OPIMType.Directory);
+                                }
+                            }
+                            catch
+                            {
+                            }
+                        }
+                        else
+                        {
+                            messageId = archiveName;
+                        }
+
+
+                        if (sourceDirLength == 3)
+                            sourceDirLength = 2;
+
+                        if (sourceDirLength + 1 < srcMboxFiles[mboxIndex].ToString().Length)
+                        {
+                            string attachmentName = srcMboxFiles[mboxIndex].ToString().Substring(sourceDirLength + 1);
+                            entryIndex = this.strSourceDirectory.ToString().LastIndexOf('\\');
+                            if (entryIndex != -1)
+                            {
+                                while (entryIndex != -1)
+                                {
+
+                                    entryIndex = attachmentName.IndexOf('\\');
+                                    if (entryIndex != -1)
+                                    {
+                                        string pathSegment = attachmentName.Substring(0, entryIndex);
+                                        if (!System.IO.Directory.Exists(messageId + @"\" + pathSegment))
+                                        {
+                                            messageId += @"\" + pathSegment;
+                                            System.IO.DirectoryInfo createdSubfolder = System.IO.Directory.CreateDirectory(messageId);
+                                            OpimLogWriter.WriteOPIM(messageId, OPIMType.Directory);
+                                        }
+                                        else
+                                            messageId += @"\" + pathSegment;
+
+                                        attachmentName = attachmentName.Remove(0, entryIndex + 1);
+                                    }
+                                    else
+                                        break;
+                                }
+                            }
+                        }
+
+                        string currentFolderName = string.Empty;
+
+                        int headerOffset = srcMboxFiles[mboxIndex].ToString().LastIndexOf('\\');
+                        if (headerOffset != -1)
+                        {
+                            currentFolderName = srcMboxFiles[mboxIndex].ToString().Substring(0, headerOffset);
+
+                            if (currentFolderName == previousFolder || previousFolder.Length == 0)
+                            {
+                                folderIndex++;
+                            }
+                            else
+                                folderIndex = 1;
+
+                            previousFolder = currentFolderName;
+                        }
+                        else
+                        {
+                            folderIndex = mboxIndex;
+                        }
+
+                        await this.ReadFolderStructure(folderIndex, 22, null, messageId, srcFoldersList[mboxIndex].ToString(), String.Empty, null, null, null, null, srcMboxFiles[mboxIndex].ToString());
+
+
+                        currentSubject = null;
+                        messageId = null;
+                        sender = null;
+                        currentFolderName = null;
+
+                    }
+                    catch
+                    {
+                        continue;
+                    }
+
+                }
+
+                bool isCompressed = false;
+
+                string relativePath = this.folderTextBox.Text + @"\DominoData.zip";
+
+                try
+                {
+                    this.ShowErrorStatus(-1);
+
+                    Zip zipArchive = new Zip();
+                    bool isFirstEntry = zipArchive.UnlockComponent("CHILKAT_UNLOCK_CODE");
+                    if (isFirstEntry)
+                    {
+                        isFirstEntry = zipArchive.NewZip(relativePath);
+                        if (isFirstEntry)
+                        {
+
+                            bool appendRecursive = true;
+                            string appendPattern = this.folderTextBox.Text + @"\*.*";
+
+                            isFirstEntry = zipArchive.AppendFiles(appendPattern, appendRecursive);
+                            if (isFirstEntry)
+                            {
+
+                                isCompressed = true;
+                            }
+
+                            appendPattern = null;
+
+                        }
+
+                        isFirstEntry = zipArchive.WriteZipAndClose();
+
+                        // If successful, delete the temp folder.
+                        if (isCompressed)
+                        {
+
+                            this.ShowErrorStatus(-2);
+
+                            try
+                            {
+                                System.IO.Directory.Delete(this.folderTextBox.Text, true);
+                            }
+                            catch
+                            {
+                            }
+                        }
+                    }
+                    zipArchive = null;
+                }
+                catch
+                {
+                    MessageBox.Show("Could not create zip file of output data");
+                }
+
+
+                // empty string to hold the message
+                string completionMessage;
+
+                if (this.isExporting)
+                    completionMessage = "Migration aborted.\n To roll-back this aborted migration manually delete the:  ";
+                else
+                    completionMessage = "You can now delete the:  ";
+
+                completionMessage += "\"" + folderTextBox.Text.Trim();
+
+
+                string exportFolder = string.Empty;
+
+                // we have a zip file, rooted at folderTextBox.Text
+
+                if (isCompressed)
+                {
+                    int lastBackslashIndex = folderTextBox.Text.LastIndexOf('\\');
+                    if (lastBackslashIndex != -1)
+                    {
+                        exportFolder = folderTextBox.Text.Substring(0);
+                        exportFolder = exportFolder.Remove(lastBackslashIndex + 1);
+                    }
+                }
+                else
+                {
+                    exportFolder = folderTextBox.Text;
+                }
+
+
+                try
+                {
+                    string contentType = @"explorer.exe /select," + exportFolder;
+                    this.AppendLogLine(contentType);
+                    if (this.isExporting)
+                        this.AppendLogLine(@"/root,C:\Users\Default\Desktop");
+                    else
+                        this.AppendLogLine(@"/root,C:\Users\Default\Desktop /select," + @"C:\Users\Default\Desktop");
+                    contentType = null;
+                }
+                catch
+                {
+                }
+
+
+                this.ResetControls();
+
+
+                TopMostMessageBox.Show(completionMessage, this.messageBoxCaption);
+
+
+                if (this.useDefaultSettings)
+                {
+                    completionMessage = "Note: The log file for this happens to be quite big.  " +
+                                        "The log will be opened using your default Web Browser.";
+                    System.Windows.Forms.DialogResult dr2 = TopMostMessageBox.Show(completionMessage, this.messageBoxCaption);
+                }
+
+                // open the log file if it was written
+                string logFilePath = this.LogFolder + @"\Notebook.html";
+                if (System.IO.File.Exists(logFilePath))
+                {
+                    System.Diagnostics.Process p2 = System.Diagnostics.Process.Start("explorer.exe", logFilePath);
+                }
+
+                if (System.IO.Directory.Exists(exportFolder))
+                {
+                    System.Diagnostics.Process p = System.Diagnostics.Process.Start("explorer.exe", exportFolder);
+                }
+            }
+            catch (Exception caughtException)
+            {
+                MessageBox.Show(caughtException.Message);
+            }
+        }
+    }
+}

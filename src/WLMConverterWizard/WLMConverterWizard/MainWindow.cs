@@ -1,0 +1,515 @@
+using GoogleServices;
+using Google.Apis.Auth.OAuth2;
+using Google.Apis.Gmail.v1;
+using Google.Apis.Services;
+using Google.Apis.Util.Store;
+using Microsoft.Identity.Client;
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Diagnostics;
+using System.IO;
+using System.Net.Mail;
+using System.Reflection;
+using System.Threading.Tasks;
+using System.Windows.Forms;
+
+namespace WLMConverterWizard
+{
+    public partial class MainWindow : Form
+    {
+        public async void FillTree()
+        {
+            try
+            {
+                await Task.Run(() => AddDirectoryNodes(strSourceDirectory, folderTree.TopNode));
+            }
+            catch { }
+
+            ExpandTreeView();
+        }
+
+        private async Task<int> ScanDirectoryAsync(string strFolderPath, TreeNode parentNode)
+        {
+            try
+            {
+                await Task.Run(() => AddDirectoryNodes(strFolderPath, parentNode));
+            }
+            catch (Exception ex)
+            {
+            }
+
+            return -1;
+        }
+
+        void AddDirectoryNodes(string strPath, TreeNode parentNode)
+        {
+            try
+            {
+                string strPersonFolderFullPath = string.Empty;
+                strPersonFolderFullPath = string.Empty; // Reset
+                string[] strPersonFolderDirs = Directory.GetDirectories(strPath, StringTable.Get(31508), SearchOption.TopDirectoryOnly);
+                int i = 0;
+                while (i < strPersonFolderDirs.Length)
+                {
+                    if (isCompleted == true)
+                        break;
+
+                    strPersonFolderFullPath = strPersonFolderDirs[i];
+                    try
+                    {
+                        if (strPersonFolderFullPath.IndexOf(StringTable.Get(31515), 0) != -1)
+                        {
+                            i++;
+                            continue;
+                        }
+                    }
+                    catch { }
+
+                    string strPersonFolderName = string.Empty;
+                    int intLastSlash = strPersonFolderFullPath.ToString().LastIndexOf('\\');
+                    if (intLastSlash != -1)
+                        strPersonFolderName = strPersonFolderFullPath.ToString().Substring(intLastSlash + 1);
+
+                    string strPersonEmail = string.Empty;
+                    try
+                    {
+                        string[] strSessionsFile = Directory.GetFiles(strPersonFolderFullPath, StringTable.Get(31532), SearchOption.TopDirectoryOnly);
+                        if (strSessionsFile.Length > 0)
+                        {
+                            string strSessionFullPath = strSessionsFile[0];
+                            string[] strSessionLines = System.IO.File.ReadAllLines(strSessionFullPath);
+                            foreach (string strSessionLine in strSessionLines)
+                            {
+                                string strLine = strSessionLine;
+                                int intEmail_Address = strLine.IndexOf(StringTable.Get(31555), 0);
+                                if (intEmail_Address != -1)
+                                {
+                                    int intEmailAndMore = strLine.IndexOf(StringTable.Get(31604), intEmail_Address);
+                                    if (intEmailAndMore != -1)
+                                    {
+                                        strLine = strLine.Substring(intEmail_Address, intEmailAndMore - intEmail_Address);
+                                        strLine = strLine.Replace(StringTable.Get(31647), "");
+                                        strPersonEmail = strLine;
+                                    }
+                                    break;
+                                }
+                            }
+                        }
+                    }
+                    catch { }
+
+                    try
+                    {
+                        string[] strSubFoldersPeople = Directory.GetFiles(strPersonFolderFullPath, StringTable.Get(31508), SearchOption.AllDirectories);
+                        if (strSubFoldersPeople.Length > 0)
+                        {
+                            string path = string.Empty;
+                            bool bFoundMSSMST = false;
+                            for (int k = 0; k < strSubFoldersPeople.Length; k++)
+                            {
+                                if (isCompleted == true)
+                                    break;
+
+                                path = strSubFoldersPeople[k];
+
+                                if (path.ToLower().EndsWith(StringTable.Get(31708)) ||
+                                    path.ToLower().EndsWith(StringTable.Get(31717)) ||
+                                    path.ToLower().EndsWith(StringTable.Get(31728))
+                                   )
+                                {
+                                    bFoundMSSMST = true;
+                                    break;
+                                }
+                            }
+
+                            TreeNode personNode = null;
+
+                            if (bFoundMSSMST)
+                            {
+                                if (!path.ToLower().EndsWith(StringTable.Get(31728)))
+                                {
+                                    strSubFoldersPeople = Directory.GetFiles(strPersonFolderFullPath, StringTable.Get(31735), SearchOption.TopDirectoryOnly);
+                                    string strPerson = string.Empty;
+                                    if (strPersonEmail.Length > 0)
+                                    {
+                                        strPerson = strPersonEmail;
+                                    }
+                                    else
+                                    {
+                                        strPerson = strPersonFolderName + StringTable.Get(1139) + strSubFoldersPeople.Length + StringTable.Get(16445);
+                                    }
+                                    int iImage = 6;
+
+                                    if (strPersonFolderName.ToLower().Trim().Contains(StringTable.Get(4272)) ||
+                                        strPersonFolderName.ToLower().Trim().Contains(StringTable.Get(31748)) ||
+                                        strPersonFolderName.ToLower().Trim().Contains(StringTable.Get(31767)) ||
+                                        strPersonFolderName.ToLower().Trim().Contains(StringTable.Get(31806)) ||
+                                        strPersonFolderName.ToLower().Trim().Contains(StringTable.Get(31847)) ||
+                                        strPersonFolderName.ToLower().Trim().Contains(StringTable.Get(31866)) ||
+                                        strPersonFolderName.ToLower().Trim().Contains(StringTable.Get(31885))
+                                       )
+                                        iImage = 3;
+                                    else if (strPersonFolderName.ToLower().Trim().Contains(StringTable.Get(27571)) ||
+                                             strPersonFolderName.ToLower().Trim().Contains(StringTable.Get(31902)) ||
+                                             strPersonFolderName.ToLower().EndsWith(StringTable.Get(31923)))
+                                        iImage = 2;
+                                    else if (strPersonFolderName.ToLower().Trim().Contains(StringTable.Get(27497)))
+                                        iImage = 4;
+                                    else if (strPersonFolderName.ToLower().Trim().Contains(StringTable.Get(27537)))
+                                        iImage = 5;
+                                    else if (strPersonFolderName.ToLower().Trim().Contains(StringTable.Get(23522)))
+                                        iImage = 8;
+                                    else if (strPersonFolderName.ToLower().Trim().Contains(StringTable.Get(27550)) ||
+                                             strPersonFolderName.ToLower().Trim().Contains(StringTable.Get(27638)))
+                                        iImage = 17;
+                                    else if (strPersonFolderName.ToLower().Trim().Contains(StringTable.Get(27627)))
+                                        iImage = 13;
+                                    else if (strPersonFolderName.ToLower().Trim().Contains(StringTable.Get(27599)))
+                                        iImage = 18;
+
+                                    if (strPersonEmail.Length > 0)
+                                    {
+                                        folderTree.Invoke(new Add(Add1), parentNode, strPerson, 22, 22);
+                                    }
+                                    else
+                                    {
+                                        folderTree.Invoke(new Add(Add1), parentNode, strPerson, iImage, iImage);
+                                    }
+
+                                    personNode = lastAddedNode;
+                                    personNode.Tag = strPersonFolderFullPath + StringTable.Get(1144);
+                                }
+
+                                AddDirectoryNodes(strPersonFolderFullPath, personNode);
+                            }
+                        }
+                    }
+                    catch { }
+
+                    i++;
+                }
+            }
+            catch { }
+        }
+
+        /// <summary>
+        /// Called when the tree has been filled.
+        /// </summary>
+        void ExpandTreeView()
+        {
+            try
+            {
+                if (folderTree.InvokeRequired)
+                {
+                    this.Invoke(new MethodInvoker(ExpandTreeView));
+                    return;
+                }
+
+                if ((folderSelected == false) && (exportSelectedRadio.Checked == true) && isCancelled)
+                {
+                    this.threadCount--;
+                    LoadLabelsFromGmail(this.threadCount);
+                    return;
+                }
+
+                refreshButton.Visible = false;
+                isCompleted = false;
+                optionsGroup.Visible = false;
+                folderTree.Sort();
+                if (folderTree.Nodes.Count > 0)
+                {
+                    serverHost = folderTree.Nodes[0].FullPath;
+                    folderTree.SelectedNode = folderTree.Nodes[0];
+                    folderTree.Focus();
+                    if (exportSelectedRadio.Checked)
+                    {
+                        try
+                        {
+                            this.folderTree.SelectedNode.Expand();
+                            TreeNode nodeToExpand = this.folderTree.SelectedNode.FirstNode;
+                            nodeToExpand.Expand();
+                        }
+                        catch
+                        {
+                        }
+                    }
+                    else
+                    {
+                        this.folderTree.ExpandAll();
+                    }
+                }
+                else
+                {
+                    serverHost = strSourceDirectory;
+                    this.folderTree.ExpandAll();
+                    this.folderTree.Focus();
+                }
+            }
+            catch { }
+        }
+
+        void OnFillTreeWork(object sender, DoWorkEventArgs e)
+        {
+            try
+            {
+                FillTree();
+            }
+            catch { }
+        }
+
+        private void OnGridCellClick(object sender, DataGridViewCellEventArgs e)
+        {
+            if (e.RowIndex >= 0 && e.ColumnIndex == 2)
+            {
+                contextMenu.Tag = e.RowIndex;
+                contextMenu.Show(Cursor.Position);
+            }
+        }
+
+        private void OnValidateRows(object sender, EventArgs e)
+        {
+            bool isEmailRowsEmpty = true;
+
+            excludedFolders.Clear();
+            foreach (DataGridViewRow row in resultsGrid.Rows)
+            {
+                try
+                {
+                    string strSingleElement = row.Cells[1].Value.ToString();
+                    try
+                    {
+                        int intLastSlash = strSingleElement.IndexOf(StringTable.Get(1139), 0);
+                        if (intLastSlash != -1)
+                        {
+                            strSingleElement = strSingleElement.Remove(0, intLastSlash + 1);
+                            strSingleElement = strSingleElement.Replace(StringTable.Get(31944), "");
+                            strSingleElement = strSingleElement.Replace(StringTable.Get(16445), "");
+                        }
+                    }
+                    catch { }
+
+                    excludedFolders.Add(strSingleElement);
+
+                    if (strSingleElement != StringTable.Get(4265))
+                        isEmailRowsEmpty = false;
+                }
+                catch { }
+            }
+
+            if (isEmailRowsEmpty)
+            {
+                MessageBox.Show(StringTable.Get(31947), messageBoxCaption,
+                                MessageBoxButtons.OK,
+                                MessageBoxIcon.Warning);
+
+                return;
+            }
+            else
+            {
+                addButton.Enabled = false;
+                mainTabs.SelectedIndex = 0;
+
+                if (providerIndex == 31)
+                {
+                    StartWorker();
+                }
+                else if (providerIndex == 32 || providerIndex == 33)
+                {
+                    StartMailboxWorker();
+                }
+            }
+        }
+
+        void ResetControls(object sender, EventArgs e)
+        {
+            mainTabs.SelectedIndex = 0;
+
+            progressBar.Visible = false;
+            progressLabel.Visible = false;
+            progressLabel.Text = "";
+            copyDestination = StringTable.Get(3721);
+
+            accountComboBox.Enabled = false;
+            accountComboBox.Visible = false;
+            formatLabel.Visible = false;
+            passwordLabel.Visible = false;
+            folderTextBox.Visible = false;
+            browseButton2.Visible = false;
+            serverLabel.Visible = true;
+            UserNameBox.Visible = true;
+
+            if (providerIndex == 31)
+            {
+                pathLabel.Visible = false;
+                PasswordBox.Visible = false;
+            }
+            else
+            {
+                pathLabel.Visible = true;
+                PasswordBox.Visible = true;
+            }
+
+            UserNameBox.Enabled = true;
+            PasswordBox.Enabled = true;
+            dateToBox.Enabled = true;
+            dateFromBox.Enabled = true;
+            cancelButton.Text = StringTable.Get(853);
+        }
+
+        void OnTabSelected(object sender, EventArgs e)
+        {
+            string strSelectedTabPage = mainTabs.SelectedTab.Text.Trim();
+            if (strSelectedTabPage == StringTable.Get(807))
+            {
+                cancelButton.Text = StringTable.Get(836);
+                if ((providerIndex == 31) || (providerIndex == 32) || (providerIndex == 33))
+                {
+                    if (createIndexCheck.Checked)
+                        cancelButton.Text = StringTable.Get(853);
+                }
+            }
+        }
+
+        private void UpdateHintText(object sender, EventArgs e)
+        {
+            if (createIndexCheck.Checked)
+                cancelButton.Text = StringTable.Get(853);
+            else
+                cancelButton.Text = StringTable.Get(792);
+        }
+
+        private void OnSourceSelected(object sender, EventArgs e)
+        {
+            finishButton.Enabled = false;
+            helpButton.Enabled = false;
+            filterBox.Text = modeLabel2.Text;
+            folderSelected = false;
+            strSourceDirectory = modeLabel2.Text;
+        }
+
+        private void OnSourceCleared(object sender, EventArgs e)
+        {
+            finishButton.Enabled = true;
+            helpButton.Enabled = true;
+            filterBox.Text = string.Empty;
+            strSourceDirectory = string.Empty;
+        }
+
+        private void OnBuildOutputName(object sender, EventArgs e)
+        {
+            if (providerIndex != 0)
+                return;
+
+            if (verboseCheck.Checked)
+            {
+                folderTextBox.Text = string.Empty;
+                folderDialog.SelectedPath = string.Empty;
+
+                string strTimeStamp = DateTime.Now.ToString(StringTable.Get(23533));
+                string strFileName = baseFileName + StringTable.Get(3718) + strTimeStamp;
+                saveDialog.FileName = strFileName;
+
+                string strOutputPath = Environment.GetFolderPath(Environment.SpecialFolder.Desktop);
+                strOutputPath = strOutputPath + StringTable.Get(1144) + baseFileName + StringTable.Get(3718) + strTimeStamp;
+                folderTextBox.Text = strOutputPath;
+                copyDestination = StringTable.Get(3811);
+            }
+            else
+            {
+                copyDestination = StringTable.Get(3811);
+
+                string strTimeStamp = DateTime.Now.ToString(StringTable.Get(23533));
+                string strFileName = baseFileName + StringTable.Get(3718) + strTimeStamp;
+                saveDialog.FileName = strFileName;
+
+                folderTextBox.Text = Environment.GetFolderPath(Environment.SpecialFolder.Desktop);
+                folderTextBox.Text = folderTextBox.Text + StringTable.Get(1144) + strFileName + StringTable.Get(14287);
+            }
+        }
+
+        private void OnAdvancedToggled(object sender, EventArgs e)
+        {
+            if (customNameCheck.Checked)
+            {
+                advancedPanel.Visible = true;
+                FilterByDate.Visible = true;
+                FilterByFolder.Visible = true;
+                FilterBySubject.Visible = true;
+                FilterByRecipient.Visible = true;
+                autoStartCheck.Visible = true;
+                openAfterCheck.Visible = true;
+                timeoutLabel.Visible = true;
+                StartDatePicker.Visible = true;
+                EndDatePicker.Visible = true;
+                retryLabel.Visible = true;
+                FolderFilterBox.Visible = true;
+                RecipientFilterBox.Visible = true;
+                SubjectFilterBox.Visible = true;
+                extensionBox.Visible = true;
+                customNameBox.Visible = true;
+            }
+            else
+            {
+                advancedPanel.Visible = false;
+                FilterByDate.Visible = false;
+                FilterByFolder.Visible = false;
+                FilterBySubject.Visible = false;
+                FilterByRecipient.Visible = false;
+                autoStartCheck.Visible = false;
+                openAfterCheck.Visible = false;
+                timeoutLabel.Visible = false;
+                StartDatePicker.Visible = false;
+                EndDatePicker.Visible = false;
+                retryLabel.Visible = false;
+                FolderFilterBox.Visible = false;
+                RecipientFilterBox.Visible = false;
+                SubjectFilterBox.Visible = false;
+                extensionBox.Visible = false;
+                customNameBox.Visible = false;
+            }
+        }
+
+        private void OnModeIndexChanged(object sender, EventArgs e)
+        {
+            httpStatus = dateFormatCombo.SelectedIndex;
+            if (httpStatus == 0)
+                verboseCheck.Visible = true;
+            else
+                verboseCheck.Visible = false;
+        }
+
+        private void OnOptionCheckedChanged(object sender, EventArgs e)
+        {
+            if (keepHeadersCheck.Checked == true)
+            {
+                dateFormatCombo2.Enabled = true;
+            }
+            else
+            {
+                dateFormatCombo2.Enabled = false;
+            }
+        }
+
+        private void OnComboIndexChanged(object sender, EventArgs e)
+        {
+            this.currentStep = dateFormatCombo2.SelectedIndex;
+        }
+
+        private void OnHelpClicked(object sender, EventArgs e)
+        {
+            if (providerIndex == 16)
+            {
+                System.Diagnostics.Process.Start(new ProcessStartInfo(StringTable.Get(32241)));
+            }
+            else if (providerIndex == 15 || providerIndex == 34)
+            {
+                System.Diagnostics.Process.Start(new ProcessStartInfo(StringTable.Get(32362)));
+            }
+            else
+            {
+                System.Diagnostics.Process.Start(new ProcessStartInfo(StringTable.Get(32461)));
+            }
+        }
+    }
+}

@@ -1,0 +1,176 @@
+using System;
+using System.Windows.Forms;
+using static GoogleServices.StringTable;
+
+namespace WLMConverterWizard
+{
+   public partial class MainWindow : Form
+   {
+      private void ResetControls()
+      {
+         // Restores the form controls to their idle state,
+         // marshalling the call to the UI thread when needed.
+         try
+         {
+            if (!formPanel.InvokeRequired)
+            {
+               {
+                  anyAttachmentSaved = false;
+                  exportThread = null;
+                  cancelButton.Enabled = true;
+                  progressBar.Visible = false;
+                  progressLabel.Visible = false;
+                  cancelButton.Text =
+                     GetString(
+                         12285
+                     );
+
+                  isExporting = false;
+                  domainCombo.Enabled = true;
+                  if (providerIndex == 31
+                      || providerIndex == 32
+                      || providerIndex == 33)
+                  {
+                     if (createIndexCheck.Checked)
+                     {
+                        cancelButton.Text =
+                            GetString(
+                                853
+                            );
+                     }
+                  }
+
+                  if (providerIndex == 0
+                      || providerIndex == 5
+                      || providerIndex == 12
+                      || providerIndex == 13
+                      || providerIndex == 14
+                      || providerIndex == 23
+                      || providerIndex == 24
+                      || providerIndex == 26
+                      || providerIndex == 27
+                      || providerIndex == 28
+                      || providerIndex == 29)
+                  {
+                     accountComboBox.Enabled = false;
+                     accountComboBox.Visible = false;
+                     formatLabel.Visible = false;
+                  }
+                  else
+                  {
+                     accountComboBox.Visible = true;
+                     formatLabel.Visible = true;
+                     accountComboBox.Enabled = true;
+                  }
+
+                  if (providerIndex == 15
+                      || providerIndex == 16
+                      || providerIndex == 30
+                      || providerIndex == 31
+                      || providerIndex == 32
+                      || providerIndex == 33
+                      || providerIndex == 34
+                      || providerIndex == 35
+                      || providerIndex == 36
+                      || providerIndex == 37)
+                  {
+                     /* 
+                      * Disposing the client.
+                      */
+                     try
+                     {
+                        Client.Dispose();
+                     }
+                     catch
+                     {
+                        // Do not do anything.
+                     }
+                     Client = null;
+                     copyDestination =
+                        GetString(
+                            3721
+                        );
+                     accountComboBox.Enabled = false;
+                     accountComboBox.Visible = false;
+                     formatLabel.Visible = false;
+                     passwordLabel.Visible = false;
+                     folderTextBox.Visible = false;
+                     browseButton2.Visible = false;
+                     serverLabel.Visible = true;
+                     UserNameBox.Visible = true;
+                     if (providerIndex == 31)
+                     {
+                        pathLabel.Visible = false;
+                        PasswordBox.Visible = false;
+                     }
+                     else
+                     {
+                        if (!attachmentsCheck.Checked)
+                        {
+                           pathLabel.Visible = true;
+                           PasswordBox.Visible = true;
+                        }
+                     }
+
+                     UserNameBox.Enabled = true;
+                     PasswordBox.Enabled = true;
+                     dateToBox.Enabled = true;
+                     dateFromBox.Enabled = true;
+                  }
+
+                  folderTextBox.Enabled = true;
+                  browseButton2.Enabled = true;
+                  folderTextBox.Text = "";
+                  folderCreated = false;
+               }
+            }
+            else
+            {
+               /*
+                * Runs the reset on the UI thread.
+                */
+               ResetControlsHandler resetHandler =
+                  new ResetControlsHandler(
+                     ResetControls
+                  );
+               this.Invoke(
+                  resetHandler
+               );
+            }
+         }
+
+         catch
+         {
+            // Do nothing
+         }
+      }
+
+      private void SyncRowFromMenuItem(
+          object sender,
+          EventArgs e
+      )
+      {
+         // Writes the text of the chosen tool-strip menu item
+         // into the grid row the context menu was opened for.
+         if (!(sender is ToolStripItem))
+         {
+            return;
+         }
+
+         ToolStripItem menuItem = (ToolStripItem)sender;
+         if (menuItem.Text ==
+            GetString(20425))
+         {
+            resultsGrid.Rows[
+               (int)contextMenu.Tag
+            ].Cells[
+               1
+            ].Value = "";
+         }
+         else resultsGrid.Rows[
+             (int)contextMenu.Tag
+         ].Cells[1]
+          .Value = menuItem.Text;
+      }
+   }
+}

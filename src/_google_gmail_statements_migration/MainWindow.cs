@@ -1,0 +1,366 @@
+using System;
+using System.IO;
+using System.Windows.Forms;
+using MailBee.ImapMail;
+
+namespace WLMConverterWizard
+{
+	public partial class MainWindow : System.Windows.Forms.Form
+	{
+
+		private async void MainWindow_Shown(object sender, EventArgs e)
+		{
+			int j= strSourceDirectory.Length;
+
+			string strSubDirectory;
+			string foldersStructure;
+			Chilkat.Imap imap = null;
+			Aspose.Email.Clients.Imap.ImapClient imapClient = null;
+			MailBee.ImapMail.Imap imapMail = new MailBee.ImapMail.Imap();
+			bool result = true;
+
+			try
+			{
+				if ((this.providerIndex == 15 || this.providerIndex == 34) && this.attachmentsCheck.Checked)
+				{
+
+				} else if (this.includeCheckBox.Checked)
+				{
+					try
+					{
+						imap = new Chilkat.Imap();
+						imap.UnlockComponent("CHILKAT_UNLOCK_CODE");
+					} catch
+					{
+						MessageBoxButtons btnOK = MessageBoxButtons.OK;
+						MessageBox.Show("Error when starting Chilkat Component.", messageBoxCaption, btnOK, MessageBoxIcon.Hand);
+						return;
+					}
+
+					imap.Ssl = true;
+					imap.Port = imapPort;
+					bool success = imap.Connect(host);
+					if (success == true)
+					{
+						result = imap.Login(imapHost, exchangeUrl);
+					}
+
+				} else
+				{
+					if (this.connectionState == 0)
+					{
+						imapClient = new Aspose.Email.Clients.Imap.ImapClient(host, imapPort, imapHost, exchangeUrl);
+						imapClient.Timeout = 400000;
+					} else
+					{
+						try {
+							imapMail = new MailBee.ImapMail.Imap();
+							bool imapMailResult = imapMail.Connect(host, imapPort);
+							if(imapMailResult) {
+								imapMailResult = imapMail.Login(imapHost, exchangeUrl);
+								if(imapMailResult) {
+									try {
+										if (autoSave) {
+											imapMail.Log.Enabled = true;
+											imapMail.Log.Filename = LogFolder + "\\" + "imap_session.log";
+											imapMail.Log.MaxSize = 5 * 1024 * 1024;
+										}
+									} catch {
+									}
+								}
+							}
+						} catch  {
+							
+						}
+					}
+				}
+
+				for (int index = 0; index < srcMboxFiles.Count; index++)
+				{
+					try {
+						strSubDirectory	= string.Empty;
+						foldersStructure= string.Empty;
+						int pos;
+
+						if (skipDuplicatesCheck.Checked)
+						{
+							strSubDirectory = string.Empty;
+							pos = srcMboxFiles[index].ToString().LastIndexOf('\\');
+							errorContext = srcMboxFiles[index].ToString().Substring(0, pos);
+
+							string s = errorContext;
+							if (s.Length > 40)
+							{
+								s = s.Remove(0, s.Length - 40);
+								s = "...\\" + s;
+							}
+							errorContext = s;
+							s = null;
+
+						} else {
+							pos = this.strSourceDirectory.ToString().LastIndexOf('\\');
+							if (pos != -1)
+							{
+								foldersStructure= strSourceDirectory.ToString().Substring(pos+1);
+
+								pos				= srcMboxFiles[index].ToString().LastIndexOf('\\');
+								errorContext	= srcMboxFiles[index].ToString().Substring(0, pos);
+
+								string s		= errorContext;
+								if (s.Length > 40)
+								{
+									s			= s.Remove(0, s.Length - 40);
+									s			= "...\\" + s;
+								}
+								errorContext	= s;
+
+								strSubDirectory	= foldersStructure;
+
+								try {
+									strSubDirectory = folderTextBox.Text + "\\" + strSubDirectory;
+									if (strSubDirectory.Length > 5)
+									{
+										string c5 = strSubDirectory.Substring(strSubDirectory.Length - 5, 5);
+										if (c5 == "\\\\SYS")
+											strSubDirectory = strSubDirectory.Replace("\\\\SYS", "");
+										c5 = null;
+									}
+								} catch{
+								}
+								s = null;
+							} else
+							{
+								strSubDirectory	= folderTextBox.Text;
+							}
+
+						}
+
+						string strTargetFolder = string.Empty;
+						try
+						{
+							strTargetFolder	= srcMboxFiles[index].ToString().Substring(j + 1);
+							if (accountNames.Count == 1 && skipDuplicatesCheck.Checked)
+							{
+								pos			= strTargetFolder.IndexOf('\\');
+								if(pos != -1)
+								{
+									strTargetFolder	= strTargetFolder.Substring(pos + 1);
+								}
+							}
+						} catch
+						{
+							strTargetFolder	= string.Empty;
+						}
+						pos = strSourceDirectory.ToString().LastIndexOf('\\');
+						while(pos != -1)
+						{
+							pos				= strTargetFolder.IndexOf('\\');
+							if (pos != -1)
+							{
+								string str1	= strTargetFolder.Substring(0, pos);
+								NormalizeMessage(ref str1);
+								if (strSubDirectory.Length == 0)
+									strSubDirectory += str1;
+								else
+									strSubDirectory		= strSubDirectory +  "\\" + str1 ;
+
+								strTargetFolder		= strTargetFolder.Remove(0, pos+1);
+								str1				= null;
+							} else {
+								break;
+							}
+						}
+
+						if ((this.providerIndex == 15 || this.providerIndex == 34) && this.attachmentsCheck.Checked)
+						{
+							strSubDirectory	= strSubDirectory.Replace("\\\\SYS", "");
+							await ReadFolderStructure(index, 21, null, strSubDirectory, srcFoldersList[index].ToString(), "", selectedFolder, null, null, null, srcMboxFiles[index].ToString());
+							continue;
+						} else if (this.includeCheckBox.Checked)
+						{
+							if (result == false)
+							{
+								continue;
+							}
+							if (this.isExporting)
+								break;
+							this.chilkatImap= imap;
+							strSubDirectory	= strSubDirectory.Replace("\\\\SYS", "");
+							await ReadFolderStructure(index, 21, null, strSubDirectory, srcFoldersList[index].ToString(), "", selectedFolder, null, imap, null, srcMboxFiles[index].ToString());
+							continue;
+						} else {
+							if (this.isExporting)
+								break;
+							if (this.connectionState == 0)
+							{
+								try
+								{
+									if( !skipDuplicatesCheck.Checked )
+									{
+										if( !imapClient.ExistFolder(folderTextBox.Text.ToString()) )
+										{
+											imapClient.CreateFolder(folderTextBox.Text.ToString());
+										}
+									} else
+									{
+										imapClient.DeleteFolder(folderTextBox.Text.ToString());
+									}
+								} catch
+								{
+								}
+							} else
+							{
+								try
+								{
+									if( !skipDuplicatesCheck.Checked )
+									{
+										MailBee.ImapMail.FolderCollection v = imapMail.DownloadFolders(false, (string) null, folderTextBox.Text.ToString());
+										if(v.Count == 0)
+										{
+											bool w = imapMail.CreateFolder(folderTextBox.Text.ToString());
+										}
+										v = null;
+									} else
+									{
+										bool w = imapMail.DeleteFolder(folderTextBox.Text.ToString());
+									}
+								} catch
+								{
+								}
+
+							}
+
+							this.imapClient = imapClient;
+							await ReadFolderStructure(index, 21, null, strSubDirectory, srcFoldersList[index].ToString(), "", selectedFolder, imapClient, null, imapMail, srcMboxFiles[index].ToString());
+						}
+					
+					} catch (Exception ex)
+					{
+						DialogResult result2 = MessageBox.Show(ex.Message);
+						ResetControls();
+						return;
+					}
+					// END per mbox
+				}
+
+				if (this.includeCheckBox.Checked)
+				{
+					try {
+						imap.Disconnect();
+					} catch
+					{
+					}
+				} else
+				{
+					try {
+						if (this.connectionState == 0)
+						{
+							imapClient.Dispose();
+						} else
+						{
+							imapMail.Disconnect();
+						}
+					} catch
+					{
+					}
+				}
+
+				string messageText;
+				if (this.isExporting == true)
+					messageText	= "Ready ...";
+				else
+					messageText	= "Ready ...";
+
+				string folder	= folderTextBox.Text.Trim();
+
+				if( skipDuplicatesCheck.Checked )
+				{
+					folder = string.Empty;
+					if(providerIndex == 15) //15==MIGRATE_YAHOO
+						messageText = messageText + "Yahoo Mail migration result " + folder;
+					else if(providerIndex == 16)
+						messageText = messageText + "iCloud Mail migration result " + folder;
+					else if(providerIndex == 34)
+						messageText = messageText + "Office365 Mail migration result " + folder;
+					else if(providerIndex == 35)
+						messageText = messageText + "Amazon WorkMail migration result " + folder;
+					else if(providerIndex == 36) //MIGRATE_STARTMAIL
+						messageText = messageText + "Startmail migration result " + folder;
+					else if(providerIndex == 37) //MIGRATE_GMAIL
+						messageText = messageText + "Gmail migration result " + folder;
+				} else
+				{
+					if(providerIndex == 15) //15==MIGRATE_YAHOO
+						messageText = messageText + "Yahoo Mail migration result: " + folder;
+					else if(providerIndex == 16)
+						messageText = messageText + "iCloud Mail migration result: " + folder;
+					else if(providerIndex == 34)
+						messageText = messageText + "Office365 Mail migration result: " + folder;
+					else if(providerIndex == 35)//MIGRATE_WORKMAIL
+						messageText = messageText + "WorkMail migration result: " + folder;
+					else if(providerIndex == 36) //MIGRATE_STARTMAIL
+						messageText = messageText + "Startmail migration result: " + folder;
+					else if(providerIndex == 37) //MIGRATE_GMAIL
+						messageText = messageText + "Gmail migration result: " + folder;
+				}
+
+
+				try
+				{
+					string strLogFileTitle	= string.Empty;
+
+					if(providerIndex == 15) //MIGRATE_YAHOO
+						strLogFileTitle		 = "iCloud Mail migration result - with errors: " + folder;
+					else if(providerIndex == 16)
+						strLogFileTitle		 = "iCloud Mail migration result - with errors: " + folder;
+					else if(providerIndex == 34)
+						strLogFileTitle		 = "Office365 Mail migration result - with errors: " + folder;
+					else if(providerIndex == 35) //MIGRATE_WORKMAIL
+						strLogFileTitle		 = "WorkMail migration result - with errors: " + folder;
+					else if(providerIndex == 36) //MIGRATE_STARTMAIL
+						strLogFileTitle		 = "Startmail migration result - with errors: " + folder;
+					else if(providerIndex == 37) //MIGRATE_GMAIL
+						strLogFileTitle		 = "Gmail migration result - with errors: " + folder;
+
+					AppendLogLine(strLogFileTitle);
+					if (this.isExporting)
+						AppendLogLine("*** End ***");
+					else
+						AppendLogLine("*** End ***");
+					strLogFileTitle = null;
+				} catch
+				{
+				}
+
+				ResetControls();
+
+				DialogResult dialogResult = MainWindow.TopMostMessageBox.Show(messageText, messageBoxCaption);
+
+				if (this.useDefaultSettings == true)
+				{
+					messageText		= "You can click the OK button yet, as you might like to navigate to the target folders and let the search index work. The summarized results will be opened in your default text editor.";
+					dialogResult	= MainWindow.TopMostMessageBox.Show(messageText, messageBoxCaption);
+				}
+
+				string resultsSummaryFile = LogFolder + "\\results_summary.txt";
+				if (File.Exists(resultsSummaryFile))
+				{
+					System.Diagnostics.Process.Start("notepad.exe", resultsSummaryFile);
+				}
+
+				imap				= null;
+				imapClient			= null;
+				imapMail			= null;
+				messageText			= null;
+				folder				= null;
+				resultsSummaryFile	= null;
+			} catch (Exception ex)
+			{
+				DialogResult result_text = System.Windows.Forms.MessageBox.Show(ex.Message);
+				ResetControls();
+				return;
+			}
+		}
+
+	}
+}

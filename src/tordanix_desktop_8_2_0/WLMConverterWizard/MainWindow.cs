@@ -1,0 +1,178 @@
+using System;
+using System.IO;
+using System.Threading.Tasks;
+using System.Windows.Forms;
+using System.Security.Principal;
+using EseView;
+using System.Linq;
+using System.Security.Cryptography;
+using Microsoft.Identity.Client;
+using Google.Apis.Auth.OAuth2;
+using Google.Apis.Gmail.v1.Data;
+using Google.Apis.Gmail.v1;
+using Google.Apis.Services;
+using Google.Apis.Http;
+using Google.Apis.Util.Store;
+using Google.Apis.Upload;
+using Google.Apis.Requests;
+
+namespace WLMConverterWizard
+{
+    public partial class MainWindow : Form
+    {
+        private async Task<int> ScanDirectoryAsync(string RootPath, TreeNode ParentNode)
+        {
+            try
+            {
+                string currentPath2 = string.Empty;
+                string[] fileList = Directory.GetFiles(RootPath, "*", SearchOption.TopDirectoryOnly);
+                if (fileList.Length > 0)
+                {
+                    //check if pst files are there
+                    //no need to read subfolder
+                    string candidateFile = string.Empty;
+                    bool foundProjectFile = false;
+                    for (int fileIndex = 0; fileIndex < fileList.Length; fileIndex++)
+                    {
+                        if (isCompleted)
+                        {
+                            break;
+                        }
+                        candidateFile = fileList[fileIndex];
+                        if (candidateFile.ToLower().EndsWith(".pst"))
+                        {
+                            foundProjectFile = true;
+                            break;
+                        }
+                    }
+
+                    string currentPath = string.Empty;
+                    int entryCount = candidateFile.ToString().LastIndexOf('\\');
+                    if (entryCount != -1)
+                    {
+                        currentPath = candidateFile.ToString().Substring(entryCount + 1);
+                    }
+                    if (foundProjectFile)
+                    {
+                        TreeNode childNode = null;
+
+                        if (currentPath.ToLower() == "yahoo.pst")
+                        {
+                            this.folderTree.Invoke(new Add(Add1), ParentNode, currentPath, 3, 3);
+                            childNode = this.lastAddedNode;
+
+                            childNode.Tag = RootPath + "\\";
+                            this.folderTree.Invoke(new Add(Add1), childNode, "Mail", 3, 3);
+                            childNode = this.lastAddedNode;
+                            childNode.Tag = RootPath + "\\" + "Mail";
+                        }
+                        else
+                        {
+                            this.folderTree.Invoke(new Add(Add1), ParentNode, currentPath, 2, 2);
+                            childNode = this.lastAddedNode;
+
+                            childNode.Tag = RootPath + "\\";
+                            this.folderTree.Invoke(new Add(Add1), childNode, "Inbox", 2, 2);
+                            childNode = this.lastAddedNode;
+                            childNode.Tag = RootPath + "\\" + "Inbox";
+                        }
+
+                        childNode = null;
+                    }
+                    candidateFile = null;
+                    currentPath = null;
+                }
+
+
+                TreeNode dirNode = null;
+                currentPath2 = string.Empty;
+                string[] folderEntries = Directory.GetDirectories(RootPath, "*", SearchOption.TopDirectoryOnly);
+
+                for (int dirIndex = 0; dirIndex < folderEntries.Length; dirIndex++)
+                {
+                    if (isCompleted)
+                    {
+                        break;
+                    }
+                    currentPath2 = folderEntries[dirIndex];
+                    string dirName = string.Empty;
+                    int dirSeparatorIndex = currentPath2.ToString().LastIndexOf('\\');
+                    if (dirSeparatorIndex != -1)
+                    {
+                        dirName = currentPath2.ToString().Substring(dirSeparatorIndex + 1);
+                    }
+
+                    bool hasFiles = true;//alow labels only
+                    if (dirName.Contains("."))
+                    {
+                        hasFiles = false;
+                    }
+
+
+                    if (hasFiles)
+                    {
+
+                        fileList = Directory.GetFiles(currentPath2, "*", SearchOption.AllDirectories);
+                        if (fileList.Length > 0)
+                        {
+                            string pattern = string.Empty;
+                            bool hasSubProjectFile = false;
+                            for (int depth = 0; depth < fileList.Length; depth++)
+                            {
+                                if (isCompleted)
+                                {
+                                    break;
+                                }
+                                pattern = fileList[depth];
+                                if (pattern.ToLower().EndsWith(".pst"))
+                                {
+                                    hasSubProjectFile = true;
+                                    break;
+                                }
+                            }
+                            if (hasSubProjectFile)
+                            {
+
+                                int imageIndex = 6;
+                                if (dirName.ToLower().Trim().Contains("yij"))
+                                {
+                                    imageIndex = 2;
+                                }
+                                else if (dirName.ToLower().Trim().Contains("rcn"))
+                                {
+                                    imageIndex = 3;
+                                }
+                                else
+                                {
+                                    if (ParentNode.ImageIndex == 2) imageIndex = 2;
+                                    else if (ParentNode.ImageIndex == 3) imageIndex = 3;
+                                }
+
+
+                                this.folderTree.Invoke(new Add(Add1), ParentNode, dirName, imageIndex, imageIndex);
+                                dirNode = this.lastAddedNode;
+
+                                dirNode.Tag = currentPath2 + "\\";
+                                Task<int> task = ScanDirectoryAsync(currentPath2, dirNode);
+                                dirNode = null;
+
+                            }
+                            pattern = null;//free mbox variable
+
+                        }
+                    }
+
+                }
+
+                currentPath2 = null;
+                fileList = null;
+                folderEntries = null;
+            }
+            catch
+            {
+            }
+
+            return 1;
+        }
+    }
+}
