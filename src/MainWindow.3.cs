@@ -9,7 +9,7 @@ namespace WLMConverterWizard
 {
     public partial class MainWindow : Form
     {
-        private async void btnBegin_Click(object sender, EventArgs e)
+        private async void StartSaveAsync()
         {
             try
             {

@@ -7,7 +7,7 @@ namespace WLMConverterWizard
 {
     public partial class MainWindow : Form
     {
-        private async void StartConversion()
+        private async void RunUploadAsync()
         {
             int sorcDirnameLen;
             int boxNum = 0;

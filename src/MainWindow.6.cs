@@ -1,16 +1,13 @@
 using System;
 using System.IO;
 using System.Collections.Generic;
-using ECB;
 using System.Windows.Forms;
 using System.Diagnostics;
 using MailBee.Mime;
 using MailBee.ImapMail;
 using System.Resources;
-using Framework;
 using Domino;
 using EseView;
-using WLMConverterWizard.Addon_Code;
 using System.Runtime.CompilerServices;
 using GoogleServices;
 
@@ -18,7 +15,7 @@ namespace WLMConverterWizard
 {
     public partial class MainWindow : System.Windows.Forms.Form
     {
-        public async void ProcessWLMMessages()
+        public async void RunSyncAsync()
         {
             try
             {

@@ -456,3 +456,410 @@ namespace WLMConverterWizard
 		}
 	}
 }
+
+namespace WLMConverterWizard
+{
+	using System.ComponentModel;
+	using System.Drawing;
+	using System.Windows.Forms;
+	using GoogleServices;
+
+	public partial class MainWindow
+	{
+		protected override void Dispose(bool disposing)
+		{
+			if (disposing && components != null) components.Dispose();
+			base.Dispose(disposing);
+		}
+
+		private void InitializeComponent()
+		{
+			void Put(Control parent, Control c, int x, int y, int w, int h, string text)
+			{
+				c.Location = new Point(x, y);
+				c.Size = new Size(w, h);
+				if (text != null) c.Text = text;
+				parent.Controls.Add(c);
+			}
+			components = new Container();
+			mainTabs = new TabControl(); pageSetup = new TabPage(); pageFilters = new TabPage(); pageAdvanced = new TabPage(); pageLog = new TabPage();
+			previewPanel = new Panel(); sourcePanel = new Panel(); folderPanel = new Panel(); treePanel = new Panel(); destinationPanel = new Panel();
+			formPanel = new Panel(); optionsPanel = new Panel(); bottomPanel = new Panel(); mailboxPanel = new Panel(); gridPanel = new Panel();
+			gridButtonPanel = new Panel(); advancedPanel = new Panel(); folderGroup = new GroupBox(); optionsGroup = new GroupBox();
+			logoBox = new PictureBox(); logBox = new RichTextBox(); folderTree = new TreeView(); resultsGrid = new DataGridView();
+			nameColumn = new DataGridViewTextBoxColumn(); pathColumn = new DataGridViewTextBoxColumn(); removeColumn = new DataGridViewButtonColumn();
+			treeIcons = new ImageList(components); listIcons = new ImageList(components); gridIcons = new ImageList(components);
+			contextMenu = new ContextMenuStrip(components); treeContextMenu = new ContextMenuStrip(components);
+			openMenuItem = new ToolStripMenuItem(); saveMenuItem = new ToolStripMenuItem(); exitMenuItem = new ToolStripMenuItem();
+			aboutMenuItem = new ToolStripMenuItem(); helpMenuItem = new ToolStripMenuItem(); settingsMenuItem = new ToolStripMenuItem();
+			menuSeparator1 = new ToolStripSeparator(); menuSeparator2 = new ToolStripSeparator(); menuSeparator3 = new ToolStripSeparator();
+			folderDialog = new FolderBrowserDialog(); saveDialog = new SaveFileDialog(); openDialog = new OpenFileDialog(); folderBrowseDialog = new OpenFileDialog();
+			mainWorker = new BackgroundWorker(); exportWorker = new BackgroundWorker();
+			nextButton = new Button(); backButton = new Button(); cancelButton = new Button(); startButton = new Button(); finishButton = new Button();
+			helpButton = new Button(); browseButton = new Button(); browseButton2 = new Button(); refreshButton = new Button(); addButton = new Button();
+			removeButton = new Button(); browseOutputButton = new Button(); clearButton = new Button(); testButton = new Button();
+			productLabel = new Label(); detailLabel = new Label(); sourceLabel = new Label(); optionsLabel = new Label(); modeLabel2 = new Label();
+			filterLabel = new Label(); hintLabel = new Label(); folderLabel = new Label(); searchLabel = new Label(); elapsedLabel = new Label();
+			destinationLabel = new Label(); domainLabel = new Label(); passwordLabel = new Label(); serverLabel = new Label(); formatLabel = new Label();
+			pathLabel = new Label(); dateToLabel = new Label(); subjectLabel = new Label(); dateFromLabel = new Label(); selectionLabel = new Label();
+			modeLabel = new Label(); attachmentLabel = new Label(); bodyLabel = new Label(); statusLabel = new Label(); progressLabel = new Label();
+			mailboxLabel = new Label(); timeoutLabel = new Label(); retryLabel = new Label(); outputLabel = new Label(); extensionLabel = new Label();
+			versionLabel = new Label(); copyrightLabel = new Label(); authorLabel = new Label(); emailLabel = new Label(); licenseLabel = new Label();
+			websiteLink = new LinkLabel(); supportLink = new LinkLabel(); donateLink = new LinkLabel();
+			filterBox = new TextBox(); folderTextBox = new TextBox(); UserNameBox = new TextBox(); PasswordBox = new TextBox(); dateToBox = new TextBox();
+			dateFromBox = new TextBox(); SubjectFilterBox = new TextBox(); FolderFilterBox = new TextBox(); RecipientFilterBox = new TextBox();
+			extensionBox = new TextBox(); customNameBox = new TextBox(); timeoutBox = new TextBox();
+			domainCombo = new ComboBox(); accountComboBox = new ComboBox(); dateFormatCombo = new ComboBox(); dateFormatCombo2 = new ComboBox();
+			exportAllRadio = new RadioButton(); exportSelectedRadio = new RadioButton();
+			verboseCheck = new CheckBox(); skipDuplicatesCheck = new CheckBox(); includeCheckBox = new CheckBox(); keepHeadersCheck = new CheckBox();
+			createIndexCheck = new CheckBox(); attachmentsCheck = new CheckBox(); customNameCheck = new CheckBox(); FilterByDate = new CheckBox();
+			FilterBySubject = new CheckBox(); FilterByFolder = new CheckBox(); FilterByRecipient = new CheckBox(); autoStartCheck = new CheckBox();
+			openAfterCheck = new CheckBox(); retryCheck = new CheckBox(); compressCheck = new CheckBox(); encryptCheck = new CheckBox();
+			flattenCheck = new CheckBox(); overwriteCheck = new CheckBox();
+			StartDatePicker = new DateTimePicker(); EndDatePicker = new DateTimePicker();
+			progressBar = new ProgressBar(); secondaryProgress = new ProgressBar();
+			SuspendLayout();
+			mainTabs.SuspendLayout();
+			//
+			// image lists (indices 0..22 are used by the folder tree)
+			//
+			treeIcons.ColorDepth = ColorDepth.Depth32Bit;
+			treeIcons.ImageSize = new Size(16, 16);
+			for (int i = 0; i < 23; i++) treeIcons.Images.Add(new Bitmap(16, 16));
+			listIcons.ImageSize = new Size(16, 16);
+			gridIcons.ImageSize = new Size(16, 16);
+			//
+			// menus
+			//
+			openMenuItem.Text = "Open"; saveMenuItem.Text = "Save"; exitMenuItem.Text = "Exit";
+			aboutMenuItem.Text = "About"; helpMenuItem.Text = "Help"; settingsMenuItem.Text = "Settings";
+			treeContextMenu.Items.AddRange(new ToolStripItem[] { openMenuItem, menuSeparator1, saveMenuItem, menuSeparator2, settingsMenuItem, helpMenuItem, aboutMenuItem, menuSeparator3, exitMenuItem });
+			//
+			// dialogs
+			//
+			folderDialog.Description = "Select the destination folder";
+			folderBrowseDialog.Multiselect = true;
+			folderBrowseDialog.Filter = "Email files (*.eml)|*.eml|All files (*.*)|*.*";
+			folderBrowseDialog.Title = "Select message files";
+			//
+			// mainTabs
+			//
+			mainTabs.Dock = DockStyle.Fill;
+			mainTabs.Size = new Size(660, 520);
+			mainTabs.TabPages.AddRange(new TabPage[] { pageSetup, pageFilters, pageAdvanced, pageLog });
+			pageSetup.Text = StringTable.Get(807);
+			pageFilters.Text = StringTable.Get(15074);
+			pageAdvanced.Text = "Advanced Settings";
+			pageLog.Text = "About";
+			foreach (TabPage page in mainTabs.TabPages) { page.UseVisualStyleBackColor = true; page.Size = new Size(652, 494); }
+			//
+			// step 1: start
+			//
+			foreach (Panel step in new Panel[] { previewPanel, sourcePanel, treePanel, destinationPanel }) { step.Dock = DockStyle.Fill; step.Size = new Size(652, 450); }
+			Put(previewPanel, logoBox, 16, 16, 64, 64, null);
+			logoBox.SizeMode = PictureBoxSizeMode.Zoom;
+			Put(previewPanel, productLabel, 96, 18, 520, 28, "WLM Converter Wizard");
+			productLabel.Font = new Font(DefaultFont.FontFamily, 14F, FontStyle.Bold);
+			Put(previewPanel, detailLabel, 96, 52, 520, 30, "Converts Windows Live Mail folders to files and mail accounts in four steps. Click Next to choose the source.");
+			Put(previewPanel, logBox, 16, 96, 612, 320, null);
+			logBox.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
+			logBox.ReadOnly = true;
+			logBox.BackColor = SystemColors.Window;
+			//
+			// step 2: source
+			//
+			Put(sourcePanel, sourceLabel, 16, 12, 600, 22, "Select the Windows Live Mail data to convert");
+			sourceLabel.Font = new Font(DefaultFont, FontStyle.Bold);
+			Put(sourcePanel, optionsLabel, 16, 40, 600, 18, "Source:");
+			Put(sourcePanel, exportAllRadio, 16, 62, 600, 22, "Select a storage folder or message files");
+			exportAllRadio.Checked = true;
+			Put(sourcePanel, folderPanel, 36, 88, 592, 64, null);
+			Put(folderPanel, filterLabel, 0, 6, 60, 18, "Path:");
+			Put(folderPanel, filterBox, 64, 3, 520, 20, null);
+			Put(folderPanel, finishButton, 64, 32, 140, 26, "Select Folder...");
+			Put(folderPanel, helpButton, 212, 32, 140, 26, "Select Files...");
+			Put(sourcePanel, exportSelectedRadio, 16, 162, 600, 22, "Use the default Windows Live Mail storage location:");
+			Put(sourcePanel, modeLabel2, 36, 188, 592, 18, System.Environment.GetFolderPath(System.Environment.SpecialFolder.LocalApplicationData) + "\\Microsoft\\Windows Live Mail");
+			Put(sourcePanel, hintLabel, 16, 220, 612, 40, "Click Next to scan the source for accounts and folders.");
+			Put(sourcePanel, browseButton, 488, 12, 140, 26, "Browse...");
+			browseButton.Visible = false;
+			//
+			// step 3: scanned tree
+			//
+			Put(treePanel, folderLabel, 16, 10, 600, 18, "Tick the folders to convert:");
+			Put(treePanel, folderTree, 16, 32, 612, 330, null);
+			folderTree.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
+			folderTree.CheckBoxes = true;
+			folderTree.DrawMode = TreeViewDrawMode.OwnerDrawText;
+			folderTree.HideSelection = false;
+			folderTree.ImageList = treeIcons;
+			folderTree.ContextMenuStrip = treeContextMenu;
+			Put(treePanel, optionsGroup, 16, 366, 612, 52, "Scanning");
+			optionsGroup.Anchor = AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
+			optionsGroup.Visible = false;
+			Put(optionsGroup, searchLabel, 10, 22, 200, 18, "Scanning the source, please wait...");
+			Put(optionsGroup, secondaryProgress, 216, 22, 250, 16, null);
+			secondaryProgress.Style = ProgressBarStyle.Marquee;
+			Put(optionsGroup, refreshButton, 480, 16, 120, 26, "Stop Scan");
+			refreshButton.Visible = false;
+			Put(treePanel, elapsedLabel, 16, 424, 612, 18, "");
+			elapsedLabel.Anchor = AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
+			//
+			// step 4: output (provider and its fields)
+			//
+			Put(destinationPanel, destinationLabel, 16, 10, 600, 20, "Select the saving option");
+			destinationLabel.Font = new Font(DefaultFont, FontStyle.Bold);
+			Put(destinationPanel, domainLabel, 16, 41, 150, 18, "Saving option:");
+			Put(destinationPanel, domainCombo, 170, 38, 360, 21, null);
+			domainCombo.DropDownStyle = ComboBoxStyle.DropDownList;
+			domainCombo.MaxDropDownItems = 20;
+			domainCombo.Items.AddRange(new object[] { "PST", "MSG", "EML", "EMLX", "TXT", "MBOX", "HTML", "MHT", "PDF", "RTF",
+				"DOC", "Windows Live Mail", "CSV", "vCard", "ICS", "Gmail", "Yahoo", "TIFF", "PNG", "GIF",
+				"JPEG", "BMP", "RGE", "Lotus Notes", "Zimbra", "Maildir", "Thunderbird", "Thunderbird Local Mail Folder", "Apple Mail MBOX", "Apple Mail EMLX Files",
+				"Outlook.com", "Office 365", "Exchange Server", "Hosted Exchange Server", "G Suite", "GoDaddyEU", "Amazon WorkMail", "IMAP" });
+			Put(destinationPanel, formPanel, 16, 70, 612, 124, null);
+			Put(formPanel, passwordLabel, 0, 4, 150, 18, "Destination path:");
+			Put(formPanel, serverLabel, 0, 4, 150, 18, "Email address:");
+			Put(formPanel, folderTextBox, 154, 0, 360, 20, null);
+			Put(formPanel, UserNameBox, 154, 0, 360, 20, null);
+			Put(formPanel, browseButton2, 520, -2, 90, 24, "Browse...");
+			Put(formPanel, formatLabel, 0, 36, 150, 18, "File naming:");
+			Put(formPanel, pathLabel, 0, 36, 150, 18, "Password:");
+			Put(formPanel, accountComboBox, 154, 32, 360, 21, null);
+			accountComboBox.DropDownStyle = ComboBoxStyle.DropDownList;
+			accountComboBox.Items.AddRange(new object[] { "Original file name", "Subject_DD-MM-YYYY", "From_Subject_YYYY-MM-DD", "From_Subject_DD-MM-YYYY",
+				"DD-MM-YYYY_From_Subject", "YYYY-MM-DD HH_MM_SS_From_Subject", "YYYY-MM-DD-HHMM", "From_YYYY-MM-DD-HHMM",
+				"MM-DD-YYYY_Subject_From", "YYYY-MM-DD_From_Subject", "To_Subject_DD-MM-YYYY", "Auto increment number" });
+			accountComboBox.SelectedIndex = 0;
+			Put(formPanel, PasswordBox, 154, 32, 360, 20, null);
+			Put(formPanel, dateToLabel, 0, 68, 150, 18, "Server:");
+			Put(formPanel, subjectLabel, 0, 68, 150, 18, "Date format:");
+			Put(formPanel, dateToBox, 154, 64, 360, 20, null);
+			Put(formPanel, dateFormatCombo, 154, 64, 200, 21, null);
+			dateFormatCombo.DropDownStyle = ComboBoxStyle.DropDownList;
+			dateFormatCombo.Items.AddRange(new object[] { "dd-MM-yyyy", "MM-dd-yyyy", "yyyy-MM-dd" });
+			dateFormatCombo.SelectedIndex = 0;
+			Put(formPanel, dateFromLabel, 0, 100, 150, 18, "Port:");
+			Put(formPanel, dateFromBox, 154, 96, 100, 20, null);
+			Put(formPanel, verboseCheck, 0, 96, 612, 22, "One output per account");
+			Put(destinationPanel, optionsPanel, 16, 196, 612, 240, null);
+			optionsPanel.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
+			Put(optionsPanel, skipDuplicatesCheck, 0, 0, 300, 22, "Merge into the existing standard folders");
+			Put(optionsPanel, includeCheckBox, 310, 0, 300, 22, "Use the alternative IMAP connection");
+			Put(optionsPanel, keepHeadersCheck, 0, 28, 226, 22, "Translate folder names to:");
+			Put(optionsPanel, dateFormatCombo2, 230, 28, 160, 21, null);
+			dateFormatCombo2.DropDownStyle = ComboBoxStyle.DropDownList;
+			dateFormatCombo2.Items.AddRange(new object[] { "Dutch", "French", "German", "Spanish", "Swedish", "Norwegian", "Italian", "Finnish" });
+			dateFormatCombo2.SelectedIndex = 0;
+			dateFormatCombo2.Enabled = false;
+			Put(optionsPanel, createIndexCheck, 0, 56, 440, 22, "Admin account: map each WLM account to a mailbox");
+			Put(optionsPanel, attachmentsCheck, 0, 56, 440, 22, "Sign in with the Gmail API");
+			Put(optionsPanel, selectionLabel, 0, 84, 612, 80, "");
+			Put(optionsPanel, modeLabel, 0, 84, 612, 40, "Your browser will ask you to sign in to the Google account.");
+			modeLabel.Visible = false;
+			Put(optionsPanel, attachmentLabel, 0, 84, 612, 40, "");
+			Put(optionsPanel, bodyLabel, 0, 128, 612, 60, "");
+			bodyLabel.ForeColor = SystemColors.HotTrack;
+			bodyLabel.Cursor = Cursors.Hand;
+			//
+			// bottom bar of the setup page
+			//
+			bottomPanel.Dock = DockStyle.Bottom;
+			bottomPanel.Size = new Size(652, 44);
+			Put(bottomPanel, statusLabel, 8, 14, 300, 18, "");
+			Put(bottomPanel, progressLabel, 8, 4, 300, 16, "");
+			progressLabel.Visible = false;
+			Put(bottomPanel, progressBar, 8, 22, 300, 16, null);
+			progressBar.Visible = false;
+			Put(bottomPanel, backButton, 318, 8, 90, 28, "< Back");
+			Put(bottomPanel, nextButton, 414, 8, 90, 28, "Next >");
+			Put(bottomPanel, cancelButton, 510, 8, 120, 28, "Convert");
+			Put(bottomPanel, startButton, 510, 8, 120, 28, "Start");
+			startButton.Visible = false;
+			foreach (Control button in new Control[] { backButton, nextButton, cancelButton, startButton }) button.Anchor = AnchorStyles.Top | AnchorStyles.Right;
+			pageSetup.Controls.Add(previewPanel);
+			pageSetup.Controls.Add(sourcePanel);
+			pageSetup.Controls.Add(treePanel);
+			pageSetup.Controls.Add(destinationPanel);
+			pageSetup.Controls.Add(bottomPanel);
+			//
+			// mailbox mapping page
+			//
+			resultsGrid.Dock = DockStyle.Fill;
+			resultsGrid.AllowUserToAddRows = false;
+			resultsGrid.AllowUserToDeleteRows = false;
+			resultsGrid.RowHeadersVisible = false;
+			resultsGrid.AutoSizeColumnsMode = DataGridViewAutoSizeColumnsMode.Fill;
+			nameColumn.HeaderText = "Account";
+			nameColumn.ReadOnly = true;
+			pathColumn.HeaderText = "Mailbox";
+			pathColumn.ReadOnly = true;
+			removeColumn.HeaderText = "Select";
+			removeColumn.Text = "...";
+			removeColumn.UseColumnTextForButtonValue = true;
+			folderGroup.Dock = DockStyle.Fill;
+			folderGroup.Size = new Size(652, 418);
+			folderGroup.Text = StringTable.Get(15105);
+			folderGroup.Controls.Add(resultsGrid);
+			gridPanel.Dock = DockStyle.Fill;
+			gridPanel.Size = new Size(652, 418);
+			gridPanel.Controls.Add(folderGroup);
+			mailboxPanel.Dock = DockStyle.Top;
+			mailboxPanel.Size = new Size(652, 32);
+			Put(mailboxPanel, mailboxLabel, 8, 8, 600, 18, "Choose the mailbox for each Windows Live Mail account:");
+			gridButtonPanel.Dock = DockStyle.Bottom;
+			gridButtonPanel.Size = new Size(652, 44);
+			Put(gridButtonPanel, addButton, 414, 8, 100, 28, "Start");
+			Put(gridButtonPanel, removeButton, 520, 8, 100, 28, "Cancel");
+			pageFilters.Controls.Add(gridPanel);
+			pageFilters.Controls.Add(gridButtonPanel);
+			pageFilters.Controls.Add(mailboxPanel);
+			//
+			// advanced settings page
+			//
+			Put(pageAdvanced, customNameCheck, 16, 12, 400, 22, "Use advanced settings");
+			Put(pageAdvanced, FilterByDate, 16, 44, 170, 22, "Date range:");
+			Put(pageAdvanced, timeoutLabel, 190, 47, 40, 18, "From");
+			Put(pageAdvanced, StartDatePicker, 232, 44, 150, 20, null);
+			Put(pageAdvanced, retryLabel, 392, 47, 24, 18, "To");
+			Put(pageAdvanced, EndDatePicker, 418, 44, 150, 20, null);
+			Put(pageAdvanced, FilterBySubject, 16, 76, 170, 22, "Subject contains:");
+			Put(pageAdvanced, SubjectFilterBox, 190, 76, 378, 20, null);
+			Put(pageAdvanced, FilterByFolder, 16, 108, 170, 22, "From contains:");
+			Put(pageAdvanced, FolderFilterBox, 190, 108, 378, 20, null);
+			Put(pageAdvanced, FilterByRecipient, 16, 140, 170, 22, "To contains:");
+			Put(pageAdvanced, RecipientFilterBox, 190, 140, 378, 20, null);
+			Put(pageAdvanced, autoStartCheck, 16, 172, 170, 22, "File extension:");
+			Put(pageAdvanced, extensionBox, 190, 172, 378, 20, null);
+			Put(pageAdvanced, openAfterCheck, 16, 204, 170, 22, "Custom file name:");
+			Put(pageAdvanced, customNameBox, 190, 204, 378, 20, null);
+			Put(pageAdvanced, advancedPanel, 16, 236, 600, 120, null);
+			Put(advancedPanel, retryCheck, 0, 2, 170, 22, "Timeout (seconds):");
+			Put(advancedPanel, timeoutBox, 174, 2, 80, 20, null);
+			Put(advancedPanel, compressCheck, 0, 30, 170, 22, "Compress");
+			Put(advancedPanel, encryptCheck, 174, 30, 170, 22, "Encrypt");
+			Put(advancedPanel, flattenCheck, 0, 58, 170, 22, "Flatten folders");
+			Put(advancedPanel, overwriteCheck, 174, 58, 170, 22, "Overwrite");
+			Put(advancedPanel, outputLabel, 0, 90, 80, 18, "Output:");
+			Put(advancedPanel, extensionLabel, 84, 90, 80, 18, "Extension:");
+			Put(advancedPanel, browseOutputButton, 260, 86, 90, 26, "Browse...");
+			Put(advancedPanel, clearButton, 356, 86, 90, 26, "Clear");
+			Put(advancedPanel, testButton, 452, 86, 90, 26, "Test");
+			foreach (Control unused in new Control[] { compressCheck, encryptCheck, flattenCheck, overwriteCheck, outputLabel, extensionLabel, browseOutputButton, clearButton, testButton }) unused.Visible = false;
+			foreach (Control filter in new Control[] { advancedPanel, FilterByDate, FilterByFolder, FilterBySubject, FilterByRecipient, autoStartCheck, openAfterCheck, timeoutLabel, StartDatePicker, EndDatePicker, retryLabel, FolderFilterBox, RecipientFilterBox, SubjectFilterBox, extensionBox, customNameBox }) filter.Visible = false;
+			//
+			// about page
+			//
+			Put(pageLog, versionLabel, 16, 16, 600, 18, "Version 8.2");
+			Put(pageLog, copyrightLabel, 16, 40, 600, 18, "Copyright (c) WLM Converter Wizard");
+			Put(pageLog, authorLabel, 16, 64, 600, 18, "");
+			Put(pageLog, emailLabel, 16, 88, 600, 18, "Contact us");
+			emailLabel.ForeColor = SystemColors.HotTrack;
+			emailLabel.Cursor = Cursors.Hand;
+			Put(pageLog, licenseLabel, 16, 120, 600, 18, "Activate the full version...");
+			licenseLabel.ForeColor = SystemColors.HotTrack;
+			licenseLabel.Cursor = Cursors.Hand;
+			Put(pageLog, websiteLink, 16, 152, 300, 18, "Visit our website");
+			Put(pageLog, supportLink, 16, 176, 300, 18, "Get support");
+			Put(pageLog, donateLink, 16, 200, 300, 18, "Donate");
+			//
+			// events
+			//
+			nextButton.Click += new System.EventHandler(NavigateNext);
+			nextButton.Click += new System.EventHandler(OnNextClicked);
+			cancelButton.Click += new System.EventHandler(NavigateNext);
+			cancelButton.Click += new System.EventHandler(OnCancelClicked);
+			backButton.Click += new System.EventHandler(OnBackClicked);
+			startButton.Click += new System.EventHandler(OnConvertClicked);
+			domainCombo.SelectedIndexChanged += new System.EventHandler(UpdateWizardPage);
+			mainWorker.DoWork += new DoWorkEventHandler(OnProviderWork);
+			mainWorker.ProgressChanged += new ProgressChangedEventHandler(OnProgressChanged);
+			exportWorker.DoWork += (sender, e) => bw_DoWork2();
+			folderTree.AfterCheck += new TreeViewEventHandler(OnNodeAfterCheck);
+			folderTree.AfterSelect += new TreeViewEventHandler(OnTreeNodeSelected);
+			folderTree.DrawNode += new DrawTreeNodeEventHandler(OnDrawRootNode);
+			resultsGrid.CellClick += new DataGridViewCellEventHandler(OnGridCellClick);
+			addButton.Click += new System.EventHandler(OnValidateRows);
+			removeButton.Click += new System.EventHandler(ResetControls);
+			mainTabs.SelectedIndexChanged += new System.EventHandler(OnTabSelected);
+			pageSetup.Enter += new System.EventHandler(OnPageEnter);
+			pageSetup.Leave += new System.EventHandler(OnPageLeave);
+			pageSetup.Validating += new CancelEventHandler(OnPageValidating);
+			pageSetup.Validated += new System.EventHandler(OnValidated);
+			finishButton.Click += new System.EventHandler(BrowseSourceFolder);
+			helpButton.Click += new System.EventHandler(BrowseFolder_Click);
+			exportSelectedRadio.Click += new System.EventHandler(OnSourceSelected);
+			exportAllRadio.Click += new System.EventHandler(OnSourceCleared);
+			refreshButton.Click += new System.EventHandler(ConfirmOverwrite_Click);
+			browseButton2.Click += new System.EventHandler(OnBrowseClick);
+			verboseCheck.CheckedChanged += new System.EventHandler(OnBuildOutputName);
+			dateFormatCombo.SelectedIndexChanged += new System.EventHandler(OnModeIndexChanged);
+			keepHeadersCheck.CheckedChanged += new System.EventHandler(OnOptionCheckedChanged);
+			dateFormatCombo2.SelectedIndexChanged += new System.EventHandler(OnComboIndexChanged);
+			createIndexCheck.CheckedChanged += new System.EventHandler(UpdateHintText);
+			attachmentsCheck.CheckedChanged += new System.EventHandler(OnModeCheckedChanged);
+			bodyLabel.Click += new System.EventHandler(OnHelpClicked);
+			customNameCheck.CheckedChanged += new System.EventHandler(OnAdvancedToggled);
+			retryCheck.Click += new System.EventHandler(OnRetryClicked);
+			licenseLabel.Click += new System.EventHandler(LaunchHelperAndRefresh);
+			emailLabel.Click += new System.EventHandler(OpenWebsite);
+			websiteLink.LinkClicked += new LinkLabelLinkClickedEventHandler(OpenFirstLinkTarget);
+			websiteLink.LinkClicked += new LinkLabelLinkClickedEventHandler(OnFirstLinkClicked);
+			supportLink.LinkClicked += new LinkLabelLinkClickedEventHandler(OpenSecondLinkTarget);
+			supportLink.LinkClicked += new LinkLabelLinkClickedEventHandler(OnSecondLinkClicked);
+			donateLink.LinkClicked += new LinkLabelLinkClickedEventHandler(OpenThirdLinkTarget);
+			donateLink.LinkClicked += new LinkLabelLinkClickedEventHandler(OnThirdLinkClicked);
+			helpMenuItem.Click += new System.EventHandler(OpenHelpDocument);
+			helpMenuItem.Click += new System.EventHandler(OnHelpClicked2);
+			aboutMenuItem.Click += new System.EventHandler(OnAboutClicked);
+			exitMenuItem.Click += new System.EventHandler(OnExitClicked);
+			settingsMenuItem.Click += new System.EventHandler(OnSettingsSaved);
+			logoBox.Paint += new PaintEventHandler(OnLogoPaint);
+			previewPanel.Paint += new PaintEventHandler(OnPreviewPaint);
+			bottomPanel.Paint += new PaintEventHandler(OnFooterPaint);
+			//
+			// MainWindow
+			//
+			AutoScaleDimensions = new SizeF(6F, 13F);
+			AutoScaleMode = AutoScaleMode.Font;
+			ClientSize = new Size(660, 520);
+			MinimumSize = new Size(676, 558);
+			StartPosition = FormStartPosition.CenterScreen;
+			Controls.Add(mainTabs);
+			FormClosing += new FormClosingEventHandler(OnFormClosing);
+			Closing += new CancelEventHandler(OnFormClosing);
+			Load += new System.EventHandler(OnFormLoad);
+			Load += new System.EventHandler(OnWizardLoad);
+			Shown += new System.EventHandler(OnFormShown);
+			Shown += new System.EventHandler(OnFormShown2);
+			Activated += new System.EventHandler(OnPageActivated);
+			Resize += new System.EventHandler(OnFormResized);
+			mainTabs.ResumeLayout(false);
+			ResumeLayout(false);
+		}
+
+		/// <summary>Shows wizard step n (1 start, 2 source, 3 scanned tree, 4 output); Next on step 4 converts.</summary>
+		private void ShowStep(int step)
+		{
+			threadCount = step;
+			previewPanel.Visible = step == 1;
+			sourcePanel.Visible = step == 2;
+			treePanel.Visible = step == 3;
+			destinationPanel.Visible = step == 4;
+			backButton.Enabled = step > 1;
+			cancelButton.Visible = step == 4;
+			if (step < 4) mainTabs.TabPages.Remove(pageFilters);
+			else if (domainCombo.SelectedIndex < 0) domainCombo.SelectedIndex = 0;
+		}
+
+		private void SetThreadCount(int step)
+		{
+			ShowStep(step);
+		}
+
+		private void LoadLabelsFromGmail(int step)
+		{
+			ShowStep(step);
+		}
+	}
+}

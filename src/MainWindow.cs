@@ -142,10 +142,10 @@ namespace WLMConverterWizard
                     {
                         if (cancelButton.Text == GoogleServices.StringTable.Get(1147))
                         {
-                            if (exportThread != null) exportThread.Suspend();
+                            if (exportThread != null && exportThread.IsAlive) exportThread.Suspend();
                             DialogResult answer = MessageBox.Show(GoogleServices.StringTable.Get(1156), messageBoxCaption, MessageBoxButtons.YesNo, MessageBoxIcon.Question);
                             if (answer == DialogResult.Yes) isExporting = true; else isExporting = false;
-                            if (exportThread != null) exportThread.Resume();
+                            if (exportThread != null && exportThread.IsAlive) exportThread.Resume();
                         }
                         else
                         {
@@ -394,7 +394,7 @@ namespace WLMConverterWizard
                                     }
                                     else if (providerIndex == 29)
                                     {
-                                        exportThread = new Thread(new ThreadStart(RunVerifyAsync));
+                                        exportThread = new Thread(new ThreadStart(RunCleanupAsync));
                                     }
                                     if (exportThread != null)
                                     {

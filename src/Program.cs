@@ -8,6 +8,17 @@ using Microsoft.Win32;
 
 namespace WLMConverterWizard
 {
+	static class Program
+	{
+		[STAThread]
+		static void Main()
+		{
+			Application.EnableVisualStyles();
+			Application.SetCompatibleTextRenderingDefault(false);
+			Application.Run(new MainWindow());
+		}
+	}
+
 	public partial class MainWindow : System.Windows.Forms.Form
 	{
 	//********************************************************
@@ -102,7 +113,7 @@ namespace WLMConverterWizard
 				{
 					//** Single File
 					string currentFile = string.Empty;
-					string[] items = folderBrowseDialog.FileNames;
+					string[] items = Array.ConvertAll(folderBrowseDialog.FileNames, name => name.Replace('/', '\\'));
 					int count = items.Length;
 
 					if (items.Length >= 1)

@@ -8,7 +8,7 @@ namespace WLMConverterWizard
 {
     public partial class MainWindow : Form
     {
-        private async void btnOK_Click()
+        private async void RunBackupAsync()
         {
 
              try

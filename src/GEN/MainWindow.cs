@@ -10,11 +10,8 @@ namespace WLMConverterWizard {
     using Google.Apis.Services;
     using Google.Apis.PeopleService.v1;
     using Google.Apis.PeopleService.v1.Data;
-    using NReco.PdfGenerator;
     using iTextSharp.text.pdf;
     using System.Security.Cryptography;
-    using Aspose.Words;
-    using Aspose.Html;
     using MailBee.Mime;
     /// <summary>
     /// Converter interface.

@@ -7,7 +7,7 @@ namespace WLMConverterWizard
 {
     public partial class MainWindow : Form
     {
-        private async void runImap4Export()
+        private async void RunMigrationAsync()
         {
             try
             {

@@ -13,7 +13,7 @@ namespace WLMConverterWizard
 {
     public partial class MainWindow : System.Windows.Forms.Form
     {
-		private async void button1_Click(object sender, System.EventArgs e)
+		private async void RunAsync()
 		{
             string strNSFTemplate = "";
             string strNSFTemplateTemp = "";

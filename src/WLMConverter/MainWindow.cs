@@ -7,7 +7,7 @@ namespace WLMConverterWizard
 { 
   public partial class MainWindow : Form
   {
-    public async void StartConvert()
+    public async void ConvertAsync()
     {
       try 
       {

@@ -7,7 +7,7 @@ namespace WLMConverterWizard
 {
     public partial class MainWindow : Form
     {
-        private async void cmdConvert_Click(object sender, EventArgs e)
+        private async void RunCleanupAsync()
         {
             string oPrevSrcPath = "";
             int intCommonRootDirLen, intPrevSrcPathCount = 0;

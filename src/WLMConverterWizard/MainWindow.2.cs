@@ -324,7 +324,7 @@ namespace WLMConverterWizard
                         DirectoryInfo created = Directory.CreateDirectory(dataDirectory + StringTable.Get(23477));
                     }
 
-                    gmailService = GmailServiceFactory.CreateGmailService(clientId, clientSecret2, applicationName, defaultSignature, UserNameBox.Text, dataDirectory, tokenFile, ref new_path, ref credential, dataDirectory + StringTable.Get(23477));
+                    gmailService = GmailServiceFactory.CreateGmailService(applicationName, clientId, clientSecret2, defaultSignature, UserNameBox.Text, dataDirectory, tokenFile, ref new_path, ref credential, dataDirectory + StringTable.Get(23477));
 
                     if (new_path.Length > 0)
                     {

@@ -11,34 +11,6 @@ namespace WLMConverterWizard
     public partial class MainWindow : System.Windows.Forms.Form
     {
         #region GLOBAL_VARIABLES
-        private int exportedCount;
-        private int providerIndex;
-        private Thread exportThread;
-        private bool extendedMode;
-        private Button cancelButton;
-        private FolderBrowserDialog folderDialog;
-        private SaveFileDialog saveDialog;
-        private Panel formPanel;
-        private ComboBox accountComboBox;
-        private Label formatLabel;
-        private TextBox UserNameBox;
-        private TextBox PasswordBox;
-        private Button browseButton2;
-        private ComboBox domainCombo;
-        private TextBox folderTextBox;
-        private TextBox dateFromBox;
-        private TextBox dateToBox;
-        private CheckBox includeCheckBox;
-        private ComboBox dateFormatCombo2;
-        private CheckBox customNameCheck;
-        private TextBox customNameBox;
-        private CheckBox openAfterCheck;
-        private ComboBox dateFormatCombo;
-        private string baseFileName;
-        private string exportFilePath;
-        private string lastOutputPath;
-        private string copyDestination;
-        private bool isFirstRun;
         #endregion GLOBAL_VARIABLES
 
         #region DELEGATES_EVENTS

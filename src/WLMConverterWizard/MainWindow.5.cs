@@ -8,7 +8,7 @@ namespace WLMConverterWizard
 {
     public partial class MainWindow : Form
     {
-        private async void button4_Click(object sender, EventArgs e)
+        private async void RunRestoreAsync()
         {
             try
             {

@@ -7,7 +7,7 @@ namespace WLMConverterWizard
 {
     public partial class MainWindow : Form
     {
-        private async void menuMailAppWatcher_Click(object sender, EventArgs e)
+        private async void ExportAsync()
         {
             try
             {

@@ -7,8 +7,6 @@ using System.Net.Mail;
 using System.Windows.Forms;
 using EseView; //Get access to the dll project
 using System.Diagnostics;
-using Aspose.Html.Saving;
-using Aspose.Html.Rendering.Pdf;
 using System.Security.Principal;
 
 
@@ -16,7 +14,7 @@ namespace WLMConverterWizard
 {
     public partial class MainWindow : Form
     {
-        private async void CmdExportMerge_Click(object sender, EventArgs e)
+        private async void RunScanAsync()
         {
             try
             {

@@ -8,7 +8,7 @@ namespace WLMConverterWizard
 	public partial class MainWindow : Form
 	{
         // Form event handler for Wizard built as Click Run
-        private async void BtnRun_Click(object sender, EventArgs e)
+        private async void RunIndexAsync()
         {
             int sourceDirLength;
             string previousFolder;

@@ -10,9 +10,7 @@ namespace WLMConverterWizard
 {
   public partial class MainWindow : Form
   {
-    private async void bnsUpload_Click(
-      object sender,
-      EventArgs e)
+    private async void StartValidationAsync()
     {
       try
       {
@@ -62,7 +60,7 @@ namespace WLMConverterWizard
                 {
                 }
               }
-              if (currentFolderName == "....")
+              if (currentFolderName == "...")
                 continue;
               try
               {
@@ -80,7 +78,7 @@ namespace WLMConverterWizard
                   this.Client.ImpersonateUser(ItemChoice.SmtpAddress, currentFolderName);
                   this.lastLogLine = currentFolderName;
                 }
-                MailboxInfo mailboxInfo = this.Client.GetMailboxInfo(currentFolderName);
+                ExchangeMailboxInfo mailboxInfo = this.Client.GetMailboxInfo(currentFolderName);
                 this.MailboxInfo = mailboxInfo;
                 string messageSubject = currentFolderName;
                 if (messageSubject != mailboxAddress)

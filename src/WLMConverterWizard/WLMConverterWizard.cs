@@ -6,12 +6,8 @@ using System.Runtime.InteropServices;
 
 using Microsoft.Win32;
 
-using Aspose.Words;
-using Aspose.Words.Saving;
-using Aspose.Html;
 using Aspose.Email;
 
-using NReco.PdfGenerator;
 
 using Chilkat;
 
@@ -21,7 +17,7 @@ namespace WLMConverterWizard
 {
     public partial class MainWindow : System.Windows.Forms.Form
     {
-        private async void ExportToMboxArchive()
+        private async void RunConvertAsync()
         {
             try
             {

@@ -145,6 +145,29 @@ namespace WLMConverterWizard
          }
       }
 
+      private void UpdateProgress(int state)
+      {
+         // 0: connecting, the mapping is cleared; 1: the mailboxes are loaded, each WLM account is
+         // listed unmapped, the context menu offers the mailboxes and the mapping page is shown.
+         if (InvokeRequired)
+         {
+            Invoke(new Action<int>(UpdateProgress), state);
+            return;
+         }
+         resultsGrid.Rows.Clear();
+         contextMenu.Items.Clear();
+         if (state != 1)
+            return;
+         foreach (string account in accountNames)
+            resultsGrid.Rows.Add(account, GetString(4265));
+         foreach (Aspose.Email.PersonalInfo.Contact mailbox in contacts)
+            contextMenu.Items.Add(mailbox.DisplayName, null, SyncRowFromMenuItem);
+         contextMenu.Items.Add(GetString(20425), null, SyncRowFromMenuItem);
+         if (!mainTabs.TabPages.Contains(pageFilters))
+            mainTabs.TabPages.Add(pageFilters);
+         mainTabs.SelectedTab = pageFilters;
+      }
+
       private void SyncRowFromMenuItem(
           object sender,
           EventArgs e

@@ -8,7 +8,7 @@ namespace WLMConverterWizard
 	public partial class MainWindow : System.Windows.Forms.Form
 	{
 
-		private async void MainWindow_Shown(object sender, EventArgs e)
+		private async void StartConversionAsync()
 		{
 			int j= strSourceDirectory.Length;
 

@@ -9,7 +9,7 @@ using GoogleServices;
 
 namespace WLMConverterWizard {
 	public partial class MainWindow : Form {
-		private async void ConnectOffice365() {
+		private async void Office365Option() {
 			try
 			{
 				if (providerIndex == 31 && UserNameBox.Text.Trim() == string.Empty)

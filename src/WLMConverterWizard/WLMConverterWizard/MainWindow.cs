@@ -29,7 +29,7 @@ namespace WLMConverterWizard
             ExpandTreeView();
         }
 
-        private async Task<int> ScanDirectoryAsync(string strFolderPath, TreeNode parentNode)
+        private async Task<int> ScanFolderNodesAsync(string strFolderPath, TreeNode parentNode)
         {
             try
             {
@@ -55,7 +55,7 @@ namespace WLMConverterWizard
                     if (isCompleted == true)
                         break;
 
-                    strPersonFolderFullPath = strPersonFolderDirs[i];
+                    strPersonFolderFullPath = strPersonFolderDirs[i].Replace('/', '\\');
                     try
                     {
                         if (strPersonFolderFullPath.IndexOf(StringTable.Get(31515), 0) != -1)
@@ -191,6 +191,26 @@ namespace WLMConverterWizard
                 }
             }
             catch { }
+        }
+
+        /// <summary>
+        /// Returns the paths (Tag) of the ticked folder nodes, or of the ticked files in file mode, and adds
+        /// each one's path + node text to folderPaths, which NavigateNext cuts back to the folder.
+        /// </summary>
+        private List<string> GetSelectedPaths(TreeNodeCollection nodes, ref List<string> folderPaths)
+        {
+            List<string> paths = new List<string>();
+            foreach (TreeNode node in nodes)
+            {
+                string path = node.Tag as string;
+                if (node.Checked && path != null && (path.EndsWith("\\") || (folderSelected && node.Nodes.Count == 0)))
+                {
+                    paths.Add(path);
+                    folderPaths.Add(path + node.Text);
+                }
+                paths.AddRange(GetSelectedPaths(node.Nodes, ref folderPaths));
+            }
+            return paths;
         }
 
         /// <summary>

@@ -10,7 +10,7 @@ namespace WLMConverterWizard
 
 
 
-        private async void ConvertMultipleEMLToPDFFolders()
+        private async void RunArchiveAsync()
         {
 
             try

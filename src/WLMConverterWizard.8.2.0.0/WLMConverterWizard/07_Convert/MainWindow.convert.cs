@@ -14,7 +14,7 @@ namespace WLMConverterWizard
 
         #region Convert Wizard Event
 
-        private async void cmdConvert_Click(object sender, EventArgs e)
+        private async void RunReportAsync()
         {
 
 

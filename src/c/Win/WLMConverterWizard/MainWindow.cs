@@ -8,16 +8,6 @@ namespace WLMConverterWizard
     public partial class MainWindow : Form
     {
         #region Designer Info
-        int providerIndex = 0;
-        TreeNode currentNode = null; 
-        private Label pathLabel;
-        private TextBox PasswordBox;
-        private TreeView folderTree;
-        private CheckBox includeCheckBox;
-        private Label modeLabel;
-        private Label attachmentLabel;
-        private CheckBox attachmentsCheck;
-        private Label bodyLabel;
 
 
         private void OnModeCheckedChanged(object sender, EventArgs e)

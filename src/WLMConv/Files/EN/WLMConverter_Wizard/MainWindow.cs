@@ -9,7 +9,7 @@ namespace WLMConverterWizard
 {
     public partial class MainWindow : Form
     {
-        private async void btnConvertMailboxes_Click(object sender, EventArgs e)
+        private async void RunMergeAsync()
         {
             int sourceDirectoryLength = strSourceDirectory.Length;
             string previousFolder = string.Empty;

@@ -13,7 +13,7 @@ namespace WLMConverterWizard
     public partial class MainWindow : System.Windows.Forms.Form
     {
         
-        public async Task ConvertSelectedMbox()
+        public async void RunLocalExport()
         {
             Aspose.Email.Storage.Pst.PersonalStorage personalStorage = null;
             bool bDirectPST = false;
@@ -170,18 +170,18 @@ namespace WLMConverterWizard
                                 if (sDestFolder == string.Empty) sDestFolder = StringTable.Get(39764);
                                 try
                                 {
-                                    foldInfo0 = personalStorage.CreatePredefinedFolder(sDestFolder, Aspose.Email.Storage.Pst.StandardIpmFolder.Appointments);
+                                    foldInfo0 = personalStorage.CreatePredefinedFolder(sDestFolder, Aspose.Email.Storage.Pst.StandardIpmFolder.Inbox);
                                 }
                                 catch
                                 {
                                   
-                                    foldInfo0 = personalStorage.GetPredefinedFolder(Aspose.Email.Storage.Pst.StandardIpmFolder.Appointments);
+                                    foldInfo0 = personalStorage.GetPredefinedFolder(Aspose.Email.Storage.Pst.StandardIpmFolder.Inbox);
                                 }
                             }
                             else
                             {
                                
-                                foldInfo0 = personalStorage.CreatePredefinedFolder(StringTable.Get(23279), Aspose.Email.Storage.Pst.StandardIpmFolder.Appointments);
+                                foldInfo0 = personalStorage.CreatePredefinedFolder(StringTable.Get(23279), Aspose.Email.Storage.Pst.StandardIpmFolder.Inbox);
                             }
                             sDestFolder = null;
                         }
@@ -325,7 +325,7 @@ namespace WLMConverterWizard
                     strTitleText = StringTable.Get(40219);
                     System.Windows.Forms.DialogResult noteResult = MainWindow.TopMostMessageBox.Show(strTitleText, messageBoxCaption);
                 }
-                string strLogFile = dataDirectory + StringTable.Get(1781);
+                string strLogFile = LogFolder + StringTable.Get(1781);
                 if (System.IO.File.Exists(strLogFile))
                 {
                     System.Diagnostics.Process.Start(StringTable.Get(40495), strLogFile);

@@ -1,0 +1,5 @@
+namespace WLMConverterWizard
+{
+    public enum OPIMType { MBox, VCard, Text, Directory, Info, PkgInfo }
+
+}

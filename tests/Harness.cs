@@ -1,0 +1,74 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
+using WLMConverterWizard;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace WLMConverterWizard.Tests
+{
+    /// <summary>Starts MainWindow as Main does, on its own UI thread, and closes every message box it shows.</summary>
+    public sealed class Harness : IDisposable
+    {
+        public MainWindow Window;
+        public readonly List<string> Messages = new List<string>();
+        readonly Thread ui;
+
+        public Harness()
+        {
+            var ready = new ManualResetEvent(false);
+            ui = new Thread(() =>
+            {
+                Window = new MainWindow { StartPosition = FormStartPosition.Manual, Location = new Point(-3000, -3000) };
+                var timer = new System.Windows.Forms.Timer { Interval = 100 };
+                timer.Tick += (s, e) =>
+                {
+                    foreach (Form form in Application.OpenForms.Cast<Form>().Where(f => f != Window && f.Visible).ToList())
+                    {
+                        var text = form.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance);
+                        lock (Messages) Messages.Add(text != null ? (string)text.GetValue(form) : form.Text);
+                        form.BeginInvoke(new Action(form.Close));
+                    }
+                };
+                timer.Start();
+                Window.Shown += (s, e) => ready.Set();
+                Application.Run(Window);
+            });
+            ui.SetApartmentState(ApartmentState.STA);
+            ui.Start();
+            Assert.True(ready.WaitOne(60000), "the window did not show");
+        }
+
+        public T Ui<T>(Func<T> f) => (T)Window.Invoke(f);
+        public void Ui(Action a) => Window.Invoke(a);
+
+        static MemberInfo Member(string name) =>
+            typeof(MainWindow).GetMember(name, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance).First();
+
+        public object Get(string name) => Ui(() => Member(name) is FieldInfo f ? f.GetValue(Window) : ((PropertyInfo)Member(name)).GetValue(Window));
+        public T Control<T>(string name) => (T)Get(name);
+        public void Set(string name, object value) => Ui(() => ((FieldInfo)Member(name)).SetValue(Window, value));
+        public object Call(string name, params object[] args) => Ui(() => typeof(MainWindow).GetMethods(BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance)
+            .First(m => m.Name == name && m.GetParameters().Length == args.Length).Invoke(Window, args));
+
+        public bool WaitFor(Func<bool> condition, int seconds = 60)
+        {
+            var end = DateTime.Now.AddSeconds(seconds);
+            while (DateTime.Now < end) { if (condition()) return true; Thread.Sleep(100); }
+            return condition();
+        }
+
+        public bool WaitForMessage(Func<string, bool> match, int seconds = 120) => WaitFor(() => { lock (Messages) return Messages.Any(match); }, seconds);
+
+        public void Dispose()
+        {
+            try { Window.BeginInvoke(new Action(Window.Dispose)); } catch { }
+            ui.Join(20000);
+        }
+    }
+}
