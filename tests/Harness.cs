@@ -65,6 +65,23 @@ namespace WLMConverterWizard.Tests
 
         public bool WaitForMessage(Func<string, bool> match, int seconds = 120) => WaitFor(() => { lock (Messages) return Messages.Any(match); }, seconds);
 
+        public void Press(string button) => Ui(() => Control<Button>(button).PerformClick());
+
+        /// <summary>Step 1 to step 3: picks the store as BrowseSourceFolder does, presses Next and waits for the scan.</summary>
+        public TreeView ScanStore(string store)
+        {
+            Press("nextButton");
+            Ui(() => { Control<TextBox>("filterBox").Text = TestStore.Windows(store); Set("strSourceDirectory", TestStore.Windows(store)); });
+            Press("nextButton");
+            Assert.True(WaitFor(() => Ui(() => !Control<Button>("refreshButton").Visible)), "the scan did not end");
+            return Control<TreeView>("folderTree");
+        }
+
+        public static IEnumerable<TreeNode> All(TreeNodeCollection nodes) =>
+            nodes.Cast<TreeNode>().SelectMany(n => new[] { n }.Concat(All(n.Nodes)));
+
+        public TreeNode Node(string text) => Ui(() => All(Control<TreeView>("folderTree").Nodes).FirstOrDefault(n => n.Text == text));
+
         public void Dispose()
         {
             try { Window.BeginInvoke(new Action(Window.Dispose)); } catch { }

@@ -257,7 +257,7 @@ namespace WLMConverterWizard
 				if (!dialogResult.Equals(DialogResult.Cancel))
 				{
 					this.folderSelected = true;
-					string[] fileNames = this.folderBrowseDialog.FileNames;
+					string[] fileNames = Array.ConvertAll(this.folderBrowseDialog.FileNames, name => name.Replace('/', '\\'));
 					if (fileNames.Length > 0)
 					{
 						int num = fileNames[0].ToString().LastIndexOf('\\');

@@ -1,0 +1,93 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using Xunit;
+
+namespace WLMConverterWizard.Tests
+{
+    public class SourceTests
+    {
+        [Fact]
+        public void ScansTheStoreIntoAccountsAndFolders()
+        {
+            string store = TestStore.Create();
+            using (var h = new Harness())
+            {
+                TreeView tree = h.ScanStore(store);
+                Assert.Equal(3, h.Get("threadCount"));
+                h.Ui(() =>
+                {
+                    TreeNode machine = tree.Nodes.Cast<TreeNode>().Single();
+                    TreeNode storeNode = machine.Nodes.Cast<TreeNode>().Single();
+                    Assert.StartsWith(TestStore.Windows(store), storeNode.Text);
+                    Assert.Equal(TestStore.Accounts, storeNode.Nodes.Cast<TreeNode>().Select(n => n.Text).OrderBy(t => t));
+                    TreeNode alice = storeNode.Nodes.Cast<TreeNode>().First(n => n.Text == TestStore.Accounts[0]);
+                    Assert.Equal(22, alice.ImageIndex);
+                    var folders = alice.Nodes.Cast<TreeNode>().ToDictionary(n => n.Text, n => n.ImageIndex);
+                    Assert.Equal(new Dictionary<string, int> { { "Deleted Items (1)", 4 }, { "Inbox (2)", 8 }, { "Sent Items (1)", 17 } }, folders);
+                });
+            }
+        }
+
+        [Fact]
+        public void TickingAFolderTicksItsChildrenAndNextHandsThemOn()
+        {
+            string store = TestStore.Create();
+            using (var h = new Harness())
+            {
+                h.ScanStore(store);
+                h.Ui(() => h.Node(TestStore.Accounts[1]).Checked = true);
+                Assert.True(h.Ui(() => h.Node(TestStore.Accounts[1]).Nodes.Cast<TreeNode>().All(n => n.Checked)));
+                Assert.False(h.Ui(() => h.Node(TestStore.Accounts[0]).Checked));
+                h.Press("nextButton");
+                Assert.Equal(4, h.Get("threadCount"));
+                var folders = ((System.Collections.IList)h.Get("srcMboxFiles")).Cast<string>().ToList();
+                string account2 = TestStore.Windows(Path.Combine(store, "Account2"));
+                Assert.Contains(account2 + @"\Inbox\", folders);
+                Assert.Contains(account2 + @"\Sent Items\", folders);
+                Assert.DoesNotContain(folders, f => f.Contains("Account1"));
+                Assert.Equal(new[] { "Account2" }, ((List<string>)h.Get("accountNames")).ToArray());
+            }
+        }
+
+        [Fact]
+        public void NextWithoutSourceOrTickedFolderShowsItsMessage()
+        {
+            string store = TestStore.Create();
+            using (var h = new Harness())
+            {
+                h.Press("nextButton");
+                h.Press("nextButton");
+                Assert.True(h.WaitForMessage(m => m == GoogleServices.StringTable.Get(870)));
+                Assert.Equal(2, h.Get("threadCount"));
+                h.Ui(() => h.Control<TextBox>("filterBox").Text = TestStore.Windows(store));
+                h.Press("nextButton");
+                Assert.True(h.WaitFor(() => h.Ui(() => !h.Control<Button>("refreshButton").Visible)));
+                h.Press("nextButton");
+                Assert.True(h.WaitForMessage(m => m == GoogleServices.StringTable.Get(971)));
+                Assert.Equal(3, h.Get("threadCount"));
+            }
+        }
+
+        [Fact]
+        public void FileModeListsThePickedFiles()
+        {
+            string store = TestStore.Create();
+            string inbox = Path.Combine(store, "Account1", "Inbox");
+            using (var h = new Harness())
+            {
+                h.Press("nextButton");
+                h.Ui(() =>
+                {
+                    h.Control<OpenFileDialog>("folderBrowseDialog").FileName = Path.Combine(inbox, "plain.eml");
+                    h.Set("folderSelected", true);
+                    h.Control<TextBox>("filterBox").Text = TestStore.Windows(inbox);
+                });
+                h.Press("nextButton");
+                Assert.True(h.WaitFor(() => h.Node("plain.eml") != null));
+                Assert.Equal(TestStore.Windows(Path.Combine(inbox, "plain.eml")), h.Ui(() => h.Node("plain.eml").Tag));
+            }
+        }
+    }
+}
