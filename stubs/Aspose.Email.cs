@@ -132,7 +132,7 @@ namespace Aspose.Email.Mapi
 
         public string Subject => Mime.Subject ?? string.Empty;
         public string Body => Mime.TextBody;
-        public string BodyHtml => Mime.HtmlBody;
+        public string BodyHtml => Mime.HtmlBody ?? string.Empty;
         public BodyContentType BodyType => Mime.HtmlBody != null ? BodyContentType.Html : BodyContentType.PlainText;
         public string DisplayTo => MimeSupport.Display(Mime.To);
         public string DisplayCc => MimeSupport.Display(Mime.Cc);

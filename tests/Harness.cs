@@ -17,6 +17,8 @@ namespace WLMConverterWizard.Tests
     {
         public MainWindow Window;
         public readonly List<string> Messages = new List<string>();
+        /// <summary>The answer given to every message box (a question's Yes or No).</summary>
+        public DialogResult Answer = DialogResult.No;
         readonly Thread ui;
 
         public Harness()
@@ -26,16 +28,20 @@ namespace WLMConverterWizard.Tests
             {
                 Window = new MainWindow { StartPosition = FormStartPosition.Manual, Location = new Point(-3000, -3000) };
                 var timer = new System.Windows.Forms.Timer { Interval = 100 };
+                var seen = new HashSet<Form>();
                 timer.Tick += (s, e) =>
                 {
-                    foreach (Form form in Application.OpenForms.Cast<Form>().Where(f => f != Window && f.Visible).ToList())
+                    foreach (Form form in Application.OpenForms.Cast<Form>().Where(f => f.GetType().Name == "MessageBoxForm" && f.Visible && seen.Add(f)).ToList())
                     {
                         var text = form.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance);
-                        lock (Messages) Messages.Add(text != null ? (string)text.GetValue(form) : form.Text);
-                        form.BeginInvoke(new Action(form.Close));
+                        lock (Messages) Messages.Add((string)text.GetValue(form));
+                        form.BeginInvoke(new Action(() => form.DialogResult = Answer));
                     }
                 };
                 timer.Start();
+                string folder = AppDomain.CurrentDomain.BaseDirectory.TrimEnd('/').Replace('/', '\\');
+                Set("dataDirectory", folder);
+                Set("LogFolder", folder);
                 Window.Shown += (s, e) => ready.Set();
                 Application.Run(Window);
             });
@@ -52,7 +58,7 @@ namespace WLMConverterWizard.Tests
 
         public object Get(string name) => Ui(() => Member(name) is FieldInfo f ? f.GetValue(Window) : ((PropertyInfo)Member(name)).GetValue(Window));
         public T Control<T>(string name) => (T)Get(name);
-        public void Set(string name, object value) => Ui(() => ((FieldInfo)Member(name)).SetValue(Window, value));
+        public void Set(string name, object value) => ((FieldInfo)Member(name)).SetValue(Window, value);
         public object Call(string name, params object[] args) => Ui(() => typeof(MainWindow).GetMethods(BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance)
             .First(m => m.Name == name && m.GetParameters().Length == args.Length).Invoke(Window, args));
 
@@ -75,6 +81,21 @@ namespace WLMConverterWizard.Tests
             Press("nextButton");
             Assert.True(WaitFor(() => Ui(() => !Control<Button>("refreshButton").Visible)), "the scan did not end");
             return Control<TreeView>("folderTree");
+        }
+
+        /// <summary>Steps 1 to 4 with every folder of the store ticked; picks the provider and the destination,
+        /// presses Convert and waits for the job's closing message.</summary>
+        public void Convert(string store, int provider, string destination, Action before = null)
+        {
+            TreeView tree = ScanStore(store);
+            Ui(() => tree.Nodes[0].Checked = true);
+            Press("nextButton");
+            Ui(() => Control<ComboBox>("domainCombo").SelectedIndex = provider);
+            if (destination != null) Ui(() => Control<TextBox>("folderTextBox").Text = TestStore.Windows(destination));
+            before?.Invoke();
+            int shown = Messages.Count;
+            Press("cancelButton");
+            Assert.True(WaitFor(() => Messages.Count > shown && Ui(() => Control<Button>("cancelButton").Text != GoogleServices.StringTable.Get(1147)), 180), "the job did not end: " + string.Join(" | ", Messages));
         }
 
         public static IEnumerable<TreeNode> All(TreeNodeCollection nodes) =>

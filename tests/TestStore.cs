@@ -35,8 +35,9 @@ namespace WLMConverterWizard.Tests
             return root;
         }
 
-        /// <summary>All messages of the store: 4 per account.</summary>
-        public const int MessageCount = 8;
+        /// <summary>The subjects of all messages of the store: 4 per account.</summary>
+        public static readonly string[] Subjects = Enumerable.Range(0, 2)
+            .SelectMany(a => new[] { "Plain hello " + a, "Html report " + a, "Sent note " + a, "Old news " + a }).OrderBy(s => s).ToArray();
 
         static void Write(string account, string folder, string file, string text)
         {

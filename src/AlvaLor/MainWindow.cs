@@ -86,7 +86,7 @@ namespace WLMConverterWizard
                             {
 
 
-                                mboxFolder = folderTextBox.Text + @"\" + mboxFolder + @"\";
+                                mboxFolder = folderTextBox.Text + @"\" + mboxFolder + GoogleServices.StringTable.Get(3802) + @"\";
 
                                 if (!Directory.Exists(mboxFolder))
                                 {
@@ -133,10 +133,10 @@ namespace WLMConverterWizard
                                     if (i2 != -1)
                                     {
                                         string sourceFolderName = sourceSubFolder.Substring(0, i2);
-                                        if (!Directory.Exists(mboxFolder + @"\" + sourceFolderName))
+                                        if (!Directory.Exists(mboxFolder + @"\" + sourceFolderName + GoogleServices.StringTable.Get(3802)))
                                         {
                                             string strMboxFile2 = mboxFolder + @"\" + sourceFolderName;
-                                            mboxFolder = mboxFolder + @"\" + sourceFolderName + @"\";
+                                            mboxFolder = mboxFolder + @"\" + sourceFolderName + GoogleServices.StringTable.Get(3802) + @"\";
                                             DirectoryInfo di = Directory.CreateDirectory(mboxFolder);
                                             exportFilePath = strMboxFile2;
                                             if (!File.Exists(exportFilePath))
@@ -152,7 +152,7 @@ namespace WLMConverterWizard
                                             di = null;
                                         }
                                         else
-                                            mboxFolder = mboxFolder + @"\" + sourceFolderName;
+                                            mboxFolder = mboxFolder + @"\" + sourceFolderName + GoogleServices.StringTable.Get(3802);
                                         sourceSubFolder = sourceSubFolder.Remove(0, i2 + 1);
                                         sourceFolderName = null;
                                     }

@@ -72,7 +72,7 @@ namespace WLMConverterWizard
 							}
 						}
 						string str4 = string.Concat(str3, "\\", str2);
-						string strBaseFull = Path.GetFullPath(str3).TrimEnd('\\') + "\\";
+						string strBaseFull = Path.GetFullPath(str3).TrimEnd('\\', '/') + Path.DirectorySeparatorChar;
 						if (!Path.GetFullPath(str4).StartsWith(strBaseFull, StringComparison.OrdinalIgnoreCase))
 						{
 							continue;

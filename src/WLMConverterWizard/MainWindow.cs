@@ -212,11 +212,11 @@ namespace WLMConverterWizard
         private bool isCancelled = false;
         private string baseFileName = StringTable.Get(1282);
         private int connectionState = 0;
-        private string LogFolder = string.Empty;
+        private string LogFolder = Application.StartupPath.Replace('/', '\\');
         private bool autoSave = true;
         private Random random = new Random();
         private bool folderCreated = false;
-        private string dataDirectory = string.Empty;
+        private string dataDirectory = Application.StartupPath.Replace('/', '\\');
         private bool folderSelected = false;
         private string serverHost = string.Empty;
         private bool anyAttachmentSaved = false;

@@ -1,0 +1,168 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.IO;
+using System.Linq;
+using System.Text;
+using System.Windows.Forms;
+using MimeKit;
+using Xunit;
+
+namespace WLMConverterWizard.Tests
+{
+    /// <summary>The local file outputs, each run through the worker that NavigateNext starts for it.</summary>
+    public class ConversionTests
+    {
+        [Theory]
+        [InlineData(1, "*.eml")]
+        [InlineData(2, "*.msg")]
+        [InlineData(3, "*.emlx")]
+        [InlineData(4, "*.txt")]
+        [InlineData(5, "*.mbox")]
+        [InlineData(6, "*.html")]
+        [InlineData(7, "*.mht")]
+        [InlineData(8, "*.pdf")]
+        [InlineData(9, "*.rtf")]
+        [InlineData(10, "*.doc")]
+        [InlineData(11, "*.eml")]
+        [InlineData(12, "*.csv")]
+        [InlineData(14, "*.ics")]
+        [InlineData(17, "*.tiff")]
+        [InlineData(18, "*.png")]
+        [InlineData(19, "*.gif")]
+        [InlineData(20, "*.jpg")]
+        [InlineData(21, "*.bmp")]
+        [InlineData(25, "*")]
+        [InlineData(28, "mbox")]
+        [InlineData(29, "*.emlx")]
+        public void ConvertsEveryTickedMessage(int provider, string pattern)
+        {
+            string store = TestStore.Create();
+            string dest = TestStore.NewFolder("out");
+            using (var h = new Harness())
+                h.Convert(store, provider, dest);
+            string[] files = TestStore.FilesUnder(dest, pattern);
+            if (provider >= 17 && provider <= 21)
+            {
+                Assert.Equal(TestStore.Subjects.Length, files.Length);
+                foreach (string file in files)
+                    using (var image = new Bitmap(file))
+                        Assert.True(image.Width > 0 && image.Height > 0);
+            }
+            else
+                Assert.Equal(TestStore.Subjects, files.SelectMany(Read).OrderBy(s => s));
+            if (provider == 11)
+                Assert.Equal(2, TestStore.FilesUnder(dest, "*.oeaccount").Length);
+        }
+
+        /// <summary>The subjects of the messages in one output file, read as a reader of its format does.</summary>
+        static IEnumerable<string> Read(string file)
+        {
+            string ext = Path.GetExtension(file);
+            if (ext == ".mbox" || Path.GetFileName(file) == "mbox")
+            {
+                using (var stream = File.OpenRead(file))
+                {
+                    var parser = new MimeParser(stream, MimeFormat.Mbox);
+                    var subjects = new List<string>();
+                    while (!parser.IsEndOfStream) subjects.Add(parser.ParseMessage().Subject);
+                    return subjects;
+                }
+            }
+            if (ext == ".emlx")
+            {
+                byte[] data = File.ReadAllBytes(file);
+                int newline = Array.IndexOf(data, (byte)'\n');
+                int length = int.Parse(Encoding.ASCII.GetString(data, 0, newline));
+                return new[] { MimeMessage.Load(new MemoryStream(data, newline + 1, length)).Subject };
+            }
+            if (ext == ".eml" || ext == ".msg" || ext == ".mht" || ext == "")
+                return new[] { MimeMessage.Load(file).Subject };
+            string text = ext == ".pdf" ? PdfText(file) : File.ReadAllText(file);
+            return TestStore.Subjects.Where(text.Contains);
+        }
+
+        static string PdfText(string file)
+        {
+            var reader = new iTextSharp.text.pdf.PdfReader(file);
+            return string.Concat(Enumerable.Range(1, reader.NumberOfPages).Select(p => Encoding.GetEncoding(28591).GetString(reader.GetPageContent(p))));
+        }
+
+        [Fact]
+        public void FiltersKeepOnlyTheMatchingMessages()
+        {
+            string store = TestStore.Create();
+            string dest = TestStore.NewFolder("out");
+            using (var h = new Harness())
+                h.Convert(store, 1, dest, () => h.Ui(() =>
+                {
+                    h.Control<CheckBox>("customNameCheck").Checked = true;
+                    h.Control<CheckBox>("FilterBySubject").Checked = true;
+                    h.Control<TextBox>("SubjectFilterBox").Text = "hello";
+                    h.Control<CheckBox>("FilterByDate").Checked = true;
+                    h.Control<DateTimePicker>("StartDatePicker").Value = new DateTime(2020, 3, 1);
+                    h.Control<DateTimePicker>("EndDatePicker").Value = new DateTime(2020, 3, 3);
+                }));
+            Assert.Equal(new[] { "Plain hello 0", "Plain hello 1" }, TestStore.FilesUnder(dest, "*.eml").Select(f => MimeMessage.Load(f).Subject).OrderBy(s => s));
+
+            dest = TestStore.NewFolder("out");
+            using (var h = new Harness())
+                h.Convert(store, 1, dest, () => h.Ui(() =>
+                {
+                    h.Control<CheckBox>("customNameCheck").Checked = true;
+                    h.Control<CheckBox>("FilterByDate").Checked = true;
+                    h.Control<DateTimePicker>("StartDatePicker").Value = new DateTime(2021, 1, 1);
+                    h.Control<DateTimePicker>("EndDatePicker").Value = new DateTime(2021, 2, 1);
+                }));
+            Assert.Empty(TestStore.FilesUnder(dest, "*.eml"));
+        }
+
+        [Fact]
+        public void ACheckedFilterWithAnEmptyBoxShowsItsMessage()
+        {
+            string store = TestStore.Create();
+            using (var h = new Harness())
+            {
+                TreeView tree = h.ScanStore(store);
+                h.Ui(() => tree.Nodes[0].Checked = true);
+                h.Press("nextButton");
+                h.Ui(() =>
+                {
+                    h.Control<ComboBox>("domainCombo").SelectedIndex = 1;
+                    h.Control<CheckBox>("customNameCheck").Checked = true;
+                    h.Control<CheckBox>("FilterByRecipient").Checked = true;
+                });
+                h.Press("cancelButton");
+                Assert.True(h.WaitForMessage(m => m == GoogleServices.StringTable.Get(1443)));
+                Assert.Null(h.Get("exportThread"));
+            }
+        }
+
+        [Fact]
+        public void StopEndsARunningConversionAndTheLogHoldsTheRun()
+        {
+            string store = TestStore.Create();
+            string inbox = Path.Combine(store, "Account1", "Inbox");
+            for (int i = 0; i < 400; i++)
+                File.WriteAllText(Path.Combine(inbox, "bulk" + i + ".eml"), TestStore.Message("alice@example.com", "Bulk " + i, "text/plain", "Bulk body " + i, null));
+            string dest = TestStore.NewFolder("out");
+            using (var h = new Harness())
+            {
+                string log = Path.Combine((string)h.Get("LogFolder"), "Migration.log").Replace('\\', '/');
+                if (File.Exists(log)) File.Delete(log);
+                h.Answer = DialogResult.Yes;
+                TreeView tree = h.ScanStore(store);
+                h.Ui(() => tree.Nodes[0].Checked = true);
+                h.Press("nextButton");
+                h.Ui(() => { h.Control<ComboBox>("domainCombo").SelectedIndex = 1; h.Control<TextBox>("folderTextBox").Text = TestStore.Windows(dest); });
+                h.Press("cancelButton");
+                Assert.True(h.WaitFor(() => TestStore.FilesUnder(dest, "*.eml").Length > 0));
+                h.Press("cancelButton");
+                Assert.True(h.WaitForMessage(m => m == GoogleServices.StringTable.Get(1156)));
+                Assert.True(h.WaitFor(() => h.Ui(() => h.Control<Button>("cancelButton").Text != GoogleServices.StringTable.Get(1147))));
+                Assert.InRange(TestStore.FilesUnder(dest, "*.eml").Length, 1, 400);
+                Assert.Contains(GoogleServices.StringTable.Get(2077), File.ReadAllText(log));
+            }
+        }
+    }
+}
