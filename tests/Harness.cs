@@ -62,7 +62,9 @@ namespace WLMConverterWizard.Tests
         public object Call(string name, params object[] args) => Ui(() => typeof(MainWindow).GetMethods(BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance)
             .First(m => m.Name == name && m.GetParameters().Length == args.Length).Invoke(Window, args));
 
-        public bool WaitFor(Func<bool> condition, int seconds = 60)
+        public bool WaitFor(Func<bool> condition, int seconds = 60) => WaitUntil(condition, seconds);
+
+        public static bool WaitUntil(Func<bool> condition, int seconds = 60)
         {
             var end = DateTime.Now.AddSeconds(seconds);
             while (DateTime.Now < end) { if (condition()) return true; Thread.Sleep(100); }

@@ -254,7 +254,7 @@ namespace WLMConverterWizard
                     Result = TopMostMessageBox.Show(conversionMessage, messageBoxCaption);
                 }
 
-                string iniFile = LogFolder + @"\SE_FILE_CONVERT.INI";
+                string iniFile = LogFolder + GoogleServices.StringTable.Get(1781);
                 if (File.Exists(iniFile))
                     System.Diagnostics.Process.Start("explorer.exe", iniFile);
 

@@ -211,7 +211,7 @@ namespace WLMConverterWizard
                     if (exportName.Length == 0)
                       exportName += parentPath;
                     else
-                      exportName = exportName + Path.DirectorySeparatorChar.ToString() + parentPath;
+                      exportName = exportName + "\\" + parentPath;
                     outputFileName = outputFileName.Remove(0, pageSize + 1);
                   }
                   else
@@ -230,6 +230,7 @@ namespace WLMConverterWizard
               skipExisting = true;
             this.NormalizeMessage(ref exportName);
             this.mailboxName = exportName;
+            exportName = exportName.Replace("\\", Path.DirectorySeparatorChar.ToString());
             ExchangeFolderInfo folderInfo = new ExchangeFolderInfo();
             this.searchText = exportName;
             this.errorText = folderPath;

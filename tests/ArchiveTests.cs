@@ -1,0 +1,120 @@
+using System;
+using System.IO;
+using System.IO.Compression;
+using System.Linq;
+using System.Windows.Forms;
+using MimeKit;
+using Xunit;
+
+namespace WLMConverterWizard.Tests
+{
+    /// <summary>The archive and mailbox outputs: zip (13), Entourage package (22), Zimbra tree (24), Thunderbird (26, 27).</summary>
+    public class ArchiveTests
+    {
+        static string[] MboxSubjects(string file)
+        {
+            using (var stream = File.OpenRead(file))
+            {
+                var parser = new MimeParser(stream, MimeFormat.Mbox);
+                var subjects = new System.Collections.Generic.List<string>();
+                while (!parser.IsEndOfStream) subjects.Add(parser.ParseMessage().Subject);
+                return subjects.ToArray();
+            }
+        }
+
+        [Fact]
+        public void VCardOutputIsZipped()
+        {
+            string store = TestStore.Create();
+            string dest = TestStore.NewFolder("out");
+            using (var h = new Harness())
+                h.Convert(store, 13, dest);
+            string zipFile = Directory.GetFiles(dest, "*.zip").Single();
+            using (ZipArchive zip = ZipFile.OpenRead(zipFile))
+            {
+                var cards = zip.Entries.Where(e => e.FullName.EndsWith(".vcf")).ToList();
+                Assert.Equal(6, cards.Count);
+                Assert.All(cards, e => Assert.Contains("EMAIL;TYPE=INTERNET:carol@example.net", new StreamReader(e.Open()).ReadToEnd()));
+            }
+        }
+
+        [Fact]
+        public void EntouragePackageStaysWhenTheZipComponentRefusesToUnlock()
+        {
+            string store = TestStore.Create();
+            string dest = TestStore.NewFolder("out");
+            using (var h = new Harness())
+                h.Convert(store, 22, dest);
+            Assert.True(File.Exists(Path.Combine(dest, "Archive.mbox")));
+            Assert.Equal("BNDLOPIM", File.ReadAllText(Path.Combine(dest, ".DS_Store_PkgInfo")));
+            string[] mboxes = TestStore.FilesUnder(dest, "*.mbox").Where(f => !f.EndsWith("Archive.mbox") && !Path.GetFileName(f).StartsWith("._")).ToArray();
+            Assert.All(mboxes, f => Assert.True(File.Exists(Path.Combine(Path.GetDirectoryName(f), "._" + Path.GetFileName(f)))));
+            Assert.Equal(TestStore.Subjects, mboxes.SelectMany(MboxSubjects).OrderBy(s => s));
+            Assert.Empty(Directory.GetFiles(dest, "*.zip"));
+        }
+
+        [Fact]
+        public void ZimbraTreeStaysWhenTheTarComponentRefusesToUnlock()
+        {
+            string store = TestStore.Create();
+            string dest = TestStore.NewFolder("out");
+            using (var h = new Harness())
+                h.Convert(store, 24, dest);
+            Assert.Equal(TestStore.Subjects, TestStore.FilesUnder(Path.Combine(dest, "Zimbra"), "*.eml").Select(f => MimeMessage.Load(f).Subject).OrderBy(s => s));
+            Assert.Empty(Directory.GetFiles(dest, "*.tgz"));
+        }
+
+        [Theory]
+        [InlineData(26, "XDG_CONFIG_HOME", "Thunderbird/Profiles/abcd.default/Mail/Local Folders")]
+        [InlineData(27, "XDG_DATA_HOME", "TBP/Mail/Local Folders")]
+        public void ThunderbirdLocalFoldersGetAnMboxPerFolder(int provider, string variable, string localFolders)
+        {
+            string home = TestStore.NewFolder("home");
+            string mail = Path.Combine(home, localFolders);
+            Directory.CreateDirectory(mail);
+            string saved = Environment.GetEnvironmentVariable(variable);
+            Environment.SetEnvironmentVariable(variable, home);
+            try
+            {
+                string store = TestStore.Create();
+                using (var h = new Harness())
+                    h.Convert(store, provider, null);
+                string[] mboxes = TestStore.FilesUnder(mail, "*").Where(f => Path.GetFileName(f).StartsWith("Inbox") || Path.GetFileName(f).EndsWith("Items")).ToArray();
+                Assert.Equal(TestStore.Subjects, mboxes.SelectMany(MboxSubjects).OrderBy(s => s));
+                Assert.All(mboxes, f => Assert.EndsWith(".sbd", Path.GetDirectoryName(f)));
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable(variable, saved);
+            }
+        }
+
+        [Fact]
+        public void ThunderbirdPageShowsItsMessageWithoutAProfile()
+        {
+            string home = TestStore.NewFolder("home");
+            string saved = Environment.GetEnvironmentVariable("XDG_CONFIG_HOME");
+            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", home);
+            try
+            {
+                string store = TestStore.Create();
+                using (var h = new Harness())
+                {
+                    TreeView tree = h.ScanStore(store);
+                    h.Ui(() => tree.Nodes[0].Checked = true);
+                    h.Press("nextButton");
+                    h.Ui(() => h.Control<ComboBox>("domainCombo").SelectedIndex = 26);
+                    Assert.True(h.WaitForMessage(m => m == GoogleServices.StringTable.Get(15845)));
+                    Directory.CreateDirectory(Path.Combine(home, "Thunderbird", "Profiles", "abcd.other"));
+                    h.Ui(() => h.Control<ComboBox>("domainCombo").SelectedIndex = 1);
+                    h.Ui(() => h.Control<ComboBox>("domainCombo").SelectedIndex = 26);
+                    Assert.True(h.WaitForMessage(m => m == GoogleServices.StringTable.Get(16127)));
+                }
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", saved);
+            }
+        }
+    }
+}
