@@ -11,17 +11,6 @@ namespace WLMConverterWizard.Tests
     /// <summary>The archive and mailbox outputs: zip (13), Entourage package (22), Zimbra tree (24), Thunderbird (26, 27).</summary>
     public class ArchiveTests
     {
-        static string[] MboxSubjects(string file)
-        {
-            using (var stream = File.OpenRead(file))
-            {
-                var parser = new MimeParser(stream, MimeFormat.Mbox);
-                var subjects = new System.Collections.Generic.List<string>();
-                while (!parser.IsEndOfStream) subjects.Add(parser.ParseMessage().Subject);
-                return subjects.ToArray();
-            }
-        }
-
         [Fact]
         public void VCardOutputIsZipped()
         {
@@ -49,7 +38,7 @@ namespace WLMConverterWizard.Tests
             Assert.Equal("BNDLOPIM", File.ReadAllText(Path.Combine(dest, ".DS_Store_PkgInfo")));
             string[] mboxes = TestStore.FilesUnder(dest, "*.mbox").Where(f => !f.EndsWith("Archive.mbox") && !Path.GetFileName(f).StartsWith("._")).ToArray();
             Assert.All(mboxes, f => Assert.True(File.Exists(Path.Combine(Path.GetDirectoryName(f), "._" + Path.GetFileName(f)))));
-            Assert.Equal(TestStore.Subjects, mboxes.SelectMany(MboxSubjects).OrderBy(s => s));
+            Assert.Equal(TestStore.Subjects, mboxes.SelectMany(TestStore.MboxSubjects).OrderBy(s => s));
             Assert.Empty(Directory.GetFiles(dest, "*.zip"));
         }
 
@@ -80,7 +69,7 @@ namespace WLMConverterWizard.Tests
                 using (var h = new Harness())
                     h.Convert(store, provider, null);
                 string[] mboxes = TestStore.FilesUnder(mail, "*").Where(f => Path.GetFileName(f).StartsWith("Inbox") || Path.GetFileName(f).EndsWith("Items")).ToArray();
-                Assert.Equal(TestStore.Subjects, mboxes.SelectMany(MboxSubjects).OrderBy(s => s));
+                Assert.Equal(TestStore.Subjects, mboxes.SelectMany(TestStore.MboxSubjects).OrderBy(s => s));
                 Assert.All(mboxes, f => Assert.EndsWith(".sbd", Path.GetDirectoryName(f)));
             }
             finally

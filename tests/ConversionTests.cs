@@ -60,15 +60,7 @@ namespace WLMConverterWizard.Tests
         {
             string ext = Path.GetExtension(file);
             if (ext == ".mbox" || Path.GetFileName(file) == "mbox")
-            {
-                using (var stream = File.OpenRead(file))
-                {
-                    var parser = new MimeParser(stream, MimeFormat.Mbox);
-                    var subjects = new List<string>();
-                    while (!parser.IsEndOfStream) subjects.Add(parser.ParseMessage().Subject);
-                    return subjects;
-                }
-            }
+                return TestStore.MboxSubjects(file);
             if (ext == ".emlx")
             {
                 byte[] data = File.ReadAllBytes(file);

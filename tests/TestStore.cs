@@ -61,6 +61,18 @@ namespace WLMConverterWizard.Tests
         /// <summary>The path as the program holds it: with Windows separators, as the folder dialog hands it on.</summary>
         public static string Windows(string path) => path.Replace('/', '\\');
 
+        /// <summary>The subjects of the messages in an mbox file, as an mbox reader (MimeKit's parser) reads them.</summary>
+        public static string[] MboxSubjects(string file)
+        {
+            using (var stream = File.OpenRead(file))
+            {
+                var parser = new MimeKit.MimeParser(stream, MimeKit.MimeFormat.Mbox);
+                var subjects = new System.Collections.Generic.List<string>();
+                while (!parser.IsEndOfStream) subjects.Add(parser.ParseMessage().Subject);
+                return subjects.ToArray();
+            }
+        }
+
         public static string[] FilesUnder(string folder, string pattern) =>
             Directory.Exists(folder) ? Directory.GetFiles(folder, pattern, SearchOption.AllDirectories).OrderBy(f => f).ToArray() : new string[0];
     }
