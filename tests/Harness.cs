@@ -26,6 +26,7 @@ namespace WLMConverterWizard.Tests
             var ready = new ManualResetEvent(false);
             ui = new Thread(() =>
             {
+                Application.ThreadException += (s, e) => Console.WriteLine("UI thread: " + e.Exception);
                 Window = new MainWindow { StartPosition = FormStartPosition.Manual, Location = new Point(-3000, -3000) };
                 var timer = new System.Windows.Forms.Timer { Interval = 100 };
                 var seen = new HashSet<Form>();

@@ -71,7 +71,7 @@ namespace WLMConverterWizard.Tests
             using (var h = new Harness())
             {
                 h.Convert(store, 23, "");
-                Assert.True(h.Messages.Contains(GoogleServices.StringTable.Get(3824)), string.Join("|", h.Messages));
+                Assert.True(h.WaitForMessage(m => m == GoogleServices.StringTable.Get(3824), 20), string.Join("|", h.Messages));
             }
         }
     }

@@ -410,6 +410,7 @@ namespace WLMConverterWizard
                         buttons,
                         MessageBoxIcon.Error
                      );
+                  ResetControls();
                   return;
                }
             }
