@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
@@ -12,21 +13,38 @@ using Xunit;
 
 namespace WLMConverterWizard.Tests
 {
-    /// <summary>Starts MainWindow as Main does, on its own UI thread, and closes every message box it shows.</summary>
+    /// <summary>Starts MainWindow as Main does, on the one UI thread of the test run, and closes every message box it
+    /// shows. One thread for all windows: Mono's WindowsFormsSynchronizationContext posts to the first UI thread only
+    /// (a BackgroundWorker started on a later one would stay busy).</summary>
     public sealed class Harness : IDisposable
     {
         public MainWindow Window;
         public readonly List<string> Messages = new List<string>();
         /// <summary>The answer given to every message box (a question's Yes or No).</summary>
         public DialogResult Answer = DialogResult.No;
-        readonly Thread ui;
+        readonly ManualResetEvent closed = new ManualResetEvent(false);
+        static readonly BlockingCollection<Action> windows = new BlockingCollection<Action>();
+
+        static Harness()
+        {
+            var ui = new Thread(() =>
+            {
+                Application.ThreadException += (s, e) => Console.WriteLine("UI thread: " + e.Exception);
+                foreach (Action run in windows.GetConsumingEnumerable()) run();
+            }) { IsBackground = true };
+            ui.SetApartmentState(ApartmentState.STA);
+            ui.Start();
+        }
 
         public Harness()
         {
+            // The fonts of the windows of earlier tests are freed here, while no window draws: libgdiplus crashed now
+            // and then when the finalizer thread freed them while a window drew its text.
+            GC.Collect();
+            GC.WaitForPendingFinalizers();
             var ready = new ManualResetEvent(false);
-            ui = new Thread(() =>
+            windows.Add(() =>
             {
-                Application.ThreadException += (s, e) => Console.WriteLine("UI thread: " + e.Exception);
                 Window = new MainWindow { StartPosition = FormStartPosition.Manual, Location = new Point(-3000, -3000) };
                 var timer = new System.Windows.Forms.Timer { Interval = 100 };
                 var seen = new HashSet<Form>();
@@ -37,6 +55,9 @@ namespace WLMConverterWizard.Tests
                         var text = form.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance);
                         lock (Messages) Messages.Add((string)text.GetValue(form));
                         form.BeginInvoke(new Action(() => form.DialogResult = Answer));
+                        // While a box of a conversion thread closes, this thread draws nothing: Mono's libgdiplus corrupts
+                        // its heap now and then when two threads draw at once.
+                        if (form.InvokeRequired) WaitUntil(() => form.IsDisposed || !form.Visible, 5);
                     }
                 };
                 timer.Start();
@@ -44,10 +65,9 @@ namespace WLMConverterWizard.Tests
                 Set("dataDirectory", folder);
                 Set("LogFolder", folder);
                 Window.Shown += (s, e) => ready.Set();
-                Application.Run(Window);
+                try { Application.Run(Window); }
+                finally { timer.Dispose(); closed.Set(); }
             });
-            ui.SetApartmentState(ApartmentState.STA);
-            ui.Start();
             Assert.True(ready.WaitOne(60000), "the window did not show");
         }
 
@@ -109,7 +129,7 @@ namespace WLMConverterWizard.Tests
         public void Dispose()
         {
             try { Window.BeginInvoke(new Action(Window.Dispose)); } catch { }
-            ui.Join(20000);
+            closed.WaitOne(20000);
         }
     }
 }
