@@ -51,6 +51,7 @@ namespace WLMConverterWizard
                                     string segment = remaining.Substring(0, slashIndex);
                                     try
                                     {
+                                        int.Parse(segment.Substring(segment.LastIndexOf(GoogleServices.StringTable.Get(1139)) + GoogleServices.StringTable.Get(1139).Length).TrimEnd(')')); // cut only a node text's " (n)" count
                                         segment = segment.Substring(0, segment.LastIndexOf(GoogleServices.StringTable.Get(1139)));
                                     }
                                     catch
@@ -117,6 +118,7 @@ namespace WLMConverterWizard
                                 string segment = remaining.Substring(0, slashIndex);
                                 try
                                 {
+                                    int.Parse(segment.Substring(segment.LastIndexOf(GoogleServices.StringTable.Get(1139)) + GoogleServices.StringTable.Get(1139).Length).TrimEnd(')')); // cut only a node text's " (n)" count
                                     segment = segment.Substring(0, segment.LastIndexOf(GoogleServices.StringTable.Get(1139)));
                                 }
                                 catch

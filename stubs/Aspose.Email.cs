@@ -13,6 +13,7 @@ using System.IO;
 using System.IO.Compression;
 using System.Linq;
 using System.Text;
+using System.Text.RegularExpressions;
 using Aspose.Email.Mapi;
 using MimeKit;
 
@@ -106,6 +107,14 @@ namespace Aspose.Email
             }
         }
 
+        /// <summary>The plain text of an HTML body, as a MAPI message carries it beside the HTML.</summary>
+        internal static string HtmlText(string html)
+        {
+            string text = Regex.Replace(html, "<(style|script|head)[^>]*>.*?</\\1>", "", RegexOptions.Singleline | RegexOptions.IgnoreCase);
+            text = Regex.Replace(text, "<(br|/p|/div|/tr|/li|/h[1-6])[^>]*>", "\n", RegexOptions.IgnoreCase);
+            return System.Net.WebUtility.HtmlDecode(Regex.Replace(text, "<[^>]*>", ""));
+        }
+
         internal static string Display(InternetAddressList list) =>
             string.Join("; ", list.Mailboxes.Select(m => string.IsNullOrEmpty(m.Name) ? m.Address : m.Name));
     }
@@ -131,7 +140,7 @@ namespace Aspose.Email.Mapi
         public void Save(string path) => Mime.WriteTo(MimeSupport.Eml, path);
 
         public string Subject => Mime.Subject ?? string.Empty;
-        public string Body => Mime.TextBody;
+        public string Body => Mime.TextBody ?? (Mime.HtmlBody == null ? null : MimeSupport.HtmlText(Mime.HtmlBody));
         public string BodyHtml => Mime.HtmlBody ?? string.Empty;
         public BodyContentType BodyType => Mime.HtmlBody != null ? BodyContentType.Html : BodyContentType.PlainText;
         public string DisplayTo => MimeSupport.Display(Mime.To);

@@ -14,8 +14,8 @@ namespace WLMConverterWizard.Tests
     public class ConversionTests
     {
         [Theory]
-        [InlineData(1, "*.eml")]
-        [InlineData(2, "*.msg")]
+        [InlineData(1, "*.msg")]
+        [InlineData(2, "*.eml")]
         [InlineData(3, "*.emlx")]
         [InlineData(4, "*.txt")]
         [InlineData(5, "*.mbox")]
@@ -53,6 +53,8 @@ namespace WLMConverterWizard.Tests
                 Assert.Equal(TestStore.Subjects, files.SelectMany(Read).OrderBy(s => s));
             if (provider == 11)
                 Assert.Equal(2, TestStore.FilesUnder(dest, "*.oeaccount").Length);
+            if (provider == 12)
+                Assert.Contains(files, f => File.ReadAllText(f).Contains("\"Html body 1"));
         }
 
         /// <summary>The subjects of the messages in one output file, read as a reader of its format does.</summary>
@@ -95,7 +97,7 @@ namespace WLMConverterWizard.Tests
                     h.Control<DateTimePicker>("StartDatePicker").Value = new DateTime(2020, 3, 1);
                     h.Control<DateTimePicker>("EndDatePicker").Value = new DateTime(2020, 3, 3);
                 }));
-            Assert.Equal(new[] { "Plain hello 0", "Plain hello 1" }, TestStore.FilesUnder(dest, "*.eml").Select(f => MimeMessage.Load(f).Subject).OrderBy(s => s));
+            Assert.Equal(new[] { "Plain hello 0", "Plain hello 1" }, TestStore.FilesUnder(dest, "*.msg").Select(f => MimeMessage.Load(f).Subject).OrderBy(s => s));
 
             dest = TestStore.NewFolder("out");
             using (var h = new Harness())
@@ -106,7 +108,7 @@ namespace WLMConverterWizard.Tests
                     h.Control<DateTimePicker>("StartDatePicker").Value = new DateTime(2021, 1, 1);
                     h.Control<DateTimePicker>("EndDatePicker").Value = new DateTime(2021, 2, 1);
                 }));
-            Assert.Empty(TestStore.FilesUnder(dest, "*.eml"));
+            Assert.Empty(TestStore.FilesUnder(dest, "*.msg"));
         }
 
         [Fact]
@@ -148,11 +150,11 @@ namespace WLMConverterWizard.Tests
                 h.Press("nextButton");
                 h.Ui(() => { h.Control<ComboBox>("domainCombo").SelectedIndex = 1; h.Control<TextBox>("folderTextBox").Text = TestStore.Windows(dest); });
                 h.Press("cancelButton");
-                Assert.True(h.WaitFor(() => TestStore.FilesUnder(dest, "*.eml").Length > 0));
+                Assert.True(h.WaitFor(() => TestStore.FilesUnder(dest, "*.msg").Length > 0));
                 h.Press("cancelButton");
                 Assert.True(h.WaitForMessage(m => m == GoogleServices.StringTable.Get(1156)));
                 Assert.True(h.WaitFor(() => h.Ui(() => h.Control<Button>("cancelButton").Text != GoogleServices.StringTable.Get(1147))));
-                Assert.InRange(TestStore.FilesUnder(dest, "*.eml").Length, 1, 400);
+                Assert.InRange(TestStore.FilesUnder(dest, "*.msg").Length, 1, 400);
                 Assert.Contains(GoogleServices.StringTable.Get(2077), File.ReadAllText(log));
             }
         }

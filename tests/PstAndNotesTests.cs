@@ -23,7 +23,7 @@ namespace WLMConverterWizard.Tests
             using (ZipArchive zip = ZipFile.OpenRead(pst))
             {
                 Assert.Equal(TestStore.Subjects, Subjects(zip));
-                Assert.Equal(new[] { "Plain hello 1", "Html report 1" }.OrderBy(s => s), Subjects(zip, Path.GetFileName(store) + "/Account2/Inbox/"));
+                Assert.Equal(new[] { "Plain hello 1", "Html report 1" }.OrderBy(s => s), Subjects(zip, Path.GetFileName(store) + "/Hotmail (bob)/Inbox/"));
             }
         }
 
@@ -39,7 +39,7 @@ namespace WLMConverterWizard.Tests
                     h.Control<TextBox>("folderTextBox").Text = TestStore.Windows(folder);
                 }));
             string[] files = Directory.GetFiles(folder, "*.pst").Select(Path.GetFileName).OrderBy(f => f).ToArray();
-            Assert.Equal(new[] { "Account1.pst", "Account2.pst" }, files);
+            Assert.Equal(new[] { "Account1.pst", "Hotmail (bob).pst" }, files);
             using (ZipArchive zip = ZipFile.OpenRead(Path.Combine(folder, "Account1.pst")))
                 Assert.Equal(TestStore.Subjects.Where(s => s.EndsWith("0")), Subjects(zip));
         }
@@ -59,7 +59,7 @@ namespace WLMConverterWizard.Tests
             using (ZipArchive zip = ZipFile.OpenRead(nsf))
             {
                 Assert.Equal(TestStore.Subjects, Subjects(zip));
-                Assert.Equal(new[] { "Plain hello 1", "Html report 1" }.OrderBy(s => s), Subjects(zip, Path.GetFileName(store) + "/Account2/Inbox/"));
+                Assert.Equal(new[] { "Plain hello 1", "Html report 1" }.OrderBy(s => s), Subjects(zip, Path.GetFileName(store) + "/Hotmail (bob)/Inbox/"));
             }
             Assert.True(File.Exists(nsf + "_Contacts.nsf"));
         }

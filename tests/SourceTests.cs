@@ -30,8 +30,10 @@ namespace WLMConverterWizard.Tests
             }
         }
 
+        /// <summary>Ticking, Next to step 4 (the folder paths keep the account folder's " (bob)"), then Back to step 3
+        /// and step 2, where another store is scanned.</summary>
         [Fact]
-        public void TickingAFolderTicksItsChildrenAndNextHandsThemOn()
+        public void TickingAFolderTicksItsChildrenAndNextHandsThemOnAndBackGoesBack()
         {
             string store = TestStore.Create();
             using (var h = new Harness())
@@ -43,11 +45,21 @@ namespace WLMConverterWizard.Tests
                 h.Press("nextButton");
                 Assert.Equal(4, h.Get("threadCount"));
                 var folders = ((System.Collections.IList)h.Get("srcMboxFiles")).Cast<string>().ToList();
-                string account2 = TestStore.Windows(Path.Combine(store, "Account2"));
+                string account2 = TestStore.Windows(Path.Combine(store, TestStore.AccountFolders[1]));
                 Assert.Contains(account2 + @"\Inbox\", folders);
                 Assert.Contains(account2 + @"\Sent Items\", folders);
-                Assert.DoesNotContain(folders, f => f.Contains("Account1"));
-                Assert.Equal(new[] { "Account2" }, ((List<string>)h.Get("accountNames")).ToArray());
+                Assert.DoesNotContain(folders, f => f.Contains(TestStore.AccountFolders[0]));
+                Assert.Equal(new[] { TestStore.AccountFolders[1] }, ((List<string>)h.Get("accountNames")).ToArray());
+
+                h.Press("backButton");
+                Assert.True(h.Ui(() => h.Control<Panel>("treePanel").Visible && !h.Control<Panel>("destinationPanel").Visible));
+                h.Press("backButton");
+                Assert.True(h.Ui(() => h.Control<Panel>("sourcePanel").Visible && !h.Control<Panel>("treePanel").Visible));
+                string other = TestStore.Create();
+                h.Ui(() => { h.Control<TextBox>("filterBox").Text = TestStore.Windows(other); h.Set("strSourceDirectory", TestStore.Windows(other)); });
+                h.Press("nextButton");
+                Assert.True(h.WaitFor(() => h.Ui(() => !h.Control<Button>("refreshButton").Visible)), "the scan did not end");
+                Assert.StartsWith(TestStore.Windows(other), h.Ui(() => h.Control<TreeView>("folderTree").Nodes[0].Nodes[0].Text));
             }
         }
 

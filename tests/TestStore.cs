@@ -9,6 +9,8 @@ namespace WLMConverterWizard.Tests
     public static class TestStore
     {
         public static readonly string[] Accounts = { "alice@example.com", "bob@example.org" };
+        /// <summary>The account folders; Windows Live Mail names some like "Hotmail (bob)".</summary>
+        public static readonly string[] AccountFolders = { "Account1", "Hotmail (bob)" };
 
         public static string NewFolder(string name)
         {
@@ -23,7 +25,7 @@ namespace WLMConverterWizard.Tests
             string root = NewFolder("store");
             for (int a = 0; a < Accounts.Length; a++)
             {
-                string account = Path.Combine(root, "Account" + (a + 1));
+                string account = Path.Combine(root, AccountFolders[a]);
                 Directory.CreateDirectory(account);
                 File.WriteAllText(Path.Combine(account, "account{" + Guid.NewGuid().ToString().ToUpper() + "}.oeaccount"),
                     "<?xml version=\"1.0\" encoding=\"utf-8\"?>\r\n<MessageAccount>\r\n\t<SMTP_Email_Address type=\"SZ\">" + Accounts[a] + "</SMTP_Email_Address>\r\n</MessageAccount>\r\n");

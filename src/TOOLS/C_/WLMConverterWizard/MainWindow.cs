@@ -124,7 +124,8 @@ namespace WLMConverterWizard
 
 		private void OnBackClicked(object sender, EventArgs e)
 		{
-
+			threadCount--;
+			LoadLabelsFromGmail(threadCount);
 		}
 
 		private void OnCancelClicked(object sender, EventArgs e)
