@@ -1,8 +1,8 @@
 #!/usr/bin/env bash
 # Builds once, then runs the tests one class at a time, each class in a fresh Mono test host under its own Xvfb.
 # Mono's WinForms (libX11, libgdiplus) can crash or hang the test host now and then while the conversion threads show
-# their message boxes; a class whose host crashes or hangs (ended after $CLASS_SECONDS, default 180 s) is run once more, alone, and the
-# line says so. A test that fails is not run again. Needs the local Dovecot of .ci/dovecot.sh for the IMAP tests.
+# their message boxes; a class whose host crashes or hangs (ended after $CLASS_SECONDS, default 180 s) is run once
+# more, alone, and a line says so. A test that fails is not run again. Needs the Dovecot of .ci/dovecot.sh.
 set -u
 cd "$(dirname "$0")/.."
 export MONO_IOMAP=all MONO_WINFORMS_XIM_STYLE=disabled MONO_DEBUG=no-gdb-backtrace PATH="$PWD/stubs:$PATH" IMAP_HOST_OVERRIDE=127.0.0.1:10143

@@ -96,10 +96,16 @@ namespace WLMConverterWizard.Tests
 
         public void Press(string button) => Ui(() => Control<Button>(button).PerformClick());
 
-        /// <summary>Step 1 to step 3: picks the store as BrowseSourceFolder does, presses Next and waits for the scan.</summary>
+        /// <summary>Step 1 to step 3: Next, then Scan.</summary>
         public TreeView ScanStore(string store)
         {
             Press("nextButton");
+            return Scan(store);
+        }
+
+        /// <summary>Step 2 to step 3: picks the store as BrowseSourceFolder does, presses Next and waits for the scan.</summary>
+        public TreeView Scan(string store)
+        {
             Ui(() => { Control<TextBox>("filterBox").Text = TestStore.Windows(store); Set("strSourceDirectory", TestStore.Windows(store)); });
             Press("nextButton");
             Assert.True(WaitFor(() => Ui(() => !Control<Button>("refreshButton").Visible)), "the scan did not end");

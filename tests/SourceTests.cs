@@ -56,10 +56,8 @@ namespace WLMConverterWizard.Tests
                 h.Press("backButton");
                 Assert.True(h.Ui(() => h.Control<Panel>("sourcePanel").Visible && !h.Control<Panel>("treePanel").Visible));
                 string other = TestStore.Create();
-                h.Ui(() => { h.Control<TextBox>("filterBox").Text = TestStore.Windows(other); h.Set("strSourceDirectory", TestStore.Windows(other)); });
-                h.Press("nextButton");
-                Assert.True(h.WaitFor(() => h.Ui(() => !h.Control<Button>("refreshButton").Visible)), "the scan did not end");
-                Assert.StartsWith(TestStore.Windows(other), h.Ui(() => h.Control<TreeView>("folderTree").Nodes[0].Nodes[0].Text));
+                TreeView tree = h.Scan(other);
+                Assert.StartsWith(TestStore.Windows(other), h.Ui(() => tree.Nodes[0].Nodes[0].Text));
             }
         }
 
