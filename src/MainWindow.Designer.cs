@@ -533,7 +533,7 @@ namespace WLMConverterWizard
 			//
 			openMenuItem.Text = "Open"; saveMenuItem.Text = "Save"; exitMenuItem.Text = "Exit";
 			aboutMenuItem.Text = "About"; helpMenuItem.Text = "Help"; settingsMenuItem.Text = "Settings";
-			treeContextMenu.Items.AddRange(new ToolStripItem[] { openMenuItem, menuSeparator1, saveMenuItem, menuSeparator2, settingsMenuItem, helpMenuItem, aboutMenuItem, menuSeparator3, exitMenuItem });
+			treeContextMenu.Items.AddRange(new ToolStripItem[] { settingsMenuItem, helpMenuItem, aboutMenuItem, menuSeparator3, exitMenuItem });
 			//
 			// dialogs
 			//

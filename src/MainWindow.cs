@@ -30,7 +30,7 @@ namespace WLMConverterWizard
                     accountNames.Clear();
                     srcMboxFiles.Clear();
                     srcFoldersList.Clear();
-                    strSourceDirectory = filterBox.Text;
+                    strSourceDirectory = filterBox.Text.Replace('/', '\\');
                     ListSelectedPath = selectedPaths;
                     for (int index = 0; index < selectedPaths.Count; index++)
                     {

@@ -15,6 +15,7 @@ namespace WLMConverterWizard.Tests
     {
         [Theory]
         [InlineData(1, "*.msg")]
+        [InlineData(1, "*.msg", true)]
         [InlineData(2, "*.eml")]
         [InlineData(3, "*.emlx")]
         [InlineData(4, "*.txt")]
@@ -35,13 +36,15 @@ namespace WLMConverterWizard.Tests
         [InlineData(25, "*")]
         [InlineData(28, "mbox")]
         [InlineData(29, "*.emlx")]
-        public void ConvertsEveryTickedMessage(int provider, string pattern)
+        public void ConvertsEveryTickedMessage(int provider, string pattern, bool typedPath = false)
         {
             string store = TestStore.Create();
             string dest = TestStore.NewFolder("out");
             using (var h = new Harness())
-                h.Convert(store, provider, dest);
+                h.Convert(store, provider, dest, null, typedPath);
             string[] files = TestStore.FilesUnder(dest, pattern);
+            if (typedPath)
+                Assert.Contains(Path.Combine(dest, Path.GetFileName(store), TestStore.AccountFolders[1], "Inbox", "plain.msg"), files);
             if (provider >= 17 && provider <= 21)
             {
                 Assert.Equal(TestStore.Subjects.Length, files.Length);

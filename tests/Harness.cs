@@ -92,21 +92,25 @@ namespace WLMConverterWizard.Tests
             return condition();
         }
 
+        /// <summary>The texts of the boxes shown so far, read under the lock that the timer adds them under.</summary>
+        public string ShownTexts() { lock (Messages) return string.Join(" | ", Messages); }
+
         public bool WaitForMessage(Func<string, bool> match, int seconds = 120) => WaitFor(() => { lock (Messages) return Messages.Any(match); }, seconds);
 
         public void Press(string button) => Ui(() => Control<Button>(button).PerformClick());
 
         /// <summary>Step 1 to step 3: Next, then Scan.</summary>
-        public TreeView ScanStore(string store)
+        public TreeView ScanStore(string store, bool typed = false)
         {
             Press("nextButton");
-            return Scan(store);
+            return Scan(store, typed);
         }
 
-        /// <summary>Step 2 to step 3: picks the store as BrowseSourceFolder does, presses Next and waits for the scan.</summary>
-        public TreeView Scan(string store)
+        /// <summary>Step 2 to step 3: picks the store as BrowseSourceFolder does (or types its path, with "/", into the
+        /// Path box), presses Next and waits for the scan.</summary>
+        public TreeView Scan(string store, bool typed = false)
         {
-            Ui(() => { Control<TextBox>("filterBox").Text = TestStore.Windows(store); Set("strSourceDirectory", TestStore.Windows(store)); });
+            Ui(() => { Control<TextBox>("filterBox").Text = typed ? store : TestStore.Windows(store); if (!typed) Set("strSourceDirectory", TestStore.Windows(store)); });
             Press("nextButton");
             Assert.True(WaitFor(() => Ui(() => !Control<Button>("refreshButton").Visible)), "the scan did not end");
             return Control<TreeView>("folderTree");
@@ -114,9 +118,9 @@ namespace WLMConverterWizard.Tests
 
         /// <summary>Steps 1 to 4 with every folder of the store ticked; picks the provider and the destination,
         /// presses Convert and waits for the job's closing message.</summary>
-        public void Convert(string store, int provider, string destination, Action before = null)
+        public void Convert(string store, int provider, string destination, Action before = null, bool typed = false)
         {
-            TreeView tree = ScanStore(store);
+            TreeView tree = ScanStore(store, typed);
             Ui(() => tree.Nodes[0].Checked = true);
             Press("nextButton");
             Ui(() => Control<ComboBox>("domainCombo").SelectedIndex = provider);
@@ -124,7 +128,7 @@ namespace WLMConverterWizard.Tests
             before?.Invoke();
             int shown = Messages.Count;
             Press("cancelButton");
-            Assert.True(WaitFor(() => Messages.Count > shown && Ui(() => Control<Button>("cancelButton").Text != GoogleServices.StringTable.Get(1147)), 180), "the job did not end: " + string.Join(" | ", Messages));
+            Assert.True(WaitFor(() => Messages.Count > shown && Ui(() => Control<Button>("cancelButton").Text != GoogleServices.StringTable.Get(1147)), 180), "the job did not end: " + ShownTexts());
         }
 
         public static IEnumerable<TreeNode> All(TreeNodeCollection nodes) =>

@@ -54,7 +54,7 @@ namespace WLMConverterWizard.Tests
             using (var h = new Harness())
             {
                 h.Convert(store, 23, nsf);
-                Assert.True(h.WaitFor(() => File.Exists(opened) && File.ReadAllText(opened).Contains("Migration.log"), 20), "the log was not opened" + string.Join("|", h.Messages));
+                Assert.True(h.WaitFor(() => File.Exists(opened) && File.ReadAllText(opened).Contains("Migration.log"), 20), "the log was not opened" + h.ShownTexts());
             }
             using (ZipArchive zip = ZipFile.OpenRead(nsf))
             {
@@ -71,7 +71,7 @@ namespace WLMConverterWizard.Tests
             using (var h = new Harness())
             {
                 h.Convert(store, 23, "");
-                Assert.True(h.WaitForMessage(m => m == GoogleServices.StringTable.Get(3824), 20), string.Join("|", h.Messages));
+                Assert.True(h.WaitForMessage(m => m == GoogleServices.StringTable.Get(3824), 20), h.ShownTexts());
             }
         }
     }

@@ -205,7 +205,7 @@ namespace WLMConverterWizard
 
 		private void OnSettingsSaved(object sender, EventArgs e)
 		{
-
+			mainTabs.SelectedTab = pageAdvanced;
 		}
 
 		private void OnConvertClicked(object sender, EventArgs e)
@@ -235,7 +235,7 @@ namespace WLMConverterWizard
 
 		private void OnExitClicked(object sender, EventArgs e)
 		{
-
+			Close();
 		}
 
 		private void OnHistoryChanged(object sender, EventArgs e)
@@ -270,7 +270,7 @@ namespace WLMConverterWizard
 
 		private void OnAboutClicked(object sender, EventArgs e)
 		{
-
+			mainTabs.SelectedTab = pageLog;
 		}
 	}
 }
