@@ -42,6 +42,7 @@ namespace WLMConverterWizard.Tests
         [Theory]
         [InlineData(32, Host, @"EXAMPLE\carol")]
         [InlineData(30, Office365, "carol@example.com")]
+        [InlineData(31, Office365, "carol@example.com")]
         public void UploadsEveryTickedMessageUnderTheRunsRootFolder(int provider, string host, string user)
         {
             string store = TestStore.Create();
