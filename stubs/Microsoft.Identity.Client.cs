@@ -39,13 +39,14 @@ namespace Microsoft.Identity.Client
     {
         private class Account : IAccount { }
 
-        private readonly List<IAccount> accounts = new List<IAccount>();
+        /// <summary>The account signed in through this app object, or null.</summary>
+        private IAccount signedIn;
 
         public AcquireTokenInteractiveParameterBuilder AcquireTokenInteractive(IEnumerable<string> scopes)
         {
             return new AcquireTokenInteractiveParameterBuilder(() =>
             {
-                lock (accounts) if (accounts.Count == 0) accounts.Add(new Account());
+                if (signedIn == null) signedIn = new Account();
                 return new AuthenticationResult();
             });
         }
@@ -54,14 +55,14 @@ namespace Microsoft.Identity.Client
         {
             return new AcquireTokenSilentParameterBuilder(() =>
             {
-                lock (accounts) if (account == null || !accounts.Contains(account)) throw new InvalidOperationException("No account is signed in: sign in interactively first.");
+                if (account == null || account != signedIn) throw new InvalidOperationException("No account is signed in: sign in interactively first.");
                 return new AuthenticationResult();
             });
         }
 
         public Task<IEnumerable<IAccount>> GetAccountsAsync()
         {
-            lock (accounts) return Task.FromResult<IEnumerable<IAccount>>(accounts.ToArray());
+            return Task.FromResult<IEnumerable<IAccount>>(signedIn == null ? new IAccount[0] : new[] { signedIn });
         }
     }
 
