@@ -16,6 +16,11 @@ namespace WLMConverterWizard
 {
     public partial class MainWindow : Form
     {
+        // A CSV field's text, with each double quote doubled, as a quoted field holds it.
+        private static string CsvText(string text)
+        {
+            return (text ?? string.Empty).Replace("\"", "\"\"");
+        }
         private String ContactToCsvLine(MapiContact cont)
         {
             string ms = "";
@@ -26,11 +31,11 @@ namespace WLMConverterWizard
                 char c = '"', cd = ',';
                 try
                 {
-                    ms = ms + c.ToString() + cont.NameInfo.DisplayNamePrefix + c.ToString() + cd.ToString();
-                    ms = ms + c.ToString() + cont.NameInfo.GivenName + c.ToString() + cd.ToString();
-                    ms = ms + c.ToString() + cont.NameInfo.MiddleName + c.ToString() + cd.ToString();
-                    ms = ms + c.ToString() + cont.NameInfo.Surname + c.ToString() + cd.ToString();
-                    ms = ms + c.ToString() + cont.NameInfo.Generation + c.ToString() + cd.ToString();
+                    ms = ms + c.ToString() + CsvText(cont.NameInfo.DisplayNamePrefix) + c.ToString() + cd.ToString();
+                    ms = ms + c.ToString() + CsvText(cont.NameInfo.GivenName) + c.ToString() + cd.ToString();
+                    ms = ms + c.ToString() + CsvText(cont.NameInfo.MiddleName) + c.ToString() + cd.ToString();
+                    ms = ms + c.ToString() + CsvText(cont.NameInfo.Surname) + c.ToString() + cd.ToString();
+                    ms = ms + c.ToString() + CsvText(cont.NameInfo.Generation) + c.ToString() + cd.ToString();
                 }
                 catch
                 {
@@ -42,9 +47,9 @@ namespace WLMConverterWizard
                 }
                 try
                 {
-                    ms = ms + c.ToString() + cont.ProfessionalInfo.CompanyName + c.ToString() + cd.ToString();
-                    ms = ms + c.ToString() + cont.ProfessionalInfo.DepartmentName + c.ToString() + cd.ToString();
-                    ms = ms + c.ToString() + cont.ProfessionalInfo.Title + c.ToString() + cd.ToString();
+                    ms = ms + c.ToString() + CsvText(cont.ProfessionalInfo.CompanyName) + c.ToString() + cd.ToString();
+                    ms = ms + c.ToString() + CsvText(cont.ProfessionalInfo.DepartmentName) + c.ToString() + cd.ToString();
+                    ms = ms + c.ToString() + CsvText(cont.ProfessionalInfo.Title) + c.ToString() + cd.ToString();
                 }
 
                 catch
@@ -55,7 +60,7 @@ namespace WLMConverterWizard
                 }
                 try
                 {
-                    ms = ms + c.ToString() + cont.PhysicalAddresses.WorkAddress.Street + c.ToString() + cd.ToString();
+                    ms = ms + c.ToString() + CsvText(cont.PhysicalAddresses.WorkAddress.Street) + c.ToString() + cd.ToString();
                 }
                 catch
                 {
@@ -65,10 +70,10 @@ namespace WLMConverterWizard
                 ms += cd.ToString();
                 try
                 {
-                    ms = ms + c.ToString() + cont.PhysicalAddresses.WorkAddress.City + c.ToString() + cd.ToString();
-                    ms = ms + c.ToString() + cont.PhysicalAddresses.WorkAddress.StateOrProvince + c.ToString() + cd.ToString();
-                    ms = ms + c.ToString() + cont.PhysicalAddresses.WorkAddress.PostalCode + c.ToString() + cd.ToString();
-                    ms = ms + c.ToString() + cont.PhysicalAddresses.WorkAddress.Country + c.ToString() + cd.ToString();
+                    ms = ms + c.ToString() + CsvText(cont.PhysicalAddresses.WorkAddress.City) + c.ToString() + cd.ToString();
+                    ms = ms + c.ToString() + CsvText(cont.PhysicalAddresses.WorkAddress.StateOrProvince) + c.ToString() + cd.ToString();
+                    ms = ms + c.ToString() + CsvText(cont.PhysicalAddresses.WorkAddress.PostalCode) + c.ToString() + cd.ToString();
+                    ms = ms + c.ToString() + CsvText(cont.PhysicalAddresses.WorkAddress.Country) + c.ToString() + cd.ToString();
                 }
 
                 catch
@@ -80,7 +85,7 @@ namespace WLMConverterWizard
                 }
                 try
                 {
-                    ms = ms + c.ToString() + cont.PhysicalAddresses.HomeAddress.Street + c.ToString() + cd.ToString();
+                    ms = ms + c.ToString() + CsvText(cont.PhysicalAddresses.HomeAddress.Street) + c.ToString() + cd.ToString();
                 }
                 catch
                 {
@@ -91,10 +96,10 @@ namespace WLMConverterWizard
                 ms += cd.ToString();
                 try
                 {
-                    ms = ms + c.ToString() + cont.PhysicalAddresses.HomeAddress.City + c.ToString() + cd.ToString();
-                    ms = ms + c.ToString() + cont.PhysicalAddresses.HomeAddress.StateOrProvince + c.ToString() + cd.ToString();
-                    ms = ms + c.ToString() + cont.PhysicalAddresses.HomeAddress.PostalCode + c.ToString() + cd.ToString();
-                    ms = ms + c.ToString() + cont.PhysicalAddresses.HomeAddress.Country + c.ToString() + cd.ToString();
+                    ms = ms + c.ToString() + CsvText(cont.PhysicalAddresses.HomeAddress.City) + c.ToString() + cd.ToString();
+                    ms = ms + c.ToString() + CsvText(cont.PhysicalAddresses.HomeAddress.StateOrProvince) + c.ToString() + cd.ToString();
+                    ms = ms + c.ToString() + CsvText(cont.PhysicalAddresses.HomeAddress.PostalCode) + c.ToString() + cd.ToString();
+                    ms = ms + c.ToString() + CsvText(cont.PhysicalAddresses.HomeAddress.Country) + c.ToString() + cd.ToString();
                 }
                 catch
                 {
@@ -113,8 +118,8 @@ namespace WLMConverterWizard
                 ms += cd.ToString();
                 try
                 {
-                    ms = ms + c.ToString() + cont.ElectronicAddresses.BusinessFax.FaxNumber + c.ToString() + cd.ToString();
-                    ms = ms + c.ToString() + cont.Telephones.BusinessTelephoneNumber + c.ToString() + cd.ToString();
+                    ms = ms + c.ToString() + CsvText(cont.ElectronicAddresses.BusinessFax.FaxNumber) + c.ToString() + cd.ToString();
+                    ms = ms + c.ToString() + CsvText(cont.Telephones.BusinessTelephoneNumber) + c.ToString() + cd.ToString();
                 }
 
                 catch
@@ -129,7 +134,7 @@ namespace WLMConverterWizard
                 ms += cd.ToString();
                 try
                 {
-                    ms = ms + c.ToString() + cont.Telephones.HomeTelephoneNumber + c.ToString() + cd.ToString();
+                    ms = ms + c.ToString() + CsvText(cont.Telephones.HomeTelephoneNumber) + c.ToString() + cd.ToString();
                 }
                 catch
                 {
@@ -140,7 +145,7 @@ namespace WLMConverterWizard
                 ms += cd.ToString();
                 try
                 {
-                    ms = ms + c.ToString() + cont.Telephones.MobileTelephoneNumber + c.ToString() + cd.ToString();
+                    ms = ms + c.ToString() + CsvText(cont.Telephones.MobileTelephoneNumber) + c.ToString() + cd.ToString();
                 }
                 catch
                 {
@@ -164,7 +169,7 @@ namespace WLMConverterWizard
                 ms += cd.ToString();
                 try
                 {
-                    ms = ms + c.ToString() + cont.ElectronicAddresses.Email1.EmailAddress + c.ToString() + cd.ToString();
+                    ms = ms + c.ToString() + CsvText(cont.ElectronicAddresses.Email1.EmailAddress) + c.ToString() + cd.ToString();
                 }
                 catch
                 {
@@ -198,7 +203,7 @@ namespace WLMConverterWizard
                 ms += cd.ToString();
                 try
                 {
-                    ms = ms + c.ToString() + cont.PersonalInfo.Notes + c.ToString() + cd.ToString();
+                    ms = ms + c.ToString() + CsvText(cont.PersonalInfo.Notes) + c.ToString() + cd.ToString();
                 }
                 catch
                 {
@@ -220,7 +225,7 @@ namespace WLMConverterWizard
                 char c = '"', cd = ',';
                 try
                 {
-                    ms = ms + c.ToString() + cont.Subject + c.ToString() + cd.ToString();
+                    ms = ms + c.ToString() + CsvText(cont.Subject) + c.ToString() + cd.ToString();
                 }
                 catch
                 {
@@ -268,7 +273,7 @@ namespace WLMConverterWizard
                 try
                 {
                     String strremtime = cont.ReminderFileParameter;
-                    ms = ms + c.ToString() + strremtime + c.ToString() + cd.ToString();
+                    ms = ms + c.ToString() + CsvText(strremtime) + c.ToString() + cd.ToString();
                 }
                 catch
                 {
@@ -279,7 +284,7 @@ namespace WLMConverterWizard
                 try
                 {
                     String strbill = cont.Billing;
-                    ms = ms + c.ToString() + strbill + c.ToString() + cd.ToString();
+                    ms = ms + c.ToString() + CsvText(strbill) + c.ToString() + cd.ToString();
                 }
                 catch
                 {
@@ -288,7 +293,7 @@ namespace WLMConverterWizard
                 try
                 {
                     String[] lstCat = cont.Categories;
-                    ms = ms + c.ToString() + lstCat[0] + c.ToString() + cd.ToString();
+                    ms = ms + c.ToString() + CsvText(lstCat[0]) + c.ToString() + cd.ToString();
                 }
                 catch
                 {
@@ -297,7 +302,7 @@ namespace WLMConverterWizard
                 try
                 {
                     String strLocation = cont.Location;
-                    ms = ms + c.ToString() + strLocation + c.ToString() + cd.ToString();
+                    ms = ms + c.ToString() + CsvText(strLocation) + c.ToString() + cd.ToString();
                 }
                 catch
                 {
@@ -306,7 +311,7 @@ namespace WLMConverterWizard
                 try
                 {
                     String strMile = cont.Mileage;
-                    ms = ms + c.ToString() + strMile + c.ToString() + cd.ToString();
+                    ms = ms + c.ToString() + CsvText(strMile) + c.ToString() + cd.ToString();
                 }
                 catch
                 {
@@ -337,7 +342,7 @@ namespace WLMConverterWizard
                 }
                 try
                 {
-                    ms = ms + c.ToString() + prop.Subject + c.ToString() + cd.ToString();
+                    ms = ms + c.ToString() + CsvText(prop.Subject) + c.ToString() + cd.ToString();
                 }
                 catch
                 {
@@ -349,7 +354,7 @@ namespace WLMConverterWizard
                     m_body = m_body.Replace(StringTable.c4a1e0c4d053df4a8a1390fc0e3da2696(26036), "");
                     if (m_body.Length > 32500)
                         m_body = m_body.Remove(32500);
-                    ms = ms + c.ToString() + m_body + c.ToString() + cd.ToString();
+                    ms = ms + c.ToString() + CsvText(m_body) + c.ToString() + cd.ToString();
                 }
                 catch
                 {
@@ -360,7 +365,7 @@ namespace WLMConverterWizard
                     String m_from = prop.SenderEmailAddress;
                     m_from = m_from.Replace(StringTable.c4a1e0c4d053df4a8a1390fc0e3da2696(26036), "");
                     m_from = m_from.Replace(StringTable.c4a1e0c4d053df4a8a1390fc0e3da2696(30418), StringTable.c4a1e0c4d053df4a8a1390fc0e3da2696(26117));
-                    ms = ms + c.ToString() + m_from + c.ToString() + cd.ToString();
+                    ms = ms + c.ToString() + CsvText(m_from) + c.ToString() + cd.ToString();
                 }
                 catch
                 {
@@ -371,7 +376,7 @@ namespace WLMConverterWizard
                     String m_to = prop.DisplayTo;
                     m_to = m_to.Replace(StringTable.c4a1e0c4d053df4a8a1390fc0e3da2696(26036), "");
                     m_to = m_to.Replace(StringTable.c4a1e0c4d053df4a8a1390fc0e3da2696(30418), StringTable.c4a1e0c4d053df4a8a1390fc0e3da2696(26117));
-                    ms = ms + c.ToString() + m_to + c.ToString() + cd.ToString();
+                    ms = ms + c.ToString() + CsvText(m_to) + c.ToString() + cd.ToString();
                 }
                 catch
                 {
@@ -382,7 +387,7 @@ namespace WLMConverterWizard
                     String m_cc = prop.DisplayCc;
                     m_cc = m_cc.Replace(StringTable.c4a1e0c4d053df4a8a1390fc0e3da2696(26036), "");
                     m_cc = m_cc.Replace(StringTable.c4a1e0c4d053df4a8a1390fc0e3da2696(30418), StringTable.c4a1e0c4d053df4a8a1390fc0e3da2696(26117));
-                    ms = ms + c.ToString() + m_cc + c.ToString() + cd.ToString();
+                    ms = ms + c.ToString() + CsvText(m_cc) + c.ToString() + cd.ToString();
                 }
                 catch
                 {
@@ -414,7 +419,7 @@ namespace WLMConverterWizard
                         }
                     }
 
-                    ms = ms + c.ToString() + attachnames + c.ToString() + cd.ToString();
+                    ms = ms + c.ToString() + CsvText(attachnames) + c.ToString() + cd.ToString();
                 }
                 catch
                 {
@@ -447,6 +452,8 @@ namespace WLMConverterWizard
                                     Directory.CreateDirectory(path);
                                 string fileName = Path.GetFileName(_attachName);
                                 string target = path + StringTable.c4a1e0c4d053df4a8a1390fc0e3da2696(1144) + fileName;
+                                for (int i = 1; File.Exists(target); i++)
+                                    target = path + StringTable.c4a1e0c4d053df4a8a1390fc0e3da2696(1144) + Path.GetFileNameWithoutExtension(fileName) + " (" + i + ")" + Path.GetExtension(fileName);
                                 string root = Path.GetFullPath(path).TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar) + Path.DirectorySeparatorChar;
                                 if (fileName.Length > 0 && Path.GetFullPath(target).StartsWith(root, StringComparison.OrdinalIgnoreCase))
                                 {
@@ -461,7 +468,7 @@ namespace WLMConverterWizard
                         }
                     }
 
-                    ms = ms + c.ToString() + attachpath + c.ToString() + cd.ToString();
+                    ms = ms + c.ToString() + CsvText(attachpath) + c.ToString() + cd.ToString();
                 }
                 catch
                 {
@@ -658,7 +665,7 @@ namespace WLMConverterWizard
                     {
                         DateTime cmp3 = new DateTime(date.Year, date.Month, date.Day);
                         result1 = DateTime.Compare(cmp2, cmp3);
-                        if (result1 < 0)
+                        if (result1 <= 0)
                         {
                             ConsumeFilter++;
                         }

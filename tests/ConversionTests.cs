@@ -112,6 +112,48 @@ namespace WLMConverterWizard.Tests
                     h.Control<DateTimePicker>("EndDatePicker").Value = new DateTime(2021, 2, 1);
                 }));
             Assert.Empty(TestStore.FilesUnder(dest, "*.msg"));
+
+            dest = TestStore.NewFolder("out");
+            using (var h = new Harness())
+                h.Convert(store, 1, dest, () => h.Ui(() =>
+                {
+                    h.Control<CheckBox>("customNameCheck").Checked = true;
+                    h.Control<CheckBox>("FilterByDate").Checked = true;
+                    h.Control<DateTimePicker>("StartDatePicker").Value = new DateTime(2020, 3, 2);
+                    h.Control<DateTimePicker>("EndDatePicker").Value = new DateTime(2020, 3, 2);
+                }));
+            Assert.Equal(TestStore.Subjects.Length, TestStore.FilesUnder(dest, "*.msg").Length);
+        }
+
+        [Fact]
+        public void CsvKeepsQuotedTextAndEveryAttachmentOfOneName()
+        {
+            string store = TestStore.Create();
+            string inbox = Path.Combine(store, TestStore.AccountFolders[0], "Inbox");
+            File.WriteAllText(Path.Combine(inbox, "second.eml"), TestStore.Message("alice@example.com", "Say \"hi\"", "text/plain", "Second body", "notes.txt"));
+            string contacts = Path.Combine(store, TestStore.AccountFolders[0], "Contacts");
+            Directory.CreateDirectory(contacts);
+            File.Copy(Path.Combine(inbox, "plain.eml"), Path.Combine(contacts, "plain.eml"));
+            File.WriteAllText(Path.Combine(contacts, "dave.vcf"), "BEGIN:VCARD\r\nVERSION:3.0\r\nN:Doe;Dave;;;\r\nFN:Dave Doe\r\nNOTE:Call him \"Dee\"\r\nEND:VCARD\r\n");
+            string dest = TestStore.NewFolder("out");
+            using (var h = new Harness())
+                h.Convert(store, 12, dest);
+            Assert.Contains("\"Say \"\"hi\"\"\",", File.ReadAllText(TestStore.FilesUnder(dest, "Inbox.csv")[0]));
+            Assert.Contains("\"Call him \"\"Dee\"\"\",", File.ReadAllText(TestStore.FilesUnder(dest, "Contacts.csv")[0]));
+            Assert.Equal(3, TestStore.FilesUnder(dest, "notes*.txt").Length);
+        }
+
+        [Fact]
+        public void HtmlShowsTheCcRowsInTheCcArea()
+        {
+            string store = TestStore.Create();
+            string inbox = Path.Combine(store, TestStore.AccountFolders[0], "Inbox");
+            File.WriteAllText(Path.Combine(inbox, "html.eml"), File.ReadAllText(Path.Combine(inbox, "html.eml")).Replace("To: ", "Cc: Dave Doe <dave@example.com>\r\nTo: "));
+            string dest = TestStore.NewFolder("out");
+            using (var h = new Harness())
+                h.Convert(store, 6, dest);
+            string html = File.ReadAllText(TestStore.FilesUnder(dest, "*.html").First(f => File.ReadAllText(f).Contains("Html report 0")));
+            Assert.Matches("<b>Cc:</b></td><td><table><tr><td><a href=\"mailto:dave@example.com\"><font [^>]*>dave</font></a></td></tr><tr></br></tr></table>", html);
         }
 
         [Fact]

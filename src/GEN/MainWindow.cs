@@ -24,10 +24,10 @@ namespace WLMConverterWizard {
                 char comma = ',';
                 if (format == 4) {
                     try {
-                        line = (line + quote.ToString() + contact.NameInfo.GivenName + quote.ToString() + comma.ToString());
-                        line = (line + quote.ToString() + contact.NameInfo.MiddleName + quote.ToString() + comma.ToString());
-                        line = (line + quote.ToString() + contact.NameInfo.Surname + quote.ToString() + comma.ToString());
-                        line = (line + quote.ToString() + contact.NameInfo.Nickname + quote.ToString() + comma.ToString());
+                        line = (line + quote.ToString() + CsvText(contact.NameInfo.GivenName) + quote.ToString() + comma.ToString());
+                        line = (line + quote.ToString() + CsvText(contact.NameInfo.MiddleName) + quote.ToString() + comma.ToString());
+                        line = (line + quote.ToString() + CsvText(contact.NameInfo.Surname) + quote.ToString() + comma.ToString());
+                        line = (line + quote.ToString() + CsvText(contact.NameInfo.Nickname) + quote.ToString() + comma.ToString());
                     } catch {
                         line = (line + quote.ToString() + quote.ToString() + comma.ToString());
                         line = (line + quote.ToString() + quote.ToString() + comma.ToString());
@@ -36,13 +36,7 @@ namespace WLMConverterWizard {
                     }
 
                     try {
-                        line = (line + quote.ToString() + contact.ElectronicAddresses.Email1.EmailAddress + quote.ToString() + comma.ToString());
-                    } catch {
-                        line = (line + quote.ToString() + quote.ToString() + comma.ToString());
-                    }
-
-                    try {
-                        line = (line + quote.ToString() + quote.ToString() + comma.ToString());
+                        line = (line + quote.ToString() + CsvText(contact.ElectronicAddresses.Email1.EmailAddress) + quote.ToString() + comma.ToString());
                     } catch {
                         line = (line + quote.ToString() + quote.ToString() + comma.ToString());
                     }
@@ -60,55 +54,61 @@ namespace WLMConverterWizard {
                     }
 
                     try {
-                        line = (line + quote.ToString() + contact.Telephones.HomeTelephoneNumber + quote.ToString() + comma.ToString());
-                    } catch {
-                        line = (line + quote.ToString() + quote.ToString() + comma.ToString());
-                    }
-
-                    try {
-                        line = (line + quote.ToString() + contact.Telephones.BusinessTelephoneNumber + quote.ToString() + comma.ToString());
-                    } catch {
-                        line = (line + quote.ToString() + quote.ToString() + comma.ToString());
-                    }
-
-                    try {
-                        line = (line + quote.ToString() + contact.ElectronicAddresses.BusinessFax.FaxNumber + quote.ToString() + comma.ToString());
-                    } catch {
-                        line = (line + quote.ToString() + quote.ToString() + comma.ToString());
-                    }
-
-                    try {
-                        line = (line + quote.ToString() + contact.Telephones.MobileTelephoneNumber + quote.ToString() + comma.ToString());
-                    } catch {
-                        line = (line + quote.ToString() + quote.ToString() + comma.ToString());
-                    }
-
-                    try {
-                        line = (line + quote.ToString() + contact.Telephones.OtherTelephoneNumber + quote.ToString() + comma.ToString());
-                    } catch {
-                        line = (line + quote.ToString() + quote.ToString() + comma.ToString());
-                    }
-
-                    try {
                         line = (line + quote.ToString() + quote.ToString() + comma.ToString());
                     } catch {
                         line = (line + quote.ToString() + quote.ToString() + comma.ToString());
                     }
 
                     try {
-                        line = (line + quote.ToString() + contact.ElectronicAddresses.DefaultEmailAddress.EmailAddress + quote.ToString() + comma.ToString());
+                        line = (line + quote.ToString() + CsvText(contact.Telephones.HomeTelephoneNumber) + quote.ToString() + comma.ToString());
                     } catch {
                         line = (line + quote.ToString() + quote.ToString() + comma.ToString());
                     }
 
                     try {
-                        line = (line + quote.ToString() + contact.ElectronicAddresses.Email2.EmailAddress + quote.ToString() + comma.ToString());
+                        line = (line + quote.ToString() + CsvText(contact.Telephones.BusinessTelephoneNumber) + quote.ToString() + comma.ToString());
                     } catch {
                         line = (line + quote.ToString() + quote.ToString() + comma.ToString());
                     }
 
                     try {
-                        line = (line + quote.ToString() + contact.ElectronicAddresses.Email3.EmailAddress + quote.ToString() + comma.ToString());
+                        line = (line + quote.ToString() + CsvText(contact.ElectronicAddresses.BusinessFax.FaxNumber) + quote.ToString() + comma.ToString());
+                    } catch {
+                        line = (line + quote.ToString() + quote.ToString() + comma.ToString());
+                    }
+
+                    try {
+                        line = (line + quote.ToString() + CsvText(contact.Telephones.MobileTelephoneNumber) + quote.ToString() + comma.ToString());
+                    } catch {
+                        line = (line + quote.ToString() + quote.ToString() + comma.ToString());
+                    }
+
+                    try {
+                        line = (line + quote.ToString() + CsvText(contact.Telephones.OtherTelephoneNumber) + quote.ToString() + comma.ToString());
+                    } catch {
+                        line = (line + quote.ToString() + quote.ToString() + comma.ToString());
+                    }
+
+                    try {
+                        line = (line + quote.ToString() + quote.ToString() + comma.ToString());
+                    } catch {
+                        line = (line + quote.ToString() + quote.ToString() + comma.ToString());
+                    }
+
+                    try {
+                        line = (line + quote.ToString() + CsvText(contact.ElectronicAddresses.DefaultEmailAddress.EmailAddress) + quote.ToString() + comma.ToString());
+                    } catch {
+                        line = (line + quote.ToString() + quote.ToString() + comma.ToString());
+                    }
+
+                    try {
+                        line = (line + quote.ToString() + CsvText(contact.ElectronicAddresses.Email2.EmailAddress) + quote.ToString() + comma.ToString());
+                    } catch {
+                        line = (line + quote.ToString() + quote.ToString() + comma.ToString());
+                    }
+
+                    try {
+                        line = (line + quote.ToString() + CsvText(contact.ElectronicAddresses.Email3.EmailAddress) + quote.ToString() + comma.ToString());
                     } catch {
                         line = (line + quote.ToString() + quote.ToString() + comma.ToString());
                     }
@@ -122,19 +122,19 @@ namespace WLMConverterWizard {
                     }
 
                     try {
-                        line = (line + quote.ToString() + contact.ProfessionalInfo.Title + quote.ToString() + comma.ToString());
-                        line = (line + quote.ToString() + contact.ProfessionalInfo.CompanyName + quote.ToString() + comma.ToString());
+                        line = (line + quote.ToString() + CsvText(contact.ProfessionalInfo.Title) + quote.ToString() + comma.ToString());
+                        line = (line + quote.ToString() + CsvText(contact.ProfessionalInfo.CompanyName) + quote.ToString() + comma.ToString());
                     } catch {
                         line = (line + quote.ToString() + quote.ToString() + comma.ToString());
                         line = (line + quote.ToString() + quote.ToString() + comma.ToString());
                     }
 
                     try {
-                        line = (line + quote.ToString() + contact.PhysicalAddresses.WorkAddress.Address + quote.ToString() + comma.ToString());
-                        line = (line + quote.ToString() + contact.PhysicalAddresses.WorkAddress.City + quote.ToString() + comma.ToString());
-                        line = (line + quote.ToString() + contact.PhysicalAddresses.WorkAddress.StateOrProvince + quote.ToString() + comma.ToString());
-                        line = (line + quote.ToString() + contact.PhysicalAddresses.WorkAddress.PostalCode + quote.ToString() + comma.ToString());
-                        line = (line + quote.ToString() + contact.PhysicalAddresses.WorkAddress.Country + quote.ToString() + comma.ToString());
+                        line = (line + quote.ToString() + CsvText(contact.PhysicalAddresses.WorkAddress.Address) + quote.ToString() + comma.ToString());
+                        line = (line + quote.ToString() + CsvText(contact.PhysicalAddresses.WorkAddress.City) + quote.ToString() + comma.ToString());
+                        line = (line + quote.ToString() + CsvText(contact.PhysicalAddresses.WorkAddress.StateOrProvince) + quote.ToString() + comma.ToString());
+                        line = (line + quote.ToString() + CsvText(contact.PhysicalAddresses.WorkAddress.PostalCode) + quote.ToString() + comma.ToString());
+                        line = (line + quote.ToString() + CsvText(contact.PhysicalAddresses.WorkAddress.Country) + quote.ToString() + comma.ToString());
                     } catch {
                         line = (line + quote.ToString() + quote.ToString() + comma.ToString());
                         line = (line + quote.ToString() + quote.ToString() + comma.ToString());
@@ -144,11 +144,11 @@ namespace WLMConverterWizard {
                     }
 
                     try {
-                        line = (line + quote.ToString() + contact.PhysicalAddresses.HomeAddress.Address + quote.ToString() + comma.ToString());
-                        line = (line + quote.ToString() + contact.PhysicalAddresses.HomeAddress.City + quote.ToString() + comma.ToString());
-                        line = (line + quote.ToString() + contact.PhysicalAddresses.HomeAddress.StateOrProvince + quote.ToString() + comma.ToString());
-                        line = (line + quote.ToString() + contact.PhysicalAddresses.HomeAddress.PostalCode + quote.ToString() + comma.ToString());
-                        line = (line + quote.ToString() + contact.PhysicalAddresses.HomeAddress.Country + quote.ToString() + comma.ToString());
+                        line = (line + quote.ToString() + CsvText(contact.PhysicalAddresses.HomeAddress.Address) + quote.ToString() + comma.ToString());
+                        line = (line + quote.ToString() + CsvText(contact.PhysicalAddresses.HomeAddress.City) + quote.ToString() + comma.ToString());
+                        line = (line + quote.ToString() + CsvText(contact.PhysicalAddresses.HomeAddress.StateOrProvince) + quote.ToString() + comma.ToString());
+                        line = (line + quote.ToString() + CsvText(contact.PhysicalAddresses.HomeAddress.PostalCode) + quote.ToString() + comma.ToString());
+                        line = (line + quote.ToString() + CsvText(contact.PhysicalAddresses.HomeAddress.Country) + quote.ToString() + comma.ToString());
                     } catch {
                         line = (line + quote.ToString() + quote.ToString() + comma.ToString());
                         line = (line + quote.ToString() + quote.ToString() + comma.ToString());
@@ -182,11 +182,11 @@ namespace WLMConverterWizard {
                     line = (line + comma.ToString());
                 } else if (format == 3) {
                     try {
-                        line = (line + quote.ToString() + contact.NameInfo.GivenName + quote.ToString() + comma.ToString());
-                        line = (line + quote.ToString() + contact.NameInfo.Surname + quote.ToString() + comma.ToString());
-                        line = (line + quote.ToString() + contact.NameInfo.MiddleName + quote.ToString() + comma.ToString());
-                        line = (line + quote.ToString() + contact.NameInfo.DisplayName + quote.ToString() + comma.ToString());
-                        line = (line + quote.ToString() + contact.NameInfo.Nickname + quote.ToString() + comma.ToString());
+                        line = (line + quote.ToString() + CsvText(contact.NameInfo.GivenName) + quote.ToString() + comma.ToString());
+                        line = (line + quote.ToString() + CsvText(contact.NameInfo.Surname) + quote.ToString() + comma.ToString());
+                        line = (line + quote.ToString() + CsvText(contact.NameInfo.MiddleName) + quote.ToString() + comma.ToString());
+                        line = (line + quote.ToString() + CsvText(contact.NameInfo.DisplayName) + quote.ToString() + comma.ToString());
+                        line = (line + quote.ToString() + CsvText(contact.NameInfo.Nickname) + quote.ToString() + comma.ToString());
                     } catch {
                         line = (line + quote.ToString() + quote.ToString() + comma.ToString());
                         line = (line + quote.ToString() + quote.ToString() + comma.ToString());
@@ -196,17 +196,17 @@ namespace WLMConverterWizard {
                     }
 
                     try {
-                        line = (line + quote.ToString() + contact.ElectronicAddresses.Email1.EmailAddress + quote.ToString() + comma.ToString());
+                        line = (line + quote.ToString() + CsvText(contact.ElectronicAddresses.Email1.EmailAddress) + quote.ToString() + comma.ToString());
                     } catch {
                         line = (line + quote.ToString() + quote.ToString() + comma.ToString());
                     }
 
                     try {
-                        line = (line + quote.ToString() + contact.PhysicalAddresses.HomeAddress.Street + quote.ToString() + comma.ToString());
-                        line = (line + quote.ToString() + contact.PhysicalAddresses.HomeAddress.City + quote.ToString() + comma.ToString());
-                        line = (line + quote.ToString() + contact.PhysicalAddresses.HomeAddress.PostalCode + quote.ToString() + comma.ToString());
-                        line = (line + quote.ToString() + contact.PhysicalAddresses.HomeAddress.StateOrProvince + quote.ToString() + comma.ToString());
-                        line = (line + quote.ToString() + contact.PhysicalAddresses.HomeAddress.Country + quote.ToString() + comma.ToString());
+                        line = (line + quote.ToString() + CsvText(contact.PhysicalAddresses.HomeAddress.Street) + quote.ToString() + comma.ToString());
+                        line = (line + quote.ToString() + CsvText(contact.PhysicalAddresses.HomeAddress.City) + quote.ToString() + comma.ToString());
+                        line = (line + quote.ToString() + CsvText(contact.PhysicalAddresses.HomeAddress.PostalCode) + quote.ToString() + comma.ToString());
+                        line = (line + quote.ToString() + CsvText(contact.PhysicalAddresses.HomeAddress.StateOrProvince) + quote.ToString() + comma.ToString());
+                        line = (line + quote.ToString() + CsvText(contact.PhysicalAddresses.HomeAddress.Country) + quote.ToString() + comma.ToString());
                     } catch {
                         line = (line + quote.ToString() + quote.ToString() + comma.ToString());
                         line = (line + quote.ToString() + quote.ToString() + comma.ToString());
@@ -216,40 +216,20 @@ namespace WLMConverterWizard {
                     }
 
                     try {
-                        line = (line + quote.ToString() + contact.Telephones.HomeTelephoneNumber + quote.ToString() + comma.ToString());
+                        line = (line + quote.ToString() + CsvText(contact.Telephones.HomeTelephoneNumber) + quote.ToString() + comma.ToString());
                     } catch {
                         line = (line + quote.ToString() + quote.ToString() + comma.ToString());
                     }
 
                     try {
-                        line = (line + quote.ToString() + contact.ElectronicAddresses.HomeFax.FaxNumber + quote.ToString() + comma.ToString());
+                        line = (line + quote.ToString() + CsvText(contact.ElectronicAddresses.HomeFax.FaxNumber) + quote.ToString() + comma.ToString());
                     } catch {
                         line = (line + quote.ToString() + quote.ToString() + comma.ToString());
                     }
 
                     try {
-                        line = (line + quote.ToString() + contact.Telephones.MobileTelephoneNumber + quote.ToString() + comma.ToString());
+                        line = (line + quote.ToString() + CsvText(contact.Telephones.MobileTelephoneNumber) + quote.ToString() + comma.ToString());
                     } catch {
-                        line = (line + quote.ToString() + quote.ToString() + comma.ToString());
-                    }
-
-                    try {
-                        line = (line + quote.ToString() + quote.ToString() + comma.ToString());
-                    } catch {
-                        line = (line + quote.ToString() + quote.ToString() + comma.ToString());
-                    }
-
-                    try {
-                        line = (line + quote.ToString() + contact.PhysicalAddresses.WorkAddress.Street + quote.ToString() + comma.ToString());
-                        line = (line + quote.ToString() + contact.PhysicalAddresses.WorkAddress.City + quote.ToString() + comma.ToString());
-                        line = (line + quote.ToString() + contact.PhysicalAddresses.WorkAddress.PostalCode + quote.ToString() + comma.ToString());
-                        line = (line + quote.ToString() + contact.PhysicalAddresses.WorkAddress.StateOrProvince + quote.ToString() + comma.ToString());
-                        line = (line + quote.ToString() + contact.PhysicalAddresses.WorkAddress.Country + quote.ToString() + comma.ToString());
-                    } catch {
-                        line = (line + quote.ToString() + quote.ToString() + comma.ToString());
-                        line = (line + quote.ToString() + quote.ToString() + comma.ToString());
-                        line = (line + quote.ToString() + quote.ToString() + comma.ToString());
-                        line = (line + quote.ToString() + quote.ToString() + comma.ToString());
                         line = (line + quote.ToString() + quote.ToString() + comma.ToString());
                     }
 
@@ -260,27 +240,47 @@ namespace WLMConverterWizard {
                     }
 
                     try {
-                        line = (line + quote.ToString() + contact.Telephones.BusinessTelephoneNumber + quote.ToString() + comma.ToString());
+                        line = (line + quote.ToString() + CsvText(contact.PhysicalAddresses.WorkAddress.Street) + quote.ToString() + comma.ToString());
+                        line = (line + quote.ToString() + CsvText(contact.PhysicalAddresses.WorkAddress.City) + quote.ToString() + comma.ToString());
+                        line = (line + quote.ToString() + CsvText(contact.PhysicalAddresses.WorkAddress.PostalCode) + quote.ToString() + comma.ToString());
+                        line = (line + quote.ToString() + CsvText(contact.PhysicalAddresses.WorkAddress.StateOrProvince) + quote.ToString() + comma.ToString());
+                        line = (line + quote.ToString() + CsvText(contact.PhysicalAddresses.WorkAddress.Country) + quote.ToString() + comma.ToString());
+                    } catch {
+                        line = (line + quote.ToString() + quote.ToString() + comma.ToString());
+                        line = (line + quote.ToString() + quote.ToString() + comma.ToString());
+                        line = (line + quote.ToString() + quote.ToString() + comma.ToString());
+                        line = (line + quote.ToString() + quote.ToString() + comma.ToString());
+                        line = (line + quote.ToString() + quote.ToString() + comma.ToString());
+                    }
+
+                    try {
+                        line = (line + quote.ToString() + quote.ToString() + comma.ToString());
                     } catch {
                         line = (line + quote.ToString() + quote.ToString() + comma.ToString());
                     }
 
                     try {
-                        line = (line + quote.ToString() + contact.ElectronicAddresses.BusinessFax.FaxNumber + quote.ToString() + comma.ToString());
+                        line = (line + quote.ToString() + CsvText(contact.Telephones.BusinessTelephoneNumber) + quote.ToString() + comma.ToString());
                     } catch {
                         line = (line + quote.ToString() + quote.ToString() + comma.ToString());
                     }
 
                     try {
-                        line = (line + quote.ToString() + contact.Telephones.PagerTelephoneNumber + quote.ToString() + comma.ToString());
+                        line = (line + quote.ToString() + CsvText(contact.ElectronicAddresses.BusinessFax.FaxNumber) + quote.ToString() + comma.ToString());
                     } catch {
                         line = (line + quote.ToString() + quote.ToString() + comma.ToString());
                     }
 
                     try {
-                        line = (line + quote.ToString() + contact.ProfessionalInfo.CompanyName + quote.ToString() + comma.ToString());
-                        line = (line + quote.ToString() + contact.ProfessionalInfo.Title + quote.ToString() + comma.ToString());
-                        line = (line + quote.ToString() + contact.ProfessionalInfo.DepartmentName + quote.ToString() + comma.ToString());
+                        line = (line + quote.ToString() + CsvText(contact.Telephones.PagerTelephoneNumber) + quote.ToString() + comma.ToString());
+                    } catch {
+                        line = (line + quote.ToString() + quote.ToString() + comma.ToString());
+                    }
+
+                    try {
+                        line = (line + quote.ToString() + CsvText(contact.ProfessionalInfo.CompanyName) + quote.ToString() + comma.ToString());
+                        line = (line + quote.ToString() + CsvText(contact.ProfessionalInfo.Title) + quote.ToString() + comma.ToString());
+                        line = (line + quote.ToString() + CsvText(contact.ProfessionalInfo.DepartmentName) + quote.ToString() + comma.ToString());
                     } catch {
                         line = (line + quote.ToString() + quote.ToString() + comma.ToString());
                         line = (line + quote.ToString() + quote.ToString() + comma.ToString());
@@ -289,17 +289,17 @@ namespace WLMConverterWizard {
 
                     line = (line + comma.ToString());
                     try {
-                        line = (line + quote.ToString() + contact.PersonalInfo.Notes + quote.ToString() + comma.ToString());
+                        line = (line + quote.ToString() + CsvText(contact.PersonalInfo.Notes) + quote.ToString() + comma.ToString());
                     } catch {
                         line = (line + quote.ToString() + quote.ToString() + comma.ToString());
                     }
 
                 } else if (format == 2) {
                     try {
-                        line = (line + quote.ToString() + contact.NameInfo.GivenName + quote.ToString() + comma.ToString());
-                        line = (line + quote.ToString() + contact.NameInfo.Surname + quote.ToString() + comma.ToString());
-                        line = (line + quote.ToString() + contact.NameInfo.DisplayName + quote.ToString() + comma.ToString());
-                        line = (line + quote.ToString() + contact.NameInfo.Nickname + quote.ToString() + comma.ToString());
+                        line = (line + quote.ToString() + CsvText(contact.NameInfo.GivenName) + quote.ToString() + comma.ToString());
+                        line = (line + quote.ToString() + CsvText(contact.NameInfo.Surname) + quote.ToString() + comma.ToString());
+                        line = (line + quote.ToString() + CsvText(contact.NameInfo.DisplayName) + quote.ToString() + comma.ToString());
+                        line = (line + quote.ToString() + CsvText(contact.NameInfo.Nickname) + quote.ToString() + comma.ToString());
                     } catch {
                         line = (line + quote.ToString() + quote.ToString() + comma.ToString());
                         line = (line + quote.ToString() + quote.ToString() + comma.ToString());
@@ -308,13 +308,13 @@ namespace WLMConverterWizard {
                     }
 
                     try {
-                        line = (line + quote.ToString() + contact.ElectronicAddresses.Email1.EmailAddress + quote.ToString() + comma.ToString());
+                        line = (line + quote.ToString() + CsvText(contact.ElectronicAddresses.Email1.EmailAddress) + quote.ToString() + comma.ToString());
                     } catch { 
                         line = (line + quote.ToString() + quote.ToString() + comma.ToString());
                     }
 
                     try {
-                        line = (line + quote.ToString() + contact.ElectronicAddresses.Email2.EmailAddress + quote.ToString() + comma.ToString());
+                        line = (line + quote.ToString() + CsvText(contact.ElectronicAddresses.Email2.EmailAddress) + quote.ToString() + comma.ToString());
                     } catch {
                         line = (line + quote.ToString() + quote.ToString() + comma.ToString());
                     }
@@ -326,15 +326,15 @@ namespace WLMConverterWizard {
                     }
 
                     try {
-                        line = (line + quote.ToString() + contact.Telephones.BusinessTelephoneNumber + quote.ToString() + comma.ToString());
-                        line = (line + quote.ToString() + contact.Telephones.HomeTelephoneNumber + quote.ToString() + comma.ToString());
+                        line = (line + quote.ToString() + CsvText(contact.Telephones.BusinessTelephoneNumber) + quote.ToString() + comma.ToString());
+                        line = (line + quote.ToString() + CsvText(contact.Telephones.HomeTelephoneNumber) + quote.ToString() + comma.ToString());
                     } catch {
                         line = (line + quote.ToString() + quote.ToString() + comma.ToString());
                         line = (line + quote.ToString() + quote.ToString() + comma.ToString());
                     }
 
                     try {
-                        line = (line + quote.ToString() + contact.ElectronicAddresses.BusinessFax.FaxNumber + quote.ToString() + comma.ToString());
+                        line = (line + quote.ToString() + CsvText(contact.ElectronicAddresses.BusinessFax.FaxNumber) + quote.ToString() + comma.ToString());
                     } catch {
                         line = (line + quote.ToString() + quote.ToString() + comma.ToString());
                     }
@@ -346,31 +346,17 @@ namespace WLMConverterWizard {
                     }
 
                     try {
-                        line = (line + quote.ToString() + contact.Telephones.MobileTelephoneNumber + quote.ToString() + comma.ToString());
+                        line = (line + quote.ToString() + CsvText(contact.Telephones.MobileTelephoneNumber) + quote.ToString() + comma.ToString());
                     } catch {
                         line = (line + quote.ToString() + quote.ToString() + comma.ToString());
                     }
 
                     try {
-                        line = (line + quote.ToString() + contact.PhysicalAddresses.HomeAddress.Address + quote.ToString() + comma.ToString());
-                        line = (line + quote.ToString() + contact.PhysicalAddresses.HomeAddress.City + quote.ToString() + comma.ToString());
-                        line = (line + quote.ToString() + contact.PhysicalAddresses.HomeAddress.StateOrProvince + quote.ToString() + comma.ToString());
-                        line = (line + quote.ToString() + contact.PhysicalAddresses.HomeAddress.PostalCode + quote.ToString() + comma.ToString());
-                        line = (line + quote.ToString() + contact.PhysicalAddresses.HomeAddress.Country + quote.ToString() + comma.ToString());
-                    } catch {
-                        line = (line + quote.ToString() + quote.ToString() + comma.ToString());
-                        line = (line + quote.ToString() + quote.ToString() + comma.ToString());
-                        line = (line + quote.ToString() + quote.ToString() + comma.ToString());
-                        line = (line + quote.ToString() + quote.ToString() + comma.ToString());
-                        line = (line + quote.ToString() + quote.ToString() + comma.ToString());
-                    }
-
-                    try {
-                        line = (line + quote.ToString() + contact.PhysicalAddresses.WorkAddress.Address + quote.ToString() + comma.ToString());
-                        line = (line + quote.ToString() + contact.PhysicalAddresses.WorkAddress.City + quote.ToString() + comma.ToString());
-                        line = (line + quote.ToString() + contact.PhysicalAddresses.WorkAddress.StateOrProvince + quote.ToString() + comma.ToString());
-                        line = (line + quote.ToString() + contact.PhysicalAddresses.WorkAddress.PostalCode + quote.ToString() + comma.ToString());
-                        line = (line + quote.ToString() + contact.PhysicalAddresses.WorkAddress.Country + quote.ToString() + comma.ToString());
+                        line = (line + quote.ToString() + CsvText(contact.PhysicalAddresses.HomeAddress.Address) + quote.ToString() + comma.ToString());
+                        line = (line + quote.ToString() + CsvText(contact.PhysicalAddresses.HomeAddress.City) + quote.ToString() + comma.ToString());
+                        line = (line + quote.ToString() + CsvText(contact.PhysicalAddresses.HomeAddress.StateOrProvince) + quote.ToString() + comma.ToString());
+                        line = (line + quote.ToString() + CsvText(contact.PhysicalAddresses.HomeAddress.PostalCode) + quote.ToString() + comma.ToString());
+                        line = (line + quote.ToString() + CsvText(contact.PhysicalAddresses.HomeAddress.Country) + quote.ToString() + comma.ToString());
                     } catch {
                         line = (line + quote.ToString() + quote.ToString() + comma.ToString());
                         line = (line + quote.ToString() + quote.ToString() + comma.ToString());
@@ -380,9 +366,23 @@ namespace WLMConverterWizard {
                     }
 
                     try {
-                        line = (line + quote.ToString() + contact.ProfessionalInfo.Title + quote.ToString() + comma.ToString());
-                        line = (line + quote.ToString() + contact.ProfessionalInfo.DepartmentName + quote.ToString() + comma.ToString());
-                        line = (line + quote.ToString() + contact.ProfessionalInfo.CompanyName + quote.ToString() + comma.ToString());
+                        line = (line + quote.ToString() + CsvText(contact.PhysicalAddresses.WorkAddress.Address) + quote.ToString() + comma.ToString());
+                        line = (line + quote.ToString() + CsvText(contact.PhysicalAddresses.WorkAddress.City) + quote.ToString() + comma.ToString());
+                        line = (line + quote.ToString() + CsvText(contact.PhysicalAddresses.WorkAddress.StateOrProvince) + quote.ToString() + comma.ToString());
+                        line = (line + quote.ToString() + CsvText(contact.PhysicalAddresses.WorkAddress.PostalCode) + quote.ToString() + comma.ToString());
+                        line = (line + quote.ToString() + CsvText(contact.PhysicalAddresses.WorkAddress.Country) + quote.ToString() + comma.ToString());
+                    } catch {
+                        line = (line + quote.ToString() + quote.ToString() + comma.ToString());
+                        line = (line + quote.ToString() + quote.ToString() + comma.ToString());
+                        line = (line + quote.ToString() + quote.ToString() + comma.ToString());
+                        line = (line + quote.ToString() + quote.ToString() + comma.ToString());
+                        line = (line + quote.ToString() + quote.ToString() + comma.ToString());
+                    }
+
+                    try {
+                        line = (line + quote.ToString() + CsvText(contact.ProfessionalInfo.Title) + quote.ToString() + comma.ToString());
+                        line = (line + quote.ToString() + CsvText(contact.ProfessionalInfo.DepartmentName) + quote.ToString() + comma.ToString());
+                        line = (line + quote.ToString() + CsvText(contact.ProfessionalInfo.CompanyName) + quote.ToString() + comma.ToString());
                     } catch {
                         line = (line + quote.ToString() + quote.ToString() + comma.ToString());
                         line = (line + quote.ToString() + quote.ToString() + comma.ToString());
@@ -398,18 +398,18 @@ namespace WLMConverterWizard {
                     line = (line + comma.ToString());
 
                     try {
-                        line = (line + quote.ToString() + contact.PersonalInfo.Notes + quote.ToString() + comma.ToString());
+                        line = (line + quote.ToString() + CsvText(contact.PersonalInfo.Notes) + quote.ToString() + comma.ToString());
                     } catch {
                         line = (line + quote.ToString() + quote.ToString() + comma.ToString());
                     }
                    
                 } else if (format == 1) {
                     try {
-                        line = (line + quote.ToString() + contact.NameInfo.DisplayNamePrefix + quote.ToString() + comma.ToString());
-                        line = (line + quote.ToString() + contact.NameInfo.GivenName + quote.ToString() + comma.ToString());
-                        line = (line + quote.ToString() + contact.NameInfo.MiddleName + quote.ToString() + comma.ToString());
-                        line = (line + quote.ToString() + contact.NameInfo.Surname + quote.ToString() + comma.ToString());
-                        line = (line + quote.ToString() + contact.NameInfo.Generation + quote.ToString() + comma.ToString());
+                        line = (line + quote.ToString() + CsvText(contact.NameInfo.DisplayNamePrefix) + quote.ToString() + comma.ToString());
+                        line = (line + quote.ToString() + CsvText(contact.NameInfo.GivenName) + quote.ToString() + comma.ToString());
+                        line = (line + quote.ToString() + CsvText(contact.NameInfo.MiddleName) + quote.ToString() + comma.ToString());
+                        line = (line + quote.ToString() + CsvText(contact.NameInfo.Surname) + quote.ToString() + comma.ToString());
+                        line = (line + quote.ToString() + CsvText(contact.NameInfo.Generation) + quote.ToString() + comma.ToString());
                     } catch {
                         line = (line + quote.ToString() + quote.ToString() + comma.ToString());
                         line = (line + quote.ToString() + quote.ToString() + comma.ToString());
@@ -419,9 +419,9 @@ namespace WLMConverterWizard {
                     }
 
                     try {
-                        line = (line + quote.ToString() + contact.ProfessionalInfo.CompanyName + quote.ToString() + comma.ToString());
-                        line = (line + quote.ToString() + contact.ProfessionalInfo.DepartmentName + quote.ToString() + comma.ToString());
-                        line = (line + quote.ToString() + contact.ProfessionalInfo.Title + quote.ToString() + comma.ToString());
+                        line = (line + quote.ToString() + CsvText(contact.ProfessionalInfo.CompanyName) + quote.ToString() + comma.ToString());
+                        line = (line + quote.ToString() + CsvText(contact.ProfessionalInfo.DepartmentName) + quote.ToString() + comma.ToString());
+                        line = (line + quote.ToString() + CsvText(contact.ProfessionalInfo.Title) + quote.ToString() + comma.ToString());
                     } catch {
                         line = (line + quote.ToString() + quote.ToString() + comma.ToString());
                         line = (line + quote.ToString() + quote.ToString() + comma.ToString());
@@ -429,28 +429,7 @@ namespace WLMConverterWizard {
                     }
 
                     try {
-                        line = (line + quote.ToString() + contact.PhysicalAddresses.WorkAddress.Street + quote.ToString() + comma.ToString());
-                    } catch {
-                        line = (line + quote.ToString() + quote.ToString() + comma.ToString());
-                    }
-
-                    line = (line + comma.ToString());
-                    line = (line + comma.ToString());
-
-                    try {
-                        line = (line + quote.ToString() + contact.PhysicalAddresses.WorkAddress.City + quote.ToString() + comma.ToString());
-                        line = (line + quote.ToString() + contact.PhysicalAddresses.WorkAddress.StateOrProvince + quote.ToString() + comma.ToString());
-                        line = (line + quote.ToString() + contact.PhysicalAddresses.WorkAddress.PostalCode + quote.ToString() + comma.ToString());
-                        line = (line + quote.ToString() + contact.PhysicalAddresses.WorkAddress.Country + quote.ToString() + comma.ToString());
-                    } catch {
-                        line = (line + quote.ToString() + quote.ToString() + comma.ToString());
-                        line = (line + quote.ToString() + quote.ToString() + comma.ToString());
-                        line = (line + quote.ToString() + quote.ToString() + comma.ToString());
-                        line = (line + quote.ToString() + quote.ToString() + comma.ToString());
-                    }
-
-                    try {
-                        line = (line + quote.ToString() + contact.PhysicalAddresses.HomeAddress.Street + quote.ToString() + comma.ToString());
+                        line = (line + quote.ToString() + CsvText(contact.PhysicalAddresses.WorkAddress.Street) + quote.ToString() + comma.ToString());
                     } catch {
                         line = (line + quote.ToString() + quote.ToString() + comma.ToString());
                     }
@@ -459,10 +438,31 @@ namespace WLMConverterWizard {
                     line = (line + comma.ToString());
 
                     try {
-                        line = (line + quote.ToString() + contact.PhysicalAddresses.HomeAddress.City + quote.ToString() + comma.ToString());
-                        line = (line + quote.ToString() + contact.PhysicalAddresses.HomeAddress.StateOrProvince + quote.ToString() + comma.ToString());
-                        line = (line + quote.ToString() + contact.PhysicalAddresses.HomeAddress.PostalCode + quote.ToString() + comma.ToString());
-                        line = (line + quote.ToString() + contact.PhysicalAddresses.HomeAddress.Country + quote.ToString() + comma.ToString());
+                        line = (line + quote.ToString() + CsvText(contact.PhysicalAddresses.WorkAddress.City) + quote.ToString() + comma.ToString());
+                        line = (line + quote.ToString() + CsvText(contact.PhysicalAddresses.WorkAddress.StateOrProvince) + quote.ToString() + comma.ToString());
+                        line = (line + quote.ToString() + CsvText(contact.PhysicalAddresses.WorkAddress.PostalCode) + quote.ToString() + comma.ToString());
+                        line = (line + quote.ToString() + CsvText(contact.PhysicalAddresses.WorkAddress.Country) + quote.ToString() + comma.ToString());
+                    } catch {
+                        line = (line + quote.ToString() + quote.ToString() + comma.ToString());
+                        line = (line + quote.ToString() + quote.ToString() + comma.ToString());
+                        line = (line + quote.ToString() + quote.ToString() + comma.ToString());
+                        line = (line + quote.ToString() + quote.ToString() + comma.ToString());
+                    }
+
+                    try {
+                        line = (line + quote.ToString() + CsvText(contact.PhysicalAddresses.HomeAddress.Street) + quote.ToString() + comma.ToString());
+                    } catch {
+                        line = (line + quote.ToString() + quote.ToString() + comma.ToString());
+                    }
+
+                    line = (line + comma.ToString());
+                    line = (line + comma.ToString());
+
+                    try {
+                        line = (line + quote.ToString() + CsvText(contact.PhysicalAddresses.HomeAddress.City) + quote.ToString() + comma.ToString());
+                        line = (line + quote.ToString() + CsvText(contact.PhysicalAddresses.HomeAddress.StateOrProvince) + quote.ToString() + comma.ToString());
+                        line = (line + quote.ToString() + CsvText(contact.PhysicalAddresses.HomeAddress.PostalCode) + quote.ToString() + comma.ToString());
+                        line = (line + quote.ToString() + CsvText(contact.PhysicalAddresses.HomeAddress.Country) + quote.ToString() + comma.ToString());
                     } catch {
                         line = (line + quote.ToString() + quote.ToString() + comma.ToString());
                         line = (line + quote.ToString() + quote.ToString() + comma.ToString());
@@ -480,34 +480,34 @@ namespace WLMConverterWizard {
                     line = (line + comma.ToString());
 
                     try {
-                        line = (line + quote.ToString() + contact.ElectronicAddresses.BusinessFax.FaxNumber + quote.ToString() + comma.ToString());
+                        line = (line + quote.ToString() + CsvText(contact.ElectronicAddresses.BusinessFax.FaxNumber) + quote.ToString() + comma.ToString());
                     } catch {
                         line = (line + quote.ToString() + quote.ToString() + comma.ToString());
                     }
 
                     try {
-                        line = (line + quote.ToString() + contact.Telephones.BusinessTelephoneNumber + quote.ToString() + comma.ToString());
-                    } catch {
-                        line = (line + quote.ToString() + quote.ToString() + comma.ToString());
-                    }
-
-                    line = (line + comma.ToString());
-                    line = (line + comma.ToString());
-                    line = (line + comma.ToString());
-                    line = (line + comma.ToString());
-                    line = (line + comma.ToString());
-
-                    try {
-                        line = (line + quote.ToString() + contact.Telephones.HomeTelephoneNumber + quote.ToString() + comma.ToString());
+                        line = (line + quote.ToString() + CsvText(contact.Telephones.BusinessTelephoneNumber) + quote.ToString() + comma.ToString());
                     } catch {
                         line = (line + quote.ToString() + quote.ToString() + comma.ToString());
                     }
 
                     line = (line + comma.ToString());
                     line = (line + comma.ToString());
+                    line = (line + comma.ToString());
+                    line = (line + comma.ToString());
+                    line = (line + comma.ToString());
 
                     try {
-                        line = (line + quote.ToString() + contact.Telephones.MobileTelephoneNumber + quote.ToString() + comma.ToString());
+                        line = (line + quote.ToString() + CsvText(contact.Telephones.HomeTelephoneNumber) + quote.ToString() + comma.ToString());
+                    } catch {
+                        line = (line + quote.ToString() + quote.ToString() + comma.ToString());
+                    }
+
+                    line = (line + comma.ToString());
+                    line = (line + comma.ToString());
+
+                    try {
+                        line = (line + quote.ToString() + CsvText(contact.Telephones.MobileTelephoneNumber) + quote.ToString() + comma.ToString());
                     } catch {
                         line = (line + quote.ToString() + quote.ToString() + comma.ToString());
                     }
@@ -531,7 +531,7 @@ namespace WLMConverterWizard {
                     line = (line + comma.ToString());
 
                     try {
-                        line = (line + quote.ToString() + contact.ElectronicAddresses.Email1.EmailAddress + quote.ToString() + comma.ToString());
+                        line = (line + quote.ToString() + CsvText(contact.ElectronicAddresses.Email1.EmailAddress) + quote.ToString() + comma.ToString());
                     } catch { 
                         line = (line + quote.ToString() + quote.ToString() + comma.ToString());
                     }
@@ -563,7 +563,7 @@ namespace WLMConverterWizard {
                     line = (line + comma.ToString());
 
                     try {
-                        line = (line + quote.ToString() + contact.PersonalInfo.Notes + quote.ToString() + comma.ToString());
+                        line = (line + quote.ToString() + CsvText(contact.PersonalInfo.Notes) + quote.ToString() + comma.ToString());
                     } catch {
                         line = (line + quote.ToString() + quote.ToString() + comma.ToString());
                     }

@@ -63,7 +63,7 @@ namespace WLMConverterWizard
                                     else if (item.FileName != null)
                                         attachmentfilename = item.FileName;
 
-                                    string savepath = attachmentPath + "\\" + attachmentfilename;
+                                    string savepath = attachmentPath + "\\" + System.IO.Path.GetFileName(attachmentfilename);
                                     item.Save(savepath);
                                     if (System.IO.File.Exists(savepath))
                                     {
@@ -110,7 +110,7 @@ namespace WLMConverterWizard
                     {
                         try
                         {
-                            string savepath = attachmentPath + "\\" + item.Name;
+                            string savepath = attachmentPath + "\\" + System.IO.Path.GetFileName(item.Name);
                             item.Save(savepath);
                             if (System.IO.File.Exists(savepath))
                             {
@@ -209,9 +209,6 @@ namespace WLMConverterWizard
                         strcc += "</td>";
                         strcc += "</tr>";
                     }
-
-                    if (oMessage0.CC.Count > 0)
-                        strcc += "</body>";
 
                     if (oMessage0.CC.Count > 0 && strcc.Length > 0)
                     {
