@@ -293,7 +293,7 @@ namespace WLMConverterWizard
                 if (aspMessage.Subject.ToString().Length > 0)
                 {
                     __nameS = aspMessage.Subject.ToString();
-                    string v = __nameS.Trim();
+                    __nameS = __nameS.Trim();
                     __nameS = __nameS.Replace(':', '_');
 					__nameS = __nameS.Replace('*', '_');
 					__nameS = __nameS.Replace('?', '_');
@@ -316,7 +316,7 @@ namespace WLMConverterWizard
                 if (aspMessage.From.ToString().Length > 0)
                 {
                     __nameF = aspMessage.From.ToString();
-                    string v = __nameF.Trim();
+                    __nameF = __nameF.Trim();
                     __nameF = __nameF.Replace(':', '_');
 					__nameF = __nameF.Replace('*', '_');
 					__nameF = __nameF.Replace('?', '_');

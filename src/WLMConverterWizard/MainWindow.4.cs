@@ -19,7 +19,7 @@ namespace WLMConverterWizard
                 {
                     subject = objMssg.Subject.ToString();
 
-                    subject.Trim();
+                    subject = subject.Trim();
                     subject = subject.Replace(':', '_');
                     subject = subject.Replace('*', '_');
                     subject = subject.Replace('?', '_');
@@ -31,6 +31,7 @@ namespace WLMConverterWizard
                     subject = subject.Replace('/', '_');
                     subject = subject.Replace('\t', '_');
                     subject = subject.Replace('\n', '_');
+                    subject = subject.Replace('\r', '_');
                 }
             }
             catch
@@ -41,7 +42,7 @@ namespace WLMConverterWizard
                 if (objMssg.From.ToString().Length > 0)
                 {
                     sender = objMssg.From.ToString();
-                    string dtr = sender.Trim();
+                    sender = sender.Trim();
                     sender = sender.Replace(':', '_');
                     sender = sender.Replace('*', '_');
                     sender = sender.Replace('?', '_');
