@@ -358,7 +358,7 @@ namespace WLMConverterWizard
 							using (System.IO.StreamReader reader = new System.IO.StreamReader(infoFilePath))
 							{
 								reader.ReadLine();
-								dataFolderName = reader.ReadLine();
+								dataFolderName = reader.ReadLine() ?? string.Empty;
 								dataFolderName = dataFolderName.Replace(GoogleServices.StringTable.GetString(16036), "");
 							}
 						}

@@ -42,7 +42,7 @@ namespace WLMConverterWizard
 							{
 								Process currentProcess = processes[processIndex];
 								String processName = currentProcess.ProcessName.ToLower();
-								if (processName.Contains("locator.user.exe"))
+								if (processName.Contains("locator.user"))
 								{
 									isCancelled = true;
 

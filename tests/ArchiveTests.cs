@@ -78,6 +78,8 @@ namespace WLMConverterWizard.Tests
             }
         }
 
+        /// <summary>Provider 26's page: its message without a Thunderbird folder, then without a profile; then the
+        /// "*.default" profile when profiles.ini names none.</summary>
         [Fact]
         public void ThunderbirdPageShowsItsMessageWithoutAProfile()
         {
@@ -98,6 +100,13 @@ namespace WLMConverterWizard.Tests
                     h.Ui(() => h.Control<ComboBox>("domainCombo").SelectedIndex = 1);
                     h.Ui(() => h.Control<ComboBox>("domainCombo").SelectedIndex = 26);
                     Assert.True(h.WaitForMessage(m => m == GoogleServices.StringTable.Get(16127)));
+                    // A profiles.ini of one line names no profile: the page takes the "*.default" folder.
+                    File.WriteAllText(Path.Combine(home, "Thunderbird", "profiles.ini"), "[General]\n");
+                    string profile = Path.Combine(home, "Thunderbird", "Profiles", "abcd.default");
+                    Directory.CreateDirectory(profile);
+                    h.Ui(() => h.Control<ComboBox>("domainCombo").SelectedIndex = 1);
+                    h.Ui(() => h.Control<ComboBox>("domainCombo").SelectedIndex = 26);
+                    Assert.Equal(profile + @"\Mail\Local Folders", h.Ui(() => h.Control<TextBox>("folderTextBox").Text));
                 }
             }
             finally

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
@@ -97,6 +98,49 @@ namespace WLMConverterWizard.Tests
                 h.Press("nextButton");
                 Assert.True(h.WaitFor(() => h.Node("plain.eml") != null));
                 Assert.Equal(TestStore.Windows(Path.Combine(inbox, "plain.eml")), h.Ui(() => h.Node("plain.eml").Tag));
+            }
+        }
+
+        /// <summary>With the default storage location picked, a running Locator.User (its process name has no ".exe")
+        /// stops the scan with its message and goes back to step 2.</summary>
+        [Fact]
+        public void ARunningLocatorStopsTheScanOfTheDefaultLocation()
+        {
+            string locator = Path.Combine(TestStore.NewFolder("locator"), "Locator.User");
+            Process.Start("cp", "/bin/sleep " + locator).WaitForExit();
+            using (Process running = Process.Start(locator, "120"))
+            using (var h = new Harness())
+            {
+                try
+                {
+                    h.Press("nextButton");
+                    h.Ui(() => h.Control<RadioButton>("exportSelectedRadio").PerformClick());
+                    h.Press("nextButton");
+                    Assert.True(h.WaitForMessage(m => m.StartsWith("A copy of [Locator.User.Exe] is already running"), 30), h.ShownTexts());
+                    Assert.True(h.WaitFor(() => (int)h.Get("threadCount") == 2, 20));
+                }
+                finally { running.Kill(); }
+            }
+        }
+
+        /// <summary>A folder whose files lie past the system's path length is written to the log, and the scan goes on
+        /// to the other folders (here one holding a .pst file).</summary>
+        [Fact]
+        public void AFolderPastThePathLengthIsLoggedAndTheScanGoesOn()
+        {
+            string store = TestStore.NewFolder("deep");
+            Directory.CreateDirectory(Path.Combine(store, "Mail"));
+            File.WriteAllText(Path.Combine(store, "Mail", "old.pst"), "");
+            string deep = Path.Combine(store, "Deep");
+            Directory.CreateDirectory(deep);
+            string name = new string('x', 250); // 18 such folders, each made inside the last: no one path that long can be made
+            Process.Start(new ProcessStartInfo("sh", "-c \"for i in $(seq 18); do mkdir " + name + " && cd " + name + "; done\"") { WorkingDirectory = deep, UseShellExecute = false }).WaitForExit();
+            using (var h = new Harness())
+            {
+                TreeView tree = h.ScanStore(store);
+                Assert.True(h.Ui(() => Harness.All(tree.Nodes).Any(n => n.Text.EndsWith("Mail"))));
+                string log = File.ReadAllText(Path.Combine((string)h.Get("LogFolder"), "Migration.log").Replace('\\', '/'));
+                Assert.Contains(TestStore.Windows(deep) + " : ", log.Replace('/', '\\'));
             }
         }
     }

@@ -112,7 +112,15 @@ namespace WLMConverterWizard
                     if (hasFiles)
                     {
 
-                        fileList = Directory.GetFiles(currentPath2, "*", SearchOption.AllDirectories);
+                        try
+                        {
+                            fileList = Directory.GetFiles(currentPath2, "*", SearchOption.AllDirectories);
+                        }
+                        catch (Exception ex)
+                        {
+                            AppendLogLine(currentPath2 + " : " + ex.Message);
+                            continue;
+                        }
                         if (fileList.Length > 0)
                         {
                             string pattern = string.Empty;
@@ -168,8 +176,9 @@ namespace WLMConverterWizard
                 fileList = null;
                 folderEntries = null;
             }
-            catch
+            catch (Exception ex)
             {
+                AppendLogLine(RootPath + " : " + ex.Message);
             }
 
             return 1;
