@@ -124,7 +124,7 @@ namespace WLMConverterWizard.Tests
         }
 
         /// <summary>A folder whose files lie past the system's path length is written to the log, and the scan goes on
-        /// to the other folders (here one holding a .pst file).</summary>
+        /// to the other folders: here one holding a .pst file, shown by its name.</summary>
         [Fact]
         public void AFolderPastThePathLengthIsLoggedAndTheScanGoesOn()
         {
@@ -137,8 +137,8 @@ namespace WLMConverterWizard.Tests
             Process.Start(new ProcessStartInfo("sh", "-c \"for i in $(seq 18); do mkdir " + name + " && cd " + name + "; done\"") { WorkingDirectory = deep, UseShellExecute = false }).WaitForExit();
             using (var h = new Harness())
             {
-                TreeView tree = h.ScanStore(store);
-                Assert.True(h.Ui(() => Harness.All(tree.Nodes).Any(n => n.Text.EndsWith("Mail"))));
+                h.ScanStore(store);
+                Assert.NotNull(h.Node("old.pst"));
                 string log = File.ReadAllText(Path.Combine((string)h.Get("LogFolder"), "Migration.log").Replace('\\', '/'));
                 Assert.Contains(TestStore.Windows(deep) + " : ", log.Replace('/', '\\'));
             }

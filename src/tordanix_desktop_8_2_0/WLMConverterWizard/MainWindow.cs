@@ -38,7 +38,7 @@ namespace WLMConverterWizard
                         {
                             break;
                         }
-                        candidateFile = fileList[fileIndex];
+                        candidateFile = fileList[fileIndex].Replace('/', '\\');
                         if (candidateFile.ToLower().EndsWith(".pst"))
                         {
                             foundProjectFile = true;
@@ -94,7 +94,7 @@ namespace WLMConverterWizard
                     {
                         break;
                     }
-                    currentPath2 = folderEntries[dirIndex];
+                    currentPath2 = folderEntries[dirIndex].Replace('/', '\\');
                     string dirName = string.Empty;
                     int dirSeparatorIndex = currentPath2.ToString().LastIndexOf('\\');
                     if (dirSeparatorIndex != -1)
