@@ -62,7 +62,7 @@ namespace WLMConverterWizard
                             {
                                 try
                                 {
-                                    if (userdetails.IndexOf(accountNames[j], 0, userdetails.Length, StringComparison.OrdinalIgnoreCase) == 0)
+                                    if (string.Equals(userdetails, accountNames[j], StringComparison.OrdinalIgnoreCase))
                                     {
                                         userEmailAddress = excludedFolders[j];
                                         break;

@@ -84,7 +84,7 @@ namespace WLMConverterWizard
                                     {
                                         try
                                         {
-                                            if (accountName.IndexOf(accountNames[position], 0, accountName.Length, StringComparison.OrdinalIgnoreCase) == 0)
+                                            if (string.Equals(accountName, accountNames[position], StringComparison.OrdinalIgnoreCase))
                                             {
                                                 found = true;
                                                 break;
@@ -384,7 +384,7 @@ namespace WLMConverterWizard
                                         now = DateTime.Now;
                                         string backupStamp = now.ToString(GoogleServices.StringTable.Get(1810));
                                         exportFilePath = lastOutputPath + GoogleServices.StringTable.Get(1144) + GoogleServices.StringTable.Get(3783) + backupStamp;
-                                        File.Create(exportFilePath);
+                                        File.Create(exportFilePath).Dispose();
                                         exportFilePath = lastOutputPath + GoogleServices.StringTable.Get(1144) + GoogleServices.StringTable.Get(3783) + backupStamp + GoogleServices.StringTable.Get(3802);
                                         Directory.CreateDirectory(exportFilePath);
                                         folderTextBox.Text = exportFilePath;
@@ -405,7 +405,7 @@ namespace WLMConverterWizard
                                         accountComboBox.Enabled = false;
                                         domainCombo.Enabled = false;
                                     }
-                                    exportThread.Start();
+                                    exportThread?.Start();
                                 }
                                 else if (copyDestination == GoogleServices.StringTable.Get(3811))
                                 {
@@ -417,7 +417,7 @@ namespace WLMConverterWizard
                                         accountComboBox.Enabled = false;
                                         domainCombo.Enabled = false;
                                     }
-                                    exportThread.Start();
+                                    exportThread?.Start();
                                 }
                             }
                             else

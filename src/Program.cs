@@ -151,9 +151,9 @@ namespace WLMConverterWizard
 									fileName = currentFile.ToString().Substring(nameSeparatorIndex + 1);
 
 								// See if the file contains OVR extension. We do not want to display it.
-								if (fileName.Length > 5)
+								if (fileName.Length > 8)
 								{
-									string extension = fileName.Substring(fileName.Length - 5, 5);
+									string extension = fileName.Substring(fileName.Length - 8, 8);
 									if (extension == ".ovr.ost")
 										fileName = fileName.Replace(".ovr.ost", "");
 								}
@@ -199,6 +199,7 @@ namespace WLMConverterWizard
 			}
 			catch (Exception error)
 			{
+				AppendLogLine(strSourceDirectory + " : " + error.Message);
 			}
 		}
 	}

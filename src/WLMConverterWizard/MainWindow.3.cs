@@ -146,7 +146,7 @@ namespace WLMConverterWizard
                     if (providerIndex == 26 || providerIndex == 27)
                     {
                         exportFilePath = sFolder;
-                        var stream = File.Create(exportFilePath);
+                        File.Create(exportFilePath).Dispose();
                         exportFilePath = sFolder + StringTable.str(3802);
                         DirectoryInfo di = System.IO.Directory.CreateDirectory(exportFilePath);
                         folderTextBox.Text = exportFilePath;

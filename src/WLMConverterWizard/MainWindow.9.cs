@@ -50,7 +50,7 @@ namespace WLMConverterWizard
               {
                 try
                 {
-                  if (currentFolderPath.IndexOf(this.accountNames[itemIndex], 0, currentFolderPath.Length, StringComparison.OrdinalIgnoreCase) == 0)
+                  if (string.Equals(currentFolderPath, this.accountNames[itemIndex], StringComparison.OrdinalIgnoreCase))
                   {
                     currentFolderName = this.excludedFolders[itemIndex];
                     break;

@@ -22,7 +22,8 @@ namespace WLMConverterWizard
         {
             try
             {
-                await Task.Run(() => AddDirectoryNodes(strSourceDirectory, folderTree.TopNode));
+                TreeNode topNode = (TreeNode)folderTree.Invoke(new Func<TreeNode>(() => folderTree.Nodes.Count > 0 ? folderTree.Nodes[0] : null));
+                await Task.Run(() => AddDirectoryNodes(strSourceDirectory, topNode));
             }
             catch { }
 
