@@ -38,7 +38,7 @@ namespace WLMConverterWizard
                         {
                             break;
                         }
-                        candidateFile = fileList[fileIndex];
+                        candidateFile = fileList[fileIndex].Replace('/', '\\');
                         if (candidateFile.ToLower().EndsWith(".pst"))
                         {
                             foundProjectFile = true;
@@ -94,7 +94,7 @@ namespace WLMConverterWizard
                     {
                         break;
                     }
-                    currentPath2 = folderEntries[dirIndex];
+                    currentPath2 = folderEntries[dirIndex].Replace('/', '\\');
                     string dirName = string.Empty;
                     int dirSeparatorIndex = currentPath2.ToString().LastIndexOf('\\');
                     if (dirSeparatorIndex != -1)
@@ -112,7 +112,15 @@ namespace WLMConverterWizard
                     if (hasFiles)
                     {
 
-                        fileList = Directory.GetFiles(currentPath2, "*", SearchOption.AllDirectories);
+                        try
+                        {
+                            fileList = Directory.GetFiles(currentPath2, "*", SearchOption.AllDirectories);
+                        }
+                        catch (Exception ex)
+                        {
+                            AppendLogLine(currentPath2 + " : " + ex.Message);
+                            continue;
+                        }
                         if (fileList.Length > 0)
                         {
                             string pattern = string.Empty;
@@ -168,8 +176,9 @@ namespace WLMConverterWizard
                 fileList = null;
                 folderEntries = null;
             }
-            catch
+            catch (Exception ex)
             {
+                AppendLogLine(RootPath + " : " + ex.Message);
             }
 
             return 1;
