@@ -81,7 +81,7 @@ namespace WLMConverterWizard
                                     DirectoryInfo dir = Directory.CreateDirectory(finalFolder);
                                 }
                             }
-                            catch { }
+                            catch (Exception ex) { AppendLogLine(finalFolder + " : " + ex.Message); continue; }
                         }
                         else
                             finalFolder = folderTextBox.Text;
@@ -137,7 +137,7 @@ namespace WLMConverterWizard
                         await ReadFolderStructure(folderLevel, 25, null, finalFolder, srcFoldersList[boxNum].ToString(), "",
                             null, null, null, null, srcMboxFiles[boxNum].ToString());
                     }
-                    catch { }
+                    catch (Exception ex) { AppendLogLine(srcMboxFiles[boxNum].ToString() + " : " + ex.Message); }
                 }
 
                 string message;

@@ -83,9 +83,11 @@ namespace WLMConverterWizard
                                     DirectoryInfo dirInfo = System.IO.Directory.CreateDirectory(updatedStrTargetDirectory);
                                 }
                             }
-                            catch
+                            catch (Exception ex)
                             {
                                 // continue on error
+                                AppendLogLine(updatedStrTargetDirectory + " : " + ex.Message);
+                                continue;
                             }
                         }
                         else
@@ -157,9 +159,10 @@ namespace WLMConverterWizard
                             null,
                             srcMboxFiles[iCnt].ToString());
                     }
-                    catch
+                    catch (Exception ex)
                     {
                         // Continue on error
+                        AppendLogLine(srcMboxFiles[iCnt].ToString() + " : " + ex.Message);
                     }
                 }
 

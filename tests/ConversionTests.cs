@@ -60,6 +60,31 @@ namespace WLMConverterWizard.Tests
                 Assert.Contains(files, f => File.ReadAllText(f).Contains("\"Html body 1"));
         }
 
+        /// <summary>A file in the output where an account's folder goes: each mailbox of that account fails and is named
+        /// in the run's log with its error (not with a message count); the other account is converted.</summary>
+        [Theory]
+        [InlineData(2)]
+        [InlineData(5)]
+        [InlineData(6)]
+        [InlineData(10)]
+        [InlineData(14)]
+        [InlineData(17)]
+        [InlineData(25)]
+        public void AMailboxThatFailsIsNamedInTheLog(int provider)
+        {
+            string store = TestStore.Create();
+            string dest = TestStore.NewFolder("out");
+            Directory.CreateDirectory(Path.Combine(dest, Path.GetFileName(store)));
+            File.WriteAllText(Path.Combine(dest, Path.GetFileName(store), TestStore.AccountFolders[0]), "");
+            using (var h = new Harness())
+            {
+                h.Convert(store, provider, dest);
+                string log = File.ReadAllText(Path.Combine((string)h.Get("LogFolder"), "Migration.log").Replace('\\', '/'));
+                Assert.Matches(System.Text.RegularExpressions.Regex.Escape(TestStore.Windows(Path.Combine(store, TestStore.AccountFolders[0], "Inbox")) + "\\ : ") + @"\D", log);
+            }
+            Assert.NotEmpty(TestStore.FilesUnder(Path.Combine(dest, Path.GetFileName(store), TestStore.AccountFolders[1]), "*"));
+        }
+
         /// <summary>The subjects of the messages in one output file, read as a reader of its format does.</summary>
         static IEnumerable<string> Read(string file)
         {

@@ -86,7 +86,7 @@ namespace WLMConverterWizard
 
                                 }
                             }
-                            catch { }
+                            catch (Exception ex) { AppendLogLine(strDestDirectory + " : " + ex.Message); continue; }
 
                         }
                         else
@@ -155,7 +155,7 @@ namespace WLMConverterWizard
 
 
                     }
-                    catch { }
+                    catch (Exception ex) { AppendLogLine(srcMboxFiles[i].ToString() + " : " + ex.Message); }
 
                 }
 

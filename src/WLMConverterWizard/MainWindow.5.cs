@@ -87,8 +87,10 @@ namespace WLMConverterWizard
                                         Directory.CreateDirectory(strDestinationDirectory);
                                 }
                             }
-                            catch
+                            catch (Exception ex)
                             {
+                                AppendLogLine(strDestinationDirectory + " : " + ex.Message);
+                                continue;
                             }
                         }
                         else                                                                                         //Source directory had no subdirectory 
@@ -155,8 +157,9 @@ namespace WLMConverterWizard
                                                   srcFoldersList[count].ToString(), string.Empty, null, null, null, null,
                                                   srcMboxFiles[count].ToString());
                     }
-                    catch
+                    catch (Exception ex)
                     {
+                        AppendLogLine(srcMboxFiles[count].ToString() + " : " + ex.Message);
                     }
                 }
 

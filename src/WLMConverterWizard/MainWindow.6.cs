@@ -80,8 +80,10 @@ namespace WLMConverterWizard
                                     DirectoryInfo createdDirectory = Directory.CreateDirectory(destinationPath);
                                 }
                             }
-                            catch
+                            catch (Exception ex)
                             {
+                                AppendLogLine(destinationPath + " : " + ex.Message);
+                                continue;
                             }
                         }
                         else
@@ -147,8 +149,9 @@ namespace WLMConverterWizard
                         await ReadFolderStructure(folderIndex, 17, null, destinationPath, srcFoldersList[fileIndex].ToString(), "", null,
                             null, null, null, srcMboxFiles[fileIndex].ToString());
                     }
-                    catch
+                    catch (Exception ex)
                     {
+                        AppendLogLine(srcMboxFiles[fileIndex].ToString() + " : " + ex.Message);
                     }
                 }
 

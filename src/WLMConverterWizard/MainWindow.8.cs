@@ -107,8 +107,10 @@ namespace WLMConverterWizard
                                     createdDirectory = null;
                                 }
                             }
-                            catch
+                            catch (Exception ex)
                             {
+                                AppendLogLine(destinationPath + " : " + ex.Message);
+                                continue;
                             }
                         }
                         else
@@ -179,8 +181,9 @@ namespace WLMConverterWizard
                         sourceFolderName = null;
                         parentFolder = null;
                     }
-                    catch
+                    catch (Exception ex)
                     {
+                        AppendLogLine(srcMboxFiles[fileIndex].ToString() + " : " + ex.Message);
                     }
                 }
 

@@ -80,8 +80,10 @@ namespace WLMConverterWizard
 									Directory.CreateDirectory(targetFolder);
 								}
 							}
-							catch
+							catch (Exception ex)
 							{
+								AppendLogLine(targetFolder + " : " + ex.Message);
+								continue;
 							}
 						}
 						else
@@ -143,8 +145,9 @@ namespace WLMConverterWizard
 
 						await ReadFolderStructure(folderIndex, 7, null, targetFolder, srcFoldersList[fileIndex].ToString(), "", null, null, null, null, srcMboxFiles[fileIndex].ToString());
 					}
-					catch
+					catch (Exception ex)
 					{
+						AppendLogLine(srcMboxFiles[fileIndex].ToString() + " : " + ex.Message);
 					}
 				}
 

@@ -89,7 +89,7 @@ namespace WLMConverterWizard
                                     DirectoryInfo dri = Directory.CreateDirectory(strTargetDirectory);
                                 }
                             }
-                            catch { }
+                            catch (Exception ex) { AppendLogLine(strTargetDirectory + " : " + ex.Message); continue; }
                         }
                         else
                         {
@@ -143,7 +143,7 @@ namespace WLMConverterWizard
                             iRootEqSubCnt = iSrc;
                         await ReadFolderStructure(iRootEqSubCnt, 4, null, strTargetDirectory, srcFoldersList[iSrc].ToString(), string.Empty, null, null, null, null, srcMboxFiles[iSrc].ToString());
                     }
-                    catch { }
+                    catch (Exception ex) { AppendLogLine(srcMboxFiles[iSrc].ToString() + " : " + ex.Message); }
                 }
                 if (mboxWriter != null)
                 {

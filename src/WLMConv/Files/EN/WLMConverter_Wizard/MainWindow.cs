@@ -78,8 +78,10 @@ namespace WLMConverterWizard
                                     Directory.CreateDirectory(targetPath);
                                 }
                             }
-                            catch
+                            catch (Exception ex)
                             {
+                                AppendLogLine(targetPath + " : " + ex.Message);
+                                continue;
                             }
                         }
                         else
@@ -141,8 +143,9 @@ namespace WLMConverterWizard
                         }
                         await ReadFolderStructure(folderIndex, 5, null, targetPath, srcFoldersList[fileIndex].ToString(), "", null, null, null, null, srcMboxFiles[fileIndex].ToString());
                     }
-                    catch
+                    catch (Exception ex)
                     {
+                        AppendLogLine(srcMboxFiles[fileIndex].ToString() + " : " + ex.Message);
                     }
                 }
                 string message = ((!isExporting) ? "Conversion was initiated successfully in the 'background'." : "Successfully converted the selected Email Messages.");
