@@ -202,9 +202,10 @@ namespace WLMConverterWizard
                 if (System.IO.File.Exists(openTargetFolder))
                 {
                     System.Diagnostics.Process notepadProcess = System.Diagnostics.Process.Start("explorer.exe", openTargetFolder);
+                    notepadProcess?.Dispose();
                 }
 
-                if (System.IO.Directory.Exists(newTargetDirectory)) System.Diagnostics.Process.Start("explorer.exe", newTargetDirectory);                
+                if (System.IO.Directory.Exists(newTargetDirectory)) System.Diagnostics.Process.Start("explorer.exe", newTargetDirectory)?.Dispose();                
                 
                 // clean up
                 pstWorkDirectory = null;

@@ -85,6 +85,20 @@ namespace WLMConverterWizard.Tests
             Assert.NotEmpty(TestStore.FilesUnder(Path.Combine(dest, Path.GetFileName(store), TestStore.AccountFolders[1]), "*"));
         }
 
+        [Fact]
+        public void TheImageExportShowsItsOutputFolderInTheFileBrowser()
+        {
+            string store = TestStore.Create();
+            string dest = TestStore.NewFolder("out");
+            string opened = Path.Combine(TestStore.NewFolder("host"), "opened.txt");
+            Environment.SetEnvironmentVariable("WLM_HOST_LOG", opened);
+            using (var h = new Harness())
+            {
+                h.Convert(store, 17, dest);
+                Assert.True(h.WaitFor(() => File.Exists(opened) && File.ReadAllLines(opened).Any(l => l.StartsWith("explorer.exe ") && l.EndsWith(Path.GetFileName(dest))), 20), "opened: " + (File.Exists(opened) ? File.ReadAllText(opened) : ""));
+            }
+        }
+
         /// <summary>The subjects of the messages in one output file, read as a reader of its format does.</summary>
         static IEnumerable<string> Read(string file)
         {

@@ -201,11 +201,13 @@ namespace WLMConverterWizard
                     if (File.Exists(reportFile))
                     {
                         Process p = Process.Start(StringTable.Get(40495), reportFile);
+                        p?.Dispose();
                     }
 
                     if (Directory.Exists(llocalCopDestDir))
                     {
                         Process p = Process.Start(StringTable.Get(40495), llocalCopDestDir);
+                        p?.Dispose();
                     }
                 }
             }

@@ -175,21 +175,22 @@ namespace WLMConverterWizard
                 ResetControls();
 
                 MainWindow.TopMostMessageBox.Show(confirmMessage, messageBoxCaption);
+                DialogResult dlgResult = DialogResult.Yes;
                 if (useDefaultSettings)
                 {
                     confirmMessage = "Do you want to open the processing log file ? ";
-                    DialogResult dlgResult = MainWindow.TopMostMessageBox.Show(confirmMessage, messageBoxCaption);
+                    dlgResult = MainWindow.TopMostMessageBox.Show(confirmMessage, messageBoxCaption, MessageBoxButtons.YesNo);
                 }
 
                 string logFilePath = LogFolder + @"\logEvents.txt";
-                if (File.Exists(logFilePath))
+                if (dlgResult == DialogResult.Yes && File.Exists(logFilePath))
                 {
                     Process p = System.Diagnostics.Process.Start("notepad.exe", logFilePath);
                 }
 
                 if (System.IO.Directory.Exists(outputFolder))
                 {
-                    Process p = System.Diagnostics.Process.Start("notepad.exe", outputFolder);
+                    Process p = System.Diagnostics.Process.Start("explorer.exe", outputFolder);
                 }
                 previousFolder = null;
                 confirmMessage = null;

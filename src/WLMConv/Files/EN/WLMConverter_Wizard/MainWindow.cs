@@ -169,13 +169,14 @@ namespace WLMConverterWizard
                 destinationFolder = folderTextBox.Text;
                 ResetControls();
                 TopMostMessageBox.Show(message, messageBoxCaption);
+                DialogResult dialogResult = DialogResult.Yes;
                 if (useDefaultSettings)
                 {
                     message = "Do you want to open the File Conversion Log?";
-                    DialogResult dialogResult = TopMostMessageBox.Show(message, messageBoxCaption);
+                    dialogResult = TopMostMessageBox.Show(message, messageBoxCaption, MessageBoxButtons.YesNo);
                 }
                 logFilePath = LogFolder + "ConvertMBOX.pst";
-                if (File.Exists(logFilePath))
+                if (dialogResult == DialogResult.Yes && File.Exists(logFilePath))
                 {
                     Process.Start("explorer", logFilePath);
                 }
