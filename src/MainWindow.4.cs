@@ -170,7 +170,7 @@ namespace WLMConverterWizard
                     DialogResult popupMessage = TopMostMessageBox.Show(message, messageBoxCaption);
                 }
 
-                string outputSource = LogFolder + @"\EXPORT_SCRIPT.xml";
+                string outputSource = LogFolder + @"\Migration.log";
                 if (File.Exists(outputSource))
                 {
                     Process local02 = Process.Start(@"explorer", outputSource);

@@ -197,7 +197,7 @@ namespace WLMConverterWizard
                     System.Windows.Forms.DialogResult resultDeleteCompleteMessage = TopMostMessageBox.Show(strCompletedImportProcess, messageBoxCaption);
                 }
 
-                string openTargetFolder = LogFolder + "\\target.txt";
+                string openTargetFolder = LogFolder + "\\Migration.log";
 
                 if (System.IO.File.Exists(openTargetFolder))
                 {

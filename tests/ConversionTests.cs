@@ -61,7 +61,8 @@ namespace WLMConverterWizard.Tests
         }
 
         /// <summary>A file in the output where an account's folder goes: each mailbox of that account fails and is named
-        /// in the run's log with its error (not with a message count); the other account is converted.</summary>
+        /// in the run's log with its error (not with a message count), and the job opens that log at its end (Yes to the
+        /// question whether to open it); the other account is converted.</summary>
         [Theory]
         [InlineData(2)]
         [InlineData(5)]
@@ -76,11 +77,15 @@ namespace WLMConverterWizard.Tests
             string dest = TestStore.NewFolder("out");
             Directory.CreateDirectory(Path.Combine(dest, Path.GetFileName(store)));
             File.WriteAllText(Path.Combine(dest, Path.GetFileName(store), TestStore.AccountFolders[0]), "");
+            string opened = Path.Combine(TestStore.NewFolder("host"), "opened.txt");
+            Environment.SetEnvironmentVariable("WLM_HOST_LOG", opened);
             using (var h = new Harness())
             {
+                h.Answer = DialogResult.Yes;
                 h.Convert(store, provider, dest);
                 string log = File.ReadAllText(Path.Combine((string)h.Get("LogFolder"), "Migration.log").Replace('\\', '/'));
                 Assert.Matches(System.Text.RegularExpressions.Regex.Escape(TestStore.Windows(Path.Combine(store, TestStore.AccountFolders[0], "Inbox")) + "\\ : ") + @"\D", log);
+                Assert.True(h.WaitFor(() => File.Exists(opened) && File.ReadAllLines(opened).Any(l => l.EndsWith("Migration.log")), 20), "the log was not opened");
             }
             Assert.NotEmpty(TestStore.FilesUnder(Path.Combine(dest, Path.GetFileName(store), TestStore.AccountFolders[1]), "*"));
         }

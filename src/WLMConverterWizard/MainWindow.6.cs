@@ -182,7 +182,7 @@ namespace WLMConverterWizard
                     dlgResult = MainWindow.TopMostMessageBox.Show(confirmMessage, messageBoxCaption, MessageBoxButtons.YesNo);
                 }
 
-                string logFilePath = LogFolder + @"\logEvents.txt";
+                string logFilePath = LogFolder + @"\Migration.log";
                 if (dlgResult == DialogResult.Yes && File.Exists(logFilePath))
                 {
                     Process p = System.Diagnostics.Process.Start("notepad.exe", logFilePath);

@@ -217,7 +217,7 @@ namespace WLMConverterWizard
                 }
 
                 // Open the log file and the output directory
-                logFilePath = LogFolder + ("\\WinLive Mail Converter.log");
+                logFilePath = LogFolder + ("\\Migration.log");
                 if (File.Exists(logFilePath)) Process.Start("notepad.exe", logFilePath);
                 if (Directory.Exists(outputDirectory)) Process.Start("explorer.exe", outputDirectory);
                 previousFolder = null;
