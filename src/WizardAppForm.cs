@@ -83,9 +83,11 @@ namespace WLMConverterWizard
                                     DirectoryInfo dirInfo = System.IO.Directory.CreateDirectory(updatedStrTargetDirectory);
                                 }
                             }
-                            catch
+                            catch (Exception ex)
                             {
                                 // continue on error
+                                AppendLogLine(updatedStrTargetDirectory + " : " + ex.Message);
+                                continue;
                             }
                         }
                         else
@@ -157,9 +159,10 @@ namespace WLMConverterWizard
                             null,
                             srcMboxFiles[iCnt].ToString());
                     }
-                    catch
+                    catch (Exception ex)
                     {
                         // Continue on error
+                        AppendLogLine(srcMboxFiles[iCnt].ToString() + " : " + ex.Message);
                     }
                 }
 
@@ -194,14 +197,15 @@ namespace WLMConverterWizard
                     System.Windows.Forms.DialogResult resultDeleteCompleteMessage = TopMostMessageBox.Show(strCompletedImportProcess, messageBoxCaption);
                 }
 
-                string openTargetFolder = LogFolder + "\\target.txt";
+                string openTargetFolder = LogFolder + "\\Migration.log";
 
                 if (System.IO.File.Exists(openTargetFolder))
                 {
                     System.Diagnostics.Process notepadProcess = System.Diagnostics.Process.Start("explorer.exe", openTargetFolder);
+                    notepadProcess?.Dispose();
                 }
 
-                if (System.IO.Directory.Exists(newTargetDirectory)) System.Diagnostics.Process.Start("explorer.exe", newTargetDirectory);                
+                if (System.IO.Directory.Exists(newTargetDirectory)) System.Diagnostics.Process.Start("explorer.exe", newTargetDirectory)?.Dispose();                
                 
                 // clean up
                 pstWorkDirectory = null;

@@ -60,6 +60,50 @@ namespace WLMConverterWizard.Tests
                 Assert.Contains(files, f => File.ReadAllText(f).Contains("\"Html body 1"));
         }
 
+        /// <summary>A file in the output where an account's folder goes: each mailbox of that account fails and is named
+        /// in the run's log with its error (not with a message count), and the job opens that log at its end (Yes to the
+        /// question whether to open it); the other account is converted.</summary>
+        [Theory]
+        [InlineData(2)]
+        [InlineData(5)]
+        [InlineData(6)]
+        [InlineData(10)]
+        [InlineData(14)]
+        [InlineData(17)]
+        [InlineData(25)]
+        public void AMailboxThatFailsIsNamedInTheLog(int provider)
+        {
+            string store = TestStore.Create();
+            string dest = TestStore.NewFolder("out");
+            Directory.CreateDirectory(Path.Combine(dest, Path.GetFileName(store)));
+            File.WriteAllText(Path.Combine(dest, Path.GetFileName(store), TestStore.AccountFolders[0]), "");
+            string opened = Path.Combine(TestStore.NewFolder("host"), "opened.txt");
+            Environment.SetEnvironmentVariable("WLM_HOST_LOG", opened);
+            using (var h = new Harness())
+            {
+                h.Answer = DialogResult.Yes;
+                h.Convert(store, provider, dest);
+                string log = File.ReadAllText(Path.Combine((string)h.Get("LogFolder"), "Migration.log").Replace('\\', '/'));
+                Assert.Matches(System.Text.RegularExpressions.Regex.Escape(TestStore.Windows(Path.Combine(store, TestStore.AccountFolders[0], "Inbox")) + "\\ : ") + @"\D", log);
+                Assert.True(h.WaitFor(() => File.Exists(opened) && File.ReadAllLines(opened).Any(l => l.EndsWith("Migration.log")), 20), "the log was not opened");
+            }
+            Assert.NotEmpty(TestStore.FilesUnder(Path.Combine(dest, Path.GetFileName(store), TestStore.AccountFolders[1]), "*"));
+        }
+
+        [Fact]
+        public void TheImageExportShowsItsOutputFolderInTheFileBrowser()
+        {
+            string store = TestStore.Create();
+            string dest = TestStore.NewFolder("out");
+            string opened = Path.Combine(TestStore.NewFolder("host"), "opened.txt");
+            Environment.SetEnvironmentVariable("WLM_HOST_LOG", opened);
+            using (var h = new Harness())
+            {
+                h.Convert(store, 17, dest);
+                Assert.True(h.WaitFor(() => File.Exists(opened) && File.ReadAllLines(opened).Any(l => l.StartsWith("explorer.exe ") && l.EndsWith(Path.GetFileName(dest))), 20), "opened: " + (File.Exists(opened) ? File.ReadAllText(opened) : ""));
+            }
+        }
+
         /// <summary>The subjects of the messages in one output file, read as a reader of its format does.</summary>
         static IEnumerable<string> Read(string file)
         {

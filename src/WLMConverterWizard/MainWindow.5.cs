@@ -87,8 +87,10 @@ namespace WLMConverterWizard
                                         Directory.CreateDirectory(strDestinationDirectory);
                                 }
                             }
-                            catch
+                            catch (Exception ex)
                             {
+                                AppendLogLine(strDestinationDirectory + " : " + ex.Message);
+                                continue;
                             }
                         }
                         else                                                                                         //Source directory had no subdirectory 
@@ -155,8 +157,9 @@ namespace WLMConverterWizard
                                                   srcFoldersList[count].ToString(), string.Empty, null, null, null, null,
                                                   srcMboxFiles[count].ToString());
                     }
-                    catch
+                    catch (Exception ex)
                     {
+                        AppendLogLine(srcMboxFiles[count].ToString() + " : " + ex.Message);
                     }
                 }
 
@@ -198,11 +201,13 @@ namespace WLMConverterWizard
                     if (File.Exists(reportFile))
                     {
                         Process p = Process.Start(StringTable.Get(40495), reportFile);
+                        p?.Dispose();
                     }
 
                     if (Directory.Exists(llocalCopDestDir))
                     {
                         Process p = Process.Start(StringTable.Get(40495), llocalCopDestDir);
+                        p?.Dispose();
                     }
                 }
             }

@@ -107,8 +107,10 @@ namespace WLMConverterWizard
                                     createdDirectory = null;
                                 }
                             }
-                            catch
+                            catch (Exception ex)
                             {
+                                AppendLogLine(destinationPath + " : " + ex.Message);
+                                continue;
                             }
                         }
                         else
@@ -179,8 +181,9 @@ namespace WLMConverterWizard
                         sourceFolderName = null;
                         parentFolder = null;
                     }
-                    catch
+                    catch (Exception ex)
                     {
+                        AppendLogLine(srcMboxFiles[fileIndex].ToString() + " : " + ex.Message);
                     }
                 }
 
@@ -214,7 +217,7 @@ namespace WLMConverterWizard
                 }
 
                 // Open the log file and the output directory
-                logFilePath = LogFolder + ("\\WinLive Mail Converter.log");
+                logFilePath = LogFolder + ("\\Migration.log");
                 if (File.Exists(logFilePath)) Process.Start("notepad.exe", logFilePath);
                 if (Directory.Exists(outputDirectory)) Process.Start("explorer.exe", outputDirectory);
                 previousFolder = null;
