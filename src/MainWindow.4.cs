@@ -170,7 +170,7 @@ namespace WLMConverterWizard
                     DialogResult popupMessage = TopMostMessageBox.Show(message, messageBoxCaption);
                 }
 
-                string outputSource = LogFolder + @"\Migration.log";
+                string outputSource = LogFolder + NCGeneralGlobal.MIGRATION_PROCESS_LOG;
                 if (File.Exists(outputSource))
                 {
                     Process local02 = Process.Start(@"explorer", outputSource);

@@ -197,7 +197,7 @@ namespace WLMConverterWizard
                     System.Windows.Forms.DialogResult resultDeleteCompleteMessage = TopMostMessageBox.Show(strCompletedImportProcess, messageBoxCaption);
                 }
 
-                string openTargetFolder = LogFolder + "\\Migration.log";
+                string openTargetFolder = LogFolder + NCGeneralGlobal.MIGRATION_PROCESS_LOG;
 
                 if (System.IO.File.Exists(openTargetFolder))
                 {

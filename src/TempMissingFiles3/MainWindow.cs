@@ -188,7 +188,7 @@ namespace WLMConverterWizard
                     sers = "Note: to view the entire history report, ensure multi-line logging is enabled in Edit --> Settings...menu";
                     TopMostMessageBox.Show(sers, messageBoxCaption);
                 }
-                string ExportLocation = LogFolder + "\\Migration.log";
+                string ExportLocation = LogFolder + NCGeneralGlobal.MIGRATION_PROCESS_LOG;
                 if (File.Exists(ExportLocation))
                 {
                     Process.Start("explorer.exe", ExportLocation);

@@ -182,7 +182,7 @@ namespace WLMConverterWizard
                     dlgResult = MainWindow.TopMostMessageBox.Show(confirmMessage, messageBoxCaption, MessageBoxButtons.YesNo);
                 }
 
-                string logFilePath = LogFolder + @"\Migration.log";
+                string logFilePath = LogFolder + NCGeneralGlobal.MIGRATION_PROCESS_LOG;
                 if (dlgResult == DialogResult.Yes && File.Exists(logFilePath))
                 {
                     Process p = System.Diagnostics.Process.Start("notepad.exe", logFilePath);

@@ -217,7 +217,7 @@ namespace WLMConverterWizard
                 }
 
                 // Open the log file and the output directory
-                logFilePath = LogFolder + ("\\Migration.log");
+                logFilePath = LogFolder + NCGeneralGlobal.MIGRATION_PROCESS_LOG;
                 if (File.Exists(logFilePath)) Process.Start("notepad.exe", logFilePath);
                 if (Directory.Exists(outputDirectory)) Process.Start("explorer.exe", outputDirectory);
                 previousFolder = null;

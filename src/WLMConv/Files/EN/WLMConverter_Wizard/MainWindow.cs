@@ -175,7 +175,7 @@ namespace WLMConverterWizard
                     message = "Do you want to open the File Conversion Log?";
                     dialogResult = TopMostMessageBox.Show(message, messageBoxCaption, MessageBoxButtons.YesNo);
                 }
-                logFilePath = LogFolder + "\\Migration.log";
+                logFilePath = LogFolder + NCGeneralGlobal.MIGRATION_PROCESS_LOG;
                 if (dialogResult == DialogResult.Yes && File.Exists(logFilePath))
                 {
                     Process.Start("explorer", logFilePath);
