@@ -136,12 +136,14 @@ namespace WLMConverterWizard
 						strSourceDir = null;
 						strCurrentMailFile = null;
 					}
-					catch
+					catch (Exception ex)
 					{
+						AppendLogLine(srcMboxFiles[intLoop].ToString() + " : " + ex.Message);
 					}
 				}
 
 				// Compress the entire Output Directory
+				bool blnZipped = false;
 				try
 				{
 					// Setup the Output File Name
@@ -152,24 +154,26 @@ namespace WLMConverterWizard
 
 					// Compress the generated directory
 					ZipDirectory(folderTextBox.Text.ToString(), outPathname);
+					blnZipped = true;
 
 					// Release Used Resources
 					strLNFilename = null;
 					strLNZipFilename = null;
 					outPathname = null;
 				}
-				catch
+				catch (Exception ex)
 				{
+					AppendLogLine(folderTextBox.Text + " : " + ex.Message);
 				}
 
-				// Delete the (uncompressed) output folders
+				// Delete the (uncompressed) output folders once they are in the zip
 				try
 				{
 					string strDirToDelete = folderTextBox.Text.ToString() + "\\" + "Mail";
 
 					// Write the UTILITY DATA
 					ShowErrorStatus(-2);
-					System.IO.Directory.Delete(strDirToDelete, true);
+					if (blnZipped) System.IO.Directory.Delete(strDirToDelete, true);
 					strDirToDelete = null;
 				}
 				catch { }

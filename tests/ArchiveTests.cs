@@ -28,6 +28,18 @@ namespace WLMConverterWizard.Tests
         }
 
         [Fact]
+        public void OutputStaysWhenItsZipFails()
+        {
+            string store = Path.Combine(TestStore.NewFolder("src"), "Mail");
+            Directory.Move(TestStore.Create(), store);
+            string dest = TestStore.NewFolder("out");
+            using (new FileStream(Path.Combine(dest, "open.txt"), FileMode.Create, FileAccess.ReadWrite, FileShare.None))
+            using (var h = new Harness())
+                h.Convert(store, 13, dest);
+            Assert.Equal(6, TestStore.FilesUnder(Path.Combine(dest, "Mail"), "*.vcf").Length);
+        }
+
+        [Fact]
         public void EntouragePackageStaysWhenTheZipComponentRefusesToUnlock()
         {
             string store = TestStore.Create();

@@ -244,8 +244,9 @@ namespace WLMConverterWizard
                         currentFolderName = null;
 
                     }
-                    catch
+                    catch (Exception ex)
                     {
+                        this.AppendLogLine(srcMboxFiles[mboxIndex].ToString() + " : " + ex.Message);
                         continue;
                     }
 
@@ -253,7 +254,8 @@ namespace WLMConverterWizard
 
                 bool isCompressed = false;
 
-                string relativePath = this.folderTextBox.Text + @"\DominoData.zip";
+                // the zip goes beside the output folder, which is deleted once it is in the zip
+                string relativePath = this.folderTextBox.Text + @"\..\DominoData.zip";
 
                 try
                 {
@@ -281,7 +283,7 @@ namespace WLMConverterWizard
 
                         }
 
-                        isFirstEntry = zipArchive.WriteZipAndClose();
+                        isCompressed &= zipArchive.WriteZipAndClose();
 
                         // If successful, delete the temp folder.
                         if (isCompressed)
