@@ -90,6 +90,38 @@ namespace WLMConverterWizard.Tests
             }
         }
 
+        /// <summary>A folder whose mbox folder (its name + ".sbd") is too long to make: the store's own (the first
+        /// one made) or an account's. The log names the folder that failed.</summary>
+        [Theory]
+        [InlineData(true)]
+        [InlineData(false)]
+        public void ThunderbirdFolderThatCannotBeMadeIsLogged(bool storeFolder)
+        {
+            string home = TestStore.NewFolder("home");
+            string mail = Path.Combine(home, "TBP/Mail/Local Folders");
+            Directory.CreateDirectory(mail);
+            string longName = new string('n', 252);
+            string store = TestStore.Create();
+            string failed = storeFolder ? Path.Combine(TestStore.NewFolder("src"), longName) : Path.Combine(store, longName);
+            Directory.Move(storeFolder ? store : Path.Combine(store, TestStore.AccountFolders[0]), failed);
+            string saved = Environment.GetEnvironmentVariable("XDG_DATA_HOME");
+            Environment.SetEnvironmentVariable("XDG_DATA_HOME", home);
+            string log = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Migration.log");
+            File.Delete(log);
+            try
+            {
+                using (var h = new Harness())
+                    h.Convert(storeFolder ? failed : store, 27, null);
+                string[] lines = File.ReadAllLines(log);
+                if (storeFolder) Assert.Contains(lines, l => l.Contains(longName + ".sbd\\ : "));
+                else Assert.Contains(lines, l => l.StartsWith(TestStore.Windows(failed) + "\\Inbox\\ : "));
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("XDG_DATA_HOME", saved);
+            }
+        }
+
         [Fact]
         public void ThunderbirdPageShowsItsMessageWithoutAProfile()
         {

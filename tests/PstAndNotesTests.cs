@@ -45,6 +45,25 @@ namespace WLMConverterWizard.Tests
         }
 
         [Fact]
+        public void PstPerAccountThatCannotBeMadeIsLogged()
+        {
+            string store = TestStore.Create();
+            string account = Path.Combine(store, new string('n', 252));
+            Directory.Move(Path.Combine(store, TestStore.AccountFolders[0]), account);
+            string folder = TestStore.NewFolder("pst");
+            string log = Path.Combine(System.AppDomain.CurrentDomain.BaseDirectory, "Migration.log");
+            File.Delete(log);
+            using (var h = new Harness())
+                h.Convert(store, 0, null, () => h.Ui(() =>
+                {
+                    h.Control<CheckBox>("verboseCheck").Checked = true;
+                    h.Control<TextBox>("folderTextBox").Text = TestStore.Windows(folder);
+                }));
+            Assert.Contains(File.ReadAllLines(log), l => l.StartsWith(TestStore.Windows(account) + "\\Inbox\\ : "));
+            Assert.Equal(new[] { "Hotmail (bob).pst" }, Directory.GetFiles(folder, "*.pst").Select(Path.GetFileName));
+        }
+
+        [Fact]
         public void NotesDatabaseHoldsEveryMessageInItsFolderAndAContactsDatabaseBeside()
         {
             string store = TestStore.Create();

@@ -106,10 +106,10 @@ namespace WLMConverterWizard
                             }
 
 
-                            catch
+                            catch (Exception ex)
                             {
-
-
+                                AppendLogLine(mboxFolder + " : " + ex.Message);
+                                continue;
                             }
                         }
                         else
@@ -199,10 +199,9 @@ namespace WLMConverterWizard
                         subFolder = null;
                         Folder = null;
                     }
-                    catch
+                    catch (Exception ex)
                     {
-
-
+                        AppendLogLine(srcMboxFiles[i].ToString() + " : " + ex.Message);
                     }
                 }
 

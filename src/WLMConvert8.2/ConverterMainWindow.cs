@@ -193,9 +193,9 @@ namespace WLMConverterWizard
                             testStrDestFolderName = null;
                             strTestRank3 = null;
                         }
-                        catch
+                        catch (Exception ex)
                         {
-
+                            AppendLogLine(srcMboxFiles[i].ToString() + " : " + ex.Message);
                         }
                         strTemp = null;
                     }

@@ -184,8 +184,9 @@ namespace WLMConverterWizard
             strFolderStartName = null;
             lastFolderName = null;
            }
-           catch
+           catch (Exception ex)
            {
+             AppendLogLine(srcMboxFiles[i].ToString() + " : " + ex.Message);
            }
           }
 

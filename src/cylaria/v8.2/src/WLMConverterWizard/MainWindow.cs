@@ -276,9 +276,9 @@ namespace WLMConverterWizard
                             strPreviousParent = null;
                         }
 
-                        catch  {}
+                        catch (Exception ex) { AppendLogLine(srcMboxFiles[iCount].ToString() + " : " + ex.Message); }
                     }
-                    catch {}
+                    catch (Exception ex) { AppendLogLine(srcMboxFiles[iCount].ToString() + " : " + ex.Message); }
                 }
 
                 if (personalStorage != null) personalStorage.Dispose();
