@@ -64,7 +64,7 @@ namespace WLMConverterWizard
                     //  Create the new database from the template and copy the ACL from the template.
                     notesArchive = dbLookup.CreateFromTemplate("", strConfigOutputDirectoryTemp, true, 0);
                     notesArchive.GrantAccess("CN=ConversionAdmin/O=ExampleOrg", ACLLEVEL.ACLLEVEL_READER);
-                    dbLookupTemp = notesSession.GetDatabase("", "names.nsf", true);
+                    dbLookupTemp = notesSession.GetDatabase("", strNSFTemplate, true);
                     strServer = mboxFileName;
                     notesTarget = dbLookupTemp.CreateFromTemplate("", strServer, true, 0);
                     notesTarget.GrantAccess("CN=ConversionAdmin/O=ExampleOrg", ACLLEVEL.ACLLEVEL_READER);

@@ -80,7 +80,7 @@ namespace WLMConverterWizard
                                 {
                                     bFirstMbox = false;
 
-                                    personalStorage = Aspose.Email.Storage.Pst.PersonalStorage.Create(folderTextBox.Text.Trim(), Aspose.Email.Storage.Pst.FileFormatVersion.Unicode);
+                                    personalStorage = Aspose.Email.Storage.Pst.PersonalStorage.Create(folderTextBox.Text.Trim() + StringTable.Get(1144) + saveDialog.FileName + StringTable.Get(14287), Aspose.Email.Storage.Pst.FileFormatVersion.Unicode);
                                     personalStorage.Store.ChangeDisplayName(saveDialog.FileName);
                                     iMboxDirLen = strSourceDirectory.Length;
                                 }
@@ -345,6 +345,7 @@ namespace WLMConverterWizard
             }
             catch (Exception exp)
             {
+                if (personalStorage != null) personalStorage.Dispose();
                 System.Windows.Forms.DialogResult result = System.Windows.Forms.MessageBox.Show(exp.Message);
                 ResetControls();
             }
