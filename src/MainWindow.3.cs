@@ -512,7 +512,7 @@ namespace WLMConverterWizard
                                         }
                                         t_folderpath = null;
                                     }
-                                    else if (testString.IndexOf("Sent Items", StringComparison.OrdinalIgnoreCase) != -1 || testString.IndexOf("Sent", StringComparison.OrdinalIgnoreCase) != -1 || testString.IndexOf(sentItemsLocation + @"\", StringComparison.OrdinalIgnoreCase) != -1)
+                                    else if (testString.IndexOf("Sent Items", StringComparison.OrdinalIgnoreCase) != -1 || testString.IndexOf(@"Sent\", StringComparison.OrdinalIgnoreCase) != -1 || testString.IndexOf(sentItemsLocation + @"\", StringComparison.OrdinalIgnoreCase) != -1)
                                     {
                                         int teststr = testString.IndexOf(sentItemsLocation + @"\", StringComparison.OrdinalIgnoreCase);
                                         if (teststr != -1)
@@ -526,7 +526,7 @@ namespace WLMConverterWizard
                                             testString = testString.Remove(teststr, 11);
                                         }
 
-                                        teststr = testString.IndexOf("Sent", StringComparison.OrdinalIgnoreCase);
+                                        teststr = testString.IndexOf(@"Sent\", StringComparison.OrdinalIgnoreCase);
                                         if (teststr != -1)
                                         {
                                             testString = testString.Remove(teststr, 5);
@@ -575,12 +575,12 @@ namespace WLMConverterWizard
                                         }
                                         t_folderpath = null;
                                     }
-                                    else if (testString.IndexOf("Junk Email", StringComparison.OrdinalIgnoreCase) != -1)
+                                    else if (testString.IndexOf(@"Junk Email\", StringComparison.OrdinalIgnoreCase) != -1)
                                     {
-                                        int teststr = testString.IndexOf("Junk Email", StringComparison.OrdinalIgnoreCase);
+                                        int teststr = testString.IndexOf(@"Junk Email\", StringComparison.OrdinalIgnoreCase);
                                         if (teststr != -1)
                                         {
-                                            testString = testString.Remove(teststr, 12);
+                                            testString = testString.Remove(teststr, 11);
                                         }
 
                                         testString = testString.Replace(@"Junk Email", "");
@@ -612,8 +612,14 @@ namespace WLMConverterWizard
                                         if (subfolderInformation == null)
                                         {
                                             Client.UseSlashAsFolderSeparator = false;
-                                            subfolderInformation = Client.CreateFolder(MailboxInfo.CalendarUri, t_folderpath, ExchangeFolderType.Appointment);
-                                            Client.UseSlashAsFolderSeparator = true;
+                                            try
+                                            {
+                                                subfolderInformation = Client.CreateFolder(MailboxInfo.CalendarUri, t_folderpath, ExchangeFolderType.Appointment);
+                                            }
+                                            finally
+                                            {
+                                                Client.UseSlashAsFolderSeparator = true;
+                                            }
                                         }
                                         t_folderpath = null;
                                     }
@@ -637,8 +643,14 @@ namespace WLMConverterWizard
                                         if (subfolderInformation == null)
                                         {
                                             Client.UseSlashAsFolderSeparator = false;
-                                            subfolderInformation = Client.CreateFolder(MailboxInfo.ContactsUri, t_folderpath, ExchangeFolderType.Contact);
-                                            Client.UseSlashAsFolderSeparator = true;
+                                            try
+                                            {
+                                                subfolderInformation = Client.CreateFolder(MailboxInfo.ContactsUri, t_folderpath, ExchangeFolderType.Contact);
+                                            }
+                                            finally
+                                            {
+                                                Client.UseSlashAsFolderSeparator = true;
+                                            }
                                         }
                                         t_folderpath = null;
                                     }
@@ -653,9 +665,10 @@ namespace WLMConverterWizard
                                                 subfolderInformation = Client.CreateFolder(MailboxInfo.RootUri, testFolderNameFrom);
                                             }
                                         }
-                                        catch
+                                        catch (Exception ex)
                                         {
-
+                                            AppendLogLine(srcMboxFiles[i].ToString() + " : " + ex.Message);
+                                            continue;
                                         }
 
                                         testFolderNameFrom = null;
@@ -663,9 +676,10 @@ namespace WLMConverterWizard
 
                                     lowerFolderName = null;
                                 }
-                                catch
+                                catch (Exception ex)
                                 {
-
+                                    AppendLogLine(srcMboxFiles[i].ToString() + " : " + ex.Message);
+                                    continue;
                                 }
                             }
                             else
@@ -678,8 +692,14 @@ namespace WLMConverterWizard
                                     if (subfolderInformation == null)
                                     {
                                         Client.UseSlashAsFolderSeparator = false;
-                                        subfolderInformation = Client.CreateFolder(MailboxInfo.CalendarUri, destPath, ExchangeFolderType.Appointment);
-                                        Client.UseSlashAsFolderSeparator = true;
+                                        try
+                                        {
+                                            subfolderInformation = Client.CreateFolder(MailboxInfo.CalendarUri, destPath, ExchangeFolderType.Appointment);
+                                        }
+                                        finally
+                                        {
+                                            Client.UseSlashAsFolderSeparator = true;
+                                        }
                                     }
                                     t_folderpath = null;
                                     destPath = null;
@@ -692,8 +712,14 @@ namespace WLMConverterWizard
                                     if (subfolderInformation == null)
                                     {
                                         Client.UseSlashAsFolderSeparator = false;
-                                        subfolderInformation = Client.CreateFolder(MailboxInfo.ContactsUri, destPath, ExchangeFolderType.Contact);
-                                        Client.UseSlashAsFolderSeparator = true;
+                                        try
+                                        {
+                                            subfolderInformation = Client.CreateFolder(MailboxInfo.ContactsUri, destPath, ExchangeFolderType.Contact);
+                                        }
+                                        finally
+                                        {
+                                            Client.UseSlashAsFolderSeparator = true;
+                                        }
                                     }
                                     t_folderpath = null;
                                     destPath = null;
@@ -710,9 +736,10 @@ namespace WLMConverterWizard
 
                             testString = null;
                         }
-                        catch
+                        catch (Exception ex)
                         {
-
+                            AppendLogLine(srcMboxFiles[i].ToString() + " : " + ex.Message);
+                            continue;
                         }
 
                         int time_in_second = await ReadFolderStructure(RootCnt, 24, null, "", srcFoldersList[i].ToString(), "", subfolderInformation, null, null, null, srcMboxFiles[i].ToString());
@@ -721,9 +748,9 @@ namespace WLMConverterWizard
                         folderName = null;
                         subfolderInformation = null;
                     }
-                    catch
+                    catch (Exception ex)
                     {
-
+                        AppendLogLine(srcMboxFiles[i].ToString() + " : " + ex.Message);
                     }
                 }
 

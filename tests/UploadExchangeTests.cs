@@ -68,6 +68,29 @@ namespace WLMConverterWizard.Tests
             Assert.Equal(TestStore.Subjects, Subjects(box));
         }
 
+        /// <summary>The folder, relative to the mailbox, of the one uploaded message with this subject, or null.</summary>
+        static string Where(string box, string subject) => TestStore.FilesUnder(box, "*.eml").Where(f => MimeMessage.Load(f).Subject == subject)
+            .Select(f => Path.GetDirectoryName(f).Substring(box.Length + 1)).SingleOrDefault();
+
+        [Theory]
+        [InlineData(32, Host, "carol", "Junk Email/Account1/Spam")]
+        [InlineData(30, Office365, "carol@example.com", "Account1/Junk Email/Spam")]
+        public void SkipDuplicatesCheckKeepsTheNamesOfTheOtherFolders(int provider, string host, string user, string spam)
+        {
+            string store = TestStore.Create();
+            foreach (string folder in new[] { "Junk Email", "Junk Email/Spam", "Presentations" })
+            {
+                Directory.CreateDirectory(Path.Combine(store, "Account1", folder));
+                File.WriteAllText(Path.Combine(store, "Account1", folder, "m.eml"), TestStore.Message(TestStore.Accounts[0], folder, "text/plain", "Body", null));
+            }
+            string box = Path.Combine(Server(host, "carol@example.com"), "carol@example.com");
+            using (var h = new Harness())
+                h.Convert(store, provider, null, Fill(h, host, user, "secret", merge: true));
+            Assert.Equal("Account1/Junk Email", Where(box, "Junk Email"));
+            Assert.Equal(spam, Where(box, "Junk Email/Spam"));
+            Assert.Equal("Account1/Presentations", Where(box, "Presentations"));
+        }
+
         [Theory]
         [InlineData(32)]
         [InlineData(33)]

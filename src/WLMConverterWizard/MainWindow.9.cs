@@ -258,7 +258,7 @@ namespace WLMConverterWizard
                 try
                 {
                   string exchangeFolderId = exportName;
-                  if (exchangeFolderId.ToLower().EndsWith("mail"))
+                  if (exchangeFolderId.ToLower().EndsWith("notes"))
                     folderInfo = this.Client.GetFolderInfo(this.MailboxInfo.NotesUri);
                   else if (exchangeFolderId.ToLower().EndsWith("to do"))
                     folderInfo = this.Client.GetFolderInfo(this.MailboxInfo.TasksUri);
@@ -307,7 +307,7 @@ namespace WLMConverterWizard
                       sanitizedName = sanitizedName.Remove(batchSize, emlPath.Length + 1);
                     batchSize = sanitizedName.IndexOf("Mailbox", StringComparison.OrdinalIgnoreCase);
                     if (batchSize != -1)
-                      sanitizedName = sanitizedName.Remove(batchSize, 6);
+                      sanitizedName = sanitizedName.Remove(batchSize, 8);
                     sanitizedName = sanitizedName.Replace("Inbox", "");
                     string domainName = sanitizedName.Replace(Path.DirectorySeparatorChar.ToString(), "/");
                     this.Client.FolderExists(this.MailboxInfo.InboxUri, domainName, out folderInfo);
@@ -344,18 +344,18 @@ namespace WLMConverterWizard
                   }
                   else
                   {
-                    bool isSentFolder = sanitizedName.IndexOf("Sent", StringComparison.OrdinalIgnoreCase) != -1 || sanitizedName.IndexOf("Outbox", StringComparison.OrdinalIgnoreCase) != -1 || sanitizedName.IndexOf(archivePath + Path.DirectorySeparatorChar.ToString(), StringComparison.OrdinalIgnoreCase) != -1;
+                    bool isSentFolder = sanitizedName.IndexOf("Sent Items", StringComparison.OrdinalIgnoreCase) != -1 || sanitizedName.IndexOf(archivePath + Path.DirectorySeparatorChar.ToString(), StringComparison.OrdinalIgnoreCase) != -1;
                     if (isSentFolder)
                     {
                       int chunkSize = sanitizedName.IndexOf(archivePath + Path.DirectorySeparatorChar.ToString(), StringComparison.OrdinalIgnoreCase);
                       if (chunkSize != -1)
                         sanitizedName = sanitizedName.Remove(chunkSize, archivePath.Length + 1);
-                      chunkSize = sanitizedName.IndexOf("Sent", StringComparison.OrdinalIgnoreCase);
+                      chunkSize = sanitizedName.IndexOf("Sent Items", StringComparison.OrdinalIgnoreCase);
                       if (chunkSize != -1)
                         sanitizedName = sanitizedName.Remove(chunkSize, 11);
                       chunkSize = sanitizedName.IndexOf("Outbox", StringComparison.OrdinalIgnoreCase);
                       if (chunkSize != -1)
-                        sanitizedName = sanitizedName.Remove(chunkSize, 5);
+                        sanitizedName = sanitizedName.Remove(chunkSize, 7);
                       sanitizedName = sanitizedName.Replace("Sent/", "");
                       string logMessage = sanitizedName.Replace(Path.DirectorySeparatorChar.ToString(), "/");
                       this.Client.FolderExists(this.MailboxInfo.SentItemsUri, logMessage, out folderInfo);
@@ -384,9 +384,9 @@ namespace WLMConverterWizard
                       if (folderInfo == null)
                         folderInfo = this.Client.CreateFolder(this.MailboxInfo.JournalUri, tempRoot);
                     }
-                    else if (sanitizedName.IndexOf("Junk", StringComparison.OrdinalIgnoreCase) != -1)
+                    else if (sanitizedName.IndexOf("Junk E-mail" + Path.DirectorySeparatorChar.ToString(), StringComparison.OrdinalIgnoreCase) != -1)
                     {
-                      int errorCode = sanitizedName.IndexOf("Junk", StringComparison.OrdinalIgnoreCase);
+                      int errorCode = sanitizedName.IndexOf("Junk E-mail" + Path.DirectorySeparatorChar.ToString(), StringComparison.OrdinalIgnoreCase);
                       if (errorCode != -1)
                         sanitizedName = sanitizedName.Remove(errorCode, 12);
                       sanitizedName = sanitizedName.Replace("Junk/E-mail/", "");
@@ -440,14 +440,18 @@ namespace WLMConverterWizard
                         if (folderInfo == null)
                           folderInfo = this.Client.CreateFolder(this.MailboxInfo.RootUri, bodyPreview);
                       }
-                      catch
+                      catch (Exception ex)
                       {
+                        this.AppendLogLine(this.srcMboxFiles[folderCount].ToString() + " : " + ex.Message);
+                        continue;
                       }
                     }
                   }
                 }
-                catch
+                catch (Exception ex)
                 {
+                  this.AppendLogLine(this.srcMboxFiles[folderCount].ToString() + " : " + ex.Message);
+                  continue;
                 }
               }
               else if (hasErrors)
@@ -481,13 +485,16 @@ namespace WLMConverterWizard
                 folderInfo = this.Client.CreateFolder(this.MailboxInfo.RootUri, messageId);
               }
             }
-            catch
+            catch (Exception ex)
             {
+              this.AppendLogLine(this.srcMboxFiles[folderCount].ToString() + " : " + ex.Message);
+              continue;
             }
             await this.ReadFolderStructure(retryCount, 11, null, "", this.srcFoldersList[folderCount].ToString(), "", folderInfo, null, null, null, this.srcMboxFiles[folderCount].ToString());
           }
-          catch
+          catch (Exception ex)
           {
+            this.AppendLogLine(this.srcMboxFiles[folderCount].ToString() + " : " + ex.Message);
           }
         }
         string itemId = string.Empty;
