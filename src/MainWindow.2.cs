@@ -713,9 +713,10 @@ namespace WLMConverterWizard
                 MailboxInfo = Client.GetMailboxInfo(UserNameBox.Text);
 
             }
-            catch
+            catch (Exception ex)
             {
-
+                AppendLogLine(UserNameBox.Text + " : " + ex.Message);
+                throw;
             }
         }
     }

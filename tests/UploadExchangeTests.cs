@@ -131,10 +131,11 @@ namespace WLMConverterWizard.Tests
         [InlineData(32, Host, "nobody", "secret", 20635)]
         [InlineData(32, "unknown.example.com", "carol", "secret", 20635)]
         [InlineData(30, "", "nobody@example.com", "secret", 45711)]
+        [InlineData(31, "", "nobody@example.com", "", 45711)]
         public void AMistakeShowsItsMessageAndResetsTheForm(int provider, string server, string user, string password, int message)
         {
             string store = TestStore.Create();
-            Server(provider == 30 ? Office365 : Host, "carol@example.com");
+            Server(provider < 32 ? Office365 : Host, "carol@example.com");
             using (var h = new Harness())
             {
                 h.Convert(store, provider, null, Fill(h, server, user, password));

@@ -344,8 +344,11 @@ namespace WLMConverterWizard
                         }
                     }
                 }
-                catch
+                catch (Exception ex)
                 {
+                    MessageBox.Show(ex.Message, messageBoxCaption, MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                    this.ResetControls();
+                    return;
                 }
                 StartConversionDeferred();
                 return;
@@ -498,7 +501,8 @@ namespace WLMConverterWizard
                         {
                             folderName = folderTextBox.Text;
 
-                            client.Dispose();
+                            if (client != null)
+                                client.Dispose();
                             client = new ImapClient(host, imapPort, imapHost, exchangeUrl);
                             client.Timeout = 15000;
                             ImapFolderInfo inboxInfo = client.GetFolderInfo(StringTable.Get(23522));
@@ -544,7 +548,8 @@ namespace WLMConverterWizard
                             {
                                 folderName = folderTextBox.Text;
 
-                                client.Dispose();
+                                if (client != null)
+                                    client.Dispose();
                                 client = new ImapClient(host, imapPort, imapHost, exchangeUrl);
                                 client.Timeout = 15000;
                                 ImapFolderInfo inboxInfo = client.GetFolderInfo(StringTable.Get(23522));

@@ -121,8 +121,10 @@ namespace WLMConverterWizard
 							ExchangeServerOption();
 						}
 			}
-			catch
+			catch (Exception ex)
 			{
+				MessageBox.Show(ex.Message);
+				ResetControls();
 			}
 		} // private void OnProviderWork(object sender, DoWorkEventArgs e)
 		#endregion OnProviderWork

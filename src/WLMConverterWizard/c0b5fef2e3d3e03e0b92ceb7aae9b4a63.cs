@@ -223,28 +223,27 @@ namespace WLMConverterWizard
                }
                else isRunning = false;
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-               if (Client is null)
-               {
-                  /* 
-                   * Showing a message if no client could be created.
-                   */
-                  string noClientMessage =
-                     GetString(
-                         20635
-                     );
-                  MessageBoxButtons noClientButtons =
-                     MessageBoxButtons.OK;
-                  MessageBox.Show(
-                     noClientMessage,
-                     messageBoxCaption,
-                     noClientButtons,
-                     MessageBoxIcon.Exclamation
+               AppendLogLine(UserNameBox.Text + " : " + ex.Message);
+               /* 
+                * Showing a message if the client or the mailbox
+                * could not be reached.
+                */
+               string noClientMessage =
+                  GetString(
+                      20635
                   );
-                  ResetControls();
-                  return;
-               }
+               MessageBoxButtons noClientButtons =
+                  MessageBoxButtons.OK;
+               MessageBox.Show(
+                  noClientMessage,
+                  messageBoxCaption,
+                  noClientButtons,
+                  MessageBoxIcon.Exclamation
+               );
+               ResetControls();
+               return;
             }
 
             StartMailboxWorker();
@@ -510,10 +509,11 @@ namespace WLMConverterWizard
                   int
                      port =
                         993;
-                  int.TryParse(
+                  if (!int.TryParse(
                      dateFromBox.Text,
                      out port
-                  );
+                  ))
+                     port = 993;
                   imapPort =
                               port;
                }
@@ -541,13 +541,10 @@ namespace WLMConverterWizard
                          loginName,
                          exchangeUrl
                      );
-                  if (loggedIn)
-                  {
-                     /*
-                      * Disconnect the user after login.
-                      */
-                     chilkatIMap.Disconnect();
-                  }
+                  /*
+                   * Disconnect the user after the login, also after a refused one.
+                   */
+                  chilkatIMap.Disconnect();
                }
 
                if (

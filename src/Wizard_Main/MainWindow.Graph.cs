@@ -14,6 +14,7 @@ namespace WLMConverterWizard
     {
         /// <summary>
         /// Connects the EWS client for Exchange Online and resolves or creates the target folder for the given path.
+        /// A failure goes to the caller, whose catch logs it for the message, so nothing is written with a stale client or folder.
         /// </summary>
         private void ResolveTargetFolder(int sourceType, string mailboxName, ref ExchangeFolderInfo targetFolder, string folderPath, string rootFolderName, bool extraOption1, bool isContacts, bool isCalendar, bool extraOption2, bool extraOption3, bool extraOption4)
         {
@@ -36,7 +37,7 @@ namespace WLMConverterWizard
                 {
                     if (mailboxName != GetString(4265))
                     {
-                        try { try { Client.ImpersonateUser(ItemChoice.SmtpAddress, mailboxName); } catch (Exception) { } MailboxInfo = Client.GetMailboxInfo(mailboxName); } catch { }
+                        Client.ImpersonateUser(ItemChoice.SmtpAddress, mailboxName); MailboxInfo = Client.GetMailboxInfo(mailboxName);
                     }
                 }
                 try
@@ -203,11 +204,11 @@ namespace WLMConverterWizard
                                 else
                                 {
                                     string subPath = fullPath.Replace(GetString(1144), GetString(20632));
-                                    try { bool fe = Client.FolderExists(MailboxInfo.RootUri, subPath, out targetFolder); if(targetFolder==null) targetFolder = Client.CreateFolder(MailboxInfo.RootUri, subPath); } catch { }
+                                    bool fe = Client.FolderExists(MailboxInfo.RootUri, subPath, out targetFolder); if(targetFolder==null) targetFolder = Client.CreateFolder(MailboxInfo.RootUri, subPath);
                                 }
                             }
                         }
-                        catch { }
+                        catch { throw; }
                     }
                     else
                     {
@@ -230,12 +231,13 @@ namespace WLMConverterWizard
                             string subPath = fullPath.Replace(GetString(1144), GetString(20632));
                             string checkPath = outputPath + GetString(20632) + subPath;
                             bool fe = Client.FolderExists(MailboxInfo.RootUri, checkPath, out targetFolder);
+                            if (targetFolder == null) targetFolder = Client.CreateFolder(MailboxInfo.RootUri, checkPath);
                         }
                     }
                 }
-                catch { }
+                catch { throw; }
             }
-            catch { }
+            catch { throw; }
         }
     }
 }

@@ -43,6 +43,9 @@ namespace WLMConverterWizard
 					if (success == true)
 					{
 						result = imap.Login(imapHost, exchangeUrl);
+					} else
+					{
+						result = false;
 					}
 
 				} else
@@ -69,8 +72,15 @@ namespace WLMConverterWizard
 									}
 								}
 							}
-						} catch  {
-							
+							if(!imapMailResult) {
+								MessageBox.Show("Error when connecting to the IMAP server.", messageBoxCaption, MessageBoxButtons.OK, MessageBoxIcon.Hand);
+								ResetControls();
+								return;
+							}
+						} catch (Exception ex) {
+							DialogResult result3 = MessageBox.Show(ex.Message);
+							ResetControls();
+							return;
 						}
 					}
 				}

@@ -103,8 +103,11 @@ namespace WLMConverterWizard {
 							UpdateProgress(1);
 							return;
 						}
-						catch
+						catch (Exception ex)
 						{
+							MessageBox.Show(ex.Message, messageBoxCaption, MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
+							ResetControls();
+							return;
 						}
 					}
 					else
@@ -113,14 +116,12 @@ namespace WLMConverterWizard {
 					credential = null;
 					endPoints = null;
 				}
-				catch
+				catch (Exception ex)
 				{
-					if (Client == null)
-					{
-						MessageBox.Show(StringTable.GetString(45711), messageBoxCaption, MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
-						ResetControls();
-						return;
-					}
+					AppendLogLine(UserNameBox.Text + " : " + ex.Message);
+					MessageBox.Show(StringTable.GetString(45711), messageBoxCaption, MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
+					ResetControls();
+					return;
 				}
 
 				StartWorker();
