@@ -33,7 +33,7 @@ namespace GoogleServices
 				 scopes,
 				 userName,
 				 System.Threading.CancellationToken.None,
-			 new Google.Apis.Util.Store.FileDataStore(credentialStorePath, true)).Result;
+			 new Google.Apis.Util.Store.FileDataStore(credentialStorePath, true)).GetAwaiter().GetResult();
 
 					accessToken = credential.Token.AccessToken;
 
@@ -47,14 +47,12 @@ namespace GoogleServices
 					return service;
 
 				}
-				catch { }
-
-				return null;
+				catch { throw; }
 
 			}
 			catch
 			{
-				return null;
+				throw;
 			}
 		}
     }

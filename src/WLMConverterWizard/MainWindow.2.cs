@@ -155,6 +155,7 @@ namespace WLMConverterWizard
                 catch (Exception)
                 {
                     flag = true;  // Only when an exception occurs
+                    try { imap?.Disconnect(); } catch { }
                 }
 
                 if (flag)
@@ -219,6 +220,7 @@ namespace WLMConverterWizard
                     catch
                     {
                         flag = true;
+                        try { imap?.Disconnect(); } catch { }
                     }
                 }
 
@@ -277,6 +279,7 @@ namespace WLMConverterWizard
                     catch
                     {
                         flag = true;
+                        try { imap?.Disconnect(); } catch { }
                     }
                 }
 

@@ -267,6 +267,7 @@ namespace WLMConverterWizard
             }
             catch
             {
+                return false;
             }
             return true;
         }	// private bool ResetForm()
