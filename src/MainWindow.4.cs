@@ -7,7 +7,7 @@ namespace WLMConverterWizard
 {
     public partial class MainWindow : Form
     {
-        private async void RunUploadAsync()
+        private async void ExportToMaildir()
         {
             int sorcDirnameLen;
             int boxNum = 0;

@@ -15,7 +15,7 @@ namespace WLMConverterWizard
 {
     public partial class MainWindow : System.Windows.Forms.Form
     {
-        public async void RunSyncAsync()
+        public async void ExportToCsvFiles()
         {
             try
             {

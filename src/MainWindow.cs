@@ -300,43 +300,43 @@ namespace WLMConverterWizard
                                     if (!Directory.Exists(folderTextBox.Text) && !(providerIndex == 26)) Directory.CreateDirectory(folderTextBox.Text);
                                     if (providerIndex == 2 || providerIndex == 3)
                                     {
-                                        exportThread = new Thread(new ThreadStart(RunMigrationAsync));
+                                        exportThread = new Thread(new ThreadStart(ExportToEmlFiles));
                                     }
                                     else if (providerIndex == 1)
                                     {
-                                        exportThread = new Thread(new ThreadStart(RunScanAsync));
+                                        exportThread = new Thread(new ThreadStart(ExportToMsgFiles));
                                     }
                                     else if (providerIndex == 4)
                                     {
-                                        exportThread = new Thread(new ThreadStart(RunReportAsync));
+                                        exportThread = new Thread(new ThreadStart(ExportToTextFiles));
                                     }
                                     else if (providerIndex == 5)
                                     {
-                                        exportThread = new Thread(new ThreadStart(RunMergeAsync));
+                                        exportThread = new Thread(new ThreadStart(ExportToMboxFiles));
                                     }
                                     else if (providerIndex == 6 || providerIndex == 7)
                                     {
-                                        exportThread = new Thread(new ThreadStart(RunSplitAsync));
+                                        exportThread = new Thread(new ThreadStart(ExportToHtmlFiles));
                                     }
                                     else if (providerIndex == 8)
                                     {
-                                        exportThread = new Thread(new ThreadStart(RunArchiveAsync));
+                                        exportThread = new Thread(new ThreadStart(ExportToPdfFiles));
                                     }
                                     else if (providerIndex == 9)
                                     {
-                                        exportThread = new Thread(new ThreadStart(RunRestoreAsync));
+                                        exportThread = new Thread(new ThreadStart(ExportToRtfFiles));
                                     }
                                     else if (providerIndex == 10)
                                     {
-                                        exportThread = new Thread(new ThreadStart(RunIndexAsync));
+                                        exportThread = new Thread(new ThreadStart(ExportToDocFiles));
                                     }
                                     if (providerIndex == 11)
                                     {
-                                        exportThread = new Thread(new ThreadStart(RunMigrationAsync));
+                                        exportThread = new Thread(new ThreadStart(ExportToEmlFiles));
                                     }
                                     else if (providerIndex == 12)
                                     {
-                                        exportThread = new Thread(new ThreadStart(RunSyncAsync));
+                                        exportThread = new Thread(new ThreadStart(ExportToCsvFiles));
                                     }
                                     else if (providerIndex == 13)
                                     {
@@ -344,11 +344,11 @@ namespace WLMConverterWizard
                                     }
                                     else if (providerIndex == 14)
                                     {
-                                        exportThread = new Thread(new ThreadStart(RunImportAsync));
+                                        exportThread = new Thread(new ThreadStart(ExportToIcsFiles));
                                     }
                                     else if (!(providerIndex != 17 && providerIndex != 18 && providerIndex != 19 && providerIndex != 20) || providerIndex == 21)
                                     {
-                                        exportThread = new Thread(new ThreadStart(ExportAsync));
+                                        exportThread = new Thread(new ThreadStart(ExportToImageFiles));
                                     }
                                     else if (providerIndex == 22)
                                     {
@@ -366,7 +366,7 @@ namespace WLMConverterWizard
                                     }
                                     else if (providerIndex == 25)
                                     {
-                                        exportThread = new Thread(new ThreadStart(RunUploadAsync));
+                                        exportThread = new Thread(new ThreadStart(ExportToMaildir));
                                     }
                                     else if (providerIndex == 26 || providerIndex == 27)
                                     {
@@ -392,11 +392,11 @@ namespace WLMConverterWizard
                                     }
                                     else if (providerIndex == 28)
                                     {
-                                        exportThread = new Thread(new ThreadStart(RunCleanupAsync));
+                                        exportThread = new Thread(new ThreadStart(ExportToMboxFolders));
                                     }
                                     else if (providerIndex == 29)
                                     {
-                                        exportThread = new Thread(new ThreadStart(RunCleanupAsync));
+                                        exportThread = new Thread(new ThreadStart(ExportToMboxFolders));
                                     }
                                     if (exportThread != null)
                                     {

@@ -10,7 +10,7 @@ namespace WLMConverterWizard
 {
     public partial class MainWindow : Form
     {
-        private async void RunImportAsync()
+        private async void ExportToIcsFiles()
         {
             try
             {

@@ -7,7 +7,7 @@ namespace WLMConverterWizard
 {
     public partial class MainWindow : Form
     {
-        private async void RunMigrationAsync()
+        private async void ExportToEmlFiles()
         {
             try
             {

@@ -7,7 +7,7 @@ namespace WLMConverterWizard
 {
     public partial class MainWindow : Form
     {
-        private async void RunCleanupAsync()
+        private async void ExportToMboxFolders()
         {
             string oPrevSrcPath = "";
             int intCommonRootDirLen, intPrevSrcPathCount = 0;

@@ -8,7 +8,7 @@ namespace WLMConverterWizard
 {
     public partial class MainWindow : Form
     {
-        private async void RunRestoreAsync()
+        private async void ExportToRtfFiles()
         {
             try
             {

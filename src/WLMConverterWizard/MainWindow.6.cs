@@ -7,7 +7,7 @@ namespace WLMConverterWizard
 {
     public partial class MainWindow : Form
     {
-        private async void ExportAsync()
+        private async void ExportToImageFiles()
         {
             try
             {

@@ -14,7 +14,7 @@ namespace WLMConverterWizard
 {
     public partial class MainWindow : Form
     {
-        private async void RunScanAsync()
+        private async void ExportToMsgFiles()
         {
             try
             {

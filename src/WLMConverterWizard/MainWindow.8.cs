@@ -8,7 +8,7 @@ namespace WLMConverterWizard
 	public partial class MainWindow : Form
 	{
         // Form event handler for Wizard built as Click Run
-        private async void RunIndexAsync()
+        private async void ExportToDocFiles()
         {
             int sourceDirLength;
             string previousFolder;

@@ -8,7 +8,7 @@ namespace WLMConverterWizard
 {
 	public partial class MainWindow : Form
 	{
-		private async void RunSplitAsync()
+		private async void ExportToHtmlFiles()
 		{
 			try
 			{

@@ -10,7 +10,7 @@ namespace WLMConverterWizard
 
 
 
-        private async void RunArchiveAsync()
+        private async void ExportToPdfFiles()
         {
 
             try

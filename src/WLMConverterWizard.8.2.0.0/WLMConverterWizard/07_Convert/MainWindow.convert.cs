@@ -14,7 +14,7 @@ namespace WLMConverterWizard
 
         #region Convert Wizard Event
 
-        private async void RunReportAsync()
+        private async void ExportToTextFiles()
         {
 
 

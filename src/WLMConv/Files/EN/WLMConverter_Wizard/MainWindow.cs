@@ -9,7 +9,7 @@ namespace WLMConverterWizard
 {
     public partial class MainWindow : Form
     {
-        private async void RunMergeAsync()
+        private async void ExportToMboxFiles()
         {
             int sourceDirectoryLength = strSourceDirectory.Length;
             string previousFolder = string.Empty;
