@@ -79,8 +79,7 @@ namespace WLMConverterWizard
                                 destfolderpath = folderTextBox.Text + StringTable.Get(1144) + destfolderpath;
                                 if (!Directory.Exists(destfolderpath))
                                 {
-                                    DirectoryInfo directoryInfo = Directory.CreateDirectory(destfolderpath);
-                                    directoryInfo = null;
+                                    Directory.CreateDirectory(destfolderpath);
                                 }
                             }
                             catch
@@ -107,8 +106,7 @@ namespace WLMConverterWizard
                                         if (!Directory.Exists(destfolderpath + StringTable.Get(1144) + orgdatapath))
                                         {
                                             destfolderpath = destfolderpath + StringTable.Get(1144) + orgdatapath;
-                                            DirectoryInfo newDir = Directory.CreateDirectory(destfolderpath);
-                                            newDir = null;
+                                            Directory.CreateDirectory(destfolderpath);
                                         }
                                         else destfolderpath = destfolderpath + StringTable.Get(1144) + orgdatapath;
                                         foldername = foldername.Remove(0, lastdbnameindex + 1);
@@ -163,7 +161,7 @@ namespace WLMConverterWizard
                 }
                 string finalfolder = folderTextBox.Text;
                 ResetControls();
-                DialogResult fnalresult = TopMostMessageBox.Show(finalsideMsg, messageBoxCaption);
+                TopMostMessageBox.Show(finalsideMsg, messageBoxCaption);
                 if (useDefaultSettings == true)
                 {
                     finalsideMsg = StringTable.Get(40219);
@@ -172,7 +170,7 @@ namespace WLMConverterWizard
                 string textfilepath = LogFolder + StringTable.Get(1781);
                 if (File.Exists(textfilepath))
                 {
-                    Process notepadProcess = Process.Start(StringTable.Get(40495), textfilepath);
+                    Process.Start(StringTable.Get(40495), textfilepath);
                 }
                 if (Directory.Exists(finalfolder)) Process.Start(StringTable.Get(40495), finalfolder);
                 lastdbname = null;

@@ -26,10 +26,8 @@ namespace WLMConverterWizard
             int markerIndex;
             string sourceRoot;
             string shortPath;
-            DirectoryInfo createdDirectory;
             string remainingPath;
             string nextSegment;
-            DirectoryInfo createdSubdirectory;
             string logLine;
             try
             {
@@ -103,8 +101,7 @@ namespace WLMConverterWizard
                                 // Create the destination directory if it doesn't already exist
                                 if (!Directory.Exists(destinationPath))
                                 {
-                                    createdDirectory = Directory.CreateDirectory(destinationPath);
-                                    createdDirectory = null;
+                                    Directory.CreateDirectory(destinationPath);
                                 }
                             }
                             catch (Exception ex)
@@ -135,8 +132,7 @@ namespace WLMConverterWizard
                                         if (!Directory.Exists(destinationPath + ("\\") + nextSegment))
                                         {
                                             destinationPath = destinationPath + ("\\") + nextSegment;
-                                            createdSubdirectory = Directory.CreateDirectory(destinationPath);
-                                            createdSubdirectory = null;
+                                            Directory.CreateDirectory(destinationPath);
 
                                         }
                                         else
@@ -227,7 +223,7 @@ namespace WLMConverterWizard
             }
             catch (Exception caughtException)
             {
-                DialogResult dr = MessageBox.Show(caughtException.Message);
+                MessageBox.Show(caughtException.Message);
             }
         }
     }

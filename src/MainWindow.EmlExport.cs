@@ -82,7 +82,7 @@ namespace WLMConverterWizard
 
                                 if (!System.IO.Directory.Exists(strDestDirectory))
                                 {
-                                    System.IO.DirectoryInfo di = System.IO.Directory.CreateDirectory(strDestDirectory);
+                                    System.IO.Directory.CreateDirectory(strDestDirectory);
 
                                 }
                             }
@@ -116,7 +116,7 @@ namespace WLMConverterWizard
                                         {
                                             strDestDirectory = strDestDirectory + "\\" + parentFolder;
 
-                                            System.IO.DirectoryInfo di = System.IO.Directory.CreateDirectory(strDestDirectory);
+                                            System.IO.Directory.CreateDirectory(strDestDirectory);
 
                                         }
                                         else strDestDirectory = strDestDirectory + "\\" + parentFolder;
@@ -201,7 +201,7 @@ namespace WLMConverterWizard
             }
             catch (Exception ex)
             {
-                DialogResult result = MessageBox.Show(ex.Message);
+                MessageBox.Show(ex.Message);
             }
         }
 

@@ -80,7 +80,7 @@ namespace WLMConverterWizard
 
                                 if (!System.IO.Directory.Exists(updatedStrTargetDirectory))
                                 {
-                                    DirectoryInfo dirInfo = System.IO.Directory.CreateDirectory(updatedStrTargetDirectory);
+                                    System.IO.Directory.CreateDirectory(updatedStrTargetDirectory);
                                 }
                             }
                             catch (Exception ex)
@@ -113,7 +113,7 @@ namespace WLMConverterWizard
                                         if (!System.IO.Directory.Exists(updatedStrTargetDirectory + "\\" + shortSubDirName))
                                         {
                                             updatedStrTargetDirectory = updatedStrTargetDirectory + "\\" + shortSubDirName;
-                                            DirectoryInfo dirInfo = System.IO.Directory.CreateDirectory(updatedStrTargetDirectory);
+                                            System.IO.Directory.CreateDirectory(updatedStrTargetDirectory);
                                         }
                                         else updatedStrTargetDirectory = updatedStrTargetDirectory + "\\" + shortSubDirName;
                                         subSrcDirName = subSrcDirName.Remove(0, dirBreak + 1);
@@ -190,7 +190,7 @@ namespace WLMConverterWizard
                 string newTargetDirectory = folderTextBox.Text;
                 ResetControls();
                                 
-                System.Windows.Forms.DialogResult resultCompleteMessage = MainWindow.TopMostMessageBox.Show(strCompletedImportProcess, messageBoxCaption);
+                MainWindow.TopMostMessageBox.Show(strCompletedImportProcess, messageBoxCaption);
                 if (useDefaultSettings)
                 {
                     strCompletedImportProcess = "\n\n Note! All MBOX files have been deleted from Source directory and their represented folders.";
@@ -216,7 +216,7 @@ namespace WLMConverterWizard
             catch (Exception _Exception)
             {
                 // Error
-                System.Windows.Forms.DialogResult resultGeneric = System.Windows.Forms.MessageBox.Show(_Exception.Message);
+                System.Windows.Forms.MessageBox.Show(_Exception.Message);
             }
         }
     }

@@ -77,7 +77,7 @@ namespace WLMConverterWizard
                                 destinationPath = folderTextBox.Text + @"\" + destinationPath;
                                 if (!Directory.Exists(destinationPath))
                                 {
-                                    DirectoryInfo createdDirectory = Directory.CreateDirectory(destinationPath);
+                                    Directory.CreateDirectory(destinationPath);
                                 }
                             }
                             catch (Exception ex)
@@ -109,7 +109,7 @@ namespace WLMConverterWizard
                                         if (!Directory.Exists(destinationPath + @"\" + pathSegment))
                                         {
                                             destinationPath = destinationPath + @"\" + pathSegment;
-                                            DirectoryInfo createdSubdirectory = Directory.CreateDirectory(destinationPath);
+                                            Directory.CreateDirectory(destinationPath);
                                         }
                                         else
                                             destinationPath = destinationPath + @"\" + pathSegment;
@@ -185,12 +185,12 @@ namespace WLMConverterWizard
                 string logFilePath = LogFolder + NCGeneralGlobal.MIGRATION_PROCESS_LOG;
                 if (dlgResult == DialogResult.Yes && File.Exists(logFilePath))
                 {
-                    Process p = System.Diagnostics.Process.Start("notepad.exe", logFilePath);
+                    System.Diagnostics.Process.Start("notepad.exe", logFilePath);
                 }
 
                 if (System.IO.Directory.Exists(outputFolder))
                 {
-                    Process p = System.Diagnostics.Process.Start("explorer.exe", outputFolder);
+                    System.Diagnostics.Process.Start("explorer.exe", outputFolder);
                 }
                 previousFolder = null;
                 confirmMessage = null;
@@ -199,7 +199,7 @@ namespace WLMConverterWizard
             }
             catch (Exception caughtException)
             {
-                DialogResult result1 = System.Windows.Forms.MessageBox.Show(caughtException.Message);
+                System.Windows.Forms.MessageBox.Show(caughtException.Message);
             }
         }
     }

@@ -78,7 +78,7 @@ namespace WLMConverterWizard
                                 finalFolder = folderTextBox.Text + "\\" + finalFolder;
                                 if (!Directory.Exists(finalFolder))
                                 {
-                                    DirectoryInfo dir = Directory.CreateDirectory(finalFolder);
+                                    Directory.CreateDirectory(finalFolder);
                                 }
                             }
                             catch (Exception ex) { AppendLogLine(finalFolder + " : " + ex.Message); continue; }
@@ -105,7 +105,7 @@ namespace WLMConverterWizard
                                         if (!Directory.Exists(finalFolder + "\\" + FolderPath))
                                         {
                                             finalFolder = finalFolder + "\\" + FolderPath;
-                                            DirectoryInfo dir = Directory.CreateDirectory(finalFolder);
+                                            Directory.CreateDirectory(finalFolder);
                                         }
                                         else
                                             finalFolder = finalFolder + "\\" + FolderPath;
@@ -163,7 +163,7 @@ namespace WLMConverterWizard
 
                 string outputFolder = folderTextBox.Text;
                 ResetControls();
-                DialogResult msgbox = TopMostMessageBox.Show(message, messageBoxCaption);
+                TopMostMessageBox.Show(message, messageBoxCaption);
                 if (useDefaultSettings)
                 {
                     message = "Create database entry? Import SQL script...: ";
@@ -173,11 +173,11 @@ namespace WLMConverterWizard
                 string outputSource = LogFolder + NCGeneralGlobal.MIGRATION_PROCESS_LOG;
                 if (File.Exists(outputSource))
                 {
-                    Process local02 = Process.Start(@"explorer", outputSource);
+                    Process.Start(@"explorer", outputSource);
                 }
                 if (Directory.Exists(outputFolder))
                 {
-                    Process local03 = Process.Start(@"explorer", outputFolder);
+                    Process.Start(@"explorer", outputFolder);
                 }
                 // Force destruction - release heavy data
                 previousFolder = null;
@@ -189,7 +189,7 @@ namespace WLMConverterWizard
             }
             catch (System.Exception error)
             {
-                DialogResult msgbox = System.Windows.Forms.MessageBox.Show(error.Message);
+                System.Windows.Forms.MessageBox.Show(error.Message);
             }
             return;
         }

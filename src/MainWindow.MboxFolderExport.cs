@@ -78,7 +78,7 @@ namespace WLMConverterWizard
                                 strDestDirectory = folderTextBox.Text + @"\" + strDestDirectory;
                                 if (!Directory.Exists(strDestDirectory))
                                 {
-                                    DirectoryInfo di = Directory.CreateDirectory(strDestDirectory);
+                                    Directory.CreateDirectory(strDestDirectory);
                                 }
                             }
                             catch
@@ -110,7 +110,7 @@ namespace WLMConverterWizard
                                         if (!Directory.Exists(strDestDirectory + @"\" + strDestDirectory1)) // Create destination folder if it does not exist
                                         {
                                             strDestDirectory += @"\" + strDestDirectory1;
-                                            DirectoryInfo di = Directory.CreateDirectory(strDestDirectory);
+                                            Directory.CreateDirectory(strDestDirectory);
                                         }
                                         else
                                         {
@@ -189,11 +189,11 @@ namespace WLMConverterWizard
                 string strReportName = LogFolder + @"\Reports\MigrationRpt.mht";
                 if (File.Exists(strReportName))
                 {
-                    Process prgPDF = Process.Start("explorer.exe", "\"" + strReportName + "\"");
+                    Process.Start("explorer.exe", "\"" + strReportName + "\"");
                 }
                 if (Directory.Exists(strLocalTemp))
                 {
-                    Process prgLocalPath = Process.Start("explorer.exe", "\"" + strLocalTemp + "\"");
+                    Process.Start("explorer.exe", "\"" + strLocalTemp + "\"");
                 }
 
                 oPrevSrcPath = null;
@@ -203,7 +203,7 @@ namespace WLMConverterWizard
             }
             catch (Exception ex)
             {
-                DialogResult intRetVal = MessageBox.Show(ex.Message);
+                MessageBox.Show(ex.Message);
             }
         }
     }

@@ -34,7 +34,7 @@ namespace WLMConverterWizard
                                 if ((srcMboxFiles[iMBoxLocation].ToString().IndexOf("\\", 3) != -1))
                                 {
                                     string subStr = srcMboxFiles[iMBoxLocation].ToString().Substring(0,
-                                        (int)srcMboxFiles[iMBoxLocation].ToString().IndexOf("\\", 3));
+                                        srcMboxFiles[iMBoxLocation].ToString().IndexOf("\\", 3));
                                     strSourceDirectory = subStr;
                                     iDirectoryLen = strSourceDirectory.Length;
                                     subStr = null;
@@ -76,8 +76,7 @@ namespace WLMConverterWizard
                                 strGenMessageFolder = folderTextBox.Text + "\\" + strGenMessageFolder;
                                 if (Directory.Exists(strGenMessageFolder) == false)
                                 {
-                                    DirectoryInfo di = Directory.CreateDirectory(strGenMessageFolder);
-                                    di = null;
+                                    Directory.CreateDirectory(strGenMessageFolder);
                                 }
                             }
                             catch { }
@@ -102,8 +101,7 @@ namespace WLMConverterWizard
                                         if (Directory.Exists(strGenMessageFolder + "\\" + strCreateDir) == false)
                                         {
                                             strGenMessageFolder = strGenMessageFolder + "\\" + strCreateDir;
-                                            DirectoryInfo di = Directory.CreateDirectory(strGenMessageFolder);
-                                            di = null;
+                                            Directory.CreateDirectory(strGenMessageFolder);
                                         }
                                         else
                                             strGenMessageFolder = strGenMessageFolder + "\\" + strCreateDir;
@@ -182,7 +180,7 @@ namespace WLMConverterWizard
 
                 if (Directory.Exists(strTargetPath))
                 {
-                    Process process = Process.Start("explorer.exe", "\"" + @strTargetPath + "\"");                    
+                    Process.Start("explorer.exe", "\"" + @strTargetPath + "\"");                    
                 }                               
                 strFirstMBox = null;                  
                 strMailType = null;
@@ -192,7 +190,7 @@ namespace WLMConverterWizard
             }
             catch (Exception ex)
             {
-                DialogResult res = MessageBox.Show(ex.Message);
+                MessageBox.Show(ex.Message);
             }
         }              
     }

@@ -82,8 +82,7 @@ namespace WLMConverterWizard
                                 TargetPath = folderTextBox.Text + "\\" + TargetPath;
                                 if (!Directory.Exists(TargetPath))
                                 {
-                                    DirectoryInfo CreatedDirectory = Directory.CreateDirectory(TargetPath);
-                                    CreatedDirectory = null;
+                                    Directory.CreateDirectory(TargetPath);
                                 }
                             }
                             catch { }
@@ -113,8 +112,7 @@ namespace WLMConverterWizard
                                         if (!Directory.Exists("" + TargetPath + "\\" + PathSegment + ""))
                                         {
                                             TargetPath = TargetPath + "\\" + PathSegment;
-                                            DirectoryInfo SegmentDirectory = Directory.CreateDirectory(TargetPath);
-                                            SegmentDirectory = null;
+                                            Directory.CreateDirectory(TargetPath);
                                         }
                                         else TargetPath = TargetPath + "\\" + PathSegment;
 
@@ -203,7 +201,7 @@ namespace WLMConverterWizard
             }
             catch (Exception CaughtException)
             {
-                DialogResult Result_0541 = System.Windows.Forms.MessageBox.Show(CaughtException.Message);
+                System.Windows.Forms.MessageBox.Show(CaughtException.Message);
 
             }
         }

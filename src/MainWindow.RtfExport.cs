@@ -83,8 +83,7 @@ namespace WLMConverterWizard
                                     strDestinationDirectory;
                                 if (!Directory.Exists(strDestinationDirectory))
                                 {
-                                    DirectoryInfo di =
-                                        Directory.CreateDirectory(strDestinationDirectory);
+                                    Directory.CreateDirectory(strDestinationDirectory);
                                 }
                             }
                             catch (Exception ex)
@@ -119,8 +118,7 @@ namespace WLMConverterWizard
                                         {
                                             strDestinationDirectory = strDestinationDirectory +
                                                                       StringTable.Get(1144) + tempSubDir;
-                                            DirectoryInfo di =
-                                                Directory.CreateDirectory(strDestinationDirectory);
+                                            Directory.CreateDirectory(strDestinationDirectory);
                                         }
                                         else
                                             strDestinationDirectory = strDestinationDirectory +
@@ -190,7 +188,7 @@ namespace WLMConverterWizard
                 string llocalCopDestDir = folderTextBox.Text;
                 {
                     ResetControls();
-                    DialogResult answer = TopMostMessageBox.Show(copyModelcompletionMessage, messageBoxCaption);
+                    TopMostMessageBox.Show(copyModelcompletionMessage, messageBoxCaption);
                     if (useDefaultSettings)
                     {
                         copyModelcompletionMessage = StringTable.Get(40219);
@@ -213,7 +211,7 @@ namespace WLMConverterWizard
             }
             catch (Exception err)
             {
-                DialogResult dialogResult = MessageBox.Show(err.Message);
+                MessageBox.Show(err.Message);
             }
         }
     }

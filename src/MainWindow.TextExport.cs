@@ -86,7 +86,7 @@ namespace WLMConverterWizard
 
                                 if (!Directory.Exists(strTargetDirectory))
                                 {
-                                    DirectoryInfo dri = Directory.CreateDirectory(strTargetDirectory);
+                                    Directory.CreateDirectory(strTargetDirectory);
                                 }
                             }
                             catch (Exception ex) { AppendLogLine(strTargetDirectory + " : " + ex.Message); continue; }
@@ -114,7 +114,7 @@ namespace WLMConverterWizard
                                         if (!Directory.Exists(strTargetDirectory + CNCDataMigrator.BACK_SLASH + folder))
                                         {
                                             strTargetDirectory = strTargetDirectory + CNCDataMigrator.BACK_SLASH + folder;
-                                            DirectoryInfo dri = Directory.CreateDirectory(strTargetDirectory);
+                                            Directory.CreateDirectory(strTargetDirectory);
                                         }
                                         else
                                             strTargetDirectory = strTargetDirectory + CNCDataMigrator.BACK_SLASH + folder;
@@ -182,12 +182,12 @@ namespace WLMConverterWizard
                 string strLogFilePath = string.Concat(LogFolder, MIGRATION_PROCESS_LOG);
                 if (File.Exists(strLogFilePath))
                 {
-                    Process src = Process.Start(CNCDataMigrator.WINDOWS_EXPLORER, strLogFilePath);
+                    Process.Start(CNCDataMigrator.WINDOWS_EXPLORER, strLogFilePath);
 
                 }
                 if (Directory.Exists(srcPath1))
                 {
-                    Process p = Process.Start(CNCDataMigrator.WINDOWS_EXPLORER, srcPath1);
+                    Process.Start(CNCDataMigrator.WINDOWS_EXPLORER, srcPath1);
 
 
                 }
@@ -200,7 +200,7 @@ namespace WLMConverterWizard
             }
             catch (Exception ex)
             {
-                DialogResult dr = MessageBox.Show(ex.Message);
+                MessageBox.Show(ex.Message);
             }
 
 
