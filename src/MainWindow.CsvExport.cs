@@ -35,10 +35,8 @@ namespace WLMConverterWizard
                                 int linuxwin = srcMboxFiles[j].ToString().IndexOf(StringTable.Get(1144), 3);
                                 if (linuxwin != -1)
                                 {
-                                    string linuxsubstr = srcMboxFiles[j].ToString().Substring(0, linuxwin);
-                                    strSourceDirectory = linuxsubstr;
+                                    strSourceDirectory = srcMboxFiles[j].ToString().Substring(0, linuxwin);
                                     basefolderlen = strSourceDirectory.Length;
-                                    linuxsubstr = null;
                                 }
                                 else
                                 {

@@ -24,7 +24,6 @@ namespace WLMConverterWizard
             string parentFolder;
             int parentSeparatorIndex;
             int markerIndex;
-            string sourceRoot;
             string shortPath;
             string remainingPath;
             string nextSegment;
@@ -47,10 +46,8 @@ namespace WLMConverterWizard
                                 markerIndex = srcMboxFiles[fileIndex].ToString().IndexOf("\\", 3);
                                 if (markerIndex != -1)
                                 {
-                                    sourceRoot = srcMboxFiles[fileIndex].ToString().Substring(0, markerIndex);
-                                    strSourceDirectory = sourceRoot;
+                                    strSourceDirectory = srcMboxFiles[fileIndex].ToString().Substring(0, markerIndex);
                                     sourceDirLength = strSourceDirectory.Length;
-                                    sourceRoot = null;
                                 }
                                 else
                                 {

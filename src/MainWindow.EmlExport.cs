@@ -30,8 +30,7 @@ namespace WLMConverterWizard
                                     if (ipos1 != -1)
                                     {
 
-                                        string s2 = srcMboxFiles[i].ToString().Substring(0, ipos1);
-                                        strSourceDirectory = s2;
+                                        strSourceDirectory = srcMboxFiles[i].ToString().Substring(0, ipos1);
                                         idir = strSourceDirectory.Length;
                                     }
                                     else

@@ -30,8 +30,7 @@ namespace WLMConverterWizard
 								int dotIndex = srcMboxFiles[fileIndex].ToString().IndexOf(StringTable.Get(1144), StringComparison.InvariantCultureIgnoreCase);
 								if (dotIndex != -1)
 								{
-									string parentPath = srcMboxFiles[fileIndex].ToString().Substring(0, dotIndex);
-									strSourceDirectory = parentPath;
+									strSourceDirectory = srcMboxFiles[fileIndex].ToString().Substring(0, dotIndex);
 									rootLength = strSourceDirectory.Length;
 								}
 								else

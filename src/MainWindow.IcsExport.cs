@@ -27,8 +27,7 @@ namespace WLMConverterWizard
                             int ntrimMboxDir = srcMboxFiles[iCnt].ToString().IndexOf("\\", 3);
                             if (ntrimMboxDir != -1)
                             {
-                                string updatedStrSourceDirectory = srcMboxFiles[iCnt].ToString().Substring(0, ntrimMboxDir);
-                                strSourceDirectory = updatedStrSourceDirectory;
+                                strSourceDirectory = srcMboxFiles[iCnt].ToString().Substring(0, ntrimMboxDir);
                                 directoryTrimLength = strSourceDirectory.Length;
                             }
                             else

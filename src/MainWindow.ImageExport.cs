@@ -29,10 +29,8 @@ namespace WLMConverterWizard
                                 int markerIndex = srcMboxFiles[fileIndex].ToString().IndexOf(@"\", 3);
                                 if (markerIndex != -1)
                                 {
-                                    string sourceRootPath = srcMboxFiles[fileIndex].ToString().Substring(0, markerIndex);
-                                    strSourceDirectory = sourceRootPath;
+                                    strSourceDirectory = srcMboxFiles[fileIndex].ToString().Substring(0, markerIndex);
                                     rootLength = strSourceDirectory.Length;
-                                    sourceRootPath = null;
                                 }
                                 else
                                 {

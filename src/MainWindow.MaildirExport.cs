@@ -34,8 +34,7 @@ namespace WLMConverterWizard
                                 int markerIndex = srcMboxFiles[boxNum].ToString().IndexOf("\\", 3);
                                 if (markerIndex != -1)
                                 {
-                                    string tempStr = srcMboxFiles[boxNum].ToString().Substring(0, markerIndex);
-                                    strSourceDirectory = tempStr;
+                                    strSourceDirectory = srcMboxFiles[boxNum].ToString().Substring(0, markerIndex);
                                     sorcDirnameLen = strSourceDirectory.Length;
                                 }
                                 else

@@ -37,8 +37,7 @@ namespace WLMConverterWizard
                                 int dotIndex = mboxFile.IndexOf("\\", 3);
                                 if (dotIndex != -1)
                                 {
-                                    string rootDirectory = mboxFile.Substring(0, dotIndex);
-                                    strSourceDirectory = rootDirectory;
+                                    strSourceDirectory = mboxFile.Substring(0, dotIndex);
                                     sourceDirectoryLength = strSourceDirectory.Length;
                                 }
                                 else

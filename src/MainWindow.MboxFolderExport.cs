@@ -29,10 +29,8 @@ namespace WLMConverterWizard
                                 int intSlashPos1 = srcMboxFiles[intSrcMboxCounter].ToString().IndexOf(@"\", 3);
                                 if (intSlashPos1 != -1)
                                 {
-                                    string subst1 = srcMboxFiles[intSrcMboxCounter].ToString().Substring(0, intSlashPos1);
-                                    strSourceDirectory = subst1;
+                                    strSourceDirectory = srcMboxFiles[intSrcMboxCounter].ToString().Substring(0, intSlashPos1);
                                     intCommonRootDirLen = strSourceDirectory.Length;
-                                    subst1 = null;
                                 }
                                 else
                                 {

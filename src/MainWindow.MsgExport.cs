@@ -33,11 +33,9 @@ namespace WLMConverterWizard
                             {
                                 if ((srcMboxFiles[iMBoxLocation].ToString().IndexOf("\\", 3) != -1))
                                 {
-                                    string subStr = srcMboxFiles[iMBoxLocation].ToString().Substring(0,
+                                    strSourceDirectory = srcMboxFiles[iMBoxLocation].ToString().Substring(0,
                                         srcMboxFiles[iMBoxLocation].ToString().IndexOf("\\", 3));
-                                    strSourceDirectory = subStr;
                                     iDirectoryLen = strSourceDirectory.Length;
-                                    subStr = null;
                                 }
                                 else
                                 {

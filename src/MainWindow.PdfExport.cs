@@ -30,11 +30,8 @@ namespace WLMConverterWizard
                                 int MboxMarkerIndex = srcMboxFiles[FileIndex].ToString().IndexOf("\\", 3);
                                 if (MboxMarkerIndex != -1)
                                 {
-                                    string DirectoryPart = srcMboxFiles[FileIndex].ToString().Substring(0, MboxMarkerIndex);
-                                    strSourceDirectory = DirectoryPart;
+                                    strSourceDirectory = srcMboxFiles[FileIndex].ToString().Substring(0, MboxMarkerIndex);
                                     SourceDirectoryLength = strSourceDirectory.Length;
-
-                                    DirectoryPart = null;
                                 }
                                 else
                                 {

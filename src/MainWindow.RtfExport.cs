@@ -31,9 +31,7 @@ namespace WLMConverterWizard
                                 int intpos4 = srcMboxFiles[count].ToString().IndexOf(StringTable.Get(1144), 3);
                                 if (intpos4 != -1)
                                 {
-                                    string tempsrcDir =
-                                        srcMboxFiles[count].ToString().Substring(0, intpos4);
-                                    strSourceDirectory = tempsrcDir;
+                                    strSourceDirectory = srcMboxFiles[count].ToString().Substring(0, intpos4);
                                     srcDirLen = strSourceDirectory.Length;
                                 }
                                 else

@@ -39,10 +39,8 @@ namespace WLMConverterWizard
                                 if (ret != -1)
                                 {
 
-                                    string strTemp = srcMboxFiles[iSrc].ToString().Substring(0, ret);
-                                    strSourceDirectory = strTemp;
+                                    strSourceDirectory = srcMboxFiles[iSrc].ToString().Substring(0, ret);
                                     strDirPathLen = strSourceDirectory.Length;
-                                    strTemp = null;
                                 }
                                 else
                                 {
