@@ -20,7 +20,7 @@ namespace WLMConverterWizard
             try
             {
                 int basefolderlen = strSourceDirectory.Length;
-                string lastdbname = string.Empty;
+                string previousFolder = string.Empty;
                 int parentfoldernumberseq = 0;
                 int j = 0;
                 while (j < srcMboxFiles.Count)
@@ -32,10 +32,10 @@ namespace WLMConverterWizard
                         {
                             if (rootPath.Length == 0)
                             {
-                                int linuxwin = srcMboxFiles[j].ToString().IndexOf(StringTable.Get(1144), 3);
-                                if (linuxwin != -1)
+                                int rootSeparatorIndex = srcMboxFiles[j].ToString().IndexOf(StringTable.Get(1144), 3);
+                                if (rootSeparatorIndex != -1)
                                 {
-                                    strSourceDirectory = srcMboxFiles[j].ToString().Substring(0, linuxwin);
+                                    strSourceDirectory = srcMboxFiles[j].ToString().Substring(0, rootSeparatorIndex);
                                     basefolderlen = strSourceDirectory.Length;
                                 }
                                 else
@@ -48,29 +48,29 @@ namespace WLMConverterWizard
                         catch
                         {
                         }
-                        string dbname = string.Empty;
-                        int lastdbnameindex = srcMboxFiles[j].ToString().LastIndexOf('\\');
-                        if (lastdbnameindex != -1)
+                        string sourceFileName = string.Empty;
+                        int separatorIndex = srcMboxFiles[j].ToString().LastIndexOf('\\');
+                        if (separatorIndex != -1)
                         {
-                            dbname = srcMboxFiles[j].ToString().Substring(lastdbnameindex + 1);
-                            errorContext = srcMboxFiles[j].ToString().Substring(0, lastdbnameindex);
-                            string usrdb = errorContext;
-                            if (usrdb.Length > 40)
+                            sourceFileName = srcMboxFiles[j].ToString().Substring(separatorIndex + 1);
+                            errorContext = srcMboxFiles[j].ToString().Substring(0, separatorIndex);
+                            string shortPath = errorContext;
+                            if (shortPath.Length > 40)
                             {
-                                usrdb = usrdb.Remove(0, usrdb.Length - 40);
-                                usrdb = StringTable.Get(4265) + usrdb;
+                                shortPath = shortPath.Remove(0, shortPath.Length - 40);
+                                shortPath = StringTable.Get(4265) + shortPath;
                             }
-                            errorContext = usrdb;
-                            lastdbnameindex = dbname.ToString().LastIndexOf('.');
-                            if (lastdbnameindex != -1) dbname = dbname.ToString().Substring(0, lastdbnameindex);
-                            usrdb = null;
+                            errorContext = shortPath;
+                            separatorIndex = sourceFileName.ToString().LastIndexOf('.');
+                            if (separatorIndex != -1) sourceFileName = sourceFileName.ToString().Substring(0, separatorIndex);
+                            shortPath = null;
                         }
                         string destfolderpath = string.Empty;
                         string destfoldersubpath = string.Empty;
-                        lastdbnameindex = strSourceDirectory.ToString().LastIndexOf('\\');
-                        if (lastdbnameindex != -1)
+                        separatorIndex = strSourceDirectory.ToString().LastIndexOf('\\');
+                        if (separatorIndex != -1)
                         {
-                            destfoldersubpath = strSourceDirectory.ToString().Substring(lastdbnameindex + 1);
+                            destfoldersubpath = strSourceDirectory.ToString().Substring(separatorIndex + 1);
                             destfolderpath = destfoldersubpath;
                             try
                             {
@@ -92,23 +92,23 @@ namespace WLMConverterWizard
                         if (basefolderlen + 1 < srcMboxFiles[j].ToString().Length)
                         {
                             string foldername = srcMboxFiles[j].ToString().Substring(basefolderlen + 1);
-                            lastdbnameindex = strSourceDirectory.ToString().LastIndexOf('\\');
-                            if (lastdbnameindex != -1)
+                            separatorIndex = strSourceDirectory.ToString().LastIndexOf('\\');
+                            if (separatorIndex != -1)
                             {
-                                while (lastdbnameindex != -1)
+                                while (separatorIndex != -1)
                                 {
-                                    lastdbnameindex = foldername.IndexOf('\\');
-                                    if (lastdbnameindex != -1)
+                                    separatorIndex = foldername.IndexOf('\\');
+                                    if (separatorIndex != -1)
                                     {
-                                        string orgdatapath = foldername.Substring(0, lastdbnameindex);
-                                        if (!Directory.Exists(destfolderpath + StringTable.Get(1144) + orgdatapath))
+                                        string pathSegment = foldername.Substring(0, separatorIndex);
+                                        if (!Directory.Exists(destfolderpath + StringTable.Get(1144) + pathSegment))
                                         {
-                                            destfolderpath = destfolderpath + StringTable.Get(1144) + orgdatapath;
+                                            destfolderpath = destfolderpath + StringTable.Get(1144) + pathSegment;
                                             Directory.CreateDirectory(destfolderpath);
                                         }
-                                        else destfolderpath = destfolderpath + StringTable.Get(1144) + orgdatapath;
-                                        foldername = foldername.Remove(0, lastdbnameindex + 1);
-                                        orgdatapath = null;
+                                        else destfolderpath = destfolderpath + StringTable.Get(1144) + pathSegment;
+                                        foldername = foldername.Remove(0, separatorIndex + 1);
+                                        pathSegment = null;
                                     }
                                     else
                                     {
@@ -119,20 +119,20 @@ namespace WLMConverterWizard
                             foldername = null;
                         }
                         string rootfolder = string.Empty;
-                        int srcmbox = srcMboxFiles[j].ToString().LastIndexOf('\\');
-                        if (srcmbox != -1)
+                        int parentSeparatorIndex = srcMboxFiles[j].ToString().LastIndexOf('\\');
+                        if (parentSeparatorIndex != -1)
                         {
-                            rootfolder = srcMboxFiles[j].ToString().Substring(0, srcmbox);
-                            if (rootfolder == lastdbname || lastdbname.Length == 0)
+                            rootfolder = srcMboxFiles[j].ToString().Substring(0, parentSeparatorIndex);
+                            if (rootfolder == previousFolder || previousFolder.Length == 0)
                             {
                                 parentfoldernumberseq = parentfoldernumberseq + 1;
                             }
                             else parentfoldernumberseq = 1;
-                            lastdbname = rootfolder;
+                            previousFolder = rootfolder;
                         }
                         else parentfoldernumberseq = j;
                         await ReadFolderStructure(parentfoldernumberseq, 18, null, destfolderpath, srcFoldersList[j].ToString(), "", null, null, null, null, srcMboxFiles[j].ToString());
-                        dbname = null;
+                        sourceFileName = null;
                         destfolderpath = null;
                         destfoldersubpath = null;
                         rootfolder = null;
@@ -142,10 +142,10 @@ namespace WLMConverterWizard
                     }
                     j = j + 1;
                 }
-                string finalsideMsg;
-                if (isExporting == true) finalsideMsg = StringTable.Get(39848);
-                else finalsideMsg = StringTable.Get(39887);
-                finalsideMsg = finalsideMsg + StringTable.Get(39973) + folderTextBox.Text.Trim();
+                string completionMessage;
+                if (isExporting == true) completionMessage = StringTable.Get(39848);
+                else completionMessage = StringTable.Get(39887);
+                completionMessage = completionMessage + StringTable.Get(39973) + folderTextBox.Text.Trim();
                 try
                 {
                     string exportdetails = StringTable.Get(40040) + folderTextBox.Text.Trim();
@@ -159,11 +159,11 @@ namespace WLMConverterWizard
                 }
                 string finalfolder = folderTextBox.Text;
                 ResetControls();
-                TopMostMessageBox.Show(finalsideMsg, messageBoxCaption);
+                TopMostMessageBox.Show(completionMessage, messageBoxCaption);
                 if (useDefaultSettings == true)
                 {
-                    finalsideMsg = StringTable.Get(40219);
-                    TopMostMessageBox.Show(finalsideMsg, messageBoxCaption);
+                    completionMessage = StringTable.Get(40219);
+                    TopMostMessageBox.Show(completionMessage, messageBoxCaption);
                 }
                 string textfilepath = LogFolder + StringTable.Get(1781);
                 if (File.Exists(textfilepath))
@@ -171,8 +171,8 @@ namespace WLMConverterWizard
                     Process.Start(StringTable.Get(40495), textfilepath);
                 }
                 if (Directory.Exists(finalfolder)) Process.Start(StringTable.Get(40495), finalfolder);
-                lastdbname = null;
-                finalsideMsg = null;
+                previousFolder = null;
+                completionMessage = null;
                 finalfolder = null;
                 textfilepath = null;
             }

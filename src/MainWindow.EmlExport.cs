@@ -12,9 +12,9 @@ namespace WLMConverterWizard
             try
             {
 
-                int idir = strSourceDirectory.Length;
-                string strSubFolder = string.Empty;
-                int nonameCnt = 0;
+                int rootLength = strSourceDirectory.Length;
+                string previousFolder = string.Empty;
+                int folderIndex = 0;
 
                 for (int i = 0; i < srcMboxFiles.Count; ++i)
                 {
@@ -31,13 +31,13 @@ namespace WLMConverterWizard
                                     {
 
                                         strSourceDirectory = srcMboxFiles[i].ToString().Substring(0, ipos1);
-                                        idir = strSourceDirectory.Length;
+                                        rootLength = strSourceDirectory.Length;
                                     }
                                     else
                                     {
                                         //directory selected, not a mailbox..
                                         strSourceDirectory = srcMboxFiles[i].ToString().Substring(0, 3);
-                                        idir = strSourceDirectory.Length;
+                                        rootLength = strSourceDirectory.Length;
 
                                     }
 
@@ -52,13 +52,13 @@ namespace WLMConverterWizard
                         {
                             mboxSubDirName = srcMboxFiles[i].ToString().Substring(pos3 + 1);
                             errorContext = srcMboxFiles[i].ToString().Substring(0, pos3);
-                            string k2 = errorContext;
-                            if (k2.Length > 40)
+                            string shortPath = errorContext;
+                            if (shortPath.Length > 40)
                             {
-                                k2 = k2.Remove(0, k2.Length - 40);
-                                k2 = "..." + k2;
+                                shortPath = shortPath.Remove(0, shortPath.Length - 40);
+                                shortPath = "..." + shortPath;
                             }
-                            errorContext = k2;
+                            errorContext = shortPath;
 
                             int pos4 = mboxSubDirName.ToString().LastIndexOf('.');
                             if (pos4 != -1) mboxSubDirName = mboxSubDirName.ToString().Substring(0, pos4);
@@ -92,12 +92,12 @@ namespace WLMConverterWizard
                         {
                             strDestDirectory = folderTextBox.Text;
                         }
-                        if (idir == 3)
-                            idir = 2;
+                        if (rootLength == 3)
+                            rootLength = 2;
 
-                        if (idir + 1 < srcMboxFiles[i].ToString().Length)
+                        if (rootLength + 1 < srcMboxFiles[i].ToString().Length)
                         {
-                            mailboxDir = srcMboxFiles[i].ToString().Substring(idir + 1);
+                            mailboxDir = srcMboxFiles[i].ToString().Substring(rootLength + 1);
 
                             //make the sub-directory tree in the destination folder.
                             //
@@ -129,27 +129,27 @@ namespace WLMConverterWizard
                         }
 
 
-                        string desiredMailDir = String.Empty;
+                        string mailboxFolder = String.Empty;
                         int ix = srcMboxFiles[i].ToString().LastIndexOf('\\');
                         if (ix != -1)
                         {
-                            desiredMailDir = srcMboxFiles[i].ToString().Substring(0, ix);
-                            if ((desiredMailDir == strSubFolder) || (strSubFolder.Length == 0))
+                            mailboxFolder = srcMboxFiles[i].ToString().Substring(0, ix);
+                            if ((mailboxFolder == previousFolder) || (previousFolder.Length == 0))
                             {
-                                nonameCnt = nonameCnt + 1;
+                                folderIndex = folderIndex + 1;
                             }
                             else
-                                nonameCnt = 1;
+                                folderIndex = 1;
 
-                            strSubFolder = desiredMailDir;
+                            previousFolder = mailboxFolder;
 
                         }
                         else
                         {
-                            nonameCnt = i;
+                            folderIndex = i;
                         }
 
-                        int cnt = await ReadFolderStructure(nonameCnt, 2, null, strDestDirectory, srcFoldersList[i].ToString(), "", null, null, null, null, srcMboxFiles[i].ToString());
+                        int cnt = await ReadFolderStructure(folderIndex, 2, null, strDestDirectory, srcFoldersList[i].ToString(), "", null, null, null, null, srcMboxFiles[i].ToString());
 
 
 
@@ -158,18 +158,18 @@ namespace WLMConverterWizard
 
                 }
 
-                string sers = string.Empty;
+                string completionMessage = string.Empty;
 
                 if (isExporting)
-                    sers = "Exported Outlook .pst files to this location (converting to bmp iamges, other file types and compressing .xml eMails)";
+                    completionMessage = "Exported Outlook .pst files to this location (converting to bmp iamges, other file types and compressing .xml eMails)";
                 else
-                    sers = "Exported Outlook .pst files to this location (converting to bmp iamges, other file types and compressing .xml eMails)";
-                sers = sers + ": " + folderTextBox.Text.Trim();
+                    completionMessage = "Exported Outlook .pst files to this location (converting to bmp iamges, other file types and compressing .xml eMails)";
+                completionMessage = completionMessage + ": " + folderTextBox.Text.Trim();
 
                 try
                 {
-                    string Path2M1 = "Path to Manifest for Imaged Msgs export: " + folderTextBox.Text.Trim();
-                    AppendLogLine(Path2M1);
+                    string logLine = "Path to Manifest for Imaged Msgs export: " + folderTextBox.Text.Trim();
+                    AppendLogLine(logLine);
                     if (isExporting)
                         AppendLogLine("Path to Manifest for Imaged Msgs export: ");
                     else
@@ -181,16 +181,16 @@ namespace WLMConverterWizard
                 string destFolder = folderTextBox.Text;
 
                 ResetControls();
-                TopMostMessageBox.Show(sers, messageBoxCaption);
+                TopMostMessageBox.Show(completionMessage, messageBoxCaption);
                 if (useDefaultSettings)
                 {
-                    sers = "Note: to view the entire history report, ensure multi-line logging is enabled in Edit --> Settings...menu";
-                    TopMostMessageBox.Show(sers, messageBoxCaption);
+                    completionMessage = "Note: to view the entire history report, ensure multi-line logging is enabled in Edit --> Settings...menu";
+                    TopMostMessageBox.Show(completionMessage, messageBoxCaption);
                 }
-                string ExportLocation = LogFolder + NCGeneralGlobal.MIGRATION_PROCESS_LOG;
-                if (File.Exists(ExportLocation))
+                string logFilePath = LogFolder + NCGeneralGlobal.MIGRATION_PROCESS_LOG;
+                if (File.Exists(logFilePath))
                 {
-                    Process.Start("explorer.exe", ExportLocation);
+                    Process.Start("explorer.exe", logFilePath);
                 }
                 if (Directory.Exists(destFolder))
                 {

@@ -27,10 +27,10 @@ namespace WLMConverterWizard
 						{
 							if (rootPath.Length == 0)
 							{
-								int dotIndex = srcMboxFiles[fileIndex].ToString().IndexOf(StringTable.Get(1144), StringComparison.InvariantCultureIgnoreCase);
-								if (dotIndex != -1)
+								int rootSeparatorIndex = srcMboxFiles[fileIndex].ToString().IndexOf(StringTable.Get(1144), StringComparison.InvariantCultureIgnoreCase);
+								if (rootSeparatorIndex != -1)
 								{
-									strSourceDirectory = srcMboxFiles[fileIndex].ToString().Substring(0, dotIndex);
+									strSourceDirectory = srcMboxFiles[fileIndex].ToString().Substring(0, rootSeparatorIndex);
 									rootLength = strSourceDirectory.Length;
 								}
 								else

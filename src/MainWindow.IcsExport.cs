@@ -15,8 +15,8 @@ namespace WLMConverterWizard
             try
             {
                 int directoryTrimLength = strSourceDirectory.Length;
-                string pstWorkDirectory = string.Empty;
-                int pstRegistrPoint = 0;
+                string previousFolder = string.Empty;
+                int folderIndex = 0;
                 for (int iCnt = 0; iCnt < srcMboxFiles.Count; iCnt++)
                 {
                     try
@@ -24,10 +24,10 @@ namespace WLMConverterWizard
                         if ((!isExporting) && (rootPath.Length == 0))
                         {
                             // setup working source directory
-                            int ntrimMboxDir = srcMboxFiles[iCnt].ToString().IndexOf("\\", 3);
-                            if (ntrimMboxDir != -1)
+                            int rootSeparatorIndex = srcMboxFiles[iCnt].ToString().IndexOf("\\", 3);
+                            if (rootSeparatorIndex != -1)
                             {
-                                strSourceDirectory = srcMboxFiles[iCnt].ToString().Substring(0, ntrimMboxDir);
+                                strSourceDirectory = srcMboxFiles[iCnt].ToString().Substring(0, rootSeparatorIndex);
                                 directoryTrimLength = strSourceDirectory.Length;
                             }
                             else
@@ -45,22 +45,22 @@ namespace WLMConverterWizard
                     try
                     {
                         // setup working destination/target
-                        string shortPSTName = string.Empty;
+                        string sourceFileName = string.Empty;
                         int dirBreak = srcMboxFiles[iCnt].ToString().LastIndexOf('\\');
                         if (dirBreak != -1)
                         {
-                            shortPSTName = srcMboxFiles[iCnt].ToString().Substring(dirBreak + 1);
+                            sourceFileName = srcMboxFiles[iCnt].ToString().Substring(dirBreak + 1);
                             errorContext = srcMboxFiles[iCnt].ToString().Substring(0, dirBreak);
-                            string pstRegNameSource = errorContext;
-                            if (pstRegNameSource.Length > 40)
+                            string shortPath = errorContext;
+                            if (shortPath.Length > 40)
                             {
-                                pstRegNameSource = pstRegNameSource.Remove(0, pstRegNameSource.Length - 40);
-                                pstRegNameSource = "..." + pstRegNameSource;
+                                shortPath = shortPath.Remove(0, shortPath.Length - 40);
+                                shortPath = "..." + shortPath;
                             }
-                            errorContext = pstRegNameSource;
+                            errorContext = shortPath;
 
-                            dirBreak = shortPSTName.ToString().LastIndexOf('.');
-                            if (dirBreak != -1) shortPSTName = shortPSTName.ToString().Substring(0, dirBreak);
+                            dirBreak = sourceFileName.ToString().LastIndexOf('.');
+                            if (dirBreak != -1) sourceFileName = sourceFileName.ToString().Substring(0, dirBreak);
                         }
 
                         string updatedStrTargetDirectory = string.Empty;
@@ -125,28 +125,28 @@ namespace WLMConverterWizard
                             }
                         }
 
-                        string previousDirName = string.Empty;
+                        string mailboxFolder = string.Empty;
                         int dirIndex = srcMboxFiles[iCnt].ToString().LastIndexOf('\\');
                         if (dirIndex != -1)
                         {
-                            previousDirName = srcMboxFiles[iCnt].ToString().Substring(0, dirIndex);
-                            if ((previousDirName == pstWorkDirectory) || (pstWorkDirectory.Length == 0))
+                            mailboxFolder = srcMboxFiles[iCnt].ToString().Substring(0, dirIndex);
+                            if ((mailboxFolder == previousFolder) || (previousFolder.Length == 0))
                             {
-                                pstRegistrPoint++;
+                                folderIndex++;
                             }
                             else
                             {
-                                pstRegistrPoint = 1;
+                                folderIndex = 1;
                             }
-                            pstWorkDirectory = previousDirName;
+                            previousFolder = mailboxFolder;
                         }
                         else
                         {
-                            pstRegistrPoint = iCnt;
+                            folderIndex = iCnt;
                         }
 
                         await ReadFolderStructure(
-                            pstRegistrPoint,
+                            folderIndex,
                             19,
                             null,
                             updatedStrTargetDirectory,
@@ -166,51 +166,51 @@ namespace WLMConverterWizard
                 }
 
                 // Show completion message
-                string strCompletedImportProcess;
+                string completionMessage;
                 if (isExporting)
-                    strCompletedImportProcess = "\n Converter have completed importing of any selected MBOX files to format \nfor external use using Outlook (PST), EML or MBOX files to be saved to \nyour selected destination directory.";
-                else strCompletedImportProcess = "\n Converter have completed importing of any selected MBOX files \nusing selected format Outlook (MS-Outlook PST), EML or MBOX to be saved to \nyour selected destination directory.";
+                    completionMessage = "\n Converter have completed importing of any selected MBOX files to format \nfor external use using Outlook (PST), EML or MBOX files to be saved to \nyour selected destination directory.";
+                else completionMessage = "\n Converter have completed importing of any selected MBOX files \nusing selected format Outlook (MS-Outlook PST), EML or MBOX to be saved to \nyour selected destination directory.";
 
-                strCompletedImportProcess = strCompletedImportProcess + "\n\n Your selected destination directory is : \n\n" + folderTextBox.Text.Trim();
+                completionMessage = completionMessage + "\n\n Your selected destination directory is : \n\n" + folderTextBox.Text.Trim();
                 
                 try
                 {
-                    string updateLog = "\n Your selected destination directory is : " + folderTextBox.Text.Trim();
-                    AppendLogLine(updateLog);
+                    string logLine = "\n Your selected destination directory is : " + folderTextBox.Text.Trim();
+                    AppendLogLine(logLine);
                     if (isExporting) AppendLogLine("\n Converter have completed importing of any selected MBOX files to format for external use using Outlook (PST), EML or MBOX files to be saved to  your selected destination directory..");
                     else AppendLogLine("\n Converter have completed importing any selected MBOX files using selected format Outlook (MS-Outlook PST), EML or MBOX to be saved to  your selected destination directory..");
-                    updateLog = null;
+                    logLine = null;
                 }
                 catch
                 {
                     // fail silent
                 }
 
-                string newTargetDirectory = folderTextBox.Text;
+                string outputFolder = folderTextBox.Text;
                 ResetControls();
                                 
-                MainWindow.TopMostMessageBox.Show(strCompletedImportProcess, messageBoxCaption);
+                MainWindow.TopMostMessageBox.Show(completionMessage, messageBoxCaption);
                 if (useDefaultSettings)
                 {
-                    strCompletedImportProcess = "\n\n Note! All MBOX files have been deleted from Source directory and their represented folders.";
-                    System.Windows.Forms.DialogResult resultDeleteCompleteMessage = TopMostMessageBox.Show(strCompletedImportProcess, messageBoxCaption);
+                    completionMessage = "\n\n Note! All MBOX files have been deleted from Source directory and their represented folders.";
+                    System.Windows.Forms.DialogResult resultDeleteCompleteMessage = TopMostMessageBox.Show(completionMessage, messageBoxCaption);
                 }
 
-                string openTargetFolder = LogFolder + NCGeneralGlobal.MIGRATION_PROCESS_LOG;
+                string logFilePath = LogFolder + NCGeneralGlobal.MIGRATION_PROCESS_LOG;
 
-                if (System.IO.File.Exists(openTargetFolder))
+                if (System.IO.File.Exists(logFilePath))
                 {
-                    System.Diagnostics.Process notepadProcess = System.Diagnostics.Process.Start("explorer.exe", openTargetFolder);
-                    notepadProcess?.Dispose();
+                    System.Diagnostics.Process explorerProcess = System.Diagnostics.Process.Start("explorer.exe", logFilePath);
+                    explorerProcess?.Dispose();
                 }
 
-                if (System.IO.Directory.Exists(newTargetDirectory)) System.Diagnostics.Process.Start("explorer.exe", newTargetDirectory)?.Dispose();                
+                if (System.IO.Directory.Exists(outputFolder)) System.Diagnostics.Process.Start("explorer.exe", outputFolder)?.Dispose();                
                 
                 // clean up
-                pstWorkDirectory = null;
-                strCompletedImportProcess = null;
-                newTargetDirectory = null;
-                openTargetFolder = null;
+                previousFolder = null;
+                completionMessage = null;
+                outputFolder = null;
+                logFilePath = null;
             }
             catch (Exception _Exception)
             {

@@ -9,7 +9,7 @@ namespace WLMConverterWizard
     {
         private async void ExportToMaildir()
         {
-            int sorcDirnameLen;
+            int rootLength;
             int boxNum = 0;
             int folderLevel = 0;
             string previousFolder = string.Empty;
@@ -17,7 +17,7 @@ namespace WLMConverterWizard
 
             try
             {
-                sorcDirnameLen = strSourceDirectory.Length;
+                rootLength = strSourceDirectory.Length;
                 previousFolder = string.Empty;
 
                 for (boxNum = 0; boxNum < srcMboxFiles.Count; boxNum++)
@@ -35,41 +35,41 @@ namespace WLMConverterWizard
                                 if (markerIndex != -1)
                                 {
                                     strSourceDirectory = srcMboxFiles[boxNum].ToString().Substring(0, markerIndex);
-                                    sorcDirnameLen = strSourceDirectory.Length;
+                                    rootLength = strSourceDirectory.Length;
                                 }
                                 else
                                 {
                                     strSourceDirectory = srcMboxFiles[boxNum].ToString().Substring(0, 3);
-                                    sorcDirnameLen = strSourceDirectory.Length;
+                                    rootLength = strSourceDirectory.Length;
                                 }
                             }
                         }
                         catch { }
 
                         srcfilename = string.Empty;
-                        int il = srcMboxFiles[boxNum].ToString().LastIndexOf("\\");
-                        if (il != -1)
+                        int separatorIndex = srcMboxFiles[boxNum].ToString().LastIndexOf("\\");
+                        if (separatorIndex != -1)
                         {
-                            srcfilename = srcMboxFiles[boxNum].ToString().Substring(il + 1);
-                            errorContext = srcMboxFiles[boxNum].ToString().Substring(0, il);
-                            string safeFilename = errorContext;
-                            if (safeFilename.Length>40)
+                            srcfilename = srcMboxFiles[boxNum].ToString().Substring(separatorIndex + 1);
+                            errorContext = srcMboxFiles[boxNum].ToString().Substring(0, separatorIndex);
+                            string shortPath = errorContext;
+                            if (shortPath.Length>40)
                             {
-                            safeFilename = safeFilename.Remove(0, safeFilename.Length-40);
-                            safeFilename = "c:\\" + safeFilename;
+                            shortPath = shortPath.Remove(0, shortPath.Length-40);
+                            shortPath = "c:\\" + shortPath;
                             }
-                            errorContext = safeFilename;
-                            il = srcfilename.ToString().LastIndexOf(".");
-                            if (il != -1)
-                                srcfilename = srcfilename.ToString().Substring(0, il);
+                            errorContext = shortPath;
+                            separatorIndex = srcfilename.ToString().LastIndexOf(".");
+                            if (separatorIndex != -1)
+                                srcfilename = srcfilename.ToString().Substring(0, separatorIndex);
                         }
 
                         string finalFolder = string.Empty;
                         string srcDir = string.Empty;
-                        il = strSourceDirectory.ToString().LastIndexOf("\\");
-                        if (il != -1)
+                        separatorIndex = strSourceDirectory.ToString().LastIndexOf("\\");
+                        if (separatorIndex != -1)
                         {
-                            srcDir = strSourceDirectory.ToString().Substring(il + 1);
+                            srcDir = strSourceDirectory.ToString().Substring(separatorIndex + 1);
                             finalFolder = srcDir;
                             try
                             {
@@ -86,40 +86,40 @@ namespace WLMConverterWizard
                             finalFolder = folderTextBox.Text;
 
                         // this will be where the data is processed
-                        if (sorcDirnameLen == 3)
-                            sorcDirnameLen = 2;
-                        if (sorcDirnameLen + 1 < srcMboxFiles[boxNum].ToString().Length)
+                        if (rootLength == 3)
+                            rootLength = 2;
+                        if (rootLength + 1 < srcMboxFiles[boxNum].ToString().Length)
                         {
-                            string newFolder = srcMboxFiles[boxNum].ToString().Substring(sorcDirnameLen + 1);
+                            string remainingPath = srcMboxFiles[boxNum].ToString().Substring(rootLength + 1);
 
-                            il = strSourceDirectory.ToString().LastIndexOf("\\");
-                            if (il != -1)
+                            separatorIndex = strSourceDirectory.ToString().LastIndexOf("\\");
+                            if (separatorIndex != -1)
                             {
                                 do
                                 {
-                                    il = newFolder.IndexOf('\\');
-                                    if (il != -1)
+                                    separatorIndex = remainingPath.IndexOf('\\');
+                                    if (separatorIndex != -1)
                                     {
-                                        string FolderPath = newFolder.Substring(0, il);
-                                        if (!Directory.Exists(finalFolder + "\\" + FolderPath))
+                                        string pathSegment = remainingPath.Substring(0, separatorIndex);
+                                        if (!Directory.Exists(finalFolder + "\\" + pathSegment))
                                         {
-                                            finalFolder = finalFolder + "\\" + FolderPath;
+                                            finalFolder = finalFolder + "\\" + pathSegment;
                                             Directory.CreateDirectory(finalFolder);
                                         }
                                         else
-                                            finalFolder = finalFolder + "\\" + FolderPath;
-                                        newFolder = newFolder.Remove(0, il + 1);
+                                            finalFolder = finalFolder + "\\" + pathSegment;
+                                        remainingPath = remainingPath.Remove(0, separatorIndex + 1);
                                     }
                                     else break;          // end occurs
-                                } while (il > -1);       // loop occurs
+                                } while (separatorIndex > -1);       // loop occurs
                             }
                         }
-                        string secondoryFolder = string.Empty;
-                        il = srcMboxFiles[boxNum].ToString().LastIndexOf("\\");
-                        if (il != -1)
+                        string mailboxFolder = string.Empty;
+                        separatorIndex = srcMboxFiles[boxNum].ToString().LastIndexOf("\\");
+                        if (separatorIndex != -1)
                         {
-                            secondoryFolder = srcMboxFiles[boxNum].ToString().Substring(0, il);
-                            if (secondoryFolder == previousFolder || previousFolder.Length == 0)
+                            mailboxFolder = srcMboxFiles[boxNum].ToString().Substring(0, separatorIndex);
+                            if (mailboxFolder == previousFolder || previousFolder.Length == 0)
                             {
                                 folderLevel++;
                             }
@@ -127,7 +127,7 @@ namespace WLMConverterWizard
                             {
                                 folderLevel = 1;
                             }
-                            previousFolder = secondoryFolder;
+                            previousFolder = mailboxFolder;
                         }
                         else
                         {
@@ -150,13 +150,13 @@ namespace WLMConverterWizard
                 message += "\t- Results are located: " + folderTextBox.Text.Trim();
                 try
                 {
-                    string dirProcesspress = "\n\n\t   S o u r c e - D a t a:\n\n\t" + folderTextBox.Text.Trim();
-                    AppendLogLine(dirProcesspress);
+                    string logLine = "\n\n\t   S o u r c e - D a t a:\n\n\t" + folderTextBox.Text.Trim();
+                    AppendLogLine(logLine);
                     if (isExporting)
                         AppendLogLine("\n\n\t- Conversion METHOD: Outlook\n");
                     else
                         AppendLogLine("\n\n\t- Conversion METHOD: MailBee\n");
-                    dirProcesspress = null;
+                    logLine = null;
                 }
                 catch { }
 
@@ -169,10 +169,10 @@ namespace WLMConverterWizard
                     DialogResult popupMessage = TopMostMessageBox.Show(message, messageBoxCaption);
                 }
 
-                string outputSource = LogFolder + NCGeneralGlobal.MIGRATION_PROCESS_LOG;
-                if (File.Exists(outputSource))
+                string logFilePath = LogFolder + NCGeneralGlobal.MIGRATION_PROCESS_LOG;
+                if (File.Exists(logFilePath))
                 {
-                    Process.Start(@"explorer", outputSource);
+                    Process.Start(@"explorer", logFilePath);
                 }
                 if (Directory.Exists(outputFolder))
                 {
@@ -182,7 +182,7 @@ namespace WLMConverterWizard
                 previousFolder = null;
                 message = null;
                 outputFolder = null;
-                outputSource = null;
+                logFilePath = null;
 
                 return;
             }

@@ -34,10 +34,10 @@ namespace WLMConverterWizard
                         {
                             if (rootPath.Length == 0)
                             {
-                                int dotIndex = mboxFile.IndexOf("\\", 3);
-                                if (dotIndex != -1)
+                                int rootSeparatorIndex = mboxFile.IndexOf("\\", 3);
+                                if (rootSeparatorIndex != -1)
                                 {
-                                    strSourceDirectory = mboxFile.Substring(0, dotIndex);
+                                    strSourceDirectory = mboxFile.Substring(0, rootSeparatorIndex);
                                     sourceDirectoryLength = strSourceDirectory.Length;
                                 }
                                 else

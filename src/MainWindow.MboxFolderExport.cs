@@ -9,12 +9,12 @@ namespace WLMConverterWizard
     {
         private async void ExportToMboxFolders()
         {
-            string oPrevSrcPath = "";
+            string previousFolder = "";
             int intCommonRootDirLen, intPrevSrcPathCount = 0;
             try
             {
                 intCommonRootDirLen = strSourceDirectory.Length;
-                oPrevSrcPath = string.Empty;
+                previousFolder = string.Empty;
                 intPrevSrcPathCount = 0;
                 for (int intSrcMboxCounter = 0; intSrcMboxCounter < srcMboxFiles.Count; intSrcMboxCounter++)
                 {
@@ -41,35 +41,35 @@ namespace WLMConverterWizard
                         }
                         catch
                         { }
-                        string strDestFileNameWithOnlyExt = string.Empty;
+                        string sourceFileName = string.Empty;
                         // Identify the current source file name with extension. If the back slash is not found, there is no file name.
-                        int srcSlashPos1 = srcMboxFiles[intSrcMboxCounter].ToString().LastIndexOf(@"\");
-                        if (srcSlashPos1 != -1)
+                        int separatorIndex = srcMboxFiles[intSrcMboxCounter].ToString().LastIndexOf(@"\");
+                        if (separatorIndex != -1)
                         {
-                            strDestFileNameWithOnlyExt = srcMboxFiles[intSrcMboxCounter].ToString().Substring(srcSlashPos1 + 1);
+                            sourceFileName = srcMboxFiles[intSrcMboxCounter].ToString().Substring(separatorIndex + 1);
 
-                            errorContext = srcMboxFiles[intSrcMboxCounter].ToString().Substring(0, srcSlashPos1);
-                            string strDestFileNameWithOnlyExt1 = errorContext;
-                            if (strDestFileNameWithOnlyExt1.Length > 40)
+                            errorContext = srcMboxFiles[intSrcMboxCounter].ToString().Substring(0, separatorIndex);
+                            string shortPath = errorContext;
+                            if (shortPath.Length > 40)
                             {
-                                strDestFileNameWithOnlyExt1 = strDestFileNameWithOnlyExt1.Remove(0, strDestFileNameWithOnlyExt1.Length - 40);
-                                strDestFileNameWithOnlyExt1 = "...." + strDestFileNameWithOnlyExt1;
+                                shortPath = shortPath.Remove(0, shortPath.Length - 40);
+                                shortPath = "...." + shortPath;
                             }
-                            errorContext = strDestFileNameWithOnlyExt1;
-                            srcSlashPos1 = strDestFileNameWithOnlyExt.ToString().LastIndexOf(".");  // Removing extension
-                            if (srcSlashPos1 != -1)
+                            errorContext = shortPath;
+                            separatorIndex = sourceFileName.ToString().LastIndexOf(".");  // Removing extension
+                            if (separatorIndex != -1)
                             {
-                                strDestFileNameWithOnlyExt = strDestFileNameWithOnlyExt.ToString().Substring(0, srcSlashPos1);
+                                sourceFileName = sourceFileName.ToString().Substring(0, separatorIndex);
                             }
-                            strDestFileNameWithOnlyExt1 = null;
+                            shortPath = null;
                         }
 
                         string strDestDirectory = string.Empty;
                         string strSourceDirectoryExtn = string.Empty; // This is common source root directory name
-                        srcSlashPos1 = strSourceDirectory.ToString().LastIndexOf(@"\"); // To extract only the folder name
-                        if (srcSlashPos1 != -1)
+                        separatorIndex = strSourceDirectory.ToString().LastIndexOf(@"\"); // To extract only the folder name
+                        if (separatorIndex != -1)
                         {
-                            strSourceDirectoryExtn = strSourceDirectory.ToString().Substring(srcSlashPos1 + 1);
+                            strSourceDirectoryExtn = strSourceDirectory.ToString().Substring(separatorIndex + 1);
                             strDestDirectory = strSourceDirectoryExtn;
                             try
                             {
@@ -104,18 +104,18 @@ namespace WLMConverterWizard
                                     intSlashPos = strSubFolders.IndexOf(@"\");
                                     if (intSlashPos != -1)
                                     {
-                                        string strDestDirectory1 = strSubFolders.Substring(0, intSlashPos);
-                                        if (!Directory.Exists(strDestDirectory + @"\" + strDestDirectory1)) // Create destination folder if it does not exist
+                                        string pathSegment = strSubFolders.Substring(0, intSlashPos);
+                                        if (!Directory.Exists(strDestDirectory + @"\" + pathSegment)) // Create destination folder if it does not exist
                                         {
-                                            strDestDirectory += @"\" + strDestDirectory1;
+                                            strDestDirectory += @"\" + pathSegment;
                                             Directory.CreateDirectory(strDestDirectory);
                                         }
                                         else
                                         {
-                                            strDestDirectory += @"\" + strDestDirectory1;
+                                            strDestDirectory += @"\" + pathSegment;
                                         }
                                         strSubFolders = strSubFolders.Remove(0, intSlashPos + 1);
-                                        strDestDirectory1 = null;
+                                        pathSegment = null;
                                     }
                                     else
                                     {
@@ -126,25 +126,25 @@ namespace WLMConverterWizard
                             strSubFolders = null;
                         }
 
-                        string strFinalRegionName = string.Empty;
-                        int selItemPos = srcMboxFiles[intSrcMboxCounter].ToString().LastIndexOf(@"\");
-                        if (selItemPos != -1)
+                        string mailboxFolder = string.Empty;
+                        int parentSeparatorIndex = srcMboxFiles[intSrcMboxCounter].ToString().LastIndexOf(@"\");
+                        if (parentSeparatorIndex != -1)
                         {
-                            strFinalRegionName = srcMboxFiles[intSrcMboxCounter].ToString().Substring(0, selItemPos);
-                            if (strFinalRegionName == oPrevSrcPath || oPrevSrcPath.Length == 0)
+                            mailboxFolder = srcMboxFiles[intSrcMboxCounter].ToString().Substring(0, parentSeparatorIndex);
+                            if (mailboxFolder == previousFolder || previousFolder.Length == 0)
                                 intPrevSrcPathCount++;
                             else
                                 intPrevSrcPathCount = 1;
-                            oPrevSrcPath = strFinalRegionName;
+                            previousFolder = mailboxFolder;
                         }
                         else
                             intPrevSrcPathCount = intSrcMboxCounter;
 
                         await ReadFolderStructure(intPrevSrcPathCount, 20, null, strDestDirectory, srcFoldersList[intSrcMboxCounter].ToString(), "", null, null, null, null, srcMboxFiles[intSrcMboxCounter].ToString());
-                        strDestFileNameWithOnlyExt = null;
+                        sourceFileName = null;
                         strDestDirectory = null;
                         strSourceDirectoryExtn = null;
-                        strFinalRegionName = null;
+                        mailboxFolder = null;
                     }
                     catch
                     {
@@ -175,7 +175,7 @@ namespace WLMConverterWizard
                 catch
                 {
                 }
-                string strLocalTemp = folderTextBox.Text;
+                string outputFolder = folderTextBox.Text;
                 ResetControls();
                 TopMostMessageBox.Show(strMigrationFinishedMsg, messageBoxCaption);
                 if (useDefaultSettings)
@@ -189,14 +189,14 @@ namespace WLMConverterWizard
                 {
                     Process.Start("explorer.exe", "\"" + strReportName + "\"");
                 }
-                if (Directory.Exists(strLocalTemp))
+                if (Directory.Exists(outputFolder))
                 {
-                    Process.Start("explorer.exe", "\"" + strLocalTemp + "\"");
+                    Process.Start("explorer.exe", "\"" + outputFolder + "\"");
                 }
 
-                oPrevSrcPath = null;
+                previousFolder = null;
                 strMigrationFinishedMsg = null;
-                strLocalTemp = null;
+                outputFolder = null;
                 strReportName = null;
             }
             catch (Exception ex)

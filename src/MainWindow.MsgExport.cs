@@ -19,8 +19,8 @@ namespace WLMConverterWizard
             try
             {
                 int iDirectoryLen = strSourceDirectory.Length;
-                String strFirstMBox = String.Empty;
-                int iMBoxPossition = 0;
+                String previousFolder = String.Empty;
+                int folderIndex = 0;
                 int iMBoxLocation;
                 for (iMBoxLocation = 0; iMBoxLocation < srcMboxFiles.Count; iMBoxLocation++)
                 {
@@ -113,64 +113,64 @@ namespace WLMConverterWizard
                             strSubMailfolder = null;
                         }
                         
-                        String strOldMboxFile = String.Empty;
+                        String mailboxFolder = String.Empty;
                         Int32 iPos1 = srcMboxFiles[iMBoxLocation].ToString().LastIndexOf('\\');                        
                         if (iPos1 != -1)
                         {
-                            strOldMboxFile = srcMboxFiles[iMBoxLocation].ToString().Substring(0, iPos1);
-                            if (strOldMboxFile == strFirstMBox || strFirstMBox.Length == 0)
+                            mailboxFolder = srcMboxFiles[iMBoxLocation].ToString().Substring(0, iPos1);
+                            if (mailboxFolder == previousFolder || previousFolder.Length == 0)
                             {
-                                iMBoxPossition++;
+                                folderIndex++;
                             }
-                            else iMBoxPossition = 1;                            
-                            strFirstMBox = strOldMboxFile;
+                            else folderIndex = 1;                            
+                            previousFolder = mailboxFolder;
                         }
                         else
                         {                            
-                            iMBoxPossition = iMBoxLocation;
+                            folderIndex = iMBoxLocation;
                         }                        
-                        await ReadFolderStructure(iMBoxPossition, 1, null, strGenMessageFolder,
+                        await ReadFolderStructure(folderIndex, 1, null, strGenMessageFolder,
                                                   srcFoldersList[iMBoxLocation].ToString(), "",
                                                   null, null, null, null,
                                                   srcMboxFiles[iMBoxLocation].ToString());
                         strFileName = null;
                         strGenFolder = null;
                         strGenMessageFolder = null;                        
-                        strOldMboxFile = null;
+                        mailboxFolder = null;
                     }
                     catch
                     {
 
                     }            
                 }
-                String strMailType = String.Empty;
+                String completionMessage = String.Empty;
                 if (isExporting == false)
-                    strMailType = StringResources.messageTypeUnique;
+                    completionMessage = StringResources.messageTypeUnique;
                 else
-                    strMailType = StringResources.messageTypeDup;                
+                    completionMessage = StringResources.messageTypeDup;                
 
-                strMailType = strMailType + StringResources.selectedAccount + folderTextBox.Text.Trim();
+                completionMessage = completionMessage + StringResources.selectedAccount + folderTextBox.Text.Trim();
 
                 try
                 {
-                    String szExchangeLogFile = StringResources.logPath + folderTextBox.Text.Trim();
-                    AppendLogLine(szExchangeLogFile);
+                    String logLine = StringResources.logPath + folderTextBox.Text.Trim();
+                    AppendLogLine(logLine);
                     if (isExporting == false)
                         AppendLogLine(StringResources.messageTypeUnique);
                     else
                         AppendLogLine(StringResources.messageTypeDup);
-                    szExchangeLogFile = null;
+                    logLine = null;
                 }
                 catch { }
                 
                 String strTargetPath = folderTextBox.Text;
                 ResetControls();
-                TopMostMessageBox.Show(strMailType, messageBoxCaption);
+                TopMostMessageBox.Show(completionMessage, messageBoxCaption);
 
                 if (useDefaultSettings) 
                 {
-                    strMailType = StringResources.duplicatesMessage;
-                    TopMostMessageBox.Show(strMailType, messageBoxCaption);
+                    completionMessage = StringResources.duplicatesMessage;
+                    TopMostMessageBox.Show(completionMessage, messageBoxCaption);
                 }
 
                 String strTargetLogPath = LogFolder + @"\log.txt";                
@@ -180,8 +180,8 @@ namespace WLMConverterWizard
                 {
                     Process.Start("explorer.exe", "\"" + @strTargetPath + "\"");                    
                 }                               
-                strFirstMBox = null;                  
-                strMailType = null;
+                previousFolder = null;                  
+                completionMessage = null;
                 strTargetPath = null;
                 strTargetLogPath = null;
                 return;

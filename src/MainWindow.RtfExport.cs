@@ -13,8 +13,8 @@ namespace WLMConverterWizard
             try
             {
                 int srcDirLen = strSourceDirectory.Length;
-                string strCurrParentDirectory = string.Empty;
-                int strCurrParentDirCount = 0;
+                string previousFolder = string.Empty;
+                int folderIndex = 0;
                 int count = 0;
 
                 for (count = 0; count < srcMboxFiles.Count; count++)
@@ -28,10 +28,10 @@ namespace WLMConverterWizard
                         {
                             if (rootPath.Length == 0)
                             {
-                                int intpos4 = srcMboxFiles[count].ToString().IndexOf(StringTable.Get(1144), 3);
-                                if (intpos4 != -1)
+                                int rootSeparatorIndex = srcMboxFiles[count].ToString().IndexOf(StringTable.Get(1144), 3);
+                                if (rootSeparatorIndex != -1)
                                 {
-                                    strSourceDirectory = srcMboxFiles[count].ToString().Substring(0, intpos4);
+                                    strSourceDirectory = srcMboxFiles[count].ToString().Substring(0, rootSeparatorIndex);
                                     srcDirLen = strSourceDirectory.Length;
                                 }
                                 else
@@ -45,34 +45,34 @@ namespace WLMConverterWizard
                         {
                         }
 
-                        string currMboxAcctDirectory = string.Empty;
-                        int curr2LastIndex = srcMboxFiles[count].ToString().LastIndexOf('\\');
-                        if (curr2LastIndex != -1)
+                        string sourceFileName = string.Empty;
+                        int separatorIndex = srcMboxFiles[count].ToString().LastIndexOf('\\');
+                        if (separatorIndex != -1)
                         {
-                            currMboxAcctDirectory = srcMboxFiles[count].ToString().Substring(curr2LastIndex + 1);
+                            sourceFileName = srcMboxFiles[count].ToString().Substring(separatorIndex + 1);
                             errorContext =
-                                srcMboxFiles[count].ToString().Substring(0, curr2LastIndex);
-                            string cutVal4 = errorContext;
-                            if (cutVal4.Length > 40)
+                                srcMboxFiles[count].ToString().Substring(0, separatorIndex);
+                            string shortPath = errorContext;
+                            if (shortPath.Length > 40)
                             {
-                                cutVal4 = cutVal4.Remove(0, (cutVal4.Length - 40));
-                                cutVal4 = StringTable.Get(4265) + cutVal4;
+                                shortPath = shortPath.Remove(0, (shortPath.Length - 40));
+                                shortPath = StringTable.Get(4265) + shortPath;
                             }
 
-                            errorContext = cutVal4;
-                            curr2LastIndex = currMboxAcctDirectory.ToString().LastIndexOf('.');
-                            if (curr2LastIndex != -1)
-                                currMboxAcctDirectory = currMboxAcctDirectory.ToString().Substring(0, curr2LastIndex);
+                            errorContext = shortPath;
+                            separatorIndex = sourceFileName.ToString().LastIndexOf('.');
+                            if (separatorIndex != -1)
+                                sourceFileName = sourceFileName.ToString().Substring(0, separatorIndex);
 
 
                         }
 
                         string strDestinationDirectory = string.Empty;
                         string tmpSrcDirectory = string.Empty;
-                        curr2LastIndex = strSourceDirectory.ToString().LastIndexOf('\\');
-                        if (curr2LastIndex != -1)
+                        separatorIndex = strSourceDirectory.ToString().LastIndexOf('\\');
+                        if (separatorIndex != -1)
                         {                                                                                           //If source directory had subdirectory including it
-                            tmpSrcDirectory = strSourceDirectory.ToString().Substring(curr2LastIndex + 1);
+                            tmpSrcDirectory = strSourceDirectory.ToString().Substring(separatorIndex + 1);
                             strDestinationDirectory = tmpSrcDirectory;
                             try
                             {
@@ -102,15 +102,15 @@ namespace WLMConverterWizard
                         {
                             string strTempDirectory =
                                 srcMboxFiles[count].ToString().Substring(srcDirLen + 1);
-                            curr2LastIndex = strSourceDirectory.ToString().LastIndexOf('\\');
-                            if (curr2LastIndex != -1)
+                            separatorIndex = strSourceDirectory.ToString().LastIndexOf('\\');
+                            if (separatorIndex != -1)
                             {
-                                while (curr2LastIndex != -1)
+                                while (separatorIndex != -1)
                                 {
-                                    curr2LastIndex = strTempDirectory.IndexOf('\\');
-                                    if (curr2LastIndex != -1)
+                                    separatorIndex = strTempDirectory.IndexOf('\\');
+                                    if (separatorIndex != -1)
                                     {
-                                        string tempSubDir = strTempDirectory.Substring(0, curr2LastIndex);
+                                        string tempSubDir = strTempDirectory.Substring(0, separatorIndex);
                                         if (!Directory.Exists(strDestinationDirectory + StringTable.Get(1144) +
                                                               tempSubDir))
                                         {
@@ -123,7 +123,7 @@ namespace WLMConverterWizard
                                                                       StringTable.Get(1144) + tempSubDir;
 
                                         strTempDirectory =
-                                            strTempDirectory.Remove(0, curr2LastIndex + 1);
+                                            strTempDirectory.Remove(0, separatorIndex + 1);
                                     }
                                     else
                                         break;
@@ -131,24 +131,24 @@ namespace WLMConverterWizard
                             }
                         }
 
-                        string copyCurrentDirMsg = string.Empty;
+                        string mailboxFolder = string.Empty;
                         int lastLoc = srcMboxFiles[count].ToString().LastIndexOf('\\');
                         if (lastLoc != -1)
                         {
-                            copyCurrentDirMsg = srcMboxFiles[count].ToString().Substring(0, lastLoc);
-                            if (copyCurrentDirMsg == strCurrParentDirectory ||
-                                strCurrParentDirectory.Length == 0)
-                                strCurrParentDirCount = strCurrParentDirCount + 1;
+                            mailboxFolder = srcMboxFiles[count].ToString().Substring(0, lastLoc);
+                            if (mailboxFolder == previousFolder ||
+                                previousFolder.Length == 0)
+                                folderIndex = folderIndex + 1;
                             else
-                                strCurrParentDirCount = 1;
+                                folderIndex = 1;
 
-                            strCurrParentDirectory = copyCurrentDirMsg;
+                            previousFolder = mailboxFolder;
                         }
                         else
-                            strCurrParentDirCount = count;
+                            folderIndex = count;
 
 
-                        await ReadFolderStructure(strCurrParentDirCount, 3, null,
+                        await ReadFolderStructure(folderIndex, 3, null,
                                                   strDestinationDirectory,
                                                   srcFoldersList[count].ToString(), string.Empty, null, null, null, null,
                                                   srcMboxFiles[count].ToString());
@@ -163,15 +163,15 @@ namespace WLMConverterWizard
                                                ? StringTable.Get(39848)
                                                : StringTable.Get(39887);
 
-                string copyModelcompletionMessage = migrationModeName
+                string completionMessage = migrationModeName
                                                     + StringTable.Get(39973)
                                                     + folderTextBox.Text.Trim();
 
                 try
                 {
-                    string strAppFolder = StringTable.Get(40040)
+                    string logLine = StringTable.Get(40040)
                                           + folderTextBox.Text.Trim();
-                    AppendLogLine(strAppFolder);
+                    AppendLogLine(logLine);
                     if (isExporting)
                         AppendLogLine(
                             StringTable.Get(40079));
@@ -183,14 +183,14 @@ namespace WLMConverterWizard
                 {
                 }
 
-                string llocalCopDestDir = folderTextBox.Text;
+                string outputFolder = folderTextBox.Text;
                 {
                     ResetControls();
-                    TopMostMessageBox.Show(copyModelcompletionMessage, messageBoxCaption);
+                    TopMostMessageBox.Show(completionMessage, messageBoxCaption);
                     if (useDefaultSettings)
                     {
-                        copyModelcompletionMessage = StringTable.Get(40219);
-                        TopMostMessageBox.Show(copyModelcompletionMessage, messageBoxCaption);
+                        completionMessage = StringTable.Get(40219);
+                        TopMostMessageBox.Show(completionMessage, messageBoxCaption);
                     }
 
                     string reportFile = LogFolder + StringTable.Get(1781);
@@ -200,9 +200,9 @@ namespace WLMConverterWizard
                         p?.Dispose();
                     }
 
-                    if (Directory.Exists(llocalCopDestDir))
+                    if (Directory.Exists(outputFolder))
                     {
-                        Process p = Process.Start(StringTable.Get(40495), llocalCopDestDir);
+                        Process p = Process.Start(StringTable.Get(40495), outputFolder);
                         p?.Dispose();
                     }
                 }

@@ -22,7 +22,7 @@ namespace WLMConverterWizard
             {
                 int strDirPathLen = strSourceDirectory.Length;
                 string strLastFolder = string.Empty;
-                int iRootEqSubCnt = 0;
+                int folderIndex = 0;
                 for (int iSrc = 0; iSrc < srcMboxFiles.Count; iSrc++)
                 {
                     try
@@ -70,13 +70,13 @@ namespace WLMConverterWizard
                             strTemp = null;
                         }
                         string strTargetDirectory = string.Empty;
-                        string strTargetDirectory2 = string.Empty;
+                        string sourceFolderName = string.Empty;
 
                         loc = strSourceDirectory.ToString().LastIndexOf('\\');
                         if (loc != -1)
                         {
-                            strTargetDirectory2 = strSourceDirectory.ToString().Substring(loc + 1);
-                            strTargetDirectory = strTargetDirectory2;
+                            sourceFolderName = strSourceDirectory.ToString().Substring(loc + 1);
+                            strTargetDirectory = sourceFolderName;
 
                             try
                             {
@@ -124,22 +124,22 @@ namespace WLMConverterWizard
                                 }
                             }
                         }
-                        string thisRoot = string.Empty;
+                        string mailboxFolder = string.Empty;
 
                         loc = srcMboxFiles[iSrc].ToString().LastIndexOf('\\');
                         if (loc != -1)
                         {
-                            thisRoot = srcMboxFiles[iSrc].ToString().Substring(0, loc);
-                            if (thisRoot == strLastFolder || strLastFolder.Length == 0)
-                                iRootEqSubCnt++;
+                            mailboxFolder = srcMboxFiles[iSrc].ToString().Substring(0, loc);
+                            if (mailboxFolder == strLastFolder || strLastFolder.Length == 0)
+                                folderIndex++;
                             else
-                                iRootEqSubCnt = 1;
+                                folderIndex = 1;
 
-                            strLastFolder = thisRoot;
+                            strLastFolder = mailboxFolder;
                         }
                         else
-                            iRootEqSubCnt = iSrc;
-                        await ReadFolderStructure(iRootEqSubCnt, 4, null, strTargetDirectory, srcFoldersList[iSrc].ToString(), string.Empty, null, null, null, null, srcMboxFiles[iSrc].ToString());
+                            folderIndex = iSrc;
+                        await ReadFolderStructure(folderIndex, 4, null, strTargetDirectory, srcFoldersList[iSrc].ToString(), string.Empty, null, null, null, null, srcMboxFiles[iSrc].ToString());
                     }
                     catch (Exception ex) { AppendLogLine(srcMboxFiles[iSrc].ToString() + " : " + ex.Message); }
                 }
@@ -168,7 +168,7 @@ namespace WLMConverterWizard
 
                 }
                 catch { }
-                string srcPath1 = folderTextBox.Text;
+                string outputFolder = folderTextBox.Text;
                 ResetControls();
                
                 TopMostMessageBox.Show(strMessage, messageBoxCaption);
@@ -183,9 +183,9 @@ namespace WLMConverterWizard
                     Process.Start(CNCDataMigrator.WINDOWS_EXPLORER, strLogFilePath);
 
                 }
-                if (Directory.Exists(srcPath1))
+                if (Directory.Exists(outputFolder))
                 {
-                    Process.Start(CNCDataMigrator.WINDOWS_EXPLORER, srcPath1);
+                    Process.Start(CNCDataMigrator.WINDOWS_EXPLORER, outputFolder);
 
 
                 }
@@ -194,7 +194,7 @@ namespace WLMConverterWizard
                 strLastFolder = null;
                 strMessage = null;
                 strLogFilePath = null;
-                srcPath1 = null;
+                outputFolder = null;
             }
             catch (Exception ex)
             {
