@@ -7,7 +7,6 @@ namespace WLMConverterWizard
 {
 	public partial class MainWindow : Form
 	{
-        // Form event handler for Wizard built as Click Run
         private async void ExportToDocFiles()
         {
             int sourceDirLength;

@@ -149,7 +149,7 @@ namespace WLMConverterWizard
                             folderIndex = i;
                         }
 
-                        int cnt = await ReadFolderStructure(folderIndex, 2, null, strDestDirectory, srcFoldersList[i].ToString(), "", null, null, null, null, srcMboxFiles[i].ToString());
+                        await ReadFolderStructure(folderIndex, 2, null, strDestDirectory, srcFoldersList[i].ToString(), "", null, null, null, null, srcMboxFiles[i].ToString());
 
 
 
