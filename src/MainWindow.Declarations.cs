@@ -284,7 +284,7 @@ namespace WLMConverterWizard
             InitializeComponent();
             logBox.Rtf = StringTable.Get(32738);
             LoadRegistrySettings();
-            SetThreadCount(threadCount);
+            ShowStep(threadCount);
             resultsGrid.Columns.AddRange(new DataGridViewColumn[] { nameColumn, pathColumn, removeColumn });
         }
         #endregion

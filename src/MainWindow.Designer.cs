@@ -851,15 +851,5 @@ namespace WLMConverterWizard
 			if (step < 4) mainTabs.TabPages.Remove(pageFilters);
 			else if (domainCombo.SelectedIndex < 0) domainCombo.SelectedIndex = 0;
 		}
-
-		private void SetThreadCount(int step)
-		{
-			ShowStep(step);
-		}
-
-		private void LoadLabelsFromGmail(int step)
-		{
-			ShowStep(step);
-		}
 	}
 }

@@ -125,7 +125,7 @@ namespace WLMConverterWizard
 		private void OnBackClicked(object sender, EventArgs e)
 		{
 			threadCount--;
-			LoadLabelsFromGmail(threadCount);
+			ShowStep(threadCount);
 		}
 
 		private void OnCancelClicked(object sender, EventArgs e)

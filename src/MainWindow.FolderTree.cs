@@ -230,7 +230,7 @@ namespace WLMConverterWizard
                 if ((folderSelected == false) && (exportSelectedRadio.Checked == true) && isCancelled)
                 {
                     this.threadCount--;
-                    LoadLabelsFromGmail(this.threadCount);
+                    ShowStep(this.threadCount);
                     return;
                 }
 
