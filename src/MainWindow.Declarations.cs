@@ -261,7 +261,7 @@ namespace WLMConverterWizard
         private string tokenFile = string.Empty;
         private string helperArguments = string.Empty;
         private string messageBoxCaption = string.Empty;
-        private int threadCount = 1;
+        private int wizardStep = 1;
         private Stopwatch elapsedTimer = new Stopwatch();
         private System.ComponentModel.IContainer components = null;
         private bool isImapMode = false;
@@ -284,7 +284,7 @@ namespace WLMConverterWizard
             InitializeComponent();
             logBox.Rtf = StringTable.Get(32738);
             LoadRegistrySettings();
-            ShowStep(threadCount);
+            ShowStep(wizardStep);
             resultsGrid.Columns.AddRange(new DataGridViewColumn[] { nameColumn, pathColumn, removeColumn });
         }
         #endregion

@@ -841,7 +841,7 @@ namespace WLMConverterWizard
 		/// <summary>Shows wizard step n (1 start, 2 source, 3 scanned tree, 4 output); Next on step 4 converts.</summary>
 		private void ShowStep(int step)
 		{
-			threadCount = step;
+			wizardStep = step;
 			previewPanel.Visible = step == 1;
 			sourcePanel.Visible = step == 2;
 			treePanel.Visible = step == 3;

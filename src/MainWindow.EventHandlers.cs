@@ -124,8 +124,8 @@ namespace WLMConverterWizard
 
 		private void OnBackClicked(object sender, EventArgs e)
 		{
-			threadCount--;
-			ShowStep(threadCount);
+			wizardStep--;
+			ShowStep(wizardStep);
 		}
 
 		private void OnCancelClicked(object sender, EventArgs e)

@@ -229,8 +229,8 @@ namespace WLMConverterWizard
 
                 if ((folderSelected == false) && (exportSelectedRadio.Checked == true) && isCancelled)
                 {
-                    this.threadCount--;
-                    ShowStep(this.threadCount);
+                    this.wizardStep--;
+                    ShowStep(this.wizardStep);
                     return;
                 }
 

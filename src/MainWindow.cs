@@ -10,14 +10,14 @@ namespace WLMConverterWizard
     {
         private void NavigateNext(object sender, EventArgs e)
         {
-            if (threadCount + 1 == 3 && filterBox.Text.Length == 0)
+            if (wizardStep + 1 == 3 && filterBox.Text.Length == 0)
             {
                 mainTabs.SelectedTab.Text = GoogleServices.StringTable.Get(734);
                 MessageBox.Show(GoogleServices.StringTable.Get(870), messageBoxCaption, MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
             }
             else
             {
-                if (threadCount + 1 == 4)
+                if (wizardStep + 1 == 4)
                 {
                     List<string> folderPaths = new List<string>();
                     List<string> selectedPaths = GetSelectedPaths(folderTree.Nodes, ref folderPaths);
@@ -138,7 +138,7 @@ namespace WLMConverterWizard
                     Application.DoEvents();
                     cancelButton.Enabled = true;
                 }
-                else if (threadCount + 1 >= 5)
+                else if (wizardStep + 1 >= 5)
                 {
                     try
                     {
@@ -434,9 +434,9 @@ namespace WLMConverterWizard
                     }
                     return;
                 }
-                threadCount++;
-                ShowStep(threadCount);
-                if (threadCount == 3)
+                wizardStep++;
+                ShowStep(wizardStep);
+                if (wizardStep == 3)
                 {
                     isCompleted = false;
                     if (currentNode != null) currentNode.Nodes.Clear();

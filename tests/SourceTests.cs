@@ -16,7 +16,7 @@ namespace WLMConverterWizard.Tests
             using (var h = new Harness())
             {
                 TreeView tree = h.ScanStore(store);
-                Assert.Equal(3, h.Get("threadCount"));
+                Assert.Equal(3, h.Get("wizardStep"));
                 h.Ui(() =>
                 {
                     TreeNode machine = tree.Nodes.Cast<TreeNode>().Single();
@@ -44,7 +44,7 @@ namespace WLMConverterWizard.Tests
                 Assert.True(h.Ui(() => h.Node(TestStore.Accounts[1]).Nodes.Cast<TreeNode>().All(n => n.Checked)));
                 Assert.False(h.Ui(() => h.Node(TestStore.Accounts[0]).Checked));
                 h.Press("nextButton");
-                Assert.Equal(4, h.Get("threadCount"));
+                Assert.Equal(4, h.Get("wizardStep"));
                 var folders = ((System.Collections.IList)h.Get("srcMboxFiles")).Cast<string>().ToList();
                 string account2 = TestStore.Windows(Path.Combine(store, TestStore.AccountFolders[1]));
                 Assert.Contains(account2 + @"\Inbox\", folders);
@@ -71,13 +71,13 @@ namespace WLMConverterWizard.Tests
                 h.Press("nextButton");
                 h.Press("nextButton");
                 Assert.True(h.WaitForMessage(m => m == GoogleServices.StringTable.Get(870)));
-                Assert.Equal(2, h.Get("threadCount"));
+                Assert.Equal(2, h.Get("wizardStep"));
                 h.Ui(() => h.Control<TextBox>("filterBox").Text = TestStore.Windows(store));
                 h.Press("nextButton");
                 Assert.True(h.WaitFor(() => h.Ui(() => !h.Control<Button>("refreshButton").Visible)));
                 h.Press("nextButton");
                 Assert.True(h.WaitForMessage(m => m == GoogleServices.StringTable.Get(971)));
-                Assert.Equal(3, h.Get("threadCount"));
+                Assert.Equal(3, h.Get("wizardStep"));
             }
         }
 
@@ -117,7 +117,7 @@ namespace WLMConverterWizard.Tests
                     h.Ui(() => h.Control<RadioButton>("exportSelectedRadio").PerformClick());
                     h.Press("nextButton");
                     Assert.True(h.WaitForMessage(m => m.StartsWith("A copy of [Locator.User.Exe] is already running"), 30), h.ShownTexts());
-                    Assert.True(h.WaitFor(() => (int)h.Get("threadCount") == 2, 20));
+                    Assert.True(h.WaitFor(() => (int)h.Get("wizardStep") == 2, 20));
                 }
                 finally { running.Kill(); }
             }

@@ -11,7 +11,7 @@ namespace WLMConverterWizard.Tests
         {
             using (var h = new Harness())
             {
-                Assert.Equal(1, h.Get("threadCount"));
+                Assert.Equal(1, h.Get("wizardStep"));
                 Assert.True((bool)h.Get("useDefaultSettings"));
                 Assert.False(string.IsNullOrEmpty(h.Ui(() => h.Window.Text)));
             }
