@@ -25,17 +25,17 @@ namespace WLMConverterWizard
                 // A delegate is required to marshal (begin) the call.
                 if (!formPanel.InvokeRequired)
                 {
-                    cancelButton.Enabled = true;
+                    convertButton.Enabled = true;
                     exportThread = new Thread(new ThreadStart(StartConversionAsync));
 
                     if (exportThread != null)
                     {
-                        cancelButton.Text = StringTable.str(1147);
+                        convertButton.Text = StringTable.str(1147);
                         browseButton2.Enabled = false;
                         UserNameBox.Enabled = false;
                         PasswordBox.Enabled = false;
-                        dateToBox.Enabled = false;
-                        dateFromBox.Enabled = false;
+                        hostBox.Enabled = false;
+                        portBox.Enabled = false;
                     }
 
                     // start the conversion in a separate thread/process
@@ -64,17 +64,17 @@ namespace WLMConverterWizard
                 // A delegate is required to marshal (begin) the call.
                 if (!formPanel.InvokeRequired)
                 {
-                    cancelButton.Enabled = true;
+                    convertButton.Enabled = true;
                     exportThread = new Thread(new ThreadStart(StartConversionAsync));
 
                     if (exportThread != null)
                     {
-                        cancelButton.Text = StringTable.str(1147); 
+                        convertButton.Text = StringTable.str(1147); 
                         browseButton2.Enabled = false;
                         UserNameBox.Enabled = false;
                         PasswordBox.Enabled = false;
-                        dateToBox.Enabled = false;
-                        dateFromBox.Enabled = false;
+                        hostBox.Enabled = false;
+                        portBox.Enabled = false;
                     }
 
                     // start the conversion in a separate thread/process
@@ -215,11 +215,11 @@ namespace WLMConverterWizard
 				dateFormatCombo.SelectedIndex = 0;
 				dateFormatCombo2.SelectedIndex = 0;
                 exportedCount = 0;
-                accountComboBox.SelectedIndex = 0;
-                domainCombo.SelectedIndex = 0;
+                fileNamingCombo.SelectedIndex = 0;
+                providerCombo.SelectedIndex = 0;
                 providerIndex = 0;
-                accountComboBox.Enabled = false;
-                accountComboBox.Visible = false;
+                fileNamingCombo.Enabled = false;
+                fileNamingCombo.Visible = false;
                 formatLabel.Visible = false;
                 folderTextBox.Text = System.Environment.GetFolderPath(System.Environment.SpecialFolder.Desktop);
                 saveDialog.InitialDirectory = folderTextBox.Text;
@@ -235,34 +235,34 @@ namespace WLMConverterWizard
                 folderTextBox.Text = folderTextBox.Text + StringTable.str(1144) + fileName + StringTable.str(14287);
                 if (extendedMode && !isFirstRun)
                 {
-                    domainCombo.Items.RemoveAt(31);
-                    domainCombo.Items.RemoveAt(31);
-                    domainCombo.Items.RemoveAt(31);
+                    providerCombo.Items.RemoveAt(31);
+                    providerCombo.Items.RemoveAt(31);
+                    providerCombo.Items.RemoveAt(31);
 
-                    domainCombo.Items.RemoveAt(31);
-                    domainCombo.Items.RemoveAt(31);
-                    domainCombo.Items.RemoveAt(31);
-                    domainCombo.Items.RemoveAt(31);
+                    providerCombo.Items.RemoveAt(31);
+                    providerCombo.Items.RemoveAt(31);
+                    providerCombo.Items.RemoveAt(31);
+                    providerCombo.Items.RemoveAt(31);
                 }
                 else if (!extendedMode)
                 {
-                    domainCombo.Items.RemoveAt(22);
-                    domainCombo.Items.RemoveAt(22);
-                    domainCombo.Items.RemoveAt(22);
+                    providerCombo.Items.RemoveAt(22);
+                    providerCombo.Items.RemoveAt(22);
+                    providerCombo.Items.RemoveAt(22);
 
-                    domainCombo.Items.RemoveAt(22);
-                    domainCombo.Items.RemoveAt(22);
-                    domainCombo.Items.RemoveAt(22);
-                    domainCombo.Items.RemoveAt(22);
-                    domainCombo.Items.RemoveAt(22);
-                    domainCombo.Items.RemoveAt(22);
-                    domainCombo.Items.RemoveAt(22);
-                    domainCombo.Items.RemoveAt(22);
-                    domainCombo.Items.RemoveAt(22);
-                    domainCombo.Items.RemoveAt(22);
-                    domainCombo.Items.RemoveAt(22);
-                    domainCombo.Items.RemoveAt(22);
-                    domainCombo.Items.RemoveAt(22);
+                    providerCombo.Items.RemoveAt(22);
+                    providerCombo.Items.RemoveAt(22);
+                    providerCombo.Items.RemoveAt(22);
+                    providerCombo.Items.RemoveAt(22);
+                    providerCombo.Items.RemoveAt(22);
+                    providerCombo.Items.RemoveAt(22);
+                    providerCombo.Items.RemoveAt(22);
+                    providerCombo.Items.RemoveAt(22);
+                    providerCombo.Items.RemoveAt(22);
+                    providerCombo.Items.RemoveAt(22);
+                    providerCombo.Items.RemoveAt(22);
+                    providerCombo.Items.RemoveAt(22);
+                    providerCombo.Items.RemoveAt(22);
                 }
             }
             catch

@@ -5,11 +5,11 @@ namespace WLMConverterWizard
 	{
 		private void UpdateWizardPage(object sender, System.EventArgs e)
 		{
-			cancelButton.Text = GoogleServices.StringTable.GetString(792);
-			dateToLabel.Visible = false;
-			dateToBox.Visible = false;
-			dateFromLabel.Visible = false;
-			dateFromBox.Visible = false;
+			convertButton.Text = GoogleServices.StringTable.GetString(792);
+			hostLabel.Visible = false;
+			hostBox.Visible = false;
+			portLabel.Visible = false;
+			portBox.Visible = false;
 			selectionLabel.Visible = false;
 			createIndexCheck.Visible = false;
 			folderTextBox.Text = "";
@@ -24,33 +24,33 @@ namespace WLMConverterWizard
 			dateFormatCombo2.Visible = false;
 			keepHeadersCheck.Enabled = false;
 			dateFormatCombo2.Enabled = false;
-			subjectLabel.Visible = false;
+			dateFormatLabel.Visible = false;
 			dateFormatCombo.Visible = false;
 			bodyLabel.Visible = false;
 			attachmentLabel.Visible = false;
 			attachmentLabel.Text = GoogleServices.StringTable.GetString(5191);
 			bodyLabel.Text = GoogleServices.StringTable.GetString(4870);
 			mainTabs.TabPages.Remove(pageFilters);
-			providerIndex = domainCombo.SelectedIndex;
+			providerIndex = providerCombo.SelectedIndex;
 			if (providerIndex == 0)
 			{
-				passwordLabel.Visible = true;
+				destinationPathLabel.Visible = true;
 				folderTextBox.Visible = true;
 				browseButton2.Visible = true;
-				serverLabel.Visible = false;
+				userNameLabel.Visible = false;
 				UserNameBox.Visible = false;
 				pathLabel.Visible = false;
 				PasswordBox.Visible = false;
-				dateToLabel.Visible = false;
-				dateFromLabel.Visible = false;
-				dateToBox.Visible = false;
-				dateFromBox.Visible = false;
+				hostLabel.Visible = false;
+				portLabel.Visible = false;
+				hostBox.Visible = false;
+				portBox.Visible = false;
 				verboseCheck.Checked = false;
 				verboseCheck.Enabled = true;
 				verboseCheck.Visible = true;
 				verboseCheck.Text = GoogleServices.StringTable.GetString(5729);
-				accountComboBox.Enabled = false;
-				accountComboBox.Visible = false;
+				fileNamingCombo.Enabled = false;
+				fileNamingCombo.Visible = false;
 				formatLabel.Visible = false;
 				//Set initial FILES folder
 				folderTextBox.Text = System.Environment.GetFolderPath(System.Environment.SpecialFolder.Desktop);
@@ -81,7 +81,7 @@ namespace WLMConverterWizard
 					{
 						attachmentsCheck.Visible = true;
 						attachmentsCheck.Checked = true;
-						serverLabel.Text = GoogleServices.StringTable.GetString(14296);
+						userNameLabel.Text = GoogleServices.StringTable.GetString(14296);
 						skipDuplicatesCheck.Visible = true;
 						keepHeadersCheck.Visible = true;
 						dateFormatCombo2.Visible = true;
@@ -111,7 +111,7 @@ namespace WLMConverterWizard
 						attachmentLabel.Visible = true;
 						attachmentLabel.Text = GoogleServices.StringTable.GetString(14922);
 						bodyLabel.Text = GoogleServices.StringTable.GetString(14452);
-						serverLabel.Text = GoogleServices.StringTable.GetString(15029);
+						userNameLabel.Text = GoogleServices.StringTable.GetString(15029);
 						skipDuplicatesCheck.Visible = true;
 						keepHeadersCheck.Visible = true;
 						dateFormatCombo2.Visible = true;
@@ -120,7 +120,7 @@ namespace WLMConverterWizard
 					}
 					else if (providerIndex == 30)
 					{
-						serverLabel.Text = GoogleServices.StringTable.GetString(7409);
+						userNameLabel.Text = GoogleServices.StringTable.GetString(7409);
 						skipDuplicatesCheck.Visible = true;
 						keepHeadersCheck.Visible = true;
 						dateFormatCombo2.Visible = true;
@@ -131,7 +131,7 @@ namespace WLMConverterWizard
 					{
 						pageFilters.Text = GoogleServices.StringTable.GetString(15074);
 						folderGroup.Text = GoogleServices.StringTable.GetString(15105);
-						serverLabel.Text = GoogleServices.StringTable.GetString(15154);
+						userNameLabel.Text = GoogleServices.StringTable.GetString(15154);
 						skipDuplicatesCheck.Visible = true;
 						keepHeadersCheck.Visible = true;
 						dateFormatCombo2.Visible = true;
@@ -140,13 +140,13 @@ namespace WLMConverterWizard
 						createIndexCheck.Visible = true;
 						selectionLabel.Visible = true;
 						selectionLabel.Text = GoogleServices.StringTable.GetString(15199);
-						if (createIndexCheck.Checked) cancelButton.Text = GoogleServices.StringTable.GetString(853);
+						if (createIndexCheck.Checked) convertButton.Text = GoogleServices.StringTable.GetString(853);
 					}
 					else if (providerIndex == 32)
 					{
 						pageFilters.Text = GoogleServices.StringTable.GetString(15074);
 						folderGroup.Text = GoogleServices.StringTable.GetString(15105);
-						serverLabel.Text = GoogleServices.StringTable.GetString(15333);
+						userNameLabel.Text = GoogleServices.StringTable.GetString(15333);
 						skipDuplicatesCheck.Visible = true;
 						keepHeadersCheck.Visible = true;
 						dateFormatCombo2.Visible = true;
@@ -155,13 +155,13 @@ namespace WLMConverterWizard
 						createIndexCheck.Visible = true;
 						selectionLabel.Visible = true;
 						selectionLabel.Text = GoogleServices.StringTable.GetString(5914);
-						if (createIndexCheck.Checked) cancelButton.Text = GoogleServices.StringTable.GetString(853);
+						if (createIndexCheck.Checked) convertButton.Text = GoogleServices.StringTable.GetString(853);
 					}
 					else if (providerIndex == 33)
 					{
 						pageFilters.Text = GoogleServices.StringTable.GetString(15074);
 						folderGroup.Text = GoogleServices.StringTable.GetString(15105);
-						serverLabel.Text = GoogleServices.StringTable.GetString(15370);
+						userNameLabel.Text = GoogleServices.StringTable.GetString(15370);
 						skipDuplicatesCheck.Visible = true;
 						keepHeadersCheck.Visible = true;
 						dateFormatCombo2.Visible = true;
@@ -170,7 +170,7 @@ namespace WLMConverterWizard
 						createIndexCheck.Visible = true;
 						selectionLabel.Visible = true;
 						selectionLabel.Text = GoogleServices.StringTable.GetString(5914);
-						if (createIndexCheck.Checked) cancelButton.Text = GoogleServices.StringTable.GetString(853);
+						if (createIndexCheck.Checked) convertButton.Text = GoogleServices.StringTable.GetString(853);
 					}
 					else if (providerIndex == 34)
 					{
@@ -193,7 +193,7 @@ namespace WLMConverterWizard
 							bodyLabel.Visible = true;
 							bodyLabel.Text = GoogleServices.StringTable.GetString(14452);
 						}
-						serverLabel.Text = GoogleServices.StringTable.GetString(15526);
+						userNameLabel.Text = GoogleServices.StringTable.GetString(15526);
 						skipDuplicatesCheck.Visible = true;
 						keepHeadersCheck.Visible = true;
 						dateFormatCombo2.Visible = true;
@@ -202,7 +202,7 @@ namespace WLMConverterWizard
 					}
 					else if (providerIndex == 35)
 					{
-						serverLabel.Text = GoogleServices.StringTable.GetString(15579);
+						userNameLabel.Text = GoogleServices.StringTable.GetString(15579);
 						skipDuplicatesCheck.Visible = true;
 						keepHeadersCheck.Visible = true;
 						dateFormatCombo2.Visible = true;
@@ -211,7 +211,7 @@ namespace WLMConverterWizard
 					}
 					else if (providerIndex == 36)
 					{
-						serverLabel.Text = GoogleServices.StringTable.GetString(15624);
+						userNameLabel.Text = GoogleServices.StringTable.GetString(15624);
 						skipDuplicatesCheck.Visible = true;
 						keepHeadersCheck.Visible = true;
 						dateFormatCombo2.Visible = true;
@@ -220,7 +220,7 @@ namespace WLMConverterWizard
 					}
 					else if (providerIndex == 37)
 					{
-						serverLabel.Text = GoogleServices.StringTable.GetString(15661);
+						userNameLabel.Text = GoogleServices.StringTable.GetString(15661);
 						skipDuplicatesCheck.Visible = true;
 						keepHeadersCheck.Visible = true;
 						dateFormatCombo2.Visible = true;
@@ -228,8 +228,8 @@ namespace WLMConverterWizard
 						if (keepHeadersCheck.Checked) dateFormatCombo2.Enabled = true; else dateFormatCombo2.Enabled = false;
 					}
 					copyDestination = GoogleServices.StringTable.GetString(3721);
-					accountComboBox.Enabled = false;
-					accountComboBox.Visible = false;
+					fileNamingCombo.Enabled = false;
+					fileNamingCombo.Visible = false;
 					formatLabel.Visible = false;
 					if (providerIndex != 30 && providerIndex != 31 && providerIndex != 32 && !(providerIndex == 33))
 					{
@@ -239,10 +239,10 @@ namespace WLMConverterWizard
 					{
 						if (!attachmentsCheck.Checked) includeCheckBox.Visible = false;
 					}
-					passwordLabel.Visible = false;
+					destinationPathLabel.Visible = false;
 					folderTextBox.Visible = false;
 					browseButton2.Visible = false;
-					serverLabel.Visible = true;
+					userNameLabel.Visible = true;
 					UserNameBox.Visible = true;
 					if (providerIndex == 31)
 					{
@@ -266,44 +266,44 @@ namespace WLMConverterWizard
 					}
 					else if (providerIndex == 32 || providerIndex == 33)
 					{
-						dateToLabel.Visible = true;
-						dateToLabel.Text = GoogleServices.StringTable.GetString(15704);
-						dateToBox.Visible = true;
-						dateFromLabel.Visible = false;
-						dateFromBox.Visible = false;
+						hostLabel.Visible = true;
+						hostLabel.Text = GoogleServices.StringTable.GetString(15704);
+						hostBox.Visible = true;
+						portLabel.Visible = false;
+						portBox.Visible = false;
 						createIndexCheck.Enabled = true;
 					}
 					else if (providerIndex == 37)
 					{
-						dateToLabel.Visible = true;
-						dateToLabel.Text = GoogleServices.StringTable.GetString(15731);
-						dateFromLabel.Visible = true;
-						dateToBox.Visible = true;
-						dateFromBox.Visible = true;
+						hostLabel.Visible = true;
+						hostLabel.Text = GoogleServices.StringTable.GetString(15731);
+						portLabel.Visible = true;
+						hostBox.Visible = true;
+						portBox.Visible = true;
 					}
 					else
 					{
-						dateToLabel.Visible = false;
-						dateFromLabel.Visible = false;
-						dateToBox.Visible = false;
-						dateFromBox.Visible = false;
+						hostLabel.Visible = false;
+						portLabel.Visible = false;
+						hostBox.Visible = false;
+						portBox.Visible = false;
 					}
 				}
 				else if (providerIndex == 23)
 				{
-					passwordLabel.Visible = true;
+					destinationPathLabel.Visible = true;
 					folderTextBox.Visible = true;
 					browseButton2.Visible = true;
-					serverLabel.Visible = false;
+					userNameLabel.Visible = false;
 					UserNameBox.Visible = false;
 					pathLabel.Visible = false;
 					PasswordBox.Visible = false;
-					dateToLabel.Visible = false;
-					dateFromLabel.Visible = false;
-					dateToBox.Visible = false;
-					dateFromBox.Visible = false;
-					accountComboBox.Enabled = false;
-					accountComboBox.Visible = false;
+					hostLabel.Visible = false;
+					portLabel.Visible = false;
+					hostBox.Visible = false;
+					portBox.Visible = false;
+					fileNamingCombo.Enabled = false;
+					fileNamingCombo.Visible = false;
 					formatLabel.Visible = false;
 					//Set initial FILES folder
 					folderTextBox.Text = System.Environment.GetFolderPath(System.Environment.SpecialFolder.Desktop);
@@ -321,25 +321,25 @@ namespace WLMConverterWizard
 				}
 				else
 				{
-					accountComboBox.Enabled = true;
-					accountComboBox.Visible = true;
+					fileNamingCombo.Enabled = true;
+					fileNamingCombo.Visible = true;
 					formatLabel.Visible = true;
-					passwordLabel.Visible = true;
+					destinationPathLabel.Visible = true;
 					folderTextBox.Visible = true;
 					browseButton2.Visible = true;
-					serverLabel.Visible = false;
+					userNameLabel.Visible = false;
 					UserNameBox.Visible = false;
 					pathLabel.Visible = false;
 					PasswordBox.Visible = false;
-					dateToLabel.Visible = false;
-					dateFromLabel.Visible = false;
-					dateToBox.Visible = false;
-					dateFromBox.Visible = false;
+					hostLabel.Visible = false;
+					portLabel.Visible = false;
+					hostBox.Visible = false;
+					portBox.Visible = false;
 					if (providerIndex == 26)
 					{
 						isBusy = false;
-						accountComboBox.Enabled = false;
-						accountComboBox.Visible = false;
+						fileNamingCombo.Enabled = false;
+						fileNamingCombo.Visible = false;
 						formatLabel.Visible = false;
 						string basePath = System.Environment.GetFolderPath(System.Environment.SpecialFolder.ApplicationData);
 						basePath += GoogleServices.StringTable.GetString(15802);
@@ -398,8 +398,8 @@ namespace WLMConverterWizard
 					else if (providerIndex == 27)
 					{
 						isBusy = false;
-						accountComboBox.Enabled = false;
-						accountComboBox.Visible = false;
+						fileNamingCombo.Enabled = false;
+						fileNamingCombo.Visible = false;
 						formatLabel.Visible = false;
 						string basePath = System.Environment.GetFolderPath(System.Environment.SpecialFolder.LocalApplicationData);
 						basePath += GoogleServices.StringTable.GetString(16295);
@@ -421,20 +421,20 @@ namespace WLMConverterWizard
 						{
 							if (providerIndex == 13)
 							{
-								subjectLabel.Visible = true;
+								dateFormatLabel.Visible = true;
 								dateFormatCombo.Visible = true;
 								verboseCheck.Enabled = true;
 								verboseCheck.Visible = true;
 								verboseCheck.Text = GoogleServices.StringTable.GetString(16304);
 							}
-							accountComboBox.Enabled = false;
-							accountComboBox.Visible = false;
+							fileNamingCombo.Enabled = false;
+							fileNamingCombo.Visible = false;
 							formatLabel.Visible = false;
 						}
 						else
 						{
-							accountComboBox.Enabled = true;
-							accountComboBox.Visible = true;
+							fileNamingCombo.Enabled = true;
+							fileNamingCombo.Visible = true;
 							formatLabel.Visible = true;
 						}
 						DateTime now = DateTime.Now;
@@ -495,21 +495,21 @@ namespace WLMConverterWizard
 			menuSeparator1 = new ToolStripSeparator(); menuSeparator2 = new ToolStripSeparator(); menuSeparator3 = new ToolStripSeparator();
 			folderDialog = new FolderBrowserDialog(); saveDialog = new SaveFileDialog(); openDialog = new OpenFileDialog(); folderBrowseDialog = new OpenFileDialog();
 			mainWorker = new BackgroundWorker(); exportWorker = new BackgroundWorker();
-			nextButton = new Button(); backButton = new Button(); cancelButton = new Button(); startButton = new Button(); finishButton = new Button();
+			nextButton = new Button(); backButton = new Button(); convertButton = new Button(); startButton = new Button(); finishButton = new Button();
 			helpButton = new Button(); browseButton = new Button(); browseButton2 = new Button(); refreshButton = new Button(); addButton = new Button();
 			removeButton = new Button(); browseOutputButton = new Button(); clearButton = new Button(); testButton = new Button();
 			productLabel = new Label(); detailLabel = new Label(); sourceLabel = new Label(); optionsLabel = new Label(); modeLabel2 = new Label();
 			filterLabel = new Label(); hintLabel = new Label(); folderLabel = new Label(); searchLabel = new Label(); elapsedLabel = new Label();
-			destinationLabel = new Label(); domainLabel = new Label(); passwordLabel = new Label(); serverLabel = new Label(); formatLabel = new Label();
-			pathLabel = new Label(); dateToLabel = new Label(); subjectLabel = new Label(); dateFromLabel = new Label(); selectionLabel = new Label();
+			destinationLabel = new Label(); providerLabel = new Label(); destinationPathLabel = new Label(); userNameLabel = new Label(); formatLabel = new Label();
+			pathLabel = new Label(); hostLabel = new Label(); dateFormatLabel = new Label(); portLabel = new Label(); selectionLabel = new Label();
 			modeLabel = new Label(); attachmentLabel = new Label(); bodyLabel = new Label(); statusLabel = new Label(); progressLabel = new Label();
 			mailboxLabel = new Label(); timeoutLabel = new Label(); retryLabel = new Label(); outputLabel = new Label(); extensionLabel = new Label();
 			versionLabel = new Label(); copyrightLabel = new Label(); authorLabel = new Label(); emailLabel = new Label(); licenseLabel = new Label();
 			websiteLink = new LinkLabel(); supportLink = new LinkLabel(); donateLink = new LinkLabel();
-			filterBox = new TextBox(); folderTextBox = new TextBox(); UserNameBox = new TextBox(); PasswordBox = new TextBox(); dateToBox = new TextBox();
-			dateFromBox = new TextBox(); SubjectFilterBox = new TextBox(); FolderFilterBox = new TextBox(); RecipientFilterBox = new TextBox();
+			filterBox = new TextBox(); folderTextBox = new TextBox(); UserNameBox = new TextBox(); PasswordBox = new TextBox(); hostBox = new TextBox();
+			portBox = new TextBox(); SubjectFilterBox = new TextBox(); FolderFilterBox = new TextBox(); RecipientFilterBox = new TextBox();
 			extensionBox = new TextBox(); customNameBox = new TextBox(); timeoutBox = new TextBox();
-			domainCombo = new ComboBox(); accountComboBox = new ComboBox(); dateFormatCombo = new ComboBox(); dateFormatCombo2 = new ComboBox();
+			providerCombo = new ComboBox(); fileNamingCombo = new ComboBox(); dateFormatCombo = new ComboBox(); dateFormatCombo2 = new ComboBox();
 			exportAllRadio = new RadioButton(); exportSelectedRadio = new RadioButton();
 			verboseCheck = new CheckBox(); skipDuplicatesCheck = new CheckBox(); includeCheckBox = new CheckBox(); keepHeadersCheck = new CheckBox();
 			createIndexCheck = new CheckBox(); attachmentsCheck = new CheckBox(); customNameCheck = new CheckBox(); FilterByDate = new CheckBox();
@@ -609,38 +609,38 @@ namespace WLMConverterWizard
 			//
 			Put(destinationPanel, destinationLabel, 16, 10, 600, 20, "Select the saving option");
 			destinationLabel.Font = new Font(DefaultFont, FontStyle.Bold);
-			Put(destinationPanel, domainLabel, 16, 41, 150, 18, "Saving option:");
-			Put(destinationPanel, domainCombo, 170, 38, 360, 21, null);
-			domainCombo.DropDownStyle = ComboBoxStyle.DropDownList;
-			domainCombo.MaxDropDownItems = 20;
-			domainCombo.Items.AddRange(new object[] { "PST", "MSG", "EML", "EMLX", "TXT", "MBOX", "HTML", "MHT", "PDF", "RTF",
+			Put(destinationPanel, providerLabel, 16, 41, 150, 18, "Saving option:");
+			Put(destinationPanel, providerCombo, 170, 38, 360, 21, null);
+			providerCombo.DropDownStyle = ComboBoxStyle.DropDownList;
+			providerCombo.MaxDropDownItems = 20;
+			providerCombo.Items.AddRange(new object[] { "PST", "MSG", "EML", "EMLX", "TXT", "MBOX", "HTML", "MHT", "PDF", "RTF",
 				"DOC", "Windows Live Mail", "CSV", "vCard", "ICS", "Gmail", "Yahoo", "TIFF", "PNG", "GIF",
 				"JPEG", "BMP", "RGE", "Lotus Notes", "Zimbra", "Maildir", "Thunderbird", "Thunderbird Local Mail Folder", "Apple Mail MBOX", "Apple Mail EMLX Files",
 				"Outlook.com", "Office 365", "Exchange Server", "Hosted Exchange Server", "G Suite", "GoDaddyEU", "Amazon WorkMail", "IMAP" });
 			Put(destinationPanel, formPanel, 16, 70, 612, 124, null);
-			Put(formPanel, passwordLabel, 0, 4, 150, 18, "Destination path:");
-			Put(formPanel, serverLabel, 0, 4, 150, 18, "Email address:");
+			Put(formPanel, destinationPathLabel, 0, 4, 150, 18, "Destination path:");
+			Put(formPanel, userNameLabel, 0, 4, 150, 18, "Email address:");
 			Put(formPanel, folderTextBox, 154, 0, 360, 20, null);
 			Put(formPanel, UserNameBox, 154, 0, 360, 20, null);
 			Put(formPanel, browseButton2, 520, -2, 90, 24, "Browse...");
 			Put(formPanel, formatLabel, 0, 36, 150, 18, "File naming:");
 			Put(formPanel, pathLabel, 0, 36, 150, 18, "Password:");
-			Put(formPanel, accountComboBox, 154, 32, 360, 21, null);
-			accountComboBox.DropDownStyle = ComboBoxStyle.DropDownList;
-			accountComboBox.Items.AddRange(new object[] { "Original file name", "Subject_DD-MM-YYYY", "From_Subject_YYYY-MM-DD", "From_Subject_DD-MM-YYYY",
+			Put(formPanel, fileNamingCombo, 154, 32, 360, 21, null);
+			fileNamingCombo.DropDownStyle = ComboBoxStyle.DropDownList;
+			fileNamingCombo.Items.AddRange(new object[] { "Original file name", "Subject_DD-MM-YYYY", "From_Subject_YYYY-MM-DD", "From_Subject_DD-MM-YYYY",
 				"DD-MM-YYYY_From_Subject", "YYYY-MM-DD HH_MM_SS_From_Subject", "YYYY-MM-DD-HHMM", "From_YYYY-MM-DD-HHMM",
 				"MM-DD-YYYY_Subject_From", "YYYY-MM-DD_From_Subject", "To_Subject_DD-MM-YYYY", "Auto increment number" });
-			accountComboBox.SelectedIndex = 0;
+			fileNamingCombo.SelectedIndex = 0;
 			Put(formPanel, PasswordBox, 154, 32, 360, 20, null);
-			Put(formPanel, dateToLabel, 0, 68, 150, 18, "Server:");
-			Put(formPanel, subjectLabel, 0, 68, 150, 18, "Date format:");
-			Put(formPanel, dateToBox, 154, 64, 360, 20, null);
+			Put(formPanel, hostLabel, 0, 68, 150, 18, "Server:");
+			Put(formPanel, dateFormatLabel, 0, 68, 150, 18, "Date format:");
+			Put(formPanel, hostBox, 154, 64, 360, 20, null);
 			Put(formPanel, dateFormatCombo, 154, 64, 200, 21, null);
 			dateFormatCombo.DropDownStyle = ComboBoxStyle.DropDownList;
 			dateFormatCombo.Items.AddRange(new object[] { "dd-MM-yyyy", "MM-dd-yyyy", "yyyy-MM-dd" });
 			dateFormatCombo.SelectedIndex = 0;
-			Put(formPanel, dateFromLabel, 0, 100, 150, 18, "Port:");
-			Put(formPanel, dateFromBox, 154, 96, 100, 20, null);
+			Put(formPanel, portLabel, 0, 100, 150, 18, "Port:");
+			Put(formPanel, portBox, 154, 96, 100, 20, null);
 			Put(formPanel, verboseCheck, 0, 96, 612, 22, "One output per account");
 			Put(destinationPanel, optionsPanel, 16, 196, 612, 240, null);
 			optionsPanel.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
@@ -673,10 +673,10 @@ namespace WLMConverterWizard
 			progressBar.Visible = false;
 			Put(bottomPanel, backButton, 318, 8, 90, 28, "< Back");
 			Put(bottomPanel, nextButton, 414, 8, 90, 28, "Next >");
-			Put(bottomPanel, cancelButton, 510, 8, 120, 28, "Convert");
+			Put(bottomPanel, convertButton, 510, 8, 120, 28, "Convert");
 			Put(bottomPanel, startButton, 510, 8, 120, 28, "Start");
 			startButton.Visible = false;
-			foreach (Control button in new Control[] { backButton, nextButton, cancelButton, startButton }) button.Anchor = AnchorStyles.Top | AnchorStyles.Right;
+			foreach (Control button in new Control[] { backButton, nextButton, convertButton, startButton }) button.Anchor = AnchorStyles.Top | AnchorStyles.Right;
 			pageSetup.Controls.Add(previewPanel);
 			pageSetup.Controls.Add(sourcePanel);
 			pageSetup.Controls.Add(treePanel);
@@ -767,11 +767,11 @@ namespace WLMConverterWizard
 			//
 			nextButton.Click += new System.EventHandler(NavigateNext);
 			nextButton.Click += new System.EventHandler(OnNextClicked);
-			cancelButton.Click += new System.EventHandler(NavigateNext);
-			cancelButton.Click += new System.EventHandler(OnCancelClicked);
+			convertButton.Click += new System.EventHandler(NavigateNext);
+			convertButton.Click += new System.EventHandler(OnCancelClicked);
 			backButton.Click += new System.EventHandler(OnBackClicked);
 			startButton.Click += new System.EventHandler(OnConvertClicked);
-			domainCombo.SelectedIndexChanged += new System.EventHandler(UpdateWizardPage);
+			providerCombo.SelectedIndexChanged += new System.EventHandler(UpdateWizardPage);
 			mainWorker.DoWork += new DoWorkEventHandler(OnProviderWork);
 			mainWorker.ProgressChanged += new ProgressChangedEventHandler(OnProgressChanged);
 			exportWorker.DoWork += (sender, e) => bw_DoWork2();
@@ -847,9 +847,9 @@ namespace WLMConverterWizard
 			treePanel.Visible = step == 3;
 			destinationPanel.Visible = step == 4;
 			backButton.Enabled = step > 1;
-			cancelButton.Visible = step == 4;
+			convertButton.Visible = step == 4;
 			if (step < 4) mainTabs.TabPages.Remove(pageFilters);
-			else if (domainCombo.SelectedIndex < 0) domainCombo.SelectedIndex = 0;
+			else if (providerCombo.SelectedIndex < 0) providerCombo.SelectedIndex = 0;
 		}
 	}
 }

@@ -351,13 +351,13 @@ namespace WLMConverterWizard
             progressLabel.Text = "";
             copyDestination = StringTable.Get(3721);
 
-            accountComboBox.Enabled = false;
-            accountComboBox.Visible = false;
+            fileNamingCombo.Enabled = false;
+            fileNamingCombo.Visible = false;
             formatLabel.Visible = false;
-            passwordLabel.Visible = false;
+            destinationPathLabel.Visible = false;
             folderTextBox.Visible = false;
             browseButton2.Visible = false;
-            serverLabel.Visible = true;
+            userNameLabel.Visible = true;
             UserNameBox.Visible = true;
 
             if (providerIndex == 31)
@@ -373,9 +373,9 @@ namespace WLMConverterWizard
 
             UserNameBox.Enabled = true;
             PasswordBox.Enabled = true;
-            dateToBox.Enabled = true;
-            dateFromBox.Enabled = true;
-            cancelButton.Text = StringTable.Get(853);
+            hostBox.Enabled = true;
+            portBox.Enabled = true;
+            convertButton.Text = StringTable.Get(853);
         }
 
         void OnTabSelected(object sender, EventArgs e)
@@ -383,11 +383,11 @@ namespace WLMConverterWizard
             string strSelectedTabPage = mainTabs.SelectedTab.Text.Trim();
             if (strSelectedTabPage == StringTable.Get(807))
             {
-                cancelButton.Text = StringTable.Get(836);
+                convertButton.Text = StringTable.Get(836);
                 if ((providerIndex == 31) || (providerIndex == 32) || (providerIndex == 33))
                 {
                     if (createIndexCheck.Checked)
-                        cancelButton.Text = StringTable.Get(853);
+                        convertButton.Text = StringTable.Get(853);
                 }
             }
         }
@@ -395,9 +395,9 @@ namespace WLMConverterWizard
         private void UpdateHintText(object sender, EventArgs e)
         {
             if (createIndexCheck.Checked)
-                cancelButton.Text = StringTable.Get(853);
+                convertButton.Text = StringTable.Get(853);
             else
-                cancelButton.Text = StringTable.Get(792);
+                convertButton.Text = StringTable.Get(792);
         }
 
         private void OnSourceSelected(object sender, EventArgs e)

@@ -17,23 +17,23 @@ namespace WLMConverterWizard
                {
                   anyAttachmentSaved = false;
                   exportThread = null;
-                  cancelButton.Enabled = true;
+                  convertButton.Enabled = true;
                   progressBar.Visible = false;
                   progressLabel.Visible = false;
-                  cancelButton.Text =
+                  convertButton.Text =
                      GetString(
                          12285
                      );
 
                   isExporting = false;
-                  domainCombo.Enabled = true;
+                  providerCombo.Enabled = true;
                   if (providerIndex == 31
                       || providerIndex == 32
                       || providerIndex == 33)
                   {
                      if (createIndexCheck.Checked)
                      {
-                        cancelButton.Text =
+                        convertButton.Text =
                             GetString(
                                 853
                             );
@@ -52,15 +52,15 @@ namespace WLMConverterWizard
                       || providerIndex == 28
                       || providerIndex == 29)
                   {
-                     accountComboBox.Enabled = false;
-                     accountComboBox.Visible = false;
+                     fileNamingCombo.Enabled = false;
+                     fileNamingCombo.Visible = false;
                      formatLabel.Visible = false;
                   }
                   else
                   {
-                     accountComboBox.Visible = true;
+                     fileNamingCombo.Visible = true;
                      formatLabel.Visible = true;
-                     accountComboBox.Enabled = true;
+                     fileNamingCombo.Enabled = true;
                   }
 
                   if (providerIndex == 15
@@ -90,13 +90,13 @@ namespace WLMConverterWizard
                         GetString(
                             3721
                         );
-                     accountComboBox.Enabled = false;
-                     accountComboBox.Visible = false;
+                     fileNamingCombo.Enabled = false;
+                     fileNamingCombo.Visible = false;
                      formatLabel.Visible = false;
-                     passwordLabel.Visible = false;
+                     destinationPathLabel.Visible = false;
                      folderTextBox.Visible = false;
                      browseButton2.Visible = false;
-                     serverLabel.Visible = true;
+                     userNameLabel.Visible = true;
                      UserNameBox.Visible = true;
                      if (providerIndex == 31)
                      {
@@ -114,8 +114,8 @@ namespace WLMConverterWizard
 
                      UserNameBox.Enabled = true;
                      PasswordBox.Enabled = true;
-                     dateToBox.Enabled = true;
-                     dateFromBox.Enabled = true;
+                     hostBox.Enabled = true;
+                     portBox.Enabled = true;
                   }
 
                   folderTextBox.Enabled = true;

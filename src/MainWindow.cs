@@ -26,7 +26,7 @@ namespace WLMConverterWizard
                         MessageBox.Show(GoogleServices.StringTable.Get(971), messageBoxCaption, MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
                         return;
                     }
-                    cancelButton.Enabled = false;
+                    convertButton.Enabled = false;
                     accountNames.Clear();
                     srcMboxFiles.Clear();
                     srcFoldersList.Clear();
@@ -136,13 +136,13 @@ namespace WLMConverterWizard
                         srcFoldersList.Add(selectedPaths[0].ToString() + GoogleServices.StringTable.Get(1144));
                     }
                     Application.DoEvents();
-                    cancelButton.Enabled = true;
+                    convertButton.Enabled = true;
                 }
                 else if (wizardStep + 1 >= 5)
                 {
                     try
                     {
-                        if (cancelButton.Text == GoogleServices.StringTable.Get(1147))
+                        if (convertButton.Text == GoogleServices.StringTable.Get(1147))
                         {
                             if (exportThread != null && exportThread.IsAlive) exportThread.Suspend();
                             DialogResult answer = MessageBox.Show(GoogleServices.StringTable.Get(1156), messageBoxCaption, MessageBoxButtons.YesNo, MessageBoxIcon.Question);
@@ -279,7 +279,7 @@ namespace WLMConverterWizard
                                 now = DateTime.Now;
                                 string runStamp = now.ToString(GoogleServices.StringTable.Get(1810));
                                 folderTextBox.Text = runStamp;
-                                cancelButton.Text = GoogleServices.StringTable.Get(1147);
+                                convertButton.Text = GoogleServices.StringTable.Get(1147);
                                 UserNameBox.Enabled = false;
                                 PasswordBox.Enabled = false;
                                 Client = null;
@@ -370,7 +370,7 @@ namespace WLMConverterWizard
                                     }
                                     else if (providerIndex == 26 || providerIndex == 27)
                                     {
-                                        accountComboBox.Enabled = false;
+                                        fileNamingCombo.Enabled = false;
                                         if (!Directory.Exists(lastOutputPath))
                                         {
                                             try
@@ -400,10 +400,10 @@ namespace WLMConverterWizard
                                     }
                                     if (exportThread != null)
                                     {
-                                        cancelButton.Text = GoogleServices.StringTable.Get(1147);
+                                        convertButton.Text = GoogleServices.StringTable.Get(1147);
                                         browseButton2.Enabled = false;
-                                        accountComboBox.Enabled = false;
-                                        domainCombo.Enabled = false;
+                                        fileNamingCombo.Enabled = false;
+                                        providerCombo.Enabled = false;
                                     }
                                     exportThread?.Start();
                                 }
@@ -413,9 +413,9 @@ namespace WLMConverterWizard
                                     else if (providerIndex == 23) exportThread = new Thread(new ThreadStart(RunAsync));
                                     if (exportThread != null)
                                     {
-                                        cancelButton.Text = GoogleServices.StringTable.Get(1147);
-                                        accountComboBox.Enabled = false;
-                                        domainCombo.Enabled = false;
+                                        convertButton.Text = GoogleServices.StringTable.Get(1147);
+                                        fileNamingCombo.Enabled = false;
+                                        providerCombo.Enabled = false;
                                     }
                                     exportThread?.Start();
                                 }

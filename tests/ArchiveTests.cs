@@ -138,18 +138,18 @@ namespace WLMConverterWizard.Tests
                     TreeView tree = h.ScanStore(store);
                     h.Ui(() => tree.Nodes[0].Checked = true);
                     h.Press("nextButton");
-                    h.Ui(() => h.Control<ComboBox>("domainCombo").SelectedIndex = 26);
+                    h.Ui(() => h.Control<ComboBox>("providerCombo").SelectedIndex = 26);
                     Assert.True(h.WaitForMessage(m => m == GoogleServices.StringTable.Get(15845)));
                     Directory.CreateDirectory(Path.Combine(home, "Thunderbird", "Profiles", "abcd.other"));
-                    h.Ui(() => h.Control<ComboBox>("domainCombo").SelectedIndex = 1);
-                    h.Ui(() => h.Control<ComboBox>("domainCombo").SelectedIndex = 26);
+                    h.Ui(() => h.Control<ComboBox>("providerCombo").SelectedIndex = 1);
+                    h.Ui(() => h.Control<ComboBox>("providerCombo").SelectedIndex = 26);
                     Assert.True(h.WaitForMessage(m => m == GoogleServices.StringTable.Get(16127)));
                     // A profiles.ini of one line names no profile: the page takes the "*.default" folder.
                     File.WriteAllText(Path.Combine(home, "Thunderbird", "profiles.ini"), "[General]\n");
                     string profile = Path.Combine(home, "Thunderbird", "Profiles", "abcd.default");
                     Directory.CreateDirectory(profile);
-                    h.Ui(() => h.Control<ComboBox>("domainCombo").SelectedIndex = 1);
-                    h.Ui(() => h.Control<ComboBox>("domainCombo").SelectedIndex = 26);
+                    h.Ui(() => h.Control<ComboBox>("providerCombo").SelectedIndex = 1);
+                    h.Ui(() => h.Control<ComboBox>("providerCombo").SelectedIndex = 26);
                     Assert.Equal(profile + @"\Mail\Local Folders", h.Ui(() => h.Control<TextBox>("folderTextBox").Text));
                 }
             }

@@ -211,11 +211,11 @@ namespace WLMConverterWizard.Tests
                 h.Press("nextButton");
                 h.Ui(() =>
                 {
-                    h.Control<ComboBox>("domainCombo").SelectedIndex = 1;
+                    h.Control<ComboBox>("providerCombo").SelectedIndex = 1;
                     h.Control<CheckBox>("customNameCheck").Checked = true;
                     h.Control<CheckBox>("FilterByRecipient").Checked = true;
                 });
-                h.Press("cancelButton");
+                h.Press("convertButton");
                 Assert.True(h.WaitForMessage(m => m == GoogleServices.StringTable.Get(1443)));
                 Assert.Null(h.Get("exportThread"));
             }
@@ -237,12 +237,12 @@ namespace WLMConverterWizard.Tests
                 TreeView tree = h.ScanStore(store);
                 h.Ui(() => tree.Nodes[0].Checked = true);
                 h.Press("nextButton");
-                h.Ui(() => { h.Control<ComboBox>("domainCombo").SelectedIndex = 1; h.Control<TextBox>("folderTextBox").Text = TestStore.Windows(dest); });
-                h.Press("cancelButton");
+                h.Ui(() => { h.Control<ComboBox>("providerCombo").SelectedIndex = 1; h.Control<TextBox>("folderTextBox").Text = TestStore.Windows(dest); });
+                h.Press("convertButton");
                 Assert.True(h.WaitFor(() => TestStore.FilesUnder(dest, "*.msg").Length > 0));
-                h.Press("cancelButton");
+                h.Press("convertButton");
                 Assert.True(h.WaitForMessage(m => m == GoogleServices.StringTable.Get(1156)));
-                Assert.True(h.WaitFor(() => h.Ui(() => h.Control<Button>("cancelButton").Text != GoogleServices.StringTable.Get(1147))));
+                Assert.True(h.WaitFor(() => h.Ui(() => h.Control<Button>("convertButton").Text != GoogleServices.StringTable.Get(1147))));
                 Assert.InRange(TestStore.FilesUnder(dest, "*.msg").Length, 1, 400);
                 Assert.Contains(GoogleServices.StringTable.Get(2077), File.ReadAllText(log));
             }

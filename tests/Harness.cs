@@ -123,12 +123,12 @@ namespace WLMConverterWizard.Tests
             TreeView tree = ScanStore(store, typed);
             Ui(() => tree.Nodes[0].Checked = true);
             Press("nextButton");
-            Ui(() => Control<ComboBox>("domainCombo").SelectedIndex = provider);
+            Ui(() => Control<ComboBox>("providerCombo").SelectedIndex = provider);
             if (destination != null) Ui(() => Control<TextBox>("folderTextBox").Text = TestStore.Windows(destination));
             before?.Invoke();
             int shown = Messages.Count;
-            Press("cancelButton");
-            Assert.True(WaitFor(() => Messages.Count > shown && Ui(() => Control<Button>("cancelButton").Text != GoogleServices.StringTable.Get(1147)), 180), "the job did not end: " + ShownTexts());
+            Press("convertButton");
+            Assert.True(WaitFor(() => Messages.Count > shown && Ui(() => Control<Button>("convertButton").Text != GoogleServices.StringTable.Get(1147)), 180), "the job did not end: " + ShownTexts());
         }
 
         public static IEnumerable<TreeNode> All(TreeNodeCollection nodes) =>

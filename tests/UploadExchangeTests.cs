@@ -27,7 +27,7 @@ namespace WLMConverterWizard.Tests
 
         static Action Fill(Harness h, string server, string user, string password, bool admin = false, bool merge = false) => () => h.Ui(() =>
         {
-            h.Control<TextBox>("dateToBox").Text = server;
+            h.Control<TextBox>("hostBox").Text = server;
             h.Control<TextBox>("UserNameBox").Text = user;
             h.Control<TextBox>("PasswordBox").Text = password;
             h.Control<CheckBox>("createIndexCheck").Checked = admin;
@@ -103,9 +103,9 @@ namespace WLMConverterWizard.Tests
                 TreeView tree = h.ScanStore(store);
                 h.Ui(() => tree.Nodes[0].Checked = true);
                 h.Press("nextButton");
-                h.Ui(() => h.Control<ComboBox>("domainCombo").SelectedIndex = provider);
+                h.Ui(() => h.Control<ComboBox>("providerCombo").SelectedIndex = provider);
                 Fill(h, Host, "admin", "secret", admin: true)();
-                h.Press("cancelButton");
+                h.Press("convertButton");
                 var grid = h.Control<DataGridView>("resultsGrid");
                 Assert.True(h.WaitFor(() => h.Ui(() => grid.Rows.Count == 2)), "the mapping grid was not filled");
                 h.Ui(() => Assert.All(grid.Rows.Cast<DataGridViewRow>(), r => Assert.Equal(Get(4265), r.Cells[1].Value)));

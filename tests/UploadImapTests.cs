@@ -56,8 +56,8 @@ namespace WLMConverterWizard.Tests
         /// <summary>Fills the server boxes of step 4 and picks the Gmail API path (attachmentsCheck) or the Chilkat one (includeCheckBox).</summary>
         static void Fill(Harness h, string host, string port, string user, string password, bool api, bool chilkat = false) => h.Ui(() =>
         {
-            h.Control<TextBox>("dateToBox").Text = host;
-            h.Control<TextBox>("dateFromBox").Text = port;
+            h.Control<TextBox>("hostBox").Text = host;
+            h.Control<TextBox>("portBox").Text = port;
             h.Control<TextBox>("UserNameBox").Text = user;
             h.Control<TextBox>("PasswordBox").Text = password;
             h.Control<CheckBox>("attachmentsCheck").Checked = api;
@@ -69,7 +69,7 @@ namespace WLMConverterWizard.Tests
             h.Convert(TestStore.Create(), provider, null, () => Fill(h, host, port, user, password, api, chilkat));
 
         /// <summary>The form is back in its idle state: Convert, and the server boxes open for typing.</summary>
-        static bool IsReset(Harness h) => h.WaitFor(() => h.Ui(() => h.Control<Button>("cancelButton").Text == Get(12285) && h.Control<TextBox>("UserNameBox").Enabled), 30);
+        static bool IsReset(Harness h) => h.WaitFor(() => h.Ui(() => h.Control<Button>("convertButton").Text == Get(12285) && h.Control<TextBox>("UserNameBox").Enabled), 30);
 
         [Fact]
         public void Provider37PutsEveryTickedMessageIntoServerFoldersUnderTheRunsRoot()

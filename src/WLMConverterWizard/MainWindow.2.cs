@@ -75,11 +75,11 @@ namespace WLMConverterWizard
                     }
                     else if (providerIndex == 37)
                     {
-                        if (dateToBox.Text.Trim() == string.Empty || dateFromBox.Text.Trim() == string.Empty)
+                        if (hostBox.Text.Trim() == string.Empty || portBox.Text.Trim() == string.Empty)
                         {
                             string temp = string.Empty;
 
-                            if (dateToBox.Text.Trim() == string.Empty)
+                            if (hostBox.Text.Trim() == string.Empty)
                                 temp = StringTable.Get(21799);
                             else
                                 temp = StringTable.Get(21856);
@@ -91,9 +91,9 @@ namespace WLMConverterWizard
                         }
 
                         suffix = "";
-                        host = dateToBox.Text;
+                        host = hostBox.Text;
 
-                        int.TryParse(dateFromBox.Text, out imapPort);
+                        int.TryParse(portBox.Text, out imapPort);
                     }
 
                     imapHost = UserNameBox.Text;
@@ -431,11 +431,11 @@ namespace WLMConverterWizard
                         }
                         else if (providerIndex == 37)
                         {
-                            if (dateToBox.Text.Trim() == string.Empty || dateFromBox.Text.Trim() == string.Empty)
+                            if (hostBox.Text.Trim() == string.Empty || portBox.Text.Trim() == string.Empty)
                             {
                                 string temp = string.Empty;
 
-                                if (dateToBox.Text.Trim() == string.Empty)
+                                if (hostBox.Text.Trim() == string.Empty)
                                     temp = StringTable.Get(21799);
                                 else
                                     temp = StringTable.Get(21856);
@@ -447,9 +447,9 @@ namespace WLMConverterWizard
                             }
 
                             suffix = "";
-                            host = dateToBox.Text;
+                            host = hostBox.Text;
 
-                            int.TryParse(dateFromBox.Text, out imapPort);
+                            int.TryParse(portBox.Text, out imapPort);
                         }
 
                         imapHost = UserNameBox.Text;

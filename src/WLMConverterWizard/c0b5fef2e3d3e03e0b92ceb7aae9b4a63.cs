@@ -20,7 +20,7 @@ namespace WLMConverterWizard
             if (!formPanel.InvokeRequired)
             {
                {
-                  cancelButton.Enabled = true;
+                  convertButton.Enabled = true;
                   exportThread =
                      new Thread(
                          new ThreadStart(
@@ -29,7 +29,7 @@ namespace WLMConverterWizard
                      );
                   if (exportThread != null)
                   {
-                     cancelButton.Text =
+                     convertButton.Text =
                         GetString(
                             1147
                         );
@@ -74,7 +74,7 @@ namespace WLMConverterWizard
                      == string.Empty)
                       || (PasswordBox.Text.Trim()
                       == string.Empty)
-                      || (dateToBox.Text.Trim()
+                      || (hostBox.Text.Trim()
                       == string.Empty))
             {
                fieldsMissing = true;
@@ -130,7 +130,7 @@ namespace WLMConverterWizard
                string serviceUrl =
                   GetString(
                       20578
-                  ) + dateToBox.Text +
+                  ) + hostBox.Text +
                   GetString(
                       20595
                   );
@@ -276,7 +276,7 @@ namespace WLMConverterWizard
             if (!formPanel.InvokeRequired)
             {
                {
-                  cancelButton.Enabled = true;
+                  convertButton.Enabled = true;
                   exportThread =
                      new Thread(
                          new ThreadStart(
@@ -285,7 +285,7 @@ namespace WLMConverterWizard
                      );
                   if (exportThread != null)
                   {
-                     cancelButton.Text =
+                     convertButton.Text =
                         GetString(
                             1147
                         );
@@ -294,7 +294,7 @@ namespace WLMConverterWizard
                         false;
                      PasswordBox.Enabled =
                         false;
-                     dateToBox.Enabled =
+                     hostBox.Enabled =
                         false;
                   }
 
@@ -474,14 +474,14 @@ namespace WLMConverterWizard
                   /* 
                    * Server name and port are taken from the form.
                    */
-                  if ((dateToBox.Text.Trim()
+                  if ((hostBox.Text.Trim()
                         == string.Empty)
-                        || (dateFromBox.Text.Trim()
+                        || (portBox.Text.Trim()
                            == string.Empty))
                   {
                      string portMessage =
                         string.Empty;
-                     if (dateToBox.Text.Trim()
+                     if (hostBox.Text.Trim()
                         == string.Empty)
                         portMessage =
                                  GetString(
@@ -505,12 +505,12 @@ namespace WLMConverterWizard
                   }
 
                   host =
-                     dateToBox.Text;
+                     hostBox.Text;
                   int
                      port =
                         993;
                   if (!int.TryParse(
-                     dateFromBox.Text,
+                     portBox.Text,
                      out port
                   ))
                      port = 993;
