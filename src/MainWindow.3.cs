@@ -25,7 +25,7 @@ namespace WLMConverterWizard
                 strTargetDirName = strTargetDirName + "/" + directoryName;
                 this.outputPath = strTargetDirName;
 
-                if (createIndexCheck.Checked == false)
+                if (adminAccountCheck.Checked == false)
                 {
                     selectedFolder = Client.CreateFolder(MailboxInfo.RootUri, strTargetDirName);
                 }
@@ -40,7 +40,7 @@ namespace WLMConverterWizard
 
                 for (int i = 0; i < srcMboxFiles.Count; i++)
                 {
-                    if (createIndexCheck.Checked)
+                    if (adminAccountCheck.Checked)
                     {
                         try
                         {
@@ -357,9 +357,9 @@ namespace WLMConverterWizard
                                 string calendarLocation = "calendar";
                                 string contactsLocation = "contacts";
 
-                                if (keepHeadersCheck.Checked)
+                                if (translateFoldersCheck.Checked)
                                 {
-                                    LoadStepTexts(ref deletedItemsLocation, ref inboxLocation, ref outboxLocation, ref draftsLocation, ref sentItemsLocation, ref calendarLocation, ref contactsLocation);
+                                    LoadStandardFolderNames(ref deletedItemsLocation, ref inboxLocation, ref outboxLocation, ref draftsLocation, ref sentItemsLocation, ref calendarLocation, ref contactsLocation);
                                 }
 
                                 try

@@ -101,7 +101,7 @@ namespace WLMConverterWizard
 			{
 				if (providerIndex == 15 || providerIndex == 16 || providerIndex == 34 || providerIndex == 35 || providerIndex == 36 || providerIndex == 37)
 				{
-					if (includeCheckBox.Checked == false)
+					if (alternativeImapCheck.Checked == false)
 					{
 						GmailOption();
 					}
@@ -213,8 +213,8 @@ namespace WLMConverterWizard
                 }
 
 				dateFormatCombo.SelectedIndex = 0;
-				dateFormatCombo2.SelectedIndex = 0;
-                exportedCount = 0;
+				folderLanguageCombo.SelectedIndex = 0;
+                fileNamingIndex = 0;
                 fileNamingCombo.SelectedIndex = 0;
                 providerCombo.SelectedIndex = 0;
                 providerIndex = 0;
@@ -377,7 +377,7 @@ namespace WLMConverterWizard
                 __sec = aspMessage.Date.Second.ToString(StringTable.str(23566));
             }
 
-            if (exportedCount == 0)
+            if (fileNamingIndex == 0)
             {
                 string sFilename = string.Empty;
                 int lastIndex = sOrigFile.LastIndexOf('\\');
@@ -391,47 +391,47 @@ namespace WLMConverterWizard
 
                 sName = sFilename;
             }
-            else if (exportedCount == 1)
+            else if (fileNamingIndex == 1)
             {
                 sName = __nameS + StringTable.str(3718) + __day + StringTable.str(11872) + __mo + StringTable.str(11872) + __year;
             }
-            else if (exportedCount == 2)
+            else if (fileNamingIndex == 2)
             {
                 sName = __nameF + StringTable.str(3718) + __nameS + StringTable.str(3718) + __year + StringTable.str(11872) + __mo + StringTable.str(11872) + __day;
             }
-            else if (exportedCount == 3)
+            else if (fileNamingIndex == 3)
             {
                 sName = __nameF + StringTable.str(3718) + __nameS + StringTable.str(3718) + __day + StringTable.str(11872) + __mo + StringTable.str(11872) + __year;
             }
-            else if (exportedCount == 4)
+            else if (fileNamingIndex == 4)
             {
                 sName = __day + StringTable.str(11872) + __mo + StringTable.str(11872) + __year + StringTable.str(3718) + __nameF + StringTable.str(3718) + __nameS;
             }
-            else if (exportedCount == 5)
+            else if (fileNamingIndex == 5)
             {
                 sName = __year + StringTable.str(11872) + __mo + StringTable.str(11872) + __day + StringTable.str(23571) + __hour + StringTable.str(3718) + __min + StringTable.str(3718) + __sec + StringTable.str(3718) + __nameF + StringTable.str(3718) + __nameS;
             }
-            else if (exportedCount == 6)
+            else if (fileNamingIndex == 6)
             {
                 sName = __year + StringTable.str(11872) + __mo + StringTable.str(11872) + __day + StringTable.str(11872) + __hour + __min;
             }
-            else if (exportedCount == 7)
+            else if (fileNamingIndex == 7)
             {
                 sName = __nameF + StringTable.str(3718) + __year + StringTable.str(11872) + __mo + StringTable.str(11872) + __day + StringTable.str(11872) + __hour + __min;
             }
-            else if (exportedCount == 8)
+            else if (fileNamingIndex == 8)
             {
                 sName = __mo + StringTable.str(11872) + __day + StringTable.str(11872) + __year + StringTable.str(3718) + __nameS + StringTable.str(3718) + __nameF;
             }
-            else if (exportedCount == 9)
+            else if (fileNamingIndex == 9)
             {
                 sName = __year + StringTable.str(11872) + __mo + StringTable.str(11872) + __day + StringTable.str(3718) + __nameF + StringTable.str(3718) + __nameS;
             }
-            else if (exportedCount == 10)
+            else if (fileNamingIndex == 10)
             {
                 sName = __nameL + StringTable.str(3718) + __nameS + StringTable.str(3718) + __day + StringTable.str(11872) + __mo + StringTable.str(11872) + __year;
             }
-            else if (exportedCount == 11)
+            else if (fileNamingIndex == 11)
             {
                 sName = i.ToString();
             }

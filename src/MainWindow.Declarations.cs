@@ -23,7 +23,7 @@ namespace WLMConverterWizard
     public partial class MainWindow : Form
     {
         #region Declaration Section
-        int currentStep;
+        int folderLanguageIndex;
 
         TreeNode lastAddedNode;
 
@@ -54,7 +54,7 @@ namespace WLMConverterWizard
 
         public List<String> ListSelectedPath;
 
-        int exportedCount;
+        int fileNamingIndex;
         int providerIndex;
 
         public string strSourceDirectory;
@@ -147,7 +147,7 @@ namespace WLMConverterWizard
         private Label portLabel;
         private TextBox hostBox;
         private Label hostLabel;
-        private CheckBox includeCheckBox;
+        private CheckBox alternativeImapCheck;
         private TabPage pageFilters;
         private DataGridViewTextBoxColumn nameColumn;
         private DataGridViewTextBoxColumn pathColumn;
@@ -161,9 +161,9 @@ namespace WLMConverterWizard
         private DataGridView resultsGrid;
         private CheckBox skipDuplicatesCheck;
         private Label selectionLabel;
-        private CheckBox createIndexCheck;
-        private ComboBox dateFormatCombo2;
-        private CheckBox keepHeadersCheck;
+        private CheckBox adminAccountCheck;
+        private ComboBox folderLanguageCombo;
+        private CheckBox translateFoldersCheck;
         private Label optionsLabel;
         private RadioButton exportAllRadio;
         private RadioButton exportSelectedRadio;
@@ -205,7 +205,7 @@ namespace WLMConverterWizard
         private PictureBox logoBox;
         private Label bodyLabel;
         private Label attachmentLabel;
-        private CheckBox attachmentsCheck;
+        private CheckBox gmailApiCheck;
         private Label modeLabel;
 
         private string lastMessage = string.Empty;
@@ -225,7 +225,7 @@ namespace WLMConverterWizard
         private string defaultCaption = string.Empty;
         private Microsoft.Identity.Client.IPublicClientApplication AuthApp = null;
         private string ServiceUrl = StringTable.Get(32643);
-        private int httpStatus = 0;
+        private int dateFormatIndex = 0;
         private GmailService gmailService = null;
         private string accessToken = string.Empty;
         private string clientSecret2 = string.Empty;

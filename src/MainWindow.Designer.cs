@@ -11,19 +11,19 @@ namespace WLMConverterWizard
 			portLabel.Visible = false;
 			portBox.Visible = false;
 			selectionLabel.Visible = false;
-			createIndexCheck.Visible = false;
+			adminAccountCheck.Visible = false;
 			folderTextBox.Text = "";
 			browseButton2.Enabled = true;
 			pathLabel.Text = GoogleServices.StringTable.GetString(7526);
 			PasswordBox.UseSystemPasswordChar = true;
-			attachmentsCheck.Visible = false;
-			attachmentsCheck.Checked = false;
-			includeCheckBox.Visible = false;
+			gmailApiCheck.Visible = false;
+			gmailApiCheck.Checked = false;
+			alternativeImapCheck.Visible = false;
 			skipDuplicatesCheck.Visible = false;
-			keepHeadersCheck.Visible = false;
-			dateFormatCombo2.Visible = false;
-			keepHeadersCheck.Enabled = false;
-			dateFormatCombo2.Enabled = false;
+			translateFoldersCheck.Visible = false;
+			folderLanguageCombo.Visible = false;
+			translateFoldersCheck.Enabled = false;
+			folderLanguageCombo.Enabled = false;
 			dateFormatLabel.Visible = false;
 			dateFormatCombo.Visible = false;
 			bodyLabel.Visible = false;
@@ -71,25 +71,25 @@ namespace WLMConverterWizard
 			{
 				verboseCheck.Enabled = false;
 				verboseCheck.Visible = false;
-				keepHeadersCheck.Visible = false;
-				dateFormatCombo2.Visible = false;
-				keepHeadersCheck.Enabled = false;
-				dateFormatCombo2.Enabled = false;
+				translateFoldersCheck.Visible = false;
+				folderLanguageCombo.Visible = false;
+				translateFoldersCheck.Enabled = false;
+				folderLanguageCombo.Enabled = false;
 				if ( !(providerIndex != 15 && providerIndex != 16 && providerIndex != 30 && providerIndex != 31 && providerIndex != 32 && providerIndex != 33 && providerIndex != 34 && providerIndex != 35 && providerIndex != 36) || providerIndex == 37)
 				{
 					if (providerIndex == 15)
 					{
-						attachmentsCheck.Visible = true;
-						attachmentsCheck.Checked = true;
+						gmailApiCheck.Visible = true;
+						gmailApiCheck.Checked = true;
 						userNameLabel.Text = GoogleServices.StringTable.GetString(14296);
 						skipDuplicatesCheck.Visible = true;
-						keepHeadersCheck.Visible = true;
-						dateFormatCombo2.Visible = true;
-						keepHeadersCheck.Enabled = true;
-						if (keepHeadersCheck.Checked) dateFormatCombo2.Enabled = true; else dateFormatCombo2.Enabled = false;
-						if (attachmentsCheck.Checked)
+						translateFoldersCheck.Visible = true;
+						folderLanguageCombo.Visible = true;
+						translateFoldersCheck.Enabled = true;
+						if (translateFoldersCheck.Checked) folderLanguageCombo.Enabled = true; else folderLanguageCombo.Enabled = false;
+						if (gmailApiCheck.Checked)
 						{
-							includeCheckBox.Visible = false;
+							alternativeImapCheck.Visible = false;
 							pathLabel.Visible = false;
 							PasswordBox.Visible = false;
 							attachmentLabel.Visible = false;
@@ -113,19 +113,19 @@ namespace WLMConverterWizard
 						bodyLabel.Text = GoogleServices.StringTable.GetString(14452);
 						userNameLabel.Text = GoogleServices.StringTable.GetString(15029);
 						skipDuplicatesCheck.Visible = true;
-						keepHeadersCheck.Visible = true;
-						dateFormatCombo2.Visible = true;
-						keepHeadersCheck.Enabled = true;
-						if (keepHeadersCheck.Checked) dateFormatCombo2.Enabled = true; else dateFormatCombo2.Enabled = false;
+						translateFoldersCheck.Visible = true;
+						folderLanguageCombo.Visible = true;
+						translateFoldersCheck.Enabled = true;
+						if (translateFoldersCheck.Checked) folderLanguageCombo.Enabled = true; else folderLanguageCombo.Enabled = false;
 					}
 					else if (providerIndex == 30)
 					{
 						userNameLabel.Text = GoogleServices.StringTable.GetString(7409);
 						skipDuplicatesCheck.Visible = true;
-						keepHeadersCheck.Visible = true;
-						dateFormatCombo2.Visible = true;
-						keepHeadersCheck.Enabled = true;
-						if (keepHeadersCheck.Checked) dateFormatCombo2.Enabled = true; else dateFormatCombo2.Enabled = false;
+						translateFoldersCheck.Visible = true;
+						folderLanguageCombo.Visible = true;
+						translateFoldersCheck.Enabled = true;
+						if (translateFoldersCheck.Checked) folderLanguageCombo.Enabled = true; else folderLanguageCombo.Enabled = false;
 					}
 					else if (providerIndex == 31)
 					{
@@ -133,14 +133,14 @@ namespace WLMConverterWizard
 						folderGroup.Text = GoogleServices.StringTable.GetString(15105);
 						userNameLabel.Text = GoogleServices.StringTable.GetString(15154);
 						skipDuplicatesCheck.Visible = true;
-						keepHeadersCheck.Visible = true;
-						dateFormatCombo2.Visible = true;
-						keepHeadersCheck.Enabled = true;
-						if (keepHeadersCheck.Checked) dateFormatCombo2.Enabled = true; else dateFormatCombo2.Enabled = false;
-						createIndexCheck.Visible = true;
+						translateFoldersCheck.Visible = true;
+						folderLanguageCombo.Visible = true;
+						translateFoldersCheck.Enabled = true;
+						if (translateFoldersCheck.Checked) folderLanguageCombo.Enabled = true; else folderLanguageCombo.Enabled = false;
+						adminAccountCheck.Visible = true;
 						selectionLabel.Visible = true;
 						selectionLabel.Text = GoogleServices.StringTable.GetString(15199);
-						if (createIndexCheck.Checked) convertButton.Text = GoogleServices.StringTable.GetString(853);
+						if (adminAccountCheck.Checked) convertButton.Text = GoogleServices.StringTable.GetString(853);
 					}
 					else if (providerIndex == 32)
 					{
@@ -148,14 +148,14 @@ namespace WLMConverterWizard
 						folderGroup.Text = GoogleServices.StringTable.GetString(15105);
 						userNameLabel.Text = GoogleServices.StringTable.GetString(15333);
 						skipDuplicatesCheck.Visible = true;
-						keepHeadersCheck.Visible = true;
-						dateFormatCombo2.Visible = true;
-						keepHeadersCheck.Enabled = true;
-						if (keepHeadersCheck.Checked) dateFormatCombo2.Enabled = true; else dateFormatCombo2.Enabled = false;
-						createIndexCheck.Visible = true;
+						translateFoldersCheck.Visible = true;
+						folderLanguageCombo.Visible = true;
+						translateFoldersCheck.Enabled = true;
+						if (translateFoldersCheck.Checked) folderLanguageCombo.Enabled = true; else folderLanguageCombo.Enabled = false;
+						adminAccountCheck.Visible = true;
 						selectionLabel.Visible = true;
 						selectionLabel.Text = GoogleServices.StringTable.GetString(5914);
-						if (createIndexCheck.Checked) convertButton.Text = GoogleServices.StringTable.GetString(853);
+						if (adminAccountCheck.Checked) convertButton.Text = GoogleServices.StringTable.GetString(853);
 					}
 					else if (providerIndex == 33)
 					{
@@ -163,22 +163,22 @@ namespace WLMConverterWizard
 						folderGroup.Text = GoogleServices.StringTable.GetString(15105);
 						userNameLabel.Text = GoogleServices.StringTable.GetString(15370);
 						skipDuplicatesCheck.Visible = true;
-						keepHeadersCheck.Visible = true;
-						dateFormatCombo2.Visible = true;
-						keepHeadersCheck.Enabled = true;
-						if (keepHeadersCheck.Checked) dateFormatCombo2.Enabled = true; else dateFormatCombo2.Enabled = false;
-						createIndexCheck.Visible = true;
+						translateFoldersCheck.Visible = true;
+						folderLanguageCombo.Visible = true;
+						translateFoldersCheck.Enabled = true;
+						if (translateFoldersCheck.Checked) folderLanguageCombo.Enabled = true; else folderLanguageCombo.Enabled = false;
+						adminAccountCheck.Visible = true;
 						selectionLabel.Visible = true;
 						selectionLabel.Text = GoogleServices.StringTable.GetString(5914);
-						if (createIndexCheck.Checked) convertButton.Text = GoogleServices.StringTable.GetString(853);
+						if (adminAccountCheck.Checked) convertButton.Text = GoogleServices.StringTable.GetString(853);
 					}
 					else if (providerIndex == 34)
 					{
-						attachmentsCheck.Visible = true;
-						attachmentsCheck.Checked = true;
-						if (attachmentsCheck.Checked)
+						gmailApiCheck.Visible = true;
+						gmailApiCheck.Checked = true;
+						if (gmailApiCheck.Checked)
 						{
-							includeCheckBox.Visible = false;
+							alternativeImapCheck.Visible = false;
 							pathLabel.Visible = false;
 							PasswordBox.Visible = false;
 							attachmentLabel.Visible = false;
@@ -195,37 +195,37 @@ namespace WLMConverterWizard
 						}
 						userNameLabel.Text = GoogleServices.StringTable.GetString(15526);
 						skipDuplicatesCheck.Visible = true;
-						keepHeadersCheck.Visible = true;
-						dateFormatCombo2.Visible = true;
-						keepHeadersCheck.Enabled = true;
-						if (keepHeadersCheck.Checked) dateFormatCombo2.Enabled = true; else dateFormatCombo2.Enabled = false;
+						translateFoldersCheck.Visible = true;
+						folderLanguageCombo.Visible = true;
+						translateFoldersCheck.Enabled = true;
+						if (translateFoldersCheck.Checked) folderLanguageCombo.Enabled = true; else folderLanguageCombo.Enabled = false;
 					}
 					else if (providerIndex == 35)
 					{
 						userNameLabel.Text = GoogleServices.StringTable.GetString(15579);
 						skipDuplicatesCheck.Visible = true;
-						keepHeadersCheck.Visible = true;
-						dateFormatCombo2.Visible = true;
-						keepHeadersCheck.Enabled = true;
-						if (keepHeadersCheck.Checked) dateFormatCombo2.Enabled = true; else dateFormatCombo2.Enabled = false;
+						translateFoldersCheck.Visible = true;
+						folderLanguageCombo.Visible = true;
+						translateFoldersCheck.Enabled = true;
+						if (translateFoldersCheck.Checked) folderLanguageCombo.Enabled = true; else folderLanguageCombo.Enabled = false;
 					}
 					else if (providerIndex == 36)
 					{
 						userNameLabel.Text = GoogleServices.StringTable.GetString(15624);
 						skipDuplicatesCheck.Visible = true;
-						keepHeadersCheck.Visible = true;
-						dateFormatCombo2.Visible = true;
-						keepHeadersCheck.Enabled = true;
-						if (keepHeadersCheck.Checked) dateFormatCombo2.Enabled = true; else dateFormatCombo2.Enabled = false;
+						translateFoldersCheck.Visible = true;
+						folderLanguageCombo.Visible = true;
+						translateFoldersCheck.Enabled = true;
+						if (translateFoldersCheck.Checked) folderLanguageCombo.Enabled = true; else folderLanguageCombo.Enabled = false;
 					}
 					else if (providerIndex == 37)
 					{
 						userNameLabel.Text = GoogleServices.StringTable.GetString(15661);
 						skipDuplicatesCheck.Visible = true;
-						keepHeadersCheck.Visible = true;
-						dateFormatCombo2.Visible = true;
-						keepHeadersCheck.Enabled = true;
-						if (keepHeadersCheck.Checked) dateFormatCombo2.Enabled = true; else dateFormatCombo2.Enabled = false;
+						translateFoldersCheck.Visible = true;
+						folderLanguageCombo.Visible = true;
+						translateFoldersCheck.Enabled = true;
+						if (translateFoldersCheck.Checked) folderLanguageCombo.Enabled = true; else folderLanguageCombo.Enabled = false;
 					}
 					copyDestination = GoogleServices.StringTable.GetString(3721);
 					fileNamingCombo.Enabled = false;
@@ -233,11 +233,11 @@ namespace WLMConverterWizard
 					formatLabel.Visible = false;
 					if (providerIndex != 30 && providerIndex != 31 && providerIndex != 32 && !(providerIndex == 33))
 					{
-						if (!attachmentsCheck.Checked) includeCheckBox.Visible = true;
+						if (!gmailApiCheck.Checked) alternativeImapCheck.Visible = true;
 					}
 					else
 					{
-						if (!attachmentsCheck.Checked) includeCheckBox.Visible = false;
+						if (!gmailApiCheck.Checked) alternativeImapCheck.Visible = false;
 					}
 					destinationPathLabel.Visible = false;
 					folderTextBox.Visible = false;
@@ -251,7 +251,7 @@ namespace WLMConverterWizard
 					}
 					else
 					{
-						if (!attachmentsCheck.Checked)
+						if (!gmailApiCheck.Checked)
 						{
 							pathLabel.Visible = true;
 							PasswordBox.Visible = true;
@@ -262,7 +262,7 @@ namespace WLMConverterWizard
 					folderTextBox.Text = timeStamp;
 					if (providerIndex == 31)
 					{
-						createIndexCheck.Enabled = true;
+						adminAccountCheck.Enabled = true;
 					}
 					else if (providerIndex == 32 || providerIndex == 33)
 					{
@@ -271,7 +271,7 @@ namespace WLMConverterWizard
 						hostBox.Visible = true;
 						portLabel.Visible = false;
 						portBox.Visible = false;
-						createIndexCheck.Enabled = true;
+						adminAccountCheck.Enabled = true;
 					}
 					else if (providerIndex == 37)
 					{
@@ -509,10 +509,10 @@ namespace WLMConverterWizard
 			filterBox = new TextBox(); folderTextBox = new TextBox(); UserNameBox = new TextBox(); PasswordBox = new TextBox(); hostBox = new TextBox();
 			portBox = new TextBox(); SubjectFilterBox = new TextBox(); FolderFilterBox = new TextBox(); RecipientFilterBox = new TextBox();
 			extensionBox = new TextBox(); customNameBox = new TextBox(); timeoutBox = new TextBox();
-			providerCombo = new ComboBox(); fileNamingCombo = new ComboBox(); dateFormatCombo = new ComboBox(); dateFormatCombo2 = new ComboBox();
+			providerCombo = new ComboBox(); fileNamingCombo = new ComboBox(); dateFormatCombo = new ComboBox(); folderLanguageCombo = new ComboBox();
 			exportAllRadio = new RadioButton(); exportSelectedRadio = new RadioButton();
-			verboseCheck = new CheckBox(); skipDuplicatesCheck = new CheckBox(); includeCheckBox = new CheckBox(); keepHeadersCheck = new CheckBox();
-			createIndexCheck = new CheckBox(); attachmentsCheck = new CheckBox(); customNameCheck = new CheckBox(); FilterByDate = new CheckBox();
+			verboseCheck = new CheckBox(); skipDuplicatesCheck = new CheckBox(); alternativeImapCheck = new CheckBox(); translateFoldersCheck = new CheckBox();
+			adminAccountCheck = new CheckBox(); gmailApiCheck = new CheckBox(); customNameCheck = new CheckBox(); FilterByDate = new CheckBox();
 			FilterBySubject = new CheckBox(); FilterByFolder = new CheckBox(); FilterByRecipient = new CheckBox(); autoStartCheck = new CheckBox();
 			openAfterCheck = new CheckBox(); retryCheck = new CheckBox(); compressCheck = new CheckBox(); encryptCheck = new CheckBox();
 			flattenCheck = new CheckBox(); overwriteCheck = new CheckBox();
@@ -645,15 +645,15 @@ namespace WLMConverterWizard
 			Put(destinationPanel, optionsPanel, 16, 196, 612, 240, null);
 			optionsPanel.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
 			Put(optionsPanel, skipDuplicatesCheck, 0, 0, 300, 22, "Merge into the existing standard folders");
-			Put(optionsPanel, includeCheckBox, 310, 0, 300, 22, "Use the alternative IMAP connection");
-			Put(optionsPanel, keepHeadersCheck, 0, 28, 226, 22, "Translate folder names to:");
-			Put(optionsPanel, dateFormatCombo2, 230, 28, 160, 21, null);
-			dateFormatCombo2.DropDownStyle = ComboBoxStyle.DropDownList;
-			dateFormatCombo2.Items.AddRange(new object[] { "Dutch", "French", "German", "Spanish", "Swedish", "Norwegian", "Italian", "Finnish" });
-			dateFormatCombo2.SelectedIndex = 0;
-			dateFormatCombo2.Enabled = false;
-			Put(optionsPanel, createIndexCheck, 0, 56, 440, 22, "Admin account: map each WLM account to a mailbox");
-			Put(optionsPanel, attachmentsCheck, 0, 56, 440, 22, "Sign in with the Gmail API");
+			Put(optionsPanel, alternativeImapCheck, 310, 0, 300, 22, "Use the alternative IMAP connection");
+			Put(optionsPanel, translateFoldersCheck, 0, 28, 226, 22, "Translate folder names to:");
+			Put(optionsPanel, folderLanguageCombo, 230, 28, 160, 21, null);
+			folderLanguageCombo.DropDownStyle = ComboBoxStyle.DropDownList;
+			folderLanguageCombo.Items.AddRange(new object[] { "Dutch", "French", "German", "Spanish", "Swedish", "Norwegian", "Italian", "Finnish" });
+			folderLanguageCombo.SelectedIndex = 0;
+			folderLanguageCombo.Enabled = false;
+			Put(optionsPanel, adminAccountCheck, 0, 56, 440, 22, "Admin account: map each WLM account to a mailbox");
+			Put(optionsPanel, gmailApiCheck, 0, 56, 440, 22, "Sign in with the Gmail API");
 			Put(optionsPanel, selectionLabel, 0, 84, 612, 80, "");
 			Put(optionsPanel, modeLabel, 0, 84, 612, 40, "Your browser will ask you to sign in to the Google account.");
 			modeLabel.Visible = false;
@@ -794,10 +794,10 @@ namespace WLMConverterWizard
 			browseButton2.Click += new System.EventHandler(OnBrowseClick);
 			verboseCheck.CheckedChanged += new System.EventHandler(OnBuildOutputName);
 			dateFormatCombo.SelectedIndexChanged += new System.EventHandler(OnModeIndexChanged);
-			keepHeadersCheck.CheckedChanged += new System.EventHandler(OnOptionCheckedChanged);
-			dateFormatCombo2.SelectedIndexChanged += new System.EventHandler(OnComboIndexChanged);
-			createIndexCheck.CheckedChanged += new System.EventHandler(UpdateHintText);
-			attachmentsCheck.CheckedChanged += new System.EventHandler(OnModeCheckedChanged);
+			translateFoldersCheck.CheckedChanged += new System.EventHandler(OnOptionCheckedChanged);
+			folderLanguageCombo.SelectedIndexChanged += new System.EventHandler(OnComboIndexChanged);
+			adminAccountCheck.CheckedChanged += new System.EventHandler(UpdateHintText);
+			gmailApiCheck.CheckedChanged += new System.EventHandler(OnModeCheckedChanged);
 			bodyLabel.Click += new System.EventHandler(OnHelpClicked);
 			customNameCheck.CheckedChanged += new System.EventHandler(OnAdvancedToggled);
 			retryCheck.Click += new System.EventHandler(OnRetryClicked);

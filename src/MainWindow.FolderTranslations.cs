@@ -5,9 +5,9 @@ namespace WLMConverterWizard
 {
     public partial class MainWindow : Form
     {
-        private void LoadStepTexts(ref string applicationPath, ref string converterPath, ref string sourcesFilePath, ref string destinationUserSettingsPath, ref string importType, ref string exportType, ref string source)
+        private void LoadStandardFolderNames(ref string applicationPath, ref string converterPath, ref string sourcesFilePath, ref string destinationUserSettingsPath, ref string importType, ref string exportType, ref string source)
         {
-            if (currentStep == 0)
+            if (folderLanguageIndex == 0)
             {
                 applicationPath = StringTable.GetString(26497);
                 converterPath = StringTable.GetString(26532);
@@ -17,7 +17,7 @@ namespace WLMConverterWizard
                 exportType = StringTable.GetString(26626);
                 source = StringTable.GetString(26639);
             }
-            else if (currentStep == 1)
+            else if (folderLanguageIndex == 1)
             {
                 applicationPath = StringTable.GetString(26670);
                 converterPath = StringTable.GetString(26707);
@@ -26,7 +26,7 @@ namespace WLMConverterWizard
                 exportType = StringTable.GetString(26792);
                 source = StringTable.GetString(10896);
             }
-            else if (currentStep == 2)
+            else if (folderLanguageIndex == 2)
             {
                 applicationPath = StringTable.GetString(26813);
                 converterPath = StringTable.GetString(26848);
@@ -35,7 +35,7 @@ namespace WLMConverterWizard
                 exportType = StringTable.GetString(26911);
                 source = StringTable.GetString(26928);
             }
-            else if (currentStep == 3)
+            else if (folderLanguageIndex == 3)
             {
                 applicationPath = StringTable.GetString(26945);
                 converterPath = StringTable.GetString(26986);
@@ -44,7 +44,7 @@ namespace WLMConverterWizard
                 exportType = StringTable.GetString(27075);
                 source = StringTable.GetString(27096);
             }
-            else if (currentStep == 4)
+            else if (folderLanguageIndex == 4)
             {
                 applicationPath = StringTable.GetString(27115);
                 converterPath = StringTable.GetString(27138);
@@ -53,7 +53,7 @@ namespace WLMConverterWizard
                 exportType = StringTable.GetString(26911);
                 source = StringTable.GetString(27177);
             }
-            else if (currentStep == 5)
+            else if (folderLanguageIndex == 5)
             {
                 applicationPath = StringTable.GetString(27196);
                 converterPath = StringTable.GetString(27233);
@@ -62,7 +62,7 @@ namespace WLMConverterWizard
                 exportType = StringTable.GetString(26911);
                 source = StringTable.GetString(27177);
             }
-            else if (currentStep == 6)
+            else if (folderLanguageIndex == 6)
             {
                 applicationPath = StringTable.GetString(27272);
                 converterPath = StringTable.GetString(27287);
@@ -71,7 +71,7 @@ namespace WLMConverterWizard
                 exportType = StringTable.GetString(27075);
                 source = StringTable.GetString(27360);
             }
-            else if (currentStep == 7)
+            else if (folderLanguageIndex == 7)
             {
                 applicationPath = StringTable.GetString(27377);
                 converterPath = StringTable.GetString(27396);

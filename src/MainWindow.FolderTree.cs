@@ -386,7 +386,7 @@ namespace WLMConverterWizard
                 convertButton.Text = StringTable.Get(836);
                 if ((providerIndex == 31) || (providerIndex == 32) || (providerIndex == 33))
                 {
-                    if (createIndexCheck.Checked)
+                    if (adminAccountCheck.Checked)
                         convertButton.Text = StringTable.Get(853);
                 }
             }
@@ -394,7 +394,7 @@ namespace WLMConverterWizard
 
         private void UpdateHintText(object sender, EventArgs e)
         {
-            if (createIndexCheck.Checked)
+            if (adminAccountCheck.Checked)
                 convertButton.Text = StringTable.Get(853);
             else
                 convertButton.Text = StringTable.Get(792);
@@ -493,8 +493,8 @@ namespace WLMConverterWizard
 
         private void OnModeIndexChanged(object sender, EventArgs e)
         {
-            httpStatus = dateFormatCombo.SelectedIndex;
-            if (httpStatus == 0)
+            dateFormatIndex = dateFormatCombo.SelectedIndex;
+            if (dateFormatIndex == 0)
                 verboseCheck.Visible = true;
             else
                 verboseCheck.Visible = false;
@@ -502,19 +502,19 @@ namespace WLMConverterWizard
 
         private void OnOptionCheckedChanged(object sender, EventArgs e)
         {
-            if (keepHeadersCheck.Checked == true)
+            if (translateFoldersCheck.Checked == true)
             {
-                dateFormatCombo2.Enabled = true;
+                folderLanguageCombo.Enabled = true;
             }
             else
             {
-                dateFormatCombo2.Enabled = false;
+                folderLanguageCombo.Enabled = false;
             }
         }
 
         private void OnComboIndexChanged(object sender, EventArgs e)
         {
-            this.currentStep = dateFormatCombo2.SelectedIndex;
+            this.folderLanguageIndex = folderLanguageCombo.SelectedIndex;
         }
 
         private void OnHelpClicked(object sender, EventArgs e)

@@ -31,7 +31,7 @@ namespace WLMConverterWizard
                       || providerIndex == 32
                       || providerIndex == 33)
                   {
-                     if (createIndexCheck.Checked)
+                     if (adminAccountCheck.Checked)
                      {
                         convertButton.Text =
                             GetString(
@@ -105,7 +105,7 @@ namespace WLMConverterWizard
                      }
                      else
                      {
-                        if (!attachmentsCheck.Checked)
+                        if (!gmailApiCheck.Checked)
                         {
                            pathLabel.Visible = true;
                            PasswordBox.Visible = true;

@@ -12,10 +12,10 @@ namespace WLMConverterWizard
 
         private void OnModeCheckedChanged(object sender, EventArgs e)
         {
-            if (attachmentsCheck.Checked == true)
+            if (gmailApiCheck.Checked == true)
             {
 
-                includeCheckBox.Visible = false;
+                alternativeImapCheck.Visible = false;
                 pathLabel.Visible = false;
                 PasswordBox.Visible = false;
                 bodyLabel.Visible = false;
@@ -27,7 +27,7 @@ namespace WLMConverterWizard
             {
 
                 modeLabel.Visible = false;
-                includeCheckBox.Visible = true;
+                alternativeImapCheck.Visible = true;
                 pathLabel.Visible = true;
                 PasswordBox.Visible = true;
                 pathLabel.Text = "Export Folder";

@@ -30,7 +30,7 @@ namespace WLMConverterWizard.Tests
             h.Control<TextBox>("hostBox").Text = server;
             h.Control<TextBox>("UserNameBox").Text = user;
             h.Control<TextBox>("PasswordBox").Text = password;
-            h.Control<CheckBox>("createIndexCheck").Checked = admin;
+            h.Control<CheckBox>("adminAccountCheck").Checked = admin;
             h.Control<CheckBox>("skipDuplicatesCheck").Checked = merge;
         });
 

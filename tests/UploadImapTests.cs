@@ -53,15 +53,15 @@ namespace WLMConverterWizard.Tests
             return subjects.OrderBy(s => s).ToArray();
         }
 
-        /// <summary>Fills the server boxes of step 4 and picks the Gmail API path (attachmentsCheck) or the Chilkat one (includeCheckBox).</summary>
+        /// <summary>Fills the server boxes of step 4 and picks the Gmail API path (gmailApiCheck) or the Chilkat one (alternativeImapCheck).</summary>
         static void Fill(Harness h, string host, string port, string user, string password, bool api, bool chilkat = false) => h.Ui(() =>
         {
             h.Control<TextBox>("hostBox").Text = host;
             h.Control<TextBox>("portBox").Text = port;
             h.Control<TextBox>("UserNameBox").Text = user;
             h.Control<TextBox>("PasswordBox").Text = password;
-            h.Control<CheckBox>("attachmentsCheck").Checked = api;
-            h.Control<CheckBox>("includeCheckBox").Checked = chilkat;
+            h.Control<CheckBox>("gmailApiCheck").Checked = api;
+            h.Control<CheckBox>("alternativeImapCheck").Checked = chilkat;
         });
 
         /// <summary>Runs the upload of a new store with provider and the given server boxes.</summary>

@@ -119,7 +119,7 @@ namespace GoogleServices
             // File-name date parts, CSV field cleanup
             { 23533, "dd-MM-yyyy_HH-mm" }, { 23566, "00" }, { 23571, "_" },
             { 26036, "<!--converted by WLM Converter Wizard-->" }, { 26117, "; " },
-            // Standard folder names in the 8 languages of dateFormatCombo2 (its index is currentStep): deleted items, inbox, outbox, drafts, sent items, calendar, contacts, tasks, notes
+            // Standard folder names in the 8 languages of folderLanguageCombo (its index is folderLanguageIndex): deleted items, inbox, outbox, drafts, sent items, calendar, contacts, tasks, notes
             // Dutch
             { 26497, "Verwijderde items" }, { 26532, "Postvak IN" }, { 26553, "Postvak UIT" }, { 26576, "Concepten" },
             { 26595, "Verzonden items" }, { 26626, "Agenda" }, { 26639, "Contactpersonen" }, { 27588, "Taken" },

@@ -297,7 +297,7 @@ namespace WLMConverterWizard
         public void GmailOption()
         {
             // Early return if condition is met
-            if ((providerIndex == 15 || providerIndex == 34) && attachmentsCheck.Checked)
+            if ((providerIndex == 15 || providerIndex == 34) && gmailApiCheck.Checked)
             {
                 try
                 {

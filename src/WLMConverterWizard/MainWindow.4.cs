@@ -115,47 +115,47 @@ namespace WLMConverterWizard
                 datesec = t.ToString("00");
             }
 
-            if (exportedCount == 0)
+            if (fileNamingIndex == 0)
             {  /*Subject*/
                 outputFileName = subject + " " + dateday + "-" + datemonth + "-" + dateyear;
             }
-            else if (exportedCount == 1)
+            else if (fileNamingIndex == 1)
             {   /*senderName*/
                 outputFileName = sender + " " + subject + " " + dateyear + "-" + datemonth + "-" + dateday;
             }
-            else if (exportedCount == 2)
+            else if (fileNamingIndex == 2)
             {   /*senderName*/
                 outputFileName = sender + " " + subject + " " + dateday + "-" + datemonth + "-" + dateyear;
             }
-            else if (exportedCount == 3)
+            else if (fileNamingIndex == 3)
             {   /*senderName*/
                 outputFileName = dateday + "-" + datemonth + "-" + dateyear + " " + sender + " " + subject;
             }
-            else if (exportedCount == 4)
+            else if (fileNamingIndex == 4)
             {   /*senderName*/
                 outputFileName = dateyear + "-" + datemonth + "-" + dateday + " " + datehr + " " + datemin + " " + datesec + " " + sender + " " + subject;
             }
-            else if (exportedCount == 5)
+            else if (fileNamingIndex == 5)
             {
                 outputFileName = dateyear + "-" + datemonth + "-" + dateday + "-" + datehr + datemin;
             }
-            else if (exportedCount == 6)
+            else if (fileNamingIndex == 6)
             {   /*senderName*/
                 outputFileName = sender + " " + dateyear + "-" + datemonth + "-" + dateday + "-" + datehr + datemin;
             }
-            else if (exportedCount == 7)
+            else if (fileNamingIndex == 7)
             {   /*senderName*/
                 outputFileName = datemonth + "-" + dateday + "-" + dateyear + " " + subject + " " + sender;
             }
-            else if (exportedCount == 8)
+            else if (fileNamingIndex == 8)
             {   /*senderName*/
                 outputFileName = dateyear + "-" + datemonth + "-" + dateday + " " + sender + " " + subject;
             }
-            else if (exportedCount == 9)
+            else if (fileNamingIndex == 9)
             {   /*RecieverMail_SbujectName*/
                 outputFileName = reciver + " " + subject + " " + dateday + "-" + datemonth + "-" + dateyear;
             }
-            else if (exportedCount == 10)
+            else if (fileNamingIndex == 10)
             {   /*NumberOnly*/
                 outputFileName = counter.ToString();
             }

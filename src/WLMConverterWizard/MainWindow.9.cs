@@ -21,7 +21,7 @@ namespace WLMConverterWizard
           userName = this.strSourceDirectory.Substring(pageSize + 1);
         serviceUrl = serviceUrl + "/" + userName;
         this.outputPath = serviceUrl;
-        if (!this.createIndexCheck.Checked)
+        if (!this.adminAccountCheck.Checked)
         {
           IEWSClient ewsClient = this.Client;
           string fileNamePrefix = this.MailboxInfo.RootUri;
@@ -34,7 +34,7 @@ namespace WLMConverterWizard
         int retryCount = 0;
         for (int folderCount = 0; folderCount < this.srcMboxFiles.Count; ++folderCount)
         {
-          if (this.createIndexCheck.Checked)
+          if (this.adminAccountCheck.Checked)
           {
             try
             {
@@ -253,8 +253,8 @@ namespace WLMConverterWizard
                 string archivePath = "sent";
                 string relativePath = "calendar";
                 string destinationFolder = "contacts";
-                if (this.keepHeadersCheck.Checked)
-                  this.LoadStepTexts(ref safeFileName, ref emlPath, ref hashValue, ref displayLabel, ref archivePath, ref relativePath, ref destinationFolder);
+                if (this.translateFoldersCheck.Checked)
+                  this.LoadStandardFolderNames(ref safeFileName, ref emlPath, ref hashValue, ref displayLabel, ref archivePath, ref relativePath, ref destinationFolder);
                 try
                 {
                   string exchangeFolderId = exportName;

@@ -108,7 +108,7 @@ namespace WLMConverterWizard
              */
             try
             {
-               if (createIndexCheck.Checked)
+               if (adminAccountCheck.Checked)
                   UpdateProgress(0);
                else UpdateStatusLabel(-1);
                int securityProtocol =
@@ -207,7 +207,7 @@ namespace WLMConverterWizard
                }
 
                targetMailbox = MailboxInfo;
-               if (createIndexCheck.Checked)
+               if (adminAccountCheck.Checked)
                {
                   try
                   {

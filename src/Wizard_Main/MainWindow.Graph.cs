@@ -33,7 +33,7 @@ namespace WLMConverterWizard
 
                 Client.UseSlashAsFolderSeparator = true;
                 MailboxInfo = Client.GetMailboxInfo(UserNameBox.Text);
-                if (createIndexCheck.Checked && (sourceType == 11 || sourceType == 23))
+                if (adminAccountCheck.Checked && (sourceType == 11 || sourceType == 23))
                 {
                     if (mailboxName != GetString(4265))
                     {
@@ -58,8 +58,8 @@ namespace WLMConverterWizard
                         string JunkEmails = GetString(27571);
                         string JunkEmail = GetString(4272);
 
-                        if (keepHeadersCheck.Checked) {
-                            LoadStepTexts(ref DeletedItems, ref Inbox, ref Outbox, ref Sent, ref SentItems, ref JunkEmails, ref JunkEmail);
+                        if (translateFoldersCheck.Checked) {
+                            LoadStandardFolderNames(ref DeletedItems, ref Inbox, ref Outbox, ref Sent, ref SentItems, ref JunkEmails, ref JunkEmail);
                         }
 
                         try

@@ -21,10 +21,10 @@ namespace WLMConverterWizard
 
 			try
 			{
-				if ((this.providerIndex == 15 || this.providerIndex == 34) && this.attachmentsCheck.Checked)
+				if ((this.providerIndex == 15 || this.providerIndex == 34) && this.gmailApiCheck.Checked)
 				{
 
-				} else if (this.includeCheckBox.Checked)
+				} else if (this.alternativeImapCheck.Checked)
 				{
 					try
 					{
@@ -181,12 +181,12 @@ namespace WLMConverterWizard
 							}
 						}
 
-						if ((this.providerIndex == 15 || this.providerIndex == 34) && this.attachmentsCheck.Checked)
+						if ((this.providerIndex == 15 || this.providerIndex == 34) && this.gmailApiCheck.Checked)
 						{
 							strSubDirectory	= strSubDirectory.Replace("\\\\SYS", "");
 							await ReadFolderStructure(index, 21, null, strSubDirectory, srcFoldersList[index].ToString(), "", selectedFolder, null, null, null, srcMboxFiles[index].ToString());
 							continue;
-						} else if (this.includeCheckBox.Checked)
+						} else if (this.alternativeImapCheck.Checked)
 						{
 							if (result == false)
 							{
@@ -253,7 +253,7 @@ namespace WLMConverterWizard
 					// END per mbox
 				}
 
-				if (this.includeCheckBox.Checked)
+				if (this.alternativeImapCheck.Checked)
 				{
 					try {
 						imap.Disconnect();

@@ -11,7 +11,7 @@ namespace WLMConverterWizard
         {
             string new_s = string.Empty;
 
-            if (currentStep == 0)
+            if (folderLanguageIndex == 0)
             {
                 if (s.EndsWith(StringTable.Get(26497))) s = StringTable.Get(27497);
                 else if (s.EndsWith(StringTable.Get(26532))) s = StringTable.Get(23522);
@@ -33,7 +33,7 @@ namespace WLMConverterWizard
                 else if (s.ToLower().EndsWith(StringTable.Get(27599))) new_s = StringTable.Get(27588);
                 else if (s.ToLower().EndsWith(StringTable.Get(27627))) new_s = StringTable.Get(27610);
             }
-            else if (currentStep == 1)
+            else if (folderLanguageIndex == 1)
             {
                 if (s.EndsWith(StringTable.Get(26670))) s = StringTable.Get(27497);
                 else if (s.EndsWith(StringTable.Get(26707))) s = StringTable.Get(23522);
@@ -55,7 +55,7 @@ namespace WLMConverterWizard
                 else if (s.ToLower().EndsWith(StringTable.Get(27599))) new_s = StringTable.Get(27680);
                 else if (s.ToLower().EndsWith(StringTable.Get(27627))) new_s = StringTable.Get(27693);
             }
-            else if (currentStep == 2)
+            else if (folderLanguageIndex == 2)
             {
                 if (s.EndsWith(StringTable.Get(27704))) s = StringTable.Get(27497);
                 else if (s.EndsWith(StringTable.Get(26848))) s = StringTable.Get(23522);
@@ -77,7 +77,7 @@ namespace WLMConverterWizard
                 else if (s.ToLower().EndsWith(StringTable.Get(27599))) new_s = StringTable.Get(27778);
                 else if (s.ToLower().EndsWith(StringTable.Get(27627))) new_s = StringTable.Get(27795);
             }
-            else if (currentStep == 3)
+            else if (folderLanguageIndex == 3)
             {
                 if (s.EndsWith(StringTable.Get(26945))) s = StringTable.Get(27497);
                 else if (s.EndsWith(StringTable.Get(26986))) s = StringTable.Get(23522);
@@ -99,7 +99,7 @@ namespace WLMConverterWizard
                 else if (s.ToLower().EndsWith(StringTable.Get(27599))) new_s = StringTable.Get(27847);
                 else if (s.ToLower().EndsWith(StringTable.Get(27627))) new_s = StringTable.Get(27860);
             }
-            else if (currentStep == 4)
+            else if (folderLanguageIndex == 4)
             {
                 if (s.EndsWith(StringTable.Get(27115))) s = StringTable.Get(27497);
                 else if (s.EndsWith(StringTable.Get(27138))) s = StringTable.Get(23522);
@@ -121,7 +121,7 @@ namespace WLMConverterWizard
                 else if (s.ToLower().EndsWith(StringTable.Get(27599))) new_s = StringTable.Get(27886);
                 else if (s.ToLower().EndsWith(StringTable.Get(27627))) new_s = StringTable.Get(27905);
             }
-            else if (currentStep == 5)
+            else if (folderLanguageIndex == 5)
             {
                 if (s.EndsWith(StringTable.Get(27196))) s = StringTable.Get(27497);
                 else if (s.EndsWith(StringTable.Get(27233))) s = StringTable.Get(23522);
@@ -143,7 +143,7 @@ namespace WLMConverterWizard
                 else if (s.ToLower().EndsWith(StringTable.Get(27599))) new_s = StringTable.Get(27963);
                 else if (s.ToLower().EndsWith(StringTable.Get(27627))) new_s = StringTable.Get(27980);
             }
-            else if (currentStep == 6)
+            else if (folderLanguageIndex == 6)
             {
                 if (s.EndsWith(StringTable.Get(27272))) s = StringTable.Get(27497);
                 else if (s.EndsWith(StringTable.Get(27287))) s = StringTable.Get(23522);
@@ -165,7 +165,7 @@ namespace WLMConverterWizard
                 else if (s.ToLower().EndsWith(StringTable.Get(27599))) new_s = StringTable.Get(28022);
                 else if (s.ToLower().EndsWith(StringTable.Get(27627))) new_s = StringTable.Get(28039);
             }
-            else if (currentStep == 7)
+            else if (folderLanguageIndex == 7)
             {
                 if (s.EndsWith(StringTable.Get(27377))) s = StringTable.Get(27497);
                 else if (s.EndsWith(StringTable.Get(27396))) s = StringTable.Get(23522);

@@ -28,7 +28,7 @@ namespace WLMConverterWizard {
 
 				try
 				{
-					if (createIndexCheck.Checked)
+					if (adminAccountCheck.Checked)
 						UpdateProgress(0);
 					else
 						UpdateStatusLabel(-1);
@@ -94,7 +94,7 @@ namespace WLMConverterWizard {
 
 					targetMailbox = MailboxInfo;
 
-					if (createIndexCheck.Checked)
+					if (adminAccountCheck.Checked)
 					{
 						try
 						{
