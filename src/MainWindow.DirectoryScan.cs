@@ -34,7 +34,7 @@ namespace WLMConverterWizard
                     bool foundProjectFile = false;
                     for (int fileIndex = 0; fileIndex < fileList.Length; fileIndex++)
                     {
-                        if (isCompleted)
+                        if (scanStopped)
                         {
                             break;
                         }
@@ -58,21 +58,21 @@ namespace WLMConverterWizard
 
                         if (currentPath.ToLower() == "yahoo.pst")
                         {
-                            this.folderTree.Invoke(new Add(Add1), ParentNode, currentPath, 3, 3);
+                            this.folderTree.Invoke(new Add(AddTreeNode), ParentNode, currentPath, 3, 3);
                             childNode = this.lastAddedNode;
 
                             childNode.Tag = RootPath + "\\";
-                            this.folderTree.Invoke(new Add(Add1), childNode, "Mail", 3, 3);
+                            this.folderTree.Invoke(new Add(AddTreeNode), childNode, "Mail", 3, 3);
                             childNode = this.lastAddedNode;
                             childNode.Tag = RootPath + "\\" + "Mail";
                         }
                         else
                         {
-                            this.folderTree.Invoke(new Add(Add1), ParentNode, currentPath, 2, 2);
+                            this.folderTree.Invoke(new Add(AddTreeNode), ParentNode, currentPath, 2, 2);
                             childNode = this.lastAddedNode;
 
                             childNode.Tag = RootPath + "\\";
-                            this.folderTree.Invoke(new Add(Add1), childNode, "Inbox", 2, 2);
+                            this.folderTree.Invoke(new Add(AddTreeNode), childNode, "Inbox", 2, 2);
                             childNode = this.lastAddedNode;
                             childNode.Tag = RootPath + "\\" + "Inbox";
                         }
@@ -90,7 +90,7 @@ namespace WLMConverterWizard
 
                 for (int dirIndex = 0; dirIndex < folderEntries.Length; dirIndex++)
                 {
-                    if (isCompleted)
+                    if (scanStopped)
                     {
                         break;
                     }
@@ -127,7 +127,7 @@ namespace WLMConverterWizard
                             bool hasSubProjectFile = false;
                             for (int depth = 0; depth < fileList.Length; depth++)
                             {
-                                if (isCompleted)
+                                if (scanStopped)
                                 {
                                     break;
                                 }
@@ -157,7 +157,7 @@ namespace WLMConverterWizard
                                 }
 
 
-                                this.folderTree.Invoke(new Add(Add1), ParentNode, dirName, imageIndex, imageIndex);
+                                this.folderTree.Invoke(new Add(AddTreeNode), ParentNode, dirName, imageIndex, imageIndex);
                                 dirNode = this.lastAddedNode;
 
                                 dirNode.Tag = currentPath2 + "\\";

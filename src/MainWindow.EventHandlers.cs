@@ -32,7 +32,7 @@ namespace WLMConverterWizard
 
 				if (fd.ShowDialog(this.Handle))
 				{
-					filterBox.Text = fd.FileName;
+					sourcePathBox.Text = fd.FileName;
 					folderSelected = false;
 					strSourceDirectory = fd.FileName;
 				}

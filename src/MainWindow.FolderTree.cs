@@ -53,7 +53,7 @@ namespace WLMConverterWizard
                 int i = 0;
                 while (i < strPersonFolderDirs.Length)
                 {
-                    if (isCompleted == true)
+                    if (scanStopped == true)
                         break;
 
                     strPersonFolderFullPath = strPersonFolderDirs[i].Replace('/', '\\');
@@ -109,7 +109,7 @@ namespace WLMConverterWizard
                             bool bFoundMSSMST = false;
                             for (int k = 0; k < strSubFoldersPeople.Length; k++)
                             {
-                                if (isCompleted == true)
+                                if (scanStopped == true)
                                     break;
 
                                 path = strSubFoldersPeople[k];
@@ -171,11 +171,11 @@ namespace WLMConverterWizard
 
                                     if (strPersonEmail.Length > 0)
                                     {
-                                        folderTree.Invoke(new Add(Add1), parentNode, strPerson, 22, 22);
+                                        folderTree.Invoke(new Add(AddTreeNode), parentNode, strPerson, 22, 22);
                                     }
                                     else
                                     {
-                                        folderTree.Invoke(new Add(Add1), parentNode, strPerson, iImage, iImage);
+                                        folderTree.Invoke(new Add(AddTreeNode), parentNode, strPerson, iImage, iImage);
                                     }
 
                                     personNode = lastAddedNode;
@@ -227,23 +227,23 @@ namespace WLMConverterWizard
                     return;
                 }
 
-                if ((folderSelected == false) && (exportSelectedRadio.Checked == true) && isCancelled)
+                if ((folderSelected == false) && (defaultSourceRadio.Checked == true) && isCancelled)
                 {
                     this.wizardStep--;
                     ShowStep(this.wizardStep);
                     return;
                 }
 
-                refreshButton.Visible = false;
-                isCompleted = false;
+                stopScanButton.Visible = false;
+                scanStopped = false;
                 optionsGroup.Visible = false;
                 folderTree.Sort();
                 if (folderTree.Nodes.Count > 0)
                 {
-                    serverHost = folderTree.Nodes[0].FullPath;
+                    sourceLocation = folderTree.Nodes[0].FullPath;
                     folderTree.SelectedNode = folderTree.Nodes[0];
                     folderTree.Focus();
-                    if (exportSelectedRadio.Checked)
+                    if (defaultSourceRadio.Checked)
                     {
                         try
                         {
@@ -262,7 +262,7 @@ namespace WLMConverterWizard
                 }
                 else
                 {
-                    serverHost = strSourceDirectory;
+                    sourceLocation = strSourceDirectory;
                     this.folderTree.ExpandAll();
                     this.folderTree.Focus();
                 }
@@ -402,18 +402,18 @@ namespace WLMConverterWizard
 
         private void OnSourceSelected(object sender, EventArgs e)
         {
-            finishButton.Enabled = false;
-            helpButton.Enabled = false;
-            filterBox.Text = modeLabel2.Text;
+            selectFolderButton.Enabled = false;
+            selectFilesButton.Enabled = false;
+            sourcePathBox.Text = defaultSourceLabel.Text;
             folderSelected = false;
-            strSourceDirectory = modeLabel2.Text;
+            strSourceDirectory = defaultSourceLabel.Text;
         }
 
         private void OnSourceCleared(object sender, EventArgs e)
         {
-            finishButton.Enabled = true;
-            helpButton.Enabled = true;
-            filterBox.Text = string.Empty;
+            selectFolderButton.Enabled = true;
+            selectFilesButton.Enabled = true;
+            sourcePathBox.Text = string.Empty;
             strSourceDirectory = string.Empty;
         }
 

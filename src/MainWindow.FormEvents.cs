@@ -264,7 +264,7 @@ namespace WLMConverterWizard
 						if (num != -1)
 						{
 							str = fileNames[0].Substring(0, num);
-							this.filterBox.Text = str;
+							this.sourcePathBox.Text = str;
 						}
 					}
 				}
@@ -275,22 +275,22 @@ namespace WLMConverterWizard
 			}
 		}
 
-		private void ConfirmOverwrite_Click(object sender, EventArgs e)
+		private void StopScan_Click(object sender, EventArgs e)
 		{
 			string str = "";
 			MessageBoxButtons messageBoxButton = MessageBoxButtons.YesNo;
 			DialogResult dialog = MessageBox.Show(str, this.messageBoxCaption, messageBoxButton, MessageBoxIcon.Question);
 			if (dialog == DialogResult.Yes)
 			{
-				this.isCompleted = true;
+				this.scanStopped = true;
 			}
 			else
 			{
-				this.isCompleted = false;
+				this.scanStopped = false;
 			}
 		}
 
-		public void Add1(TreeNode treeNodes, string strSource, int iImage, int yImage)
+		public void AddTreeNode(TreeNode treeNodes, string strSource, int iImage, int yImage)
 		{
 			this.elapsedLabel.Text = string.Concat(strSource, " Folder Selected");
 			if (this.folderTree.Nodes.Count == 0)

@@ -10,7 +10,7 @@ namespace WLMConverterWizard
     {
         private void NavigateNext(object sender, EventArgs e)
         {
-            if (wizardStep + 1 == 3 && filterBox.Text.Length == 0)
+            if (wizardStep + 1 == 3 && sourcePathBox.Text.Length == 0)
             {
                 mainTabs.SelectedTab.Text = GoogleServices.StringTable.Get(734);
                 MessageBox.Show(GoogleServices.StringTable.Get(870), messageBoxCaption, MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
@@ -30,11 +30,11 @@ namespace WLMConverterWizard
                     accountNames.Clear();
                     srcMboxFiles.Clear();
                     srcFoldersList.Clear();
-                    strSourceDirectory = filterBox.Text.Replace('/', '\\');
+                    strSourceDirectory = sourcePathBox.Text.Replace('/', '\\');
                     ListSelectedPath = selectedPaths;
                     for (int index = 0; index < selectedPaths.Count; index++)
                     {
-                        if (exportAllRadio.Checked && folderSelected)
+                        if (customSourceRadio.Checked && folderSelected)
                         {
                             srcMboxFiles.Add(selectedPaths[index].ToString());
                             srcFoldersList.Add(folderPaths[index].ToString());
@@ -438,13 +438,13 @@ namespace WLMConverterWizard
                 ShowStep(wizardStep);
                 if (wizardStep == 3)
                 {
-                    isCompleted = false;
+                    scanStopped = false;
                     if (currentNode != null) currentNode.Nodes.Clear();
                     if (folderTree != null) folderTree.Nodes.Clear();
                     accountNames.Clear();
                     optionsGroup.Visible = true;
-                    refreshButton.Visible = true;
-                    exportWorker.RunWorkerAsync();
+                    stopScanButton.Visible = true;
+                    scanWorker.RunWorkerAsync();
                 }
             }
         }

@@ -24,7 +24,7 @@ namespace WLMConverterWizard
 	//********************************************************
 	//** Assign Email file to tree
 	//********************************************************
-		public async  void bw_DoWork2()
+		public async  void ScanSource()
 		{
 			try
 			{
@@ -33,7 +33,7 @@ namespace WLMConverterWizard
 				if (folderSelected == false)
 				{
 					//** If the locator is still running, stop here
-					if (exportSelectedRadio.Checked == true)
+					if (defaultSourceRadio.Checked == true)
 					{
 						try
 						{
@@ -67,7 +67,7 @@ namespace WLMConverterWizard
 						}
 					}
 
-					object resultadd01 = folderTree.Invoke(new Add(this.Add1), null, Environment.MachineName, 0, 0);
+					object resultadd01 = folderTree.Invoke(new Add(this.AddTreeNode), null, Environment.MachineName, 0, 0);
 					TreeNode currentNode = lastAddedNode;
 
 					string fileSummary = string.Empty;
@@ -83,16 +83,16 @@ namespace WLMConverterWizard
 						fileSummary = strSourceDirectory;
 					}
 
-					resultadd01 = folderTree.Invoke(new Add(this.Add1), currentNode, fileSummary, 6, 6);
+					resultadd01 = folderTree.Invoke(new Add(this.AddTreeNode), currentNode, fileSummary, 6, 6);
 
 					currentNode = lastAddedNode;
 					currentNode.Tag = strSourceDirectory;
-					AddDirectoryNodes(filterBox.Text, currentNode);
+					AddDirectoryNodes(sourcePathBox.Text, currentNode);
 
-					await ScanDirectoryAsync(filterBox.Text, currentNode);
+					await ScanDirectoryAsync(sourcePathBox.Text, currentNode);
 
 					// Still need to scan the temp directories
-					if (exportSelectedRadio.Checked == true)
+					if (defaultSourceRadio.Checked == true)
 					{
 						string appDataPath = System.Environment
 									  .GetFolderPath(System.Environment.SpecialFolder.LocalApplicationData);
@@ -126,11 +126,11 @@ namespace WLMConverterWizard
 							strSourceDirectory = items[0].ToString().Substring(0, index);
 
 							// Process = <name>
-							object resultadd01 = folderTree.Invoke(new Add(this.Add1), null, Environment.MachineName, 0, 0);
+							object resultadd01 = folderTree.Invoke(new Add(this.AddTreeNode), null, Environment.MachineName, 0, 0);
 							TreeNode fileParentNode = lastAddedNode;
 
 							// Path = [name]
-							object resultadd02 = folderTree.Invoke(new Add(this.Add1), fileParentNode, strSourceDirectory, 6, 6);
+							object resultadd02 = folderTree.Invoke(new Add(this.AddTreeNode), fileParentNode, strSourceDirectory, 6, 6);
 							fileParentNode = lastAddedNode;
 							fileParentNode.Tag = strSourceDirectory;
 
@@ -161,25 +161,25 @@ namespace WLMConverterWizard
 								TreeNode childNode = null;
 								if (fileName.ToLower() == "Bad_System_Archive.ost".ToLower())
 								{
-									object resultadd03 = folderTree.Invoke(new Add(this.Add1), fileParentNode, fileName, 3, 3);
+									object resultadd03 = folderTree.Invoke(new Add(this.AddTreeNode), fileParentNode, fileName, 3, 3);
 									childNode = lastAddedNode;
 									childNode.Tag = strSourceDirectory + "\\Work";
-									object resultadd04 = folderTree.Invoke(new Add(this.Add1), childNode, "Exilic_Bad_Person", 3, 3);
+									object resultadd04 = folderTree.Invoke(new Add(this.AddTreeNode), childNode, "Exilic_Bad_Person", 3, 3);
 									childNode = lastAddedNode;
 									childNode.Tag = currentFile + "\\Work" + "_Archive.ost";
 								}
 								else if (fileName.ToLower() == "ceased_to_look_Locator_mBox.ost".ToLower())
 								{
-									object resultadd05 = folderTree.Invoke(new Add(this.Add1), fileParentNode, fileName, 2, 2);
+									object resultadd05 = folderTree.Invoke(new Add(this.AddTreeNode), fileParentNode, fileName, 2, 2);
 									childNode = lastAddedNode;
 									childNode.Tag = strSourceDirectory + "\\Work";
-									object resultadd06 = folderTree.Invoke(new Add(this.Add1), childNode, "Locator_mBox.ost", 2, 2);
+									object resultadd06 = folderTree.Invoke(new Add(this.AddTreeNode), childNode, "Locator_mBox.ost", 2, 2);
 									childNode = lastAddedNode;
 									childNode.Tag = currentFile + "\\Work" + "_Locator_mBox.ost";
 								}
 								else
 								{
-									object resultadd07 = folderTree.Invoke(new Add(this.Add1), fileParentNode, fileName, 19, 19);
+									object resultadd07 = folderTree.Invoke(new Add(this.AddTreeNode), fileParentNode, fileName, 19, 19);
 									childNode = lastAddedNode;
 									childNode.Tag = currentFile;
 								}
@@ -189,7 +189,7 @@ namespace WLMConverterWizard
 
 						folderBrowseDialog.FileName = items[0];
 
-						serverHost = folderBrowseDialog.FileName;
+						sourceLocation = folderBrowseDialog.FileName;
 						ExpandTreeView();
 						fileFolder = null;
 					}

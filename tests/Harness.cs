@@ -110,9 +110,9 @@ namespace WLMConverterWizard.Tests
         /// Path box), presses Next and waits for the scan.</summary>
         public TreeView Scan(string store, bool typed = false)
         {
-            Ui(() => { Control<TextBox>("filterBox").Text = typed ? store : TestStore.Windows(store); if (!typed) Set("strSourceDirectory", TestStore.Windows(store)); });
+            Ui(() => { Control<TextBox>("sourcePathBox").Text = typed ? store : TestStore.Windows(store); if (!typed) Set("strSourceDirectory", TestStore.Windows(store)); });
             Press("nextButton");
-            Assert.True(WaitFor(() => Ui(() => !Control<Button>("refreshButton").Visible)), "the scan did not end");
+            Assert.True(WaitFor(() => Ui(() => !Control<Button>("stopScanButton").Visible)), "the scan did not end");
             return Control<TreeView>("folderTree");
         }
 

@@ -72,9 +72,9 @@ namespace WLMConverterWizard.Tests
                 h.Press("nextButton");
                 Assert.True(h.WaitForMessage(m => m == GoogleServices.StringTable.Get(870)));
                 Assert.Equal(2, h.Get("wizardStep"));
-                h.Ui(() => h.Control<TextBox>("filterBox").Text = TestStore.Windows(store));
+                h.Ui(() => h.Control<TextBox>("sourcePathBox").Text = TestStore.Windows(store));
                 h.Press("nextButton");
-                Assert.True(h.WaitFor(() => h.Ui(() => !h.Control<Button>("refreshButton").Visible)));
+                Assert.True(h.WaitFor(() => h.Ui(() => !h.Control<Button>("stopScanButton").Visible)));
                 h.Press("nextButton");
                 Assert.True(h.WaitForMessage(m => m == GoogleServices.StringTable.Get(971)));
                 Assert.Equal(3, h.Get("wizardStep"));
@@ -93,7 +93,7 @@ namespace WLMConverterWizard.Tests
                 {
                     h.Control<OpenFileDialog>("folderBrowseDialog").FileName = Path.Combine(inbox, "plain.eml");
                     h.Set("folderSelected", true);
-                    h.Control<TextBox>("filterBox").Text = TestStore.Windows(inbox);
+                    h.Control<TextBox>("sourcePathBox").Text = TestStore.Windows(inbox);
                 });
                 h.Press("nextButton");
                 Assert.True(h.WaitFor(() => h.Node("plain.eml") != null));
@@ -114,7 +114,7 @@ namespace WLMConverterWizard.Tests
                 try
                 {
                     h.Press("nextButton");
-                    h.Ui(() => h.Control<RadioButton>("exportSelectedRadio").PerformClick());
+                    h.Ui(() => h.Control<RadioButton>("defaultSourceRadio").PerformClick());
                     h.Press("nextButton");
                     Assert.True(h.WaitForMessage(m => m.StartsWith("A copy of [Locator.User.Exe] is already running"), 30), h.ShownTexts());
                     Assert.True(h.WaitFor(() => (int)h.Get("wizardStep") == 2, 20));

@@ -58,7 +58,7 @@ namespace WLMConverterWizard
 
                             bool bSubFolder = false;
                             int iSubFolderPos = -1;
-                            if (exportSelectedRadio.Checked)
+                            if (defaultSourceRadio.Checked)
                             {
                                 iSubFolderPos = srcMboxFiles[iCount].ToString().IndexOf(StringTable.Get(1144), strSourceDirectory.Length, StringComparison.CurrentCultureIgnoreCase);
                                 int iSubIndex = srcMboxFiles[iCount].ToString().IndexOf(StringTable.Get(1144), iSubFolderPos + 1, StringComparison.CurrentCultureIgnoreCase);
