@@ -579,7 +579,7 @@ namespace WLMConverterWizard
 
             try
             {
-                if (FilterByFolder.Checked)
+                if (FilterBySender.Checked)
                 {
                     Counter++;
                     if (FromEmailAddress.Length > 0)
@@ -598,7 +598,7 @@ namespace WLMConverterWizard
                         FromEmailAddress = FromEmailAddress.Replace('\n', '_');
                     }
 
-                    string SearchKey = FolderFilterBox.Text.ToString();
+                    string SearchKey = SenderFilterBox.Text.ToString();
                     if (FromEmailAddress.Length > 0 && SearchKey.Length > 0)
                     {
                         if (FromEmailAddress.ToLower().IndexOf(SearchKey.ToLower(), 0) != -1)

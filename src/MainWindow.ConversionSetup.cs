@@ -201,9 +201,9 @@ namespace WLMConverterWizard
             try
             {
                 baseFileName = StringTable.str(1282);
-                if (customNameCheck.Checked)
+                if (advancedSettingsCheck.Checked)
                 {
-                    if (openAfterCheck.Checked)
+                    if (customFileNameCheck.Checked)
                     {
                         if (customNameBox.Text.Length > 0)
                         {

@@ -503,18 +503,18 @@ namespace WLMConverterWizard
 			destinationLabel = new Label(); providerLabel = new Label(); destinationPathLabel = new Label(); userNameLabel = new Label(); formatLabel = new Label();
 			pathLabel = new Label(); hostLabel = new Label(); dateFormatLabel = new Label(); portLabel = new Label(); selectionLabel = new Label();
 			modeLabel = new Label(); attachmentLabel = new Label(); bodyLabel = new Label(); statusLabel = new Label(); progressLabel = new Label();
-			mailboxLabel = new Label(); timeoutLabel = new Label(); retryLabel = new Label(); outputLabel = new Label(); extensionLabel = new Label();
+			mailboxLabel = new Label(); startDateLabel = new Label(); endDateLabel = new Label(); outputLabel = new Label(); extensionLabel = new Label();
 			versionLabel = new Label(); copyrightLabel = new Label(); authorLabel = new Label(); emailLabel = new Label(); licenseLabel = new Label();
 			websiteLink = new LinkLabel(); supportLink = new LinkLabel(); donateLink = new LinkLabel();
 			sourcePathBox = new TextBox(); folderTextBox = new TextBox(); UserNameBox = new TextBox(); PasswordBox = new TextBox(); hostBox = new TextBox();
-			portBox = new TextBox(); SubjectFilterBox = new TextBox(); FolderFilterBox = new TextBox(); RecipientFilterBox = new TextBox();
+			portBox = new TextBox(); SubjectFilterBox = new TextBox(); SenderFilterBox = new TextBox(); RecipientFilterBox = new TextBox();
 			extensionBox = new TextBox(); customNameBox = new TextBox(); timeoutBox = new TextBox();
 			providerCombo = new ComboBox(); fileNamingCombo = new ComboBox(); dateFormatCombo = new ComboBox(); folderLanguageCombo = new ComboBox();
 			customSourceRadio = new RadioButton(); defaultSourceRadio = new RadioButton();
 			verboseCheck = new CheckBox(); skipDuplicatesCheck = new CheckBox(); alternativeImapCheck = new CheckBox(); translateFoldersCheck = new CheckBox();
-			adminAccountCheck = new CheckBox(); gmailApiCheck = new CheckBox(); customNameCheck = new CheckBox(); FilterByDate = new CheckBox();
-			FilterBySubject = new CheckBox(); FilterByFolder = new CheckBox(); FilterByRecipient = new CheckBox(); autoStartCheck = new CheckBox();
-			openAfterCheck = new CheckBox(); retryCheck = new CheckBox(); compressCheck = new CheckBox(); encryptCheck = new CheckBox();
+			adminAccountCheck = new CheckBox(); gmailApiCheck = new CheckBox(); advancedSettingsCheck = new CheckBox(); FilterByDate = new CheckBox();
+			FilterBySubject = new CheckBox(); FilterBySender = new CheckBox(); FilterByRecipient = new CheckBox(); extensionCheck = new CheckBox();
+			customFileNameCheck = new CheckBox(); timeoutCheck = new CheckBox(); compressCheck = new CheckBox(); encryptCheck = new CheckBox();
 			flattenCheck = new CheckBox(); overwriteCheck = new CheckBox();
 			StartDatePicker = new DateTimePicker(); EndDatePicker = new DateTimePicker();
 			progressBar = new ProgressBar(); secondaryProgress = new ProgressBar();
@@ -717,24 +717,24 @@ namespace WLMConverterWizard
 			//
 			// advanced settings page
 			//
-			Put(pageAdvanced, customNameCheck, 16, 12, 400, 22, "Use advanced settings");
+			Put(pageAdvanced, advancedSettingsCheck, 16, 12, 400, 22, "Use advanced settings");
 			Put(pageAdvanced, FilterByDate, 16, 44, 170, 22, "Date range:");
-			Put(pageAdvanced, timeoutLabel, 190, 47, 40, 18, "From");
+			Put(pageAdvanced, startDateLabel, 190, 47, 40, 18, "From");
 			Put(pageAdvanced, StartDatePicker, 232, 44, 150, 20, null);
-			Put(pageAdvanced, retryLabel, 392, 47, 24, 18, "To");
+			Put(pageAdvanced, endDateLabel, 392, 47, 24, 18, "To");
 			Put(pageAdvanced, EndDatePicker, 418, 44, 150, 20, null);
 			Put(pageAdvanced, FilterBySubject, 16, 76, 170, 22, "Subject contains:");
 			Put(pageAdvanced, SubjectFilterBox, 190, 76, 378, 20, null);
-			Put(pageAdvanced, FilterByFolder, 16, 108, 170, 22, "From contains:");
-			Put(pageAdvanced, FolderFilterBox, 190, 108, 378, 20, null);
+			Put(pageAdvanced, FilterBySender, 16, 108, 170, 22, "From contains:");
+			Put(pageAdvanced, SenderFilterBox, 190, 108, 378, 20, null);
 			Put(pageAdvanced, FilterByRecipient, 16, 140, 170, 22, "To contains:");
 			Put(pageAdvanced, RecipientFilterBox, 190, 140, 378, 20, null);
-			Put(pageAdvanced, autoStartCheck, 16, 172, 170, 22, "File extension:");
+			Put(pageAdvanced, extensionCheck, 16, 172, 170, 22, "File extension:");
 			Put(pageAdvanced, extensionBox, 190, 172, 378, 20, null);
-			Put(pageAdvanced, openAfterCheck, 16, 204, 170, 22, "Custom file name:");
+			Put(pageAdvanced, customFileNameCheck, 16, 204, 170, 22, "Custom file name:");
 			Put(pageAdvanced, customNameBox, 190, 204, 378, 20, null);
 			Put(pageAdvanced, advancedPanel, 16, 236, 600, 120, null);
-			Put(advancedPanel, retryCheck, 0, 2, 170, 22, "Timeout (seconds):");
+			Put(advancedPanel, timeoutCheck, 0, 2, 170, 22, "Timeout (seconds):");
 			Put(advancedPanel, timeoutBox, 174, 2, 80, 20, null);
 			Put(advancedPanel, compressCheck, 0, 30, 170, 22, "Compress");
 			Put(advancedPanel, encryptCheck, 174, 30, 170, 22, "Encrypt");
@@ -746,7 +746,7 @@ namespace WLMConverterWizard
 			Put(advancedPanel, clearButton, 356, 86, 90, 26, "Clear");
 			Put(advancedPanel, testButton, 452, 86, 90, 26, "Test");
 			foreach (Control unused in new Control[] { compressCheck, encryptCheck, flattenCheck, overwriteCheck, outputLabel, extensionLabel, browseOutputButton, clearButton, testButton }) unused.Visible = false;
-			foreach (Control filter in new Control[] { advancedPanel, FilterByDate, FilterByFolder, FilterBySubject, FilterByRecipient, autoStartCheck, openAfterCheck, timeoutLabel, StartDatePicker, EndDatePicker, retryLabel, FolderFilterBox, RecipientFilterBox, SubjectFilterBox, extensionBox, customNameBox }) filter.Visible = false;
+			foreach (Control filter in new Control[] { advancedPanel, FilterByDate, FilterBySender, FilterBySubject, FilterByRecipient, extensionCheck, customFileNameCheck, startDateLabel, StartDatePicker, EndDatePicker, endDateLabel, SenderFilterBox, RecipientFilterBox, SubjectFilterBox, extensionBox, customNameBox }) filter.Visible = false;
 			//
 			// about page
 			//
@@ -799,8 +799,8 @@ namespace WLMConverterWizard
 			adminAccountCheck.CheckedChanged += new System.EventHandler(UpdateHintText);
 			gmailApiCheck.CheckedChanged += new System.EventHandler(OnModeCheckedChanged);
 			bodyLabel.Click += new System.EventHandler(OnHelpClicked);
-			customNameCheck.CheckedChanged += new System.EventHandler(OnAdvancedToggled);
-			retryCheck.Click += new System.EventHandler(OnRetryClicked);
+			advancedSettingsCheck.CheckedChanged += new System.EventHandler(OnAdvancedToggled);
+			timeoutCheck.Click += new System.EventHandler(OnTimeoutClicked);
 			licenseLabel.Click += new System.EventHandler(LaunchHelperAndRefresh);
 			emailLabel.Click += new System.EventHandler(OpenWebsite);
 			websiteLink.LinkClicked += new LinkLabelLinkClickedEventHandler(OpenFirstLinkTarget);

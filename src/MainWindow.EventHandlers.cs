@@ -228,7 +228,7 @@ namespace WLMConverterWizard
 
 		}
 
-		private void OnRetryClicked(object sender, EventArgs e)
+		private void OnTimeoutClicked(object sender, EventArgs e)
 		{
 
 		}

@@ -451,20 +451,20 @@ namespace WLMConverterWizard
 
         private void OnAdvancedToggled(object sender, EventArgs e)
         {
-            if (customNameCheck.Checked)
+            if (advancedSettingsCheck.Checked)
             {
                 advancedPanel.Visible = true;
                 FilterByDate.Visible = true;
-                FilterByFolder.Visible = true;
+                FilterBySender.Visible = true;
                 FilterBySubject.Visible = true;
                 FilterByRecipient.Visible = true;
-                autoStartCheck.Visible = true;
-                openAfterCheck.Visible = true;
-                timeoutLabel.Visible = true;
+                extensionCheck.Visible = true;
+                customFileNameCheck.Visible = true;
+                startDateLabel.Visible = true;
                 StartDatePicker.Visible = true;
                 EndDatePicker.Visible = true;
-                retryLabel.Visible = true;
-                FolderFilterBox.Visible = true;
+                endDateLabel.Visible = true;
+                SenderFilterBox.Visible = true;
                 RecipientFilterBox.Visible = true;
                 SubjectFilterBox.Visible = true;
                 extensionBox.Visible = true;
@@ -474,16 +474,16 @@ namespace WLMConverterWizard
             {
                 advancedPanel.Visible = false;
                 FilterByDate.Visible = false;
-                FilterByFolder.Visible = false;
+                FilterBySender.Visible = false;
                 FilterBySubject.Visible = false;
                 FilterByRecipient.Visible = false;
-                autoStartCheck.Visible = false;
-                openAfterCheck.Visible = false;
-                timeoutLabel.Visible = false;
+                extensionCheck.Visible = false;
+                customFileNameCheck.Visible = false;
+                startDateLabel.Visible = false;
                 StartDatePicker.Visible = false;
                 EndDatePicker.Visible = false;
-                retryLabel.Visible = false;
-                FolderFilterBox.Visible = false;
+                endDateLabel.Visible = false;
+                SenderFilterBox.Visible = false;
                 RecipientFilterBox.Visible = false;
                 SubjectFilterBox.Visible = false;
                 extensionBox.Visible = false;

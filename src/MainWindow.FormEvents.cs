@@ -55,7 +55,7 @@ namespace WLMConverterWizard
 							str2 = attachment.FileName;
 						}
 						str2 = Path.GetFileName(str2);
-						string str3 = string.Concat(this.authMethod, "\\", strMailBoxPath, "\\Attachments&TXTFiles\\", strFolsderPath);
+						string str3 = string.Concat(this.outputRoot, "\\", strMailBoxPath, "\\Attachments&TXTFiles\\", strFolsderPath);
 						try
 						{
 							if (!Directory.Exists(str3))
@@ -65,7 +65,7 @@ namespace WLMConverterWizard
 						}
 						catch
 						{
-							str3 = string.Concat(this.authMethod, "\\", strMailBoxPath, "\\", "Attachments&TXTFiles");
+							str3 = string.Concat(this.outputRoot, "\\", strMailBoxPath, "\\", "Attachments&TXTFiles");
 							if (!Directory.Exists(str3))
 							{
 								DirectoryInfo directoryInfo1 = Directory.CreateDirectory(str3);
@@ -97,7 +97,7 @@ namespace WLMConverterWizard
 		{
 			try
 			{
-				string str = string.Concat(this.authMethod, "\\", strFolderPath);
+				string str = string.Concat(this.outputRoot, "\\", strFolderPath);
 				if (!Directory.Exists(str))
 				{
 					Directory.CreateDirectory(str);

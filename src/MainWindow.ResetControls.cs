@@ -145,13 +145,13 @@ namespace WLMConverterWizard
          }
       }
 
-      private void UpdateProgress(int state)
+      private void ShowMailboxMapping(int state)
       {
          // 0: connecting, the mapping is cleared; 1: the mailboxes are loaded, each WLM account is
          // listed unmapped, the context menu offers the mailboxes and the mapping page is shown.
          if (InvokeRequired)
          {
-            Invoke(new Action<int>(UpdateProgress), state);
+            Invoke(new Action<int>(ShowMailboxMapping), state);
             return;
          }
          resultsGrid.Rows.Clear();

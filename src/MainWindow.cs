@@ -159,7 +159,7 @@ namespace WLMConverterWizard
                                 return;
                             }
                             baseFileName = GoogleServices.StringTable.Get(1282);
-                            if (customNameCheck.Checked)
+                            if (advancedSettingsCheck.Checked)
                             {
                                 if (FilterBySubject.Checked)
                                 {
@@ -169,9 +169,9 @@ namespace WLMConverterWizard
                                         return;
                                     }
                                 }
-                                if (FilterByFolder.Checked)
+                                if (FilterBySender.Checked)
                                 {
-                                    if (FolderFilterBox.Text.Length == 0)
+                                    if (SenderFilterBox.Text.Length == 0)
                                     {
                                         MessageBox.Show(GoogleServices.StringTable.Get(1374), messageBoxCaption, MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
                                         return;
@@ -185,7 +185,7 @@ namespace WLMConverterWizard
                                         return;
                                     }
                                 }
-                                if (retryCheck.Checked)
+                                if (timeoutCheck.Checked)
                                 {
                                     if (timeoutBox.Text.Length == 0)
                                     {
@@ -193,7 +193,7 @@ namespace WLMConverterWizard
                                         return;
                                     }
                                 }
-                                if (autoStartCheck.Checked)
+                                if (extensionCheck.Checked)
                                 {
                                     if (extensionBox.Text.Length == 0)
                                     {
@@ -201,7 +201,7 @@ namespace WLMConverterWizard
                                         return;
                                     }
                                 }
-                                if (openAfterCheck.Checked)
+                                if (customFileNameCheck.Checked)
                                 {
                                     if (customNameBox.Text.Length == 0)
                                     {
@@ -272,8 +272,8 @@ namespace WLMConverterWizard
                             UpdateStatusLabel(-1);
                             now = DateTime.Now;
                             string timestamp = now.ToString(GoogleServices.StringTable.Get(1810));
-                            authMethod = Environment.GetFolderPath(Environment.SpecialFolder.Desktop);
-                            if (baseFileName != GoogleServices.StringTable.Get(1282)) authMethod = authMethod + GoogleServices.StringTable.Get(1144) + baseFileName; else authMethod = authMethod + GoogleServices.StringTable.Get(1144) + baseFileName + GoogleServices.StringTable.Get(3718) + timestamp;
+                            outputRoot = Environment.GetFolderPath(Environment.SpecialFolder.Desktop);
+                            if (baseFileName != GoogleServices.StringTable.Get(1282)) outputRoot = outputRoot + GoogleServices.StringTable.Get(1144) + baseFileName; else outputRoot = outputRoot + GoogleServices.StringTable.Get(1144) + baseFileName + GoogleServices.StringTable.Get(3718) + timestamp;
                             if (!(providerIndex != 15 && providerIndex != 16 && providerIndex != 30 && providerIndex != 31 && providerIndex != 32 && providerIndex != 33 && providerIndex != 34 && providerIndex != 35 && providerIndex != 36) || providerIndex == 37)
                             {
                                 now = DateTime.Now;

@@ -137,7 +137,7 @@ namespace WLMConverterWizard.Tests
             using (var h = new Harness())
                 h.Convert(store, 1, dest, () => h.Ui(() =>
                 {
-                    h.Control<CheckBox>("customNameCheck").Checked = true;
+                    h.Control<CheckBox>("advancedSettingsCheck").Checked = true;
                     h.Control<CheckBox>("FilterBySubject").Checked = true;
                     h.Control<TextBox>("SubjectFilterBox").Text = "hello";
                     h.Control<CheckBox>("FilterByDate").Checked = true;
@@ -150,7 +150,7 @@ namespace WLMConverterWizard.Tests
             using (var h = new Harness())
                 h.Convert(store, 1, dest, () => h.Ui(() =>
                 {
-                    h.Control<CheckBox>("customNameCheck").Checked = true;
+                    h.Control<CheckBox>("advancedSettingsCheck").Checked = true;
                     h.Control<CheckBox>("FilterByDate").Checked = true;
                     h.Control<DateTimePicker>("StartDatePicker").Value = new DateTime(2021, 1, 1);
                     h.Control<DateTimePicker>("EndDatePicker").Value = new DateTime(2021, 2, 1);
@@ -161,7 +161,7 @@ namespace WLMConverterWizard.Tests
             using (var h = new Harness())
                 h.Convert(store, 1, dest, () => h.Ui(() =>
                 {
-                    h.Control<CheckBox>("customNameCheck").Checked = true;
+                    h.Control<CheckBox>("advancedSettingsCheck").Checked = true;
                     h.Control<CheckBox>("FilterByDate").Checked = true;
                     h.Control<DateTimePicker>("StartDatePicker").Value = new DateTime(2020, 3, 2);
                     h.Control<DateTimePicker>("EndDatePicker").Value = new DateTime(2020, 3, 2);
@@ -212,7 +212,7 @@ namespace WLMConverterWizard.Tests
                 h.Ui(() =>
                 {
                     h.Control<ComboBox>("providerCombo").SelectedIndex = 1;
-                    h.Control<CheckBox>("customNameCheck").Checked = true;
+                    h.Control<CheckBox>("advancedSettingsCheck").Checked = true;
                     h.Control<CheckBox>("FilterByRecipient").Checked = true;
                 });
                 h.Press("convertButton");

@@ -109,7 +109,7 @@ namespace WLMConverterWizard
             try
             {
                if (adminAccountCheck.Checked)
-                  UpdateProgress(0);
+                  ShowMailboxMapping(0);
                else UpdateStatusLabel(-1);
                int securityProtocol =
                   (int)ServicePointManager.SecurityProtocol;
@@ -213,7 +213,7 @@ namespace WLMConverterWizard
                   {
                      contacts = Client.GetMailboxes();
                      isRunning = true;
-                     UpdateProgress(1);
+                     ShowMailboxMapping(1);
                      return;
                   }
                   catch

@@ -29,7 +29,7 @@ namespace WLMConverterWizard {
 				try
 				{
 					if (adminAccountCheck.Checked)
-						UpdateProgress(0);
+						ShowMailboxMapping(0);
 					else
 						UpdateStatusLabel(-1);
 
@@ -100,7 +100,7 @@ namespace WLMConverterWizard {
 						{
 							contacts = Client.GetMailboxes();
 							isRunning = true;
-							UpdateProgress(1);
+							ShowMailboxMapping(1);
 							return;
 						}
 						catch (Exception ex)
