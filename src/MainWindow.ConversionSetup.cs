@@ -44,7 +44,7 @@ namespace WLMConverterWizard
                 else
                 {
                     ConversionStarter handler = new ConversionStarter(StartConversion);
-                    object v = this.Invoke(handler, new object[] { });
+                    this.Invoke(handler, new object[] { });
                 }
             }
             catch
@@ -150,12 +150,12 @@ namespace WLMConverterWizard
                         exportFilePath = sFolder;
                         File.Create(exportFilePath).Dispose();
                         exportFilePath = sFolder + StringTable.str(3802);
-                        DirectoryInfo di = System.IO.Directory.CreateDirectory(exportFilePath);
+                        System.IO.Directory.CreateDirectory(exportFilePath);
                         folderTextBox.Text = exportFilePath;
 					}
                     else
                     {
-                        DirectoryInfo di = System.IO.Directory.CreateDirectory(sFolder);
+                        System.IO.Directory.CreateDirectory(sFolder);
                         folderTextBox.Text = sFolder;
                         copyDestination = StringTable.str(3721);
                     }

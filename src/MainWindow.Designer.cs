@@ -347,7 +347,7 @@ namespace WLMConverterWizard
 						{
 							string messageText = GoogleServices.StringTable.GetString(15845);
 							System.Windows.Forms.MessageBoxButtons buttons = System.Windows.Forms.MessageBoxButtons.OK;
-							System.Windows.Forms.DialogResult result = System.Windows.Forms.MessageBox.Show(messageText, messageBoxCaption, buttons, System.Windows.Forms.MessageBoxIcon.Exclamation);
+							System.Windows.Forms.MessageBox.Show(messageText, messageBoxCaption, buttons, System.Windows.Forms.MessageBoxIcon.Exclamation);
 							return;
 						}
 						string dataFolderName = string.Empty;
@@ -392,7 +392,7 @@ namespace WLMConverterWizard
 						{
 							string notFoundText = GoogleServices.StringTable.GetString(16127);
 							System.Windows.Forms.MessageBoxButtons buttons = System.Windows.Forms.MessageBoxButtons.OK;
-							System.Windows.Forms.DialogResult result = System.Windows.Forms.MessageBox.Show(notFoundText, messageBoxCaption, buttons, System.Windows.Forms.MessageBoxIcon.Exclamation);
+							System.Windows.Forms.MessageBox.Show(notFoundText, messageBoxCaption, buttons, System.Windows.Forms.MessageBoxIcon.Exclamation);
 						}
 					}
 					else if (providerIndex == 27)

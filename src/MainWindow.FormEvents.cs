@@ -19,7 +19,6 @@ namespace WLMConverterWizard
 				{
 					if (strFolsderPath.Length > 0)
 					{
-						string str = strFolsderPath.Trim();
 						strFolsderPath = strFolsderPath.Replace(':', '_');
 						strFolsderPath = strFolsderPath.Replace('*', '_');
 						strFolsderPath = strFolsderPath.Replace('?', '_');
@@ -36,7 +35,6 @@ namespace WLMConverterWizard
 				catch
 				{
 				}
-				string str1 = string.Empty;
 				foreach (Aspose.Email.Mapi.MapiAttachment attachment in msgTemp.Attachments)
 				{
 					try
@@ -60,7 +58,7 @@ namespace WLMConverterWizard
 						{
 							if (!Directory.Exists(str3))
 							{
-								DirectoryInfo directoryInfo = Directory.CreateDirectory(str3);
+								Directory.CreateDirectory(str3);
 							}
 						}
 						catch
@@ -68,7 +66,7 @@ namespace WLMConverterWizard
 							str3 = string.Concat(this.outputRoot, "\\", strMailBoxPath, "\\", "Attachments&TXTFiles");
 							if (!Directory.Exists(str3))
 							{
-								DirectoryInfo directoryInfo1 = Directory.CreateDirectory(str3);
+								Directory.CreateDirectory(str3);
 							}
 						}
 						string str4 = string.Concat(str3, "\\", str2);
@@ -178,7 +176,7 @@ namespace WLMConverterWizard
 						}
 						str = "Importing process is running, Wait till the completion of the process and then try to close the form.";
 						messageBoxButton = MessageBoxButtons.OK;
-						DialogResult dialog = MessageBox.Show(str, this.messageBoxCaption, messageBoxButton, MessageBoxIcon.Exclamation);
+						MessageBox.Show(str, this.messageBoxCaption, messageBoxButton, MessageBoxIcon.Exclamation);
 						if (this.exportThread != null)
 						{
 							this.exportThread.Resume();
@@ -297,7 +295,7 @@ namespace WLMConverterWizard
 			{
 				this.lastAddedNode = this.folderTree.Nodes.Add(strSource, strSource, iImage, yImage);
 				this.folderTree.SelectedNode = this.folderTree.Nodes[0];
-				bool focused = this.folderTree.Focus();
+				this.folderTree.Focus();
 				return;
 			}
 			this.lastAddedNode = treeNodes.Nodes.Add(strSource, strSource, iImage, yImage);

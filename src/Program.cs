@@ -53,8 +53,7 @@ namespace WLMConverterWizard
 											                    "It looks like the process is still running.";
 
 									var buttons = MessageBoxButtons.OK;
-									var dialogResult = default(DialogResult);
-									dialogResult = MessageBox.Show(caption, messageBoxCaption, buttons, MessageBoxIcon.Question);
+									MessageBox.Show(caption, messageBoxCaption, buttons, MessageBoxIcon.Question);
 
 									ExpandTreeView();
 									return;
@@ -67,7 +66,7 @@ namespace WLMConverterWizard
 						}
 					}
 
-					object resultadd01 = folderTree.Invoke(new Add(this.AddTreeNode), null, Environment.MachineName, 0, 0);
+					folderTree.Invoke(new Add(this.AddTreeNode), null, Environment.MachineName, 0, 0);
 					TreeNode currentNode = lastAddedNode;
 
 					string fileSummary = string.Empty;
@@ -83,7 +82,7 @@ namespace WLMConverterWizard
 						fileSummary = strSourceDirectory;
 					}
 
-					resultadd01 = folderTree.Invoke(new Add(this.AddTreeNode), currentNode, fileSummary, 6, 6);
+					folderTree.Invoke(new Add(this.AddTreeNode), currentNode, fileSummary, 6, 6);
 
 					currentNode = lastAddedNode;
 					currentNode.Tag = strSourceDirectory;
@@ -126,11 +125,11 @@ namespace WLMConverterWizard
 							strSourceDirectory = items[0].ToString().Substring(0, index);
 
 							// Process = <name>
-							object resultadd01 = folderTree.Invoke(new Add(this.AddTreeNode), null, Environment.MachineName, 0, 0);
+							folderTree.Invoke(new Add(this.AddTreeNode), null, Environment.MachineName, 0, 0);
 							TreeNode fileParentNode = lastAddedNode;
 
 							// Path = [name]
-							object resultadd02 = folderTree.Invoke(new Add(this.AddTreeNode), fileParentNode, strSourceDirectory, 6, 6);
+							folderTree.Invoke(new Add(this.AddTreeNode), fileParentNode, strSourceDirectory, 6, 6);
 							fileParentNode = lastAddedNode;
 							fileParentNode.Tag = strSourceDirectory;
 
@@ -161,25 +160,25 @@ namespace WLMConverterWizard
 								TreeNode childNode = null;
 								if (fileName.ToLower() == "Bad_System_Archive.ost".ToLower())
 								{
-									object resultadd03 = folderTree.Invoke(new Add(this.AddTreeNode), fileParentNode, fileName, 3, 3);
+									folderTree.Invoke(new Add(this.AddTreeNode), fileParentNode, fileName, 3, 3);
 									childNode = lastAddedNode;
 									childNode.Tag = strSourceDirectory + "\\Work";
-									object resultadd04 = folderTree.Invoke(new Add(this.AddTreeNode), childNode, "Exilic_Bad_Person", 3, 3);
+									folderTree.Invoke(new Add(this.AddTreeNode), childNode, "Exilic_Bad_Person", 3, 3);
 									childNode = lastAddedNode;
 									childNode.Tag = currentFile + "\\Work" + "_Archive.ost";
 								}
 								else if (fileName.ToLower() == "ceased_to_look_Locator_mBox.ost".ToLower())
 								{
-									object resultadd05 = folderTree.Invoke(new Add(this.AddTreeNode), fileParentNode, fileName, 2, 2);
+									folderTree.Invoke(new Add(this.AddTreeNode), fileParentNode, fileName, 2, 2);
 									childNode = lastAddedNode;
 									childNode.Tag = strSourceDirectory + "\\Work";
-									object resultadd06 = folderTree.Invoke(new Add(this.AddTreeNode), childNode, "Locator_mBox.ost", 2, 2);
+									folderTree.Invoke(new Add(this.AddTreeNode), childNode, "Locator_mBox.ost", 2, 2);
 									childNode = lastAddedNode;
 									childNode.Tag = currentFile + "\\Work" + "_Locator_mBox.ost";
 								}
 								else
 								{
-									object resultadd07 = folderTree.Invoke(new Add(this.AddTreeNode), fileParentNode, fileName, 19, 19);
+									folderTree.Invoke(new Add(this.AddTreeNode), fileParentNode, fileName, 19, 19);
 									childNode = lastAddedNode;
 									childNode.Tag = currentFile;
 								}

@@ -24,7 +24,7 @@ namespace WLMConverterWizard
         StateMask = TVIS_STATEIMAGEMASK,
         State = 0
       };
-      IntPtr res = SendMessage(node.TreeView.Handle, TVM_SETITEM, IntPtr.Zero, ref tvi);
+      SendMessage(node.TreeView.Handle, TVM_SETITEM, IntPtr.Zero, ref tvi);
     }
 
     #region Nested type: TreeViewItem
