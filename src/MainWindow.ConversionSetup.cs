@@ -31,7 +31,7 @@ namespace WLMConverterWizard
                     if (exportThread != null)
                     {
                         convertButton.Text = StringTable.str(1147);
-                        browseButton2.Enabled = false;
+                        destinationBrowseButton.Enabled = false;
                         UserNameBox.Enabled = false;
                         PasswordBox.Enabled = false;
                         hostBox.Enabled = false;
@@ -70,7 +70,7 @@ namespace WLMConverterWizard
                     if (exportThread != null)
                     {
                         convertButton.Text = StringTable.str(1147); 
-                        browseButton2.Enabled = false;
+                        destinationBrowseButton.Enabled = false;
                         UserNameBox.Enabled = false;
                         PasswordBox.Enabled = false;
                         hostBox.Enabled = false;

@@ -97,7 +97,7 @@ namespace WLMConverterWizard
         private ToolStripMenuItem helpMenuItem;
         private ToolStripMenuItem settingsMenuItem;
         private ContextMenuStrip treeContextMenu;
-        private TabPage pageLog;
+        private TabPage pageAbout;
         private Label versionLabel;
         private LinkLabel websiteLink;
         private Label licenseLabel;
@@ -118,7 +118,7 @@ namespace WLMConverterWizard
         private TextBox UserNameBox;
         private Label pathLabel;
         private TextBox PasswordBox;
-        private Button browseButton2;
+        private Button destinationBrowseButton;
         private Label destinationPathLabel;
         private Label providerLabel;
         private ComboBox providerCombo;
@@ -126,7 +126,7 @@ namespace WLMConverterWizard
         private Label progressLabel;
         private ProgressBar progressBar;
         private Panel treePanel;
-        private Panel previewPanel;
+        private Panel startPanel;
         private TextBox sourcePathBox;
         private TreeView folderTree;
         private Label sourcePathLabel;
@@ -136,11 +136,11 @@ namespace WLMConverterWizard
         private Button selectFolderButton;
         private Button selectFilesButton;
         private Label hintLabel;
-        private GroupBox optionsGroup;
+        private GroupBox scanGroup;
         private Button stopScanButton;
         private Label elapsedLabel;
         private ProgressBar secondaryProgress;
-        private OpenFileDialog folderBrowseDialog;
+        private OpenFileDialog messageFilesDialog;
         private System.ComponentModel.BackgroundWorker scanWorker;
         private ImageList listIcons;
         private TextBox portBox;
@@ -148,7 +148,7 @@ namespace WLMConverterWizard
         private TextBox hostBox;
         private Label hostLabel;
         private CheckBox alternativeImapCheck;
-        private TabPage pageFilters;
+        private TabPage pageMapping;
         private DataGridViewTextBoxColumn nameColumn;
         private DataGridViewTextBoxColumn pathColumn;
         private DataGridViewButtonColumn removeColumn;

@@ -13,7 +13,7 @@ namespace WLMConverterWizard
 			selectionLabel.Visible = false;
 			adminAccountCheck.Visible = false;
 			folderTextBox.Text = "";
-			browseButton2.Enabled = true;
+			destinationBrowseButton.Enabled = true;
 			pathLabel.Text = GoogleServices.StringTable.GetString(7526);
 			PasswordBox.UseSystemPasswordChar = true;
 			gmailApiCheck.Visible = false;
@@ -30,13 +30,13 @@ namespace WLMConverterWizard
 			attachmentLabel.Visible = false;
 			attachmentLabel.Text = GoogleServices.StringTable.GetString(5191);
 			bodyLabel.Text = GoogleServices.StringTable.GetString(4870);
-			mainTabs.TabPages.Remove(pageFilters);
+			mainTabs.TabPages.Remove(pageMapping);
 			providerIndex = providerCombo.SelectedIndex;
 			if (providerIndex == 0)
 			{
 				destinationPathLabel.Visible = true;
 				folderTextBox.Visible = true;
-				browseButton2.Visible = true;
+				destinationBrowseButton.Visible = true;
 				userNameLabel.Visible = false;
 				UserNameBox.Visible = false;
 				pathLabel.Visible = false;
@@ -129,7 +129,7 @@ namespace WLMConverterWizard
 					}
 					else if (providerIndex == 31)
 					{
-						pageFilters.Text = GoogleServices.StringTable.GetString(15074);
+						pageMapping.Text = GoogleServices.StringTable.GetString(15074);
 						folderGroup.Text = GoogleServices.StringTable.GetString(15105);
 						userNameLabel.Text = GoogleServices.StringTable.GetString(15154);
 						skipDuplicatesCheck.Visible = true;
@@ -144,7 +144,7 @@ namespace WLMConverterWizard
 					}
 					else if (providerIndex == 32)
 					{
-						pageFilters.Text = GoogleServices.StringTable.GetString(15074);
+						pageMapping.Text = GoogleServices.StringTable.GetString(15074);
 						folderGroup.Text = GoogleServices.StringTable.GetString(15105);
 						userNameLabel.Text = GoogleServices.StringTable.GetString(15333);
 						skipDuplicatesCheck.Visible = true;
@@ -159,7 +159,7 @@ namespace WLMConverterWizard
 					}
 					else if (providerIndex == 33)
 					{
-						pageFilters.Text = GoogleServices.StringTable.GetString(15074);
+						pageMapping.Text = GoogleServices.StringTable.GetString(15074);
 						folderGroup.Text = GoogleServices.StringTable.GetString(15105);
 						userNameLabel.Text = GoogleServices.StringTable.GetString(15370);
 						skipDuplicatesCheck.Visible = true;
@@ -241,7 +241,7 @@ namespace WLMConverterWizard
 					}
 					destinationPathLabel.Visible = false;
 					folderTextBox.Visible = false;
-					browseButton2.Visible = false;
+					destinationBrowseButton.Visible = false;
 					userNameLabel.Visible = true;
 					UserNameBox.Visible = true;
 					if (providerIndex == 31)
@@ -293,7 +293,7 @@ namespace WLMConverterWizard
 				{
 					destinationPathLabel.Visible = true;
 					folderTextBox.Visible = true;
-					browseButton2.Visible = true;
+					destinationBrowseButton.Visible = true;
 					userNameLabel.Visible = false;
 					UserNameBox.Visible = false;
 					pathLabel.Visible = false;
@@ -326,7 +326,7 @@ namespace WLMConverterWizard
 					formatLabel.Visible = true;
 					destinationPathLabel.Visible = true;
 					folderTextBox.Visible = true;
-					browseButton2.Visible = true;
+					destinationBrowseButton.Visible = true;
 					userNameLabel.Visible = false;
 					UserNameBox.Visible = false;
 					pathLabel.Visible = false;
@@ -482,10 +482,10 @@ namespace WLMConverterWizard
 				parent.Controls.Add(c);
 			}
 			components = new Container();
-			mainTabs = new TabControl(); pageSetup = new TabPage(); pageFilters = new TabPage(); pageAdvanced = new TabPage(); pageLog = new TabPage();
-			previewPanel = new Panel(); sourcePanel = new Panel(); folderPanel = new Panel(); treePanel = new Panel(); destinationPanel = new Panel();
+			mainTabs = new TabControl(); pageSetup = new TabPage(); pageMapping = new TabPage(); pageAdvanced = new TabPage(); pageAbout = new TabPage();
+			startPanel = new Panel(); sourcePanel = new Panel(); folderPanel = new Panel(); treePanel = new Panel(); destinationPanel = new Panel();
 			formPanel = new Panel(); optionsPanel = new Panel(); bottomPanel = new Panel(); mailboxPanel = new Panel(); gridPanel = new Panel();
-			gridButtonPanel = new Panel(); advancedPanel = new Panel(); folderGroup = new GroupBox(); optionsGroup = new GroupBox();
+			gridButtonPanel = new Panel(); advancedPanel = new Panel(); folderGroup = new GroupBox(); scanGroup = new GroupBox();
 			logoBox = new PictureBox(); logBox = new RichTextBox(); folderTree = new TreeView(); resultsGrid = new DataGridView();
 			nameColumn = new DataGridViewTextBoxColumn(); pathColumn = new DataGridViewTextBoxColumn(); removeColumn = new DataGridViewButtonColumn();
 			treeIcons = new ImageList(components); listIcons = new ImageList(components); gridIcons = new ImageList(components);
@@ -493,10 +493,10 @@ namespace WLMConverterWizard
 			openMenuItem = new ToolStripMenuItem(); saveMenuItem = new ToolStripMenuItem(); exitMenuItem = new ToolStripMenuItem();
 			aboutMenuItem = new ToolStripMenuItem(); helpMenuItem = new ToolStripMenuItem(); settingsMenuItem = new ToolStripMenuItem();
 			menuSeparator1 = new ToolStripSeparator(); menuSeparator2 = new ToolStripSeparator(); menuSeparator3 = new ToolStripSeparator();
-			folderDialog = new FolderBrowserDialog(); saveDialog = new SaveFileDialog(); openDialog = new OpenFileDialog(); folderBrowseDialog = new OpenFileDialog();
+			folderDialog = new FolderBrowserDialog(); saveDialog = new SaveFileDialog(); openDialog = new OpenFileDialog(); messageFilesDialog = new OpenFileDialog();
 			mainWorker = new BackgroundWorker(); scanWorker = new BackgroundWorker();
 			nextButton = new Button(); backButton = new Button(); convertButton = new Button(); startButton = new Button(); selectFolderButton = new Button();
-			selectFilesButton = new Button(); browseButton = new Button(); browseButton2 = new Button(); stopScanButton = new Button(); addButton = new Button();
+			selectFilesButton = new Button(); browseButton = new Button(); destinationBrowseButton = new Button(); stopScanButton = new Button(); addButton = new Button();
 			removeButton = new Button(); browseOutputButton = new Button(); clearButton = new Button(); testButton = new Button();
 			productLabel = new Label(); detailLabel = new Label(); sourceLabel = new Label(); optionsLabel = new Label(); defaultSourceLabel = new Label();
 			sourcePathLabel = new Label(); hintLabel = new Label(); folderLabel = new Label(); searchLabel = new Label(); elapsedLabel = new Label();
@@ -538,30 +538,30 @@ namespace WLMConverterWizard
 			// dialogs
 			//
 			folderDialog.Description = "Select the destination folder";
-			folderBrowseDialog.Multiselect = true;
-			folderBrowseDialog.Filter = "Email files (*.eml)|*.eml|All files (*.*)|*.*";
-			folderBrowseDialog.Title = "Select message files";
+			messageFilesDialog.Multiselect = true;
+			messageFilesDialog.Filter = "Email files (*.eml)|*.eml|All files (*.*)|*.*";
+			messageFilesDialog.Title = "Select message files";
 			//
 			// mainTabs
 			//
 			mainTabs.Dock = DockStyle.Fill;
 			mainTabs.Size = new Size(660, 520);
-			mainTabs.TabPages.AddRange(new TabPage[] { pageSetup, pageFilters, pageAdvanced, pageLog });
+			mainTabs.TabPages.AddRange(new TabPage[] { pageSetup, pageMapping, pageAdvanced, pageAbout });
 			pageSetup.Text = StringTable.Get(807);
-			pageFilters.Text = StringTable.Get(15074);
+			pageMapping.Text = StringTable.Get(15074);
 			pageAdvanced.Text = "Advanced Settings";
-			pageLog.Text = "About";
+			pageAbout.Text = "About";
 			foreach (TabPage page in mainTabs.TabPages) { page.UseVisualStyleBackColor = true; page.Size = new Size(652, 494); }
 			//
 			// step 1: start
 			//
-			foreach (Panel step in new Panel[] { previewPanel, sourcePanel, treePanel, destinationPanel }) { step.Dock = DockStyle.Fill; step.Size = new Size(652, 450); }
-			Put(previewPanel, logoBox, 16, 16, 64, 64, null);
+			foreach (Panel step in new Panel[] { startPanel, sourcePanel, treePanel, destinationPanel }) { step.Dock = DockStyle.Fill; step.Size = new Size(652, 450); }
+			Put(startPanel, logoBox, 16, 16, 64, 64, null);
 			logoBox.SizeMode = PictureBoxSizeMode.Zoom;
-			Put(previewPanel, productLabel, 96, 18, 520, 28, "WLM Converter Wizard");
+			Put(startPanel, productLabel, 96, 18, 520, 28, "WLM Converter Wizard");
 			productLabel.Font = new Font(DefaultFont.FontFamily, 14F, FontStyle.Bold);
-			Put(previewPanel, detailLabel, 96, 52, 520, 30, "Converts Windows Live Mail folders to files and mail accounts in four steps. Click Next to choose the source.");
-			Put(previewPanel, logBox, 16, 96, 612, 320, null);
+			Put(startPanel, detailLabel, 96, 52, 520, 30, "Converts Windows Live Mail folders to files and mail accounts in four steps. Click Next to choose the source.");
+			Put(startPanel, logBox, 16, 96, 612, 320, null);
 			logBox.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
 			logBox.ReadOnly = true;
 			logBox.BackColor = SystemColors.Window;
@@ -594,13 +594,13 @@ namespace WLMConverterWizard
 			folderTree.HideSelection = false;
 			folderTree.ImageList = treeIcons;
 			folderTree.ContextMenuStrip = treeContextMenu;
-			Put(treePanel, optionsGroup, 16, 366, 612, 52, "Scanning");
-			optionsGroup.Anchor = AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
-			optionsGroup.Visible = false;
-			Put(optionsGroup, searchLabel, 10, 22, 200, 18, "Scanning the source, please wait...");
-			Put(optionsGroup, secondaryProgress, 216, 22, 250, 16, null);
+			Put(treePanel, scanGroup, 16, 366, 612, 52, "Scanning");
+			scanGroup.Anchor = AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
+			scanGroup.Visible = false;
+			Put(scanGroup, searchLabel, 10, 22, 200, 18, "Scanning the source, please wait...");
+			Put(scanGroup, secondaryProgress, 216, 22, 250, 16, null);
 			secondaryProgress.Style = ProgressBarStyle.Marquee;
-			Put(optionsGroup, stopScanButton, 480, 16, 120, 26, "Stop Scan");
+			Put(scanGroup, stopScanButton, 480, 16, 120, 26, "Stop Scan");
 			stopScanButton.Visible = false;
 			Put(treePanel, elapsedLabel, 16, 424, 612, 18, "");
 			elapsedLabel.Anchor = AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
@@ -622,7 +622,7 @@ namespace WLMConverterWizard
 			Put(formPanel, userNameLabel, 0, 4, 150, 18, "Email address:");
 			Put(formPanel, folderTextBox, 154, 0, 360, 20, null);
 			Put(formPanel, UserNameBox, 154, 0, 360, 20, null);
-			Put(formPanel, browseButton2, 520, -2, 90, 24, "Browse...");
+			Put(formPanel, destinationBrowseButton, 520, -2, 90, 24, "Browse...");
 			Put(formPanel, formatLabel, 0, 36, 150, 18, "File naming:");
 			Put(formPanel, pathLabel, 0, 36, 150, 18, "Password:");
 			Put(formPanel, fileNamingCombo, 154, 32, 360, 21, null);
@@ -677,7 +677,7 @@ namespace WLMConverterWizard
 			Put(bottomPanel, startButton, 510, 8, 120, 28, "Start");
 			startButton.Visible = false;
 			foreach (Control button in new Control[] { backButton, nextButton, convertButton, startButton }) button.Anchor = AnchorStyles.Top | AnchorStyles.Right;
-			pageSetup.Controls.Add(previewPanel);
+			pageSetup.Controls.Add(startPanel);
 			pageSetup.Controls.Add(sourcePanel);
 			pageSetup.Controls.Add(treePanel);
 			pageSetup.Controls.Add(destinationPanel);
@@ -711,9 +711,9 @@ namespace WLMConverterWizard
 			gridButtonPanel.Size = new Size(652, 44);
 			Put(gridButtonPanel, addButton, 414, 8, 100, 28, "Start");
 			Put(gridButtonPanel, removeButton, 520, 8, 100, 28, "Cancel");
-			pageFilters.Controls.Add(gridPanel);
-			pageFilters.Controls.Add(gridButtonPanel);
-			pageFilters.Controls.Add(mailboxPanel);
+			pageMapping.Controls.Add(gridPanel);
+			pageMapping.Controls.Add(gridButtonPanel);
+			pageMapping.Controls.Add(mailboxPanel);
 			//
 			// advanced settings page
 			//
@@ -750,18 +750,18 @@ namespace WLMConverterWizard
 			//
 			// about page
 			//
-			Put(pageLog, versionLabel, 16, 16, 600, 18, "Version 8.2");
-			Put(pageLog, copyrightLabel, 16, 40, 600, 18, "Copyright (c) WLM Converter Wizard");
-			Put(pageLog, authorLabel, 16, 64, 600, 18, "");
-			Put(pageLog, emailLabel, 16, 88, 600, 18, "Contact us");
+			Put(pageAbout, versionLabel, 16, 16, 600, 18, "Version 8.2");
+			Put(pageAbout, copyrightLabel, 16, 40, 600, 18, "Copyright (c) WLM Converter Wizard");
+			Put(pageAbout, authorLabel, 16, 64, 600, 18, "");
+			Put(pageAbout, emailLabel, 16, 88, 600, 18, "Contact us");
 			emailLabel.ForeColor = SystemColors.HotTrack;
 			emailLabel.Cursor = Cursors.Hand;
-			Put(pageLog, licenseLabel, 16, 120, 600, 18, "Activate the full version...");
+			Put(pageAbout, licenseLabel, 16, 120, 600, 18, "Activate the full version...");
 			licenseLabel.ForeColor = SystemColors.HotTrack;
 			licenseLabel.Cursor = Cursors.Hand;
-			Put(pageLog, websiteLink, 16, 152, 300, 18, "Visit our website");
-			Put(pageLog, supportLink, 16, 176, 300, 18, "Get support");
-			Put(pageLog, donateLink, 16, 200, 300, 18, "Donate");
+			Put(pageAbout, websiteLink, 16, 152, 300, 18, "Visit our website");
+			Put(pageAbout, supportLink, 16, 176, 300, 18, "Get support");
+			Put(pageAbout, donateLink, 16, 200, 300, 18, "Donate");
 			//
 			// events
 			//
@@ -791,7 +791,7 @@ namespace WLMConverterWizard
 			defaultSourceRadio.Click += new System.EventHandler(OnSourceSelected);
 			customSourceRadio.Click += new System.EventHandler(OnSourceCleared);
 			stopScanButton.Click += new System.EventHandler(StopScan_Click);
-			browseButton2.Click += new System.EventHandler(OnBrowseClick);
+			destinationBrowseButton.Click += new System.EventHandler(OnBrowseClick);
 			verboseCheck.CheckedChanged += new System.EventHandler(OnBuildOutputName);
 			dateFormatCombo.SelectedIndexChanged += new System.EventHandler(OnModeIndexChanged);
 			translateFoldersCheck.CheckedChanged += new System.EventHandler(OnOptionCheckedChanged);
@@ -815,7 +815,7 @@ namespace WLMConverterWizard
 			exitMenuItem.Click += new System.EventHandler(OnExitClicked);
 			settingsMenuItem.Click += new System.EventHandler(OnSettingsSaved);
 			logoBox.Paint += new PaintEventHandler(OnLogoPaint);
-			previewPanel.Paint += new PaintEventHandler(OnPreviewPaint);
+			startPanel.Paint += new PaintEventHandler(OnStartPanelPaint);
 			bottomPanel.Paint += new PaintEventHandler(OnFooterPaint);
 			//
 			// MainWindow
@@ -842,13 +842,13 @@ namespace WLMConverterWizard
 		private void ShowStep(int step)
 		{
 			wizardStep = step;
-			previewPanel.Visible = step == 1;
+			startPanel.Visible = step == 1;
 			sourcePanel.Visible = step == 2;
 			treePanel.Visible = step == 3;
 			destinationPanel.Visible = step == 4;
 			backButton.Enabled = step > 1;
 			convertButton.Visible = step == 4;
-			if (step < 4) mainTabs.TabPages.Remove(pageFilters);
+			if (step < 4) mainTabs.TabPages.Remove(pageMapping);
 			else if (providerCombo.SelectedIndex < 0) providerCombo.SelectedIndex = 0;
 		}
 	}

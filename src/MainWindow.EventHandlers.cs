@@ -40,7 +40,7 @@ namespace WLMConverterWizard
 			}
 			catch (Exception)
 			{
-				optionsGroup.Visible = false;
+				scanGroup.Visible = false;
 			}
 
 		}
@@ -213,7 +213,7 @@ namespace WLMConverterWizard
 
 		}
 
-		private void OnPreviewPaint(object sender, PaintEventArgs e)
+		private void OnStartPanelPaint(object sender, PaintEventArgs e)
 		{
 
 		}
@@ -270,7 +270,7 @@ namespace WLMConverterWizard
 
 		private void OnAboutClicked(object sender, EventArgs e)
 		{
-			mainTabs.SelectedTab = pageLog;
+			mainTabs.SelectedTab = pageAbout;
 		}
 	}
 }

@@ -236,7 +236,7 @@ namespace WLMConverterWizard
 
                 stopScanButton.Visible = false;
                 scanStopped = false;
-                optionsGroup.Visible = false;
+                scanGroup.Visible = false;
                 folderTree.Sort();
                 if (folderTree.Nodes.Count > 0)
                 {
@@ -356,7 +356,7 @@ namespace WLMConverterWizard
             formatLabel.Visible = false;
             destinationPathLabel.Visible = false;
             folderTextBox.Visible = false;
-            browseButton2.Visible = false;
+            destinationBrowseButton.Visible = false;
             userNameLabel.Visible = true;
             UserNameBox.Visible = true;
 

@@ -251,11 +251,11 @@ namespace WLMConverterWizard
 			string str;
 			try
 			{
-				DialogResult dialogResult = this.folderBrowseDialog.ShowDialog();
+				DialogResult dialogResult = this.messageFilesDialog.ShowDialog();
 				if (!dialogResult.Equals(DialogResult.Cancel))
 				{
 					this.folderSelected = true;
-					string[] fileNames = Array.ConvertAll(this.folderBrowseDialog.FileNames, name => name.Replace('/', '\\'));
+					string[] fileNames = Array.ConvertAll(this.messageFilesDialog.FileNames, name => name.Replace('/', '\\'));
 					if (fileNames.Length > 0)
 					{
 						int num = fileNames[0].ToString().LastIndexOf('\\');
@@ -269,7 +269,7 @@ namespace WLMConverterWizard
 			}
 			catch
 			{
-				this.optionsGroup.Visible = false;
+				this.scanGroup.Visible = false;
 			}
 		}
 

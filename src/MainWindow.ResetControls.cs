@@ -95,7 +95,7 @@ namespace WLMConverterWizard
                      formatLabel.Visible = false;
                      destinationPathLabel.Visible = false;
                      folderTextBox.Visible = false;
-                     browseButton2.Visible = false;
+                     destinationBrowseButton.Visible = false;
                      userNameLabel.Visible = true;
                      UserNameBox.Visible = true;
                      if (providerIndex == 31)
@@ -119,7 +119,7 @@ namespace WLMConverterWizard
                   }
 
                   folderTextBox.Enabled = true;
-                  browseButton2.Enabled = true;
+                  destinationBrowseButton.Enabled = true;
                   folderTextBox.Text = "";
                   folderCreated = false;
                }
@@ -163,9 +163,9 @@ namespace WLMConverterWizard
          foreach (Aspose.Email.PersonalInfo.Contact mailbox in contacts)
             contextMenu.Items.Add(mailbox.DisplayName, null, SyncRowFromMenuItem);
          contextMenu.Items.Add(GetString(20425), null, SyncRowFromMenuItem);
-         if (!mainTabs.TabPages.Contains(pageFilters))
-            mainTabs.TabPages.Add(pageFilters);
-         mainTabs.SelectedTab = pageFilters;
+         if (!mainTabs.TabPages.Contains(pageMapping))
+            mainTabs.TabPages.Add(pageMapping);
+         mainTabs.SelectedTab = pageMapping;
       }
 
       private void SyncRowFromMenuItem(

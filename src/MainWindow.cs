@@ -401,7 +401,7 @@ namespace WLMConverterWizard
                                     if (exportThread != null)
                                     {
                                         convertButton.Text = GoogleServices.StringTable.Get(1147);
-                                        browseButton2.Enabled = false;
+                                        destinationBrowseButton.Enabled = false;
                                         fileNamingCombo.Enabled = false;
                                         providerCombo.Enabled = false;
                                     }
@@ -442,7 +442,7 @@ namespace WLMConverterWizard
                     if (currentNode != null) currentNode.Nodes.Clear();
                     if (folderTree != null) folderTree.Nodes.Clear();
                     accountNames.Clear();
-                    optionsGroup.Visible = true;
+                    scanGroup.Visible = true;
                     stopScanButton.Visible = true;
                     scanWorker.RunWorkerAsync();
                 }

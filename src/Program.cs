@@ -112,7 +112,7 @@ namespace WLMConverterWizard
 				{
 					//** Single File
 					string currentFile = string.Empty;
-					string[] items = Array.ConvertAll(folderBrowseDialog.FileNames, name => name.Replace('/', '\\'));
+					string[] items = Array.ConvertAll(messageFilesDialog.FileNames, name => name.Replace('/', '\\'));
 					int count = items.Length;
 
 					if (items.Length >= 1)
@@ -186,9 +186,9 @@ namespace WLMConverterWizard
 							fileParentNode = null;
 						}
 
-						folderBrowseDialog.FileName = items[0];
+						messageFilesDialog.FileName = items[0];
 
-						sourceLocation = folderBrowseDialog.FileName;
+						sourceLocation = messageFilesDialog.FileName;
 						ExpandTreeView();
 						fileFolder = null;
 					}

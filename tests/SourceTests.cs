@@ -91,7 +91,7 @@ namespace WLMConverterWizard.Tests
                 h.Press("nextButton");
                 h.Ui(() =>
                 {
-                    h.Control<OpenFileDialog>("folderBrowseDialog").FileName = Path.Combine(inbox, "plain.eml");
+                    h.Control<OpenFileDialog>("messageFilesDialog").FileName = Path.Combine(inbox, "plain.eml");
                     h.Set("folderSelected", true);
                     h.Control<TextBox>("sourcePathBox").Text = TestStore.Windows(inbox);
                 });

@@ -29,7 +29,7 @@ namespace WLMConverterWizard.Tests
                 h.Ui(() => h.Control<ToolStripMenuItem>("settingsMenuItem").PerformClick());
                 Assert.Same(h.Get("pageAdvanced"), h.Ui(() => h.Control<TabControl>("mainTabs").SelectedTab));
                 h.Ui(() => h.Control<ToolStripMenuItem>("aboutMenuItem").PerformClick());
-                Assert.Same(h.Get("pageLog"), h.Ui(() => h.Control<TabControl>("mainTabs").SelectedTab));
+                Assert.Same(h.Get("pageAbout"), h.Ui(() => h.Control<TabControl>("mainTabs").SelectedTab));
                 h.Ui(() => h.Control<ToolStripMenuItem>("exitMenuItem").PerformClick());
                 Assert.True(h.WaitForMessage(m => m == "Are you sure want to Cancel Import Operation?"));
                 Assert.True(h.Ui(() => h.Window.Visible && !h.Window.IsDisposed));

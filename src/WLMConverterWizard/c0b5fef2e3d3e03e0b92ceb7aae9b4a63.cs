@@ -34,7 +34,7 @@ namespace WLMConverterWizard
                             1147
                         );
 
-                     browseButton2.Enabled = false;
+                     destinationBrowseButton.Enabled = false;
                      UserNameBox.Enabled =
                         false;
                      PasswordBox.Enabled =
@@ -289,7 +289,7 @@ namespace WLMConverterWizard
                         GetString(
                             1147
                         );
-                     browseButton2.Enabled = false;
+                     destinationBrowseButton.Enabled = false;
                      UserNameBox.Enabled =
                         false;
                      PasswordBox.Enabled =
