@@ -31,7 +31,7 @@ namespace WLMConverterWizard
                     //check if pst files are there
                     //no need to read subfolder
                     string candidateFile = string.Empty;
-                    bool foundProjectFile = false;
+                    bool foundPstFile = false;
                     for (int fileIndex = 0; fileIndex < fileList.Length; fileIndex++)
                     {
                         if (scanStopped)
@@ -41,18 +41,18 @@ namespace WLMConverterWizard
                         candidateFile = fileList[fileIndex].Replace('/', '\\');
                         if (candidateFile.ToLower().EndsWith(".pst"))
                         {
-                            foundProjectFile = true;
+                            foundPstFile = true;
                             break;
                         }
                     }
 
                     string currentPath = string.Empty;
-                    int entryCount = candidateFile.ToString().LastIndexOf('\\');
-                    if (entryCount != -1)
+                    int separatorIndex = candidateFile.ToString().LastIndexOf('\\');
+                    if (separatorIndex != -1)
                     {
-                        currentPath = candidateFile.ToString().Substring(entryCount + 1);
+                        currentPath = candidateFile.ToString().Substring(separatorIndex + 1);
                     }
-                    if (foundProjectFile)
+                    if (foundPstFile)
                     {
                         TreeNode childNode = null;
 
@@ -123,22 +123,22 @@ namespace WLMConverterWizard
                         }
                         if (fileList.Length > 0)
                         {
-                            string pattern = string.Empty;
-                            bool hasSubProjectFile = false;
+                            string filePath = string.Empty;
+                            bool hasPstFile = false;
                             for (int depth = 0; depth < fileList.Length; depth++)
                             {
                                 if (scanStopped)
                                 {
                                     break;
                                 }
-                                pattern = fileList[depth];
-                                if (pattern.ToLower().EndsWith(".pst"))
+                                filePath = fileList[depth];
+                                if (filePath.ToLower().EndsWith(".pst"))
                                 {
-                                    hasSubProjectFile = true;
+                                    hasPstFile = true;
                                     break;
                                 }
                             }
-                            if (hasSubProjectFile)
+                            if (hasPstFile)
                             {
 
                                 int imageIndex = 6;
@@ -165,7 +165,7 @@ namespace WLMConverterWizard
                                 dirNode = null;
 
                             }
-                            pattern = null;//free mbox variable
+                            filePath = null;//free mbox variable
 
                         }
                     }

@@ -11,25 +11,25 @@ namespace WLMConverterWizard
 {
 	public partial class MainWindow : Form
 	{
-		private void SaveAttachments(Aspose.Email.Mapi.MapiMessage msgTemp, string strFolsderPath, string strMailBoxPath)
+		private void SaveAttachments(Aspose.Email.Mapi.MapiMessage msgTemp, string strFolderPath, string strMailBoxPath)
 		{
 			try
 			{
 				try
 				{
-					if (strFolsderPath.Length > 0)
+					if (strFolderPath.Length > 0)
 					{
-						strFolsderPath = strFolsderPath.Replace(':', '_');
-						strFolsderPath = strFolsderPath.Replace('*', '_');
-						strFolsderPath = strFolsderPath.Replace('?', '_');
-						strFolsderPath = strFolsderPath.Replace('>', '_');
-						strFolsderPath = strFolsderPath.Replace('<', '_');
-						strFolsderPath = strFolsderPath.Replace('|', '_');
-						strFolsderPath = strFolsderPath.Replace('"', '_');
-						strFolsderPath = strFolsderPath.Replace('\\', '_');
-						strFolsderPath = strFolsderPath.Replace('/', '_');
-						strFolsderPath = strFolsderPath.Replace('\t', '_');
-						strFolsderPath = strFolsderPath.Replace('\n', '_');
+						strFolderPath = strFolderPath.Replace(':', '_');
+						strFolderPath = strFolderPath.Replace('*', '_');
+						strFolderPath = strFolderPath.Replace('?', '_');
+						strFolderPath = strFolderPath.Replace('>', '_');
+						strFolderPath = strFolderPath.Replace('<', '_');
+						strFolderPath = strFolderPath.Replace('|', '_');
+						strFolderPath = strFolderPath.Replace('"', '_');
+						strFolderPath = strFolderPath.Replace('\\', '_');
+						strFolderPath = strFolderPath.Replace('/', '_');
+						strFolderPath = strFolderPath.Replace('\t', '_');
+						strFolderPath = strFolderPath.Replace('\n', '_');
 					}
 				}
 				catch
@@ -53,7 +53,7 @@ namespace WLMConverterWizard
 							str2 = attachment.FileName;
 						}
 						str2 = Path.GetFileName(str2);
-						string str3 = string.Concat(this.outputRoot, "\\", strMailBoxPath, "\\Attachments&TXTFiles\\", strFolsderPath);
+						string str3 = string.Concat(this.outputRoot, "\\", strMailBoxPath, "\\Attachments&TXTFiles\\", strFolderPath);
 						try
 						{
 							if (!Directory.Exists(str3))
