@@ -125,7 +125,7 @@ namespace WLMConverterWizard
 
                             var rootClient = Client;
                             var rootUri = MailboxInfo.RootUri;
-                            if (skipDuplicatesCheck.Checked)
+                            if (mergeFoldersCheck.Checked)
                             {
                                 // this needs to be found from the emails in the source directory
                                 var tpath = String.Empty;
@@ -340,7 +340,7 @@ namespace WLMConverterWizard
                         try
                         {
                             string testString = folderName;
-                            if (skipDuplicatesCheck.Checked)
+                            if (mergeFoldersCheck.Checked)
                             {
                                 // This bit removes the mailbox owner folder from the target tree
                                 if (olduserDetails.Length > 0)
@@ -763,7 +763,7 @@ namespace WLMConverterWizard
 
                 string strDestFolder = folderTextBox.Text.Trim();
 
-                if (skipDuplicatesCheck.Checked)
+                if (mergeFoldersCheck.Checked)
                     strDestFolder = string.Empty;
                 msgText = msgText + "Configured O365?:" + Environment.NewLine + strDestFolder;
 

@@ -149,17 +149,17 @@ namespace WLMConverterWizard
         private Label hostLabel;
         private CheckBox alternativeImapCheck;
         private TabPage pageMapping;
-        private DataGridViewTextBoxColumn nameColumn;
-        private DataGridViewTextBoxColumn pathColumn;
-        private DataGridViewButtonColumn removeColumn;
+        private DataGridViewTextBoxColumn accountColumn;
+        private DataGridViewTextBoxColumn mailboxColumn;
+        private DataGridViewButtonColumn selectColumn;
         private ContextMenuStrip contextMenu;
         private Panel gridPanel;
         private Panel gridButtonPanel;
-        private Button addButton;
-        private Button removeButton;
+        private Button mappingStartButton;
+        private Button mappingCancelButton;
         private GroupBox folderGroup;
-        private DataGridView resultsGrid;
-        private CheckBox skipDuplicatesCheck;
+        private DataGridView mappingGrid;
+        private CheckBox mergeFoldersCheck;
         private Label selectionLabel;
         private CheckBox adminAccountCheck;
         private ComboBox folderLanguageCombo;
@@ -169,7 +169,7 @@ namespace WLMConverterWizard
         private RadioButton defaultSourceRadio;
         private Label defaultSourceLabel;
         private ImageList gridIcons;
-        private CheckBox verboseCheck;
+        private CheckBox onePerAccountCheck;
         private TabPage pageAdvanced;
         private CheckBox advancedSettingsCheck;
         private Panel advancedPanel;
@@ -285,7 +285,7 @@ namespace WLMConverterWizard
             logBox.Rtf = StringTable.Get(32738);
             LoadRegistrySettings();
             ShowStep(wizardStep);
-            resultsGrid.Columns.AddRange(new DataGridViewColumn[] { nameColumn, pathColumn, removeColumn });
+            mappingGrid.Columns.AddRange(new DataGridViewColumn[] { accountColumn, mailboxColumn, selectColumn });
         }
         #endregion
 

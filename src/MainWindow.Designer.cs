@@ -19,7 +19,7 @@ namespace WLMConverterWizard
 			gmailApiCheck.Visible = false;
 			gmailApiCheck.Checked = false;
 			alternativeImapCheck.Visible = false;
-			skipDuplicatesCheck.Visible = false;
+			mergeFoldersCheck.Visible = false;
 			translateFoldersCheck.Visible = false;
 			folderLanguageCombo.Visible = false;
 			translateFoldersCheck.Enabled = false;
@@ -45,10 +45,10 @@ namespace WLMConverterWizard
 				portLabel.Visible = false;
 				hostBox.Visible = false;
 				portBox.Visible = false;
-				verboseCheck.Checked = false;
-				verboseCheck.Enabled = true;
-				verboseCheck.Visible = true;
-				verboseCheck.Text = GoogleServices.StringTable.GetString(5729);
+				onePerAccountCheck.Checked = false;
+				onePerAccountCheck.Enabled = true;
+				onePerAccountCheck.Visible = true;
+				onePerAccountCheck.Text = GoogleServices.StringTable.GetString(5729);
 				fileNamingCombo.Enabled = false;
 				fileNamingCombo.Visible = false;
 				formatLabel.Visible = false;
@@ -65,12 +65,12 @@ namespace WLMConverterWizard
 				//Set the file filter
 				saveDialog.Filter = GoogleServices.StringTable.GetString(13846);
 				folderTextBox.Text = folderTextBox.Text + GoogleServices.StringTable.GetString(1144) + fileName + GoogleServices.StringTable.GetString(14287);
-				verboseCheck.Enabled = true;
+				onePerAccountCheck.Enabled = true;
 			}
 			else
 			{
-				verboseCheck.Enabled = false;
-				verboseCheck.Visible = false;
+				onePerAccountCheck.Enabled = false;
+				onePerAccountCheck.Visible = false;
 				translateFoldersCheck.Visible = false;
 				folderLanguageCombo.Visible = false;
 				translateFoldersCheck.Enabled = false;
@@ -82,7 +82,7 @@ namespace WLMConverterWizard
 						gmailApiCheck.Visible = true;
 						gmailApiCheck.Checked = true;
 						userNameLabel.Text = GoogleServices.StringTable.GetString(14296);
-						skipDuplicatesCheck.Visible = true;
+						mergeFoldersCheck.Visible = true;
 						translateFoldersCheck.Visible = true;
 						folderLanguageCombo.Visible = true;
 						translateFoldersCheck.Enabled = true;
@@ -112,7 +112,7 @@ namespace WLMConverterWizard
 						attachmentLabel.Text = GoogleServices.StringTable.GetString(14922);
 						bodyLabel.Text = GoogleServices.StringTable.GetString(14452);
 						userNameLabel.Text = GoogleServices.StringTable.GetString(15029);
-						skipDuplicatesCheck.Visible = true;
+						mergeFoldersCheck.Visible = true;
 						translateFoldersCheck.Visible = true;
 						folderLanguageCombo.Visible = true;
 						translateFoldersCheck.Enabled = true;
@@ -121,7 +121,7 @@ namespace WLMConverterWizard
 					else if (providerIndex == 30)
 					{
 						userNameLabel.Text = GoogleServices.StringTable.GetString(7409);
-						skipDuplicatesCheck.Visible = true;
+						mergeFoldersCheck.Visible = true;
 						translateFoldersCheck.Visible = true;
 						folderLanguageCombo.Visible = true;
 						translateFoldersCheck.Enabled = true;
@@ -132,7 +132,7 @@ namespace WLMConverterWizard
 						pageMapping.Text = GoogleServices.StringTable.GetString(15074);
 						folderGroup.Text = GoogleServices.StringTable.GetString(15105);
 						userNameLabel.Text = GoogleServices.StringTable.GetString(15154);
-						skipDuplicatesCheck.Visible = true;
+						mergeFoldersCheck.Visible = true;
 						translateFoldersCheck.Visible = true;
 						folderLanguageCombo.Visible = true;
 						translateFoldersCheck.Enabled = true;
@@ -147,7 +147,7 @@ namespace WLMConverterWizard
 						pageMapping.Text = GoogleServices.StringTable.GetString(15074);
 						folderGroup.Text = GoogleServices.StringTable.GetString(15105);
 						userNameLabel.Text = GoogleServices.StringTable.GetString(15333);
-						skipDuplicatesCheck.Visible = true;
+						mergeFoldersCheck.Visible = true;
 						translateFoldersCheck.Visible = true;
 						folderLanguageCombo.Visible = true;
 						translateFoldersCheck.Enabled = true;
@@ -162,7 +162,7 @@ namespace WLMConverterWizard
 						pageMapping.Text = GoogleServices.StringTable.GetString(15074);
 						folderGroup.Text = GoogleServices.StringTable.GetString(15105);
 						userNameLabel.Text = GoogleServices.StringTable.GetString(15370);
-						skipDuplicatesCheck.Visible = true;
+						mergeFoldersCheck.Visible = true;
 						translateFoldersCheck.Visible = true;
 						folderLanguageCombo.Visible = true;
 						translateFoldersCheck.Enabled = true;
@@ -194,7 +194,7 @@ namespace WLMConverterWizard
 							bodyLabel.Text = GoogleServices.StringTable.GetString(14452);
 						}
 						userNameLabel.Text = GoogleServices.StringTable.GetString(15526);
-						skipDuplicatesCheck.Visible = true;
+						mergeFoldersCheck.Visible = true;
 						translateFoldersCheck.Visible = true;
 						folderLanguageCombo.Visible = true;
 						translateFoldersCheck.Enabled = true;
@@ -203,7 +203,7 @@ namespace WLMConverterWizard
 					else if (providerIndex == 35)
 					{
 						userNameLabel.Text = GoogleServices.StringTable.GetString(15579);
-						skipDuplicatesCheck.Visible = true;
+						mergeFoldersCheck.Visible = true;
 						translateFoldersCheck.Visible = true;
 						folderLanguageCombo.Visible = true;
 						translateFoldersCheck.Enabled = true;
@@ -212,7 +212,7 @@ namespace WLMConverterWizard
 					else if (providerIndex == 36)
 					{
 						userNameLabel.Text = GoogleServices.StringTable.GetString(15624);
-						skipDuplicatesCheck.Visible = true;
+						mergeFoldersCheck.Visible = true;
 						translateFoldersCheck.Visible = true;
 						folderLanguageCombo.Visible = true;
 						translateFoldersCheck.Enabled = true;
@@ -221,7 +221,7 @@ namespace WLMConverterWizard
 					else if (providerIndex == 37)
 					{
 						userNameLabel.Text = GoogleServices.StringTable.GetString(15661);
-						skipDuplicatesCheck.Visible = true;
+						mergeFoldersCheck.Visible = true;
 						translateFoldersCheck.Visible = true;
 						folderLanguageCombo.Visible = true;
 						translateFoldersCheck.Enabled = true;
@@ -423,9 +423,9 @@ namespace WLMConverterWizard
 							{
 								dateFormatLabel.Visible = true;
 								dateFormatCombo.Visible = true;
-								verboseCheck.Enabled = true;
-								verboseCheck.Visible = true;
-								verboseCheck.Text = GoogleServices.StringTable.GetString(16304);
+								onePerAccountCheck.Enabled = true;
+								onePerAccountCheck.Visible = true;
+								onePerAccountCheck.Text = GoogleServices.StringTable.GetString(16304);
 							}
 							fileNamingCombo.Enabled = false;
 							fileNamingCombo.Visible = false;
@@ -486,8 +486,8 @@ namespace WLMConverterWizard
 			startPanel = new Panel(); sourcePanel = new Panel(); folderPanel = new Panel(); treePanel = new Panel(); destinationPanel = new Panel();
 			formPanel = new Panel(); optionsPanel = new Panel(); bottomPanel = new Panel(); mailboxPanel = new Panel(); gridPanel = new Panel();
 			gridButtonPanel = new Panel(); advancedPanel = new Panel(); folderGroup = new GroupBox(); scanGroup = new GroupBox();
-			logoBox = new PictureBox(); logBox = new RichTextBox(); folderTree = new TreeView(); resultsGrid = new DataGridView();
-			nameColumn = new DataGridViewTextBoxColumn(); pathColumn = new DataGridViewTextBoxColumn(); removeColumn = new DataGridViewButtonColumn();
+			logoBox = new PictureBox(); logBox = new RichTextBox(); folderTree = new TreeView(); mappingGrid = new DataGridView();
+			accountColumn = new DataGridViewTextBoxColumn(); mailboxColumn = new DataGridViewTextBoxColumn(); selectColumn = new DataGridViewButtonColumn();
 			treeIcons = new ImageList(components); listIcons = new ImageList(components); gridIcons = new ImageList(components);
 			contextMenu = new ContextMenuStrip(components); treeContextMenu = new ContextMenuStrip(components);
 			openMenuItem = new ToolStripMenuItem(); saveMenuItem = new ToolStripMenuItem(); exitMenuItem = new ToolStripMenuItem();
@@ -496,8 +496,8 @@ namespace WLMConverterWizard
 			folderDialog = new FolderBrowserDialog(); saveDialog = new SaveFileDialog(); openDialog = new OpenFileDialog(); messageFilesDialog = new OpenFileDialog();
 			mainWorker = new BackgroundWorker(); scanWorker = new BackgroundWorker();
 			nextButton = new Button(); backButton = new Button(); convertButton = new Button(); startButton = new Button(); selectFolderButton = new Button();
-			selectFilesButton = new Button(); browseButton = new Button(); destinationBrowseButton = new Button(); stopScanButton = new Button(); addButton = new Button();
-			removeButton = new Button(); browseOutputButton = new Button(); clearButton = new Button(); testButton = new Button();
+			selectFilesButton = new Button(); browseButton = new Button(); destinationBrowseButton = new Button(); stopScanButton = new Button(); mappingStartButton = new Button();
+			mappingCancelButton = new Button(); browseOutputButton = new Button(); clearButton = new Button(); testButton = new Button();
 			productLabel = new Label(); detailLabel = new Label(); sourceLabel = new Label(); optionsLabel = new Label(); defaultSourceLabel = new Label();
 			sourcePathLabel = new Label(); hintLabel = new Label(); folderLabel = new Label(); searchLabel = new Label(); elapsedLabel = new Label();
 			destinationLabel = new Label(); providerLabel = new Label(); destinationPathLabel = new Label(); userNameLabel = new Label(); formatLabel = new Label();
@@ -511,7 +511,7 @@ namespace WLMConverterWizard
 			extensionBox = new TextBox(); customNameBox = new TextBox(); timeoutBox = new TextBox();
 			providerCombo = new ComboBox(); fileNamingCombo = new ComboBox(); dateFormatCombo = new ComboBox(); folderLanguageCombo = new ComboBox();
 			customSourceRadio = new RadioButton(); defaultSourceRadio = new RadioButton();
-			verboseCheck = new CheckBox(); skipDuplicatesCheck = new CheckBox(); alternativeImapCheck = new CheckBox(); translateFoldersCheck = new CheckBox();
+			onePerAccountCheck = new CheckBox(); mergeFoldersCheck = new CheckBox(); alternativeImapCheck = new CheckBox(); translateFoldersCheck = new CheckBox();
 			adminAccountCheck = new CheckBox(); gmailApiCheck = new CheckBox(); advancedSettingsCheck = new CheckBox(); FilterByDate = new CheckBox();
 			FilterBySubject = new CheckBox(); FilterBySender = new CheckBox(); FilterByRecipient = new CheckBox(); extensionCheck = new CheckBox();
 			customFileNameCheck = new CheckBox(); timeoutCheck = new CheckBox(); compressCheck = new CheckBox(); encryptCheck = new CheckBox();
@@ -641,10 +641,10 @@ namespace WLMConverterWizard
 			dateFormatCombo.SelectedIndex = 0;
 			Put(formPanel, portLabel, 0, 100, 150, 18, "Port:");
 			Put(formPanel, portBox, 154, 96, 100, 20, null);
-			Put(formPanel, verboseCheck, 0, 96, 612, 22, "One output per account");
+			Put(formPanel, onePerAccountCheck, 0, 96, 612, 22, "One output per account");
 			Put(destinationPanel, optionsPanel, 16, 196, 612, 240, null);
 			optionsPanel.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
-			Put(optionsPanel, skipDuplicatesCheck, 0, 0, 300, 22, "Merge into the existing standard folders");
+			Put(optionsPanel, mergeFoldersCheck, 0, 0, 300, 22, "Merge into the existing standard folders");
 			Put(optionsPanel, alternativeImapCheck, 310, 0, 300, 22, "Use the alternative IMAP connection");
 			Put(optionsPanel, translateFoldersCheck, 0, 28, 226, 22, "Translate folder names to:");
 			Put(optionsPanel, folderLanguageCombo, 230, 28, 160, 21, null);
@@ -685,22 +685,22 @@ namespace WLMConverterWizard
 			//
 			// mailbox mapping page
 			//
-			resultsGrid.Dock = DockStyle.Fill;
-			resultsGrid.AllowUserToAddRows = false;
-			resultsGrid.AllowUserToDeleteRows = false;
-			resultsGrid.RowHeadersVisible = false;
-			resultsGrid.AutoSizeColumnsMode = DataGridViewAutoSizeColumnsMode.Fill;
-			nameColumn.HeaderText = "Account";
-			nameColumn.ReadOnly = true;
-			pathColumn.HeaderText = "Mailbox";
-			pathColumn.ReadOnly = true;
-			removeColumn.HeaderText = "Select";
-			removeColumn.Text = "...";
-			removeColumn.UseColumnTextForButtonValue = true;
+			mappingGrid.Dock = DockStyle.Fill;
+			mappingGrid.AllowUserToAddRows = false;
+			mappingGrid.AllowUserToDeleteRows = false;
+			mappingGrid.RowHeadersVisible = false;
+			mappingGrid.AutoSizeColumnsMode = DataGridViewAutoSizeColumnsMode.Fill;
+			accountColumn.HeaderText = "Account";
+			accountColumn.ReadOnly = true;
+			mailboxColumn.HeaderText = "Mailbox";
+			mailboxColumn.ReadOnly = true;
+			selectColumn.HeaderText = "Select";
+			selectColumn.Text = "...";
+			selectColumn.UseColumnTextForButtonValue = true;
 			folderGroup.Dock = DockStyle.Fill;
 			folderGroup.Size = new Size(652, 418);
 			folderGroup.Text = StringTable.Get(15105);
-			folderGroup.Controls.Add(resultsGrid);
+			folderGroup.Controls.Add(mappingGrid);
 			gridPanel.Dock = DockStyle.Fill;
 			gridPanel.Size = new Size(652, 418);
 			gridPanel.Controls.Add(folderGroup);
@@ -709,8 +709,8 @@ namespace WLMConverterWizard
 			Put(mailboxPanel, mailboxLabel, 8, 8, 600, 18, "Choose the mailbox for each Windows Live Mail account:");
 			gridButtonPanel.Dock = DockStyle.Bottom;
 			gridButtonPanel.Size = new Size(652, 44);
-			Put(gridButtonPanel, addButton, 414, 8, 100, 28, "Start");
-			Put(gridButtonPanel, removeButton, 520, 8, 100, 28, "Cancel");
+			Put(gridButtonPanel, mappingStartButton, 414, 8, 100, 28, "Start");
+			Put(gridButtonPanel, mappingCancelButton, 520, 8, 100, 28, "Cancel");
 			pageMapping.Controls.Add(gridPanel);
 			pageMapping.Controls.Add(gridButtonPanel);
 			pageMapping.Controls.Add(mailboxPanel);
@@ -778,9 +778,9 @@ namespace WLMConverterWizard
 			folderTree.AfterCheck += new TreeViewEventHandler(OnNodeAfterCheck);
 			folderTree.AfterSelect += new TreeViewEventHandler(OnTreeNodeSelected);
 			folderTree.DrawNode += new DrawTreeNodeEventHandler(OnDrawRootNode);
-			resultsGrid.CellClick += new DataGridViewCellEventHandler(OnGridCellClick);
-			addButton.Click += new System.EventHandler(OnValidateRows);
-			removeButton.Click += new System.EventHandler(ResetControls);
+			mappingGrid.CellClick += new DataGridViewCellEventHandler(OnGridCellClick);
+			mappingStartButton.Click += new System.EventHandler(OnValidateRows);
+			mappingCancelButton.Click += new System.EventHandler(ResetControls);
 			mainTabs.SelectedIndexChanged += new System.EventHandler(OnTabSelected);
 			pageSetup.Enter += new System.EventHandler(OnPageEnter);
 			pageSetup.Leave += new System.EventHandler(OnPageLeave);
@@ -792,7 +792,7 @@ namespace WLMConverterWizard
 			customSourceRadio.Click += new System.EventHandler(OnSourceCleared);
 			stopScanButton.Click += new System.EventHandler(StopScan_Click);
 			destinationBrowseButton.Click += new System.EventHandler(OnBrowseClick);
-			verboseCheck.CheckedChanged += new System.EventHandler(OnBuildOutputName);
+			onePerAccountCheck.CheckedChanged += new System.EventHandler(OnBuildOutputName);
 			dateFormatCombo.SelectedIndexChanged += new System.EventHandler(OnModeIndexChanged);
 			translateFoldersCheck.CheckedChanged += new System.EventHandler(OnOptionCheckedChanged);
 			folderLanguageCombo.SelectedIndexChanged += new System.EventHandler(OnComboIndexChanged);

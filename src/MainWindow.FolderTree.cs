@@ -293,7 +293,7 @@ namespace WLMConverterWizard
             bool isEmailRowsEmpty = true;
 
             excludedFolders.Clear();
-            foreach (DataGridViewRow row in resultsGrid.Rows)
+            foreach (DataGridViewRow row in mappingGrid.Rows)
             {
                 try
                 {
@@ -328,7 +328,7 @@ namespace WLMConverterWizard
             }
             else
             {
-                addButton.Enabled = false;
+                mappingStartButton.Enabled = false;
                 mainTabs.SelectedIndex = 0;
 
                 if (providerIndex == 31)
@@ -422,7 +422,7 @@ namespace WLMConverterWizard
             if (providerIndex != 0)
                 return;
 
-            if (verboseCheck.Checked)
+            if (onePerAccountCheck.Checked)
             {
                 folderTextBox.Text = string.Empty;
                 folderDialog.SelectedPath = string.Empty;
@@ -495,9 +495,9 @@ namespace WLMConverterWizard
         {
             dateFormatIndex = dateFormatCombo.SelectedIndex;
             if (dateFormatIndex == 0)
-                verboseCheck.Visible = true;
+                onePerAccountCheck.Visible = true;
             else
-                verboseCheck.Visible = false;
+                onePerAccountCheck.Visible = false;
         }
 
         private void OnOptionCheckedChanged(object sender, EventArgs e)

@@ -154,12 +154,12 @@ namespace WLMConverterWizard
             Invoke(new Action<int>(ShowMailboxMapping), state);
             return;
          }
-         resultsGrid.Rows.Clear();
+         mappingGrid.Rows.Clear();
          contextMenu.Items.Clear();
          if (state != 1)
             return;
          foreach (string account in accountNames)
-            resultsGrid.Rows.Add(account, GetString(4265));
+            mappingGrid.Rows.Add(account, GetString(4265));
          foreach (Aspose.Email.PersonalInfo.Contact mailbox in contacts)
             contextMenu.Items.Add(mailbox.DisplayName, null, SyncRowFromMenuItem);
          contextMenu.Items.Add(GetString(20425), null, SyncRowFromMenuItem);
@@ -184,13 +184,13 @@ namespace WLMConverterWizard
          if (menuItem.Text ==
             GetString(20425))
          {
-            resultsGrid.Rows[
+            mappingGrid.Rows[
                (int)contextMenu.Tag
             ].Cells[
                1
             ].Value = "";
          }
-         else resultsGrid.Rows[
+         else mappingGrid.Rows[
              (int)contextMenu.Tag
          ].Cells[1]
           .Value = menuItem.Text;

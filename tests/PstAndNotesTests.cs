@@ -35,7 +35,7 @@ namespace WLMConverterWizard.Tests
             using (var h = new Harness())
                 h.Convert(store, 0, null, () => h.Ui(() =>
                 {
-                    h.Control<CheckBox>("verboseCheck").Checked = true;
+                    h.Control<CheckBox>("onePerAccountCheck").Checked = true;
                     h.Control<TextBox>("folderTextBox").Text = TestStore.Windows(folder);
                 }));
             string[] files = Directory.GetFiles(folder, "*.pst").Select(Path.GetFileName).OrderBy(f => f).ToArray();
@@ -56,7 +56,7 @@ namespace WLMConverterWizard.Tests
             using (var h = new Harness())
                 h.Convert(store, 0, null, () => h.Ui(() =>
                 {
-                    h.Control<CheckBox>("verboseCheck").Checked = true;
+                    h.Control<CheckBox>("onePerAccountCheck").Checked = true;
                     h.Control<TextBox>("folderTextBox").Text = TestStore.Windows(folder);
                 }));
             Assert.Contains(File.ReadAllLines(log), l => l.StartsWith(TestStore.Windows(account) + "\\Inbox\\ : "));

@@ -31,7 +31,7 @@ namespace WLMConverterWizard.Tests
             h.Control<TextBox>("UserNameBox").Text = user;
             h.Control<TextBox>("PasswordBox").Text = password;
             h.Control<CheckBox>("adminAccountCheck").Checked = admin;
-            h.Control<CheckBox>("skipDuplicatesCheck").Checked = merge;
+            h.Control<CheckBox>("mergeFoldersCheck").Checked = merge;
         });
 
         static string[] Subjects(string folder) => TestStore.FilesUnder(folder, "*.eml").Select(f => MimeMessage.Load(f).Subject).OrderBy(s => s).ToArray();
@@ -106,16 +106,16 @@ namespace WLMConverterWizard.Tests
                 h.Ui(() => h.Control<ComboBox>("providerCombo").SelectedIndex = provider);
                 Fill(h, Host, "admin", "secret", admin: true)();
                 h.Press("convertButton");
-                var grid = h.Control<DataGridView>("resultsGrid");
+                var grid = h.Control<DataGridView>("mappingGrid");
                 Assert.True(h.WaitFor(() => h.Ui(() => grid.Rows.Count == 2)), "the mapping grid was not filled");
                 h.Ui(() => Assert.All(grid.Rows.Cast<DataGridViewRow>(), r => Assert.Equal(Get(4265), r.Cells[1].Value)));
-                h.Press("addButton");
+                h.Press("mappingStartButton");
                 Assert.True(h.WaitForMessage(m => m == Get(31947)));
                 var menu = h.Control<ContextMenuStrip>("contextMenu");
                 foreach (var map in new[] { (0, "anna@example.com"), (1, "ben@example.com") })
                     h.Ui(() => { menu.Tag = map.Item1; menu.Items.Cast<ToolStripItem>().Single(i => i.Text == map.Item2).PerformClick(); });
                 int shown = h.Messages.Count;
-                h.Press("addButton");
+                h.Press("mappingStartButton");
                 Assert.True(h.WaitFor(() => h.Messages.Count > shown, 120), "the upload did not end");
             }
             Assert.Equal(TestStore.Subjects.Where(s => s.EndsWith("0")), Subjects(Path.Combine(server, "anna@example.com")));

@@ -106,7 +106,7 @@ namespace WLMConverterWizard
               }
               IEWSClient secondaryClient = this.Client;
               string destinationPath = this.MailboxInfo.RootUri;
-              if (this.skipDuplicatesCheck.Checked)
+              if (this.mergeFoldersCheck.Checked)
               {
                 this.selectedFolder = secondaryClient.GetFolderInfo(destinationPath);
               }
@@ -239,7 +239,7 @@ namespace WLMConverterWizard
             try
             {
               string sanitizedName = exportName;
-              if (this.skipDuplicatesCheck.Checked)
+              if (this.mergeFoldersCheck.Checked)
               {
                 if (folderPath.Length > 0)
                 {
@@ -503,7 +503,7 @@ namespace WLMConverterWizard
         else
           itemId = "Root+SubFolder(s)";
         string changeKey = this.folderTextBox.Text.Trim();
-        if (this.skipDuplicatesCheck.Checked)
+        if (this.mergeFoldersCheck.Checked)
           changeKey = string.Empty;
         itemId = itemId + " : " + changeKey;
         try

@@ -43,7 +43,7 @@ namespace WLMConverterWizard
                 try
                 {
                     string fullPath = folderPath;
-                    if (skipDuplicatesCheck.Checked)
+                    if (mergeFoldersCheck.Checked)
                     {
                         if (rootFolderName.Length > 0)
                         {

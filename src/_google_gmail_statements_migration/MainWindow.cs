@@ -92,7 +92,7 @@ namespace WLMConverterWizard
 						foldersStructure= string.Empty;
 						int pos;
 
-						if (skipDuplicatesCheck.Checked)
+						if (mergeFoldersCheck.Checked)
 						{
 							strSubDirectory = string.Empty;
 							pos = srcMboxFiles[index].ToString().LastIndexOf('\\');
@@ -149,7 +149,7 @@ namespace WLMConverterWizard
 						try
 						{
 							strTargetFolder	= srcMboxFiles[index].ToString().Substring(j + 1);
-							if (accountNames.Count == 1 && skipDuplicatesCheck.Checked)
+							if (accountNames.Count == 1 && mergeFoldersCheck.Checked)
 							{
 								pos			= strTargetFolder.IndexOf('\\');
 								if(pos != -1)
@@ -205,7 +205,7 @@ namespace WLMConverterWizard
 							{
 								try
 								{
-									if( !skipDuplicatesCheck.Checked )
+									if( !mergeFoldersCheck.Checked )
 									{
 										if( !imapClient.ExistFolder(folderTextBox.Text.ToString()) )
 										{
@@ -222,7 +222,7 @@ namespace WLMConverterWizard
 							{
 								try
 								{
-									if( !skipDuplicatesCheck.Checked )
+									if( !mergeFoldersCheck.Checked )
 									{
 										MailBee.ImapMail.FolderCollection v = imapMail.DownloadFolders(false, (string) null, folderTextBox.Text.ToString());
 										if(v.Count == 0)
@@ -283,7 +283,7 @@ namespace WLMConverterWizard
 
 				string folder	= folderTextBox.Text.Trim();
 
-				if( skipDuplicatesCheck.Checked )
+				if( mergeFoldersCheck.Checked )
 				{
 					folder = string.Empty;
 					if(providerIndex == 15) //15==MIGRATE_YAHOO

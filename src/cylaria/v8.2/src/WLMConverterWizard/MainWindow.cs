@@ -27,7 +27,7 @@ namespace WLMConverterWizard
             
             try
             {
-                if (verboseCheck.Checked == false || bDirectPST == true)
+                if (onePerAccountCheck.Checked == false || bDirectPST == true)
                 {
                     personalStorage = Aspose.Email.Storage.Pst.PersonalStorage.Create(folderTextBox.Text.Trim(), Aspose.Email.Storage.Pst.FileFormatVersion.Unicode);
                     personalStorage.Store.ChangeDisplayName(saveDialog.FileName);
@@ -52,7 +52,7 @@ namespace WLMConverterWizard
                         if (isExporting) break;
                         bool bChangeDirectory = false;
                         string sCurrentFolderName = string.Empty;
-                        if (verboseCheck.Checked && bFirstMbox)
+                        if (onePerAccountCheck.Checked && bFirstMbox)
                         {
                             iMboxDirLen = strSourceDirectory.Length;
 
@@ -288,7 +288,7 @@ namespace WLMConverterWizard
                 else
                     strTitleText = StringTable.Get(39887);
                 string strTargetPath = folderTextBox.Text.Trim();
-                if (verboseCheck.Checked)
+                if (onePerAccountCheck.Checked)
                 {
                     strTargetPath = strTargetPath.Substring(0, strTargetPath.Length);
                     strTargetPath = strTargetPath + StringTable.Get(39956);
@@ -308,7 +308,7 @@ namespace WLMConverterWizard
                 int iLastSlash = folderTextBox.Text.LastIndexOf('\\');
                 if (iLastSlash != -1)
                 {
-                    if (verboseCheck.Checked)
+                    if (onePerAccountCheck.Checked)
                     {
                         strOutputFolder = folderTextBox.Text.Substring(0);
                     }
