@@ -223,7 +223,7 @@ namespace WLMConverterWizard
 
 		}
 
-		private void OnHelpClicked2(object sender, EventArgs e)
+		private void OnHelpMenuItemClicked(object sender, EventArgs e)
 		{
 
 		}

@@ -392,7 +392,7 @@ namespace WLMConverterWizard
             }
         }
 
-        private void UpdateHintText(object sender, EventArgs e)
+        private void OnAdminAccountChanged(object sender, EventArgs e)
         {
             if (adminAccountCheck.Checked)
                 convertButton.Text = StringTable.Get(853);
@@ -491,7 +491,7 @@ namespace WLMConverterWizard
             }
         }
 
-        private void OnModeIndexChanged(object sender, EventArgs e)
+        private void OnDateFormatChanged(object sender, EventArgs e)
         {
             dateFormatIndex = dateFormatCombo.SelectedIndex;
             if (dateFormatIndex == 0)
@@ -500,7 +500,7 @@ namespace WLMConverterWizard
                 onePerAccountCheck.Visible = false;
         }
 
-        private void OnOptionCheckedChanged(object sender, EventArgs e)
+        private void OnTranslateFoldersChanged(object sender, EventArgs e)
         {
             if (translateFoldersCheck.Checked == true)
             {
@@ -512,7 +512,7 @@ namespace WLMConverterWizard
             }
         }
 
-        private void OnComboIndexChanged(object sender, EventArgs e)
+        private void OnFolderLanguageChanged(object sender, EventArgs e)
         {
             this.folderLanguageIndex = folderLanguageCombo.SelectedIndex;
         }

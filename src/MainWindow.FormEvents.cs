@@ -246,7 +246,7 @@ namespace WLMConverterWizard
 			Process.Start(new ProcessStartInfo("https://www.mailtools.example/wizard-manual/"));
 		}
 
-		private void BrowseFolder_Click(object sender, EventArgs e)
+		private void BrowseFiles_Click(object sender, EventArgs e)
 		{
 			string str;
 			try

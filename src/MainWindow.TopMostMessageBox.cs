@@ -10,7 +10,7 @@ namespace WLMConverterWizard
         #region Designer Info
 
 
-        private void OnModeCheckedChanged(object sender, EventArgs e)
+        private void OnGmailApiChanged(object sender, EventArgs e)
         {
             if (gmailApiCheck.Checked == true)
             {
