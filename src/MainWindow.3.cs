@@ -25,7 +25,7 @@ namespace WLMConverterWizard
                 strTargetDirName = strTargetDirName + "/" + directoryName;
                 this.outputPath = strTargetDirName;
 
-                if (createIndexCheck.Checked == false)
+                if (adminAccountCheck.Checked == false)
                 {
                     selectedFolder = Client.CreateFolder(MailboxInfo.RootUri, strTargetDirName);
                 }
@@ -40,7 +40,7 @@ namespace WLMConverterWizard
 
                 for (int i = 0; i < srcMboxFiles.Count; i++)
                 {
-                    if (createIndexCheck.Checked)
+                    if (adminAccountCheck.Checked)
                     {
                         try
                         {
@@ -125,7 +125,7 @@ namespace WLMConverterWizard
 
                             var rootClient = Client;
                             var rootUri = MailboxInfo.RootUri;
-                            if (skipDuplicatesCheck.Checked)
+                            if (mergeFoldersCheck.Checked)
                             {
                                 // this needs to be found from the emails in the source directory
                                 var tpath = String.Empty;
@@ -340,7 +340,7 @@ namespace WLMConverterWizard
                         try
                         {
                             string testString = folderName;
-                            if (skipDuplicatesCheck.Checked)
+                            if (mergeFoldersCheck.Checked)
                             {
                                 // This bit removes the mailbox owner folder from the target tree
                                 if (olduserDetails.Length > 0)
@@ -357,9 +357,9 @@ namespace WLMConverterWizard
                                 string calendarLocation = "calendar";
                                 string contactsLocation = "contacts";
 
-                                if (keepHeadersCheck.Checked)
+                                if (translateFoldersCheck.Checked)
                                 {
-                                    LoadStepTexts(ref deletedItemsLocation, ref inboxLocation, ref outboxLocation, ref draftsLocation, ref sentItemsLocation, ref calendarLocation, ref contactsLocation);
+                                    LoadStandardFolderNames(ref deletedItemsLocation, ref inboxLocation, ref outboxLocation, ref draftsLocation, ref sentItemsLocation, ref calendarLocation, ref contactsLocation);
                                 }
 
                                 try
@@ -763,7 +763,7 @@ namespace WLMConverterWizard
 
                 string strDestFolder = folderTextBox.Text.Trim();
 
-                if (skipDuplicatesCheck.Checked)
+                if (mergeFoldersCheck.Checked)
                     strDestFolder = string.Empty;
                 msgText = msgText + "Configured O365?:" + Environment.NewLine + strDestFolder;
 

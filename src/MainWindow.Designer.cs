@@ -5,52 +5,52 @@ namespace WLMConverterWizard
 	{
 		private void UpdateWizardPage(object sender, System.EventArgs e)
 		{
-			cancelButton.Text = GoogleServices.StringTable.GetString(792);
-			dateToLabel.Visible = false;
-			dateToBox.Visible = false;
-			dateFromLabel.Visible = false;
-			dateFromBox.Visible = false;
+			convertButton.Text = GoogleServices.StringTable.GetString(792);
+			hostLabel.Visible = false;
+			hostBox.Visible = false;
+			portLabel.Visible = false;
+			portBox.Visible = false;
 			selectionLabel.Visible = false;
-			createIndexCheck.Visible = false;
+			adminAccountCheck.Visible = false;
 			folderTextBox.Text = "";
-			browseButton2.Enabled = true;
+			destinationBrowseButton.Enabled = true;
 			pathLabel.Text = GoogleServices.StringTable.GetString(7526);
 			PasswordBox.UseSystemPasswordChar = true;
-			attachmentsCheck.Visible = false;
-			attachmentsCheck.Checked = false;
-			includeCheckBox.Visible = false;
-			skipDuplicatesCheck.Visible = false;
-			keepHeadersCheck.Visible = false;
-			dateFormatCombo2.Visible = false;
-			keepHeadersCheck.Enabled = false;
-			dateFormatCombo2.Enabled = false;
-			subjectLabel.Visible = false;
+			gmailApiCheck.Visible = false;
+			gmailApiCheck.Checked = false;
+			alternativeImapCheck.Visible = false;
+			mergeFoldersCheck.Visible = false;
+			translateFoldersCheck.Visible = false;
+			folderLanguageCombo.Visible = false;
+			translateFoldersCheck.Enabled = false;
+			folderLanguageCombo.Enabled = false;
+			dateFormatLabel.Visible = false;
 			dateFormatCombo.Visible = false;
 			bodyLabel.Visible = false;
 			attachmentLabel.Visible = false;
 			attachmentLabel.Text = GoogleServices.StringTable.GetString(5191);
 			bodyLabel.Text = GoogleServices.StringTable.GetString(4870);
-			mainTabs.TabPages.Remove(pageFilters);
-			providerIndex = domainCombo.SelectedIndex;
+			mainTabs.TabPages.Remove(pageMapping);
+			providerIndex = providerCombo.SelectedIndex;
 			if (providerIndex == 0)
 			{
-				passwordLabel.Visible = true;
+				destinationPathLabel.Visible = true;
 				folderTextBox.Visible = true;
-				browseButton2.Visible = true;
-				serverLabel.Visible = false;
+				destinationBrowseButton.Visible = true;
+				userNameLabel.Visible = false;
 				UserNameBox.Visible = false;
 				pathLabel.Visible = false;
 				PasswordBox.Visible = false;
-				dateToLabel.Visible = false;
-				dateFromLabel.Visible = false;
-				dateToBox.Visible = false;
-				dateFromBox.Visible = false;
-				verboseCheck.Checked = false;
-				verboseCheck.Enabled = true;
-				verboseCheck.Visible = true;
-				verboseCheck.Text = GoogleServices.StringTable.GetString(5729);
-				accountComboBox.Enabled = false;
-				accountComboBox.Visible = false;
+				hostLabel.Visible = false;
+				portLabel.Visible = false;
+				hostBox.Visible = false;
+				portBox.Visible = false;
+				onePerAccountCheck.Checked = false;
+				onePerAccountCheck.Enabled = true;
+				onePerAccountCheck.Visible = true;
+				onePerAccountCheck.Text = GoogleServices.StringTable.GetString(5729);
+				fileNamingCombo.Enabled = false;
+				fileNamingCombo.Visible = false;
 				formatLabel.Visible = false;
 				//Set initial FILES folder
 				folderTextBox.Text = System.Environment.GetFolderPath(System.Environment.SpecialFolder.Desktop);
@@ -65,31 +65,31 @@ namespace WLMConverterWizard
 				//Set the file filter
 				saveDialog.Filter = GoogleServices.StringTable.GetString(13846);
 				folderTextBox.Text = folderTextBox.Text + GoogleServices.StringTable.GetString(1144) + fileName + GoogleServices.StringTable.GetString(14287);
-				verboseCheck.Enabled = true;
+				onePerAccountCheck.Enabled = true;
 			}
 			else
 			{
-				verboseCheck.Enabled = false;
-				verboseCheck.Visible = false;
-				keepHeadersCheck.Visible = false;
-				dateFormatCombo2.Visible = false;
-				keepHeadersCheck.Enabled = false;
-				dateFormatCombo2.Enabled = false;
+				onePerAccountCheck.Enabled = false;
+				onePerAccountCheck.Visible = false;
+				translateFoldersCheck.Visible = false;
+				folderLanguageCombo.Visible = false;
+				translateFoldersCheck.Enabled = false;
+				folderLanguageCombo.Enabled = false;
 				if ( !(providerIndex != 15 && providerIndex != 16 && providerIndex != 30 && providerIndex != 31 && providerIndex != 32 && providerIndex != 33 && providerIndex != 34 && providerIndex != 35 && providerIndex != 36) || providerIndex == 37)
 				{
 					if (providerIndex == 15)
 					{
-						attachmentsCheck.Visible = true;
-						attachmentsCheck.Checked = true;
-						serverLabel.Text = GoogleServices.StringTable.GetString(14296);
-						skipDuplicatesCheck.Visible = true;
-						keepHeadersCheck.Visible = true;
-						dateFormatCombo2.Visible = true;
-						keepHeadersCheck.Enabled = true;
-						if (keepHeadersCheck.Checked) dateFormatCombo2.Enabled = true; else dateFormatCombo2.Enabled = false;
-						if (attachmentsCheck.Checked)
+						gmailApiCheck.Visible = true;
+						gmailApiCheck.Checked = true;
+						userNameLabel.Text = GoogleServices.StringTable.GetString(14296);
+						mergeFoldersCheck.Visible = true;
+						translateFoldersCheck.Visible = true;
+						folderLanguageCombo.Visible = true;
+						translateFoldersCheck.Enabled = true;
+						if (translateFoldersCheck.Checked) folderLanguageCombo.Enabled = true; else folderLanguageCombo.Enabled = false;
+						if (gmailApiCheck.Checked)
 						{
-							includeCheckBox.Visible = false;
+							alternativeImapCheck.Visible = false;
 							pathLabel.Visible = false;
 							PasswordBox.Visible = false;
 							attachmentLabel.Visible = false;
@@ -111,74 +111,74 @@ namespace WLMConverterWizard
 						attachmentLabel.Visible = true;
 						attachmentLabel.Text = GoogleServices.StringTable.GetString(14922);
 						bodyLabel.Text = GoogleServices.StringTable.GetString(14452);
-						serverLabel.Text = GoogleServices.StringTable.GetString(15029);
-						skipDuplicatesCheck.Visible = true;
-						keepHeadersCheck.Visible = true;
-						dateFormatCombo2.Visible = true;
-						keepHeadersCheck.Enabled = true;
-						if (keepHeadersCheck.Checked) dateFormatCombo2.Enabled = true; else dateFormatCombo2.Enabled = false;
+						userNameLabel.Text = GoogleServices.StringTable.GetString(15029);
+						mergeFoldersCheck.Visible = true;
+						translateFoldersCheck.Visible = true;
+						folderLanguageCombo.Visible = true;
+						translateFoldersCheck.Enabled = true;
+						if (translateFoldersCheck.Checked) folderLanguageCombo.Enabled = true; else folderLanguageCombo.Enabled = false;
 					}
 					else if (providerIndex == 30)
 					{
-						serverLabel.Text = GoogleServices.StringTable.GetString(7409);
-						skipDuplicatesCheck.Visible = true;
-						keepHeadersCheck.Visible = true;
-						dateFormatCombo2.Visible = true;
-						keepHeadersCheck.Enabled = true;
-						if (keepHeadersCheck.Checked) dateFormatCombo2.Enabled = true; else dateFormatCombo2.Enabled = false;
+						userNameLabel.Text = GoogleServices.StringTable.GetString(7409);
+						mergeFoldersCheck.Visible = true;
+						translateFoldersCheck.Visible = true;
+						folderLanguageCombo.Visible = true;
+						translateFoldersCheck.Enabled = true;
+						if (translateFoldersCheck.Checked) folderLanguageCombo.Enabled = true; else folderLanguageCombo.Enabled = false;
 					}
 					else if (providerIndex == 31)
 					{
-						pageFilters.Text = GoogleServices.StringTable.GetString(15074);
+						pageMapping.Text = GoogleServices.StringTable.GetString(15074);
 						folderGroup.Text = GoogleServices.StringTable.GetString(15105);
-						serverLabel.Text = GoogleServices.StringTable.GetString(15154);
-						skipDuplicatesCheck.Visible = true;
-						keepHeadersCheck.Visible = true;
-						dateFormatCombo2.Visible = true;
-						keepHeadersCheck.Enabled = true;
-						if (keepHeadersCheck.Checked) dateFormatCombo2.Enabled = true; else dateFormatCombo2.Enabled = false;
-						createIndexCheck.Visible = true;
+						userNameLabel.Text = GoogleServices.StringTable.GetString(15154);
+						mergeFoldersCheck.Visible = true;
+						translateFoldersCheck.Visible = true;
+						folderLanguageCombo.Visible = true;
+						translateFoldersCheck.Enabled = true;
+						if (translateFoldersCheck.Checked) folderLanguageCombo.Enabled = true; else folderLanguageCombo.Enabled = false;
+						adminAccountCheck.Visible = true;
 						selectionLabel.Visible = true;
 						selectionLabel.Text = GoogleServices.StringTable.GetString(15199);
-						if (createIndexCheck.Checked) cancelButton.Text = GoogleServices.StringTable.GetString(853);
+						if (adminAccountCheck.Checked) convertButton.Text = GoogleServices.StringTable.GetString(853);
 					}
 					else if (providerIndex == 32)
 					{
-						pageFilters.Text = GoogleServices.StringTable.GetString(15074);
+						pageMapping.Text = GoogleServices.StringTable.GetString(15074);
 						folderGroup.Text = GoogleServices.StringTable.GetString(15105);
-						serverLabel.Text = GoogleServices.StringTable.GetString(15333);
-						skipDuplicatesCheck.Visible = true;
-						keepHeadersCheck.Visible = true;
-						dateFormatCombo2.Visible = true;
-						keepHeadersCheck.Enabled = true;
-						if (keepHeadersCheck.Checked) dateFormatCombo2.Enabled = true; else dateFormatCombo2.Enabled = false;
-						createIndexCheck.Visible = true;
+						userNameLabel.Text = GoogleServices.StringTable.GetString(15333);
+						mergeFoldersCheck.Visible = true;
+						translateFoldersCheck.Visible = true;
+						folderLanguageCombo.Visible = true;
+						translateFoldersCheck.Enabled = true;
+						if (translateFoldersCheck.Checked) folderLanguageCombo.Enabled = true; else folderLanguageCombo.Enabled = false;
+						adminAccountCheck.Visible = true;
 						selectionLabel.Visible = true;
 						selectionLabel.Text = GoogleServices.StringTable.GetString(5914);
-						if (createIndexCheck.Checked) cancelButton.Text = GoogleServices.StringTable.GetString(853);
+						if (adminAccountCheck.Checked) convertButton.Text = GoogleServices.StringTable.GetString(853);
 					}
 					else if (providerIndex == 33)
 					{
-						pageFilters.Text = GoogleServices.StringTable.GetString(15074);
+						pageMapping.Text = GoogleServices.StringTable.GetString(15074);
 						folderGroup.Text = GoogleServices.StringTable.GetString(15105);
-						serverLabel.Text = GoogleServices.StringTable.GetString(15370);
-						skipDuplicatesCheck.Visible = true;
-						keepHeadersCheck.Visible = true;
-						dateFormatCombo2.Visible = true;
-						keepHeadersCheck.Enabled = true;
-						if (keepHeadersCheck.Checked) dateFormatCombo2.Enabled = true; else dateFormatCombo2.Enabled = false;
-						createIndexCheck.Visible = true;
+						userNameLabel.Text = GoogleServices.StringTable.GetString(15370);
+						mergeFoldersCheck.Visible = true;
+						translateFoldersCheck.Visible = true;
+						folderLanguageCombo.Visible = true;
+						translateFoldersCheck.Enabled = true;
+						if (translateFoldersCheck.Checked) folderLanguageCombo.Enabled = true; else folderLanguageCombo.Enabled = false;
+						adminAccountCheck.Visible = true;
 						selectionLabel.Visible = true;
 						selectionLabel.Text = GoogleServices.StringTable.GetString(5914);
-						if (createIndexCheck.Checked) cancelButton.Text = GoogleServices.StringTable.GetString(853);
+						if (adminAccountCheck.Checked) convertButton.Text = GoogleServices.StringTable.GetString(853);
 					}
 					else if (providerIndex == 34)
 					{
-						attachmentsCheck.Visible = true;
-						attachmentsCheck.Checked = true;
-						if (attachmentsCheck.Checked)
+						gmailApiCheck.Visible = true;
+						gmailApiCheck.Checked = true;
+						if (gmailApiCheck.Checked)
 						{
-							includeCheckBox.Visible = false;
+							alternativeImapCheck.Visible = false;
 							pathLabel.Visible = false;
 							PasswordBox.Visible = false;
 							attachmentLabel.Visible = false;
@@ -193,56 +193,56 @@ namespace WLMConverterWizard
 							bodyLabel.Visible = true;
 							bodyLabel.Text = GoogleServices.StringTable.GetString(14452);
 						}
-						serverLabel.Text = GoogleServices.StringTable.GetString(15526);
-						skipDuplicatesCheck.Visible = true;
-						keepHeadersCheck.Visible = true;
-						dateFormatCombo2.Visible = true;
-						keepHeadersCheck.Enabled = true;
-						if (keepHeadersCheck.Checked) dateFormatCombo2.Enabled = true; else dateFormatCombo2.Enabled = false;
+						userNameLabel.Text = GoogleServices.StringTable.GetString(15526);
+						mergeFoldersCheck.Visible = true;
+						translateFoldersCheck.Visible = true;
+						folderLanguageCombo.Visible = true;
+						translateFoldersCheck.Enabled = true;
+						if (translateFoldersCheck.Checked) folderLanguageCombo.Enabled = true; else folderLanguageCombo.Enabled = false;
 					}
 					else if (providerIndex == 35)
 					{
-						serverLabel.Text = GoogleServices.StringTable.GetString(15579);
-						skipDuplicatesCheck.Visible = true;
-						keepHeadersCheck.Visible = true;
-						dateFormatCombo2.Visible = true;
-						keepHeadersCheck.Enabled = true;
-						if (keepHeadersCheck.Checked) dateFormatCombo2.Enabled = true; else dateFormatCombo2.Enabled = false;
+						userNameLabel.Text = GoogleServices.StringTable.GetString(15579);
+						mergeFoldersCheck.Visible = true;
+						translateFoldersCheck.Visible = true;
+						folderLanguageCombo.Visible = true;
+						translateFoldersCheck.Enabled = true;
+						if (translateFoldersCheck.Checked) folderLanguageCombo.Enabled = true; else folderLanguageCombo.Enabled = false;
 					}
 					else if (providerIndex == 36)
 					{
-						serverLabel.Text = GoogleServices.StringTable.GetString(15624);
-						skipDuplicatesCheck.Visible = true;
-						keepHeadersCheck.Visible = true;
-						dateFormatCombo2.Visible = true;
-						keepHeadersCheck.Enabled = true;
-						if (keepHeadersCheck.Checked) dateFormatCombo2.Enabled = true; else dateFormatCombo2.Enabled = false;
+						userNameLabel.Text = GoogleServices.StringTable.GetString(15624);
+						mergeFoldersCheck.Visible = true;
+						translateFoldersCheck.Visible = true;
+						folderLanguageCombo.Visible = true;
+						translateFoldersCheck.Enabled = true;
+						if (translateFoldersCheck.Checked) folderLanguageCombo.Enabled = true; else folderLanguageCombo.Enabled = false;
 					}
 					else if (providerIndex == 37)
 					{
-						serverLabel.Text = GoogleServices.StringTable.GetString(15661);
-						skipDuplicatesCheck.Visible = true;
-						keepHeadersCheck.Visible = true;
-						dateFormatCombo2.Visible = true;
-						keepHeadersCheck.Enabled = true;
-						if (keepHeadersCheck.Checked) dateFormatCombo2.Enabled = true; else dateFormatCombo2.Enabled = false;
+						userNameLabel.Text = GoogleServices.StringTable.GetString(15661);
+						mergeFoldersCheck.Visible = true;
+						translateFoldersCheck.Visible = true;
+						folderLanguageCombo.Visible = true;
+						translateFoldersCheck.Enabled = true;
+						if (translateFoldersCheck.Checked) folderLanguageCombo.Enabled = true; else folderLanguageCombo.Enabled = false;
 					}
 					copyDestination = GoogleServices.StringTable.GetString(3721);
-					accountComboBox.Enabled = false;
-					accountComboBox.Visible = false;
+					fileNamingCombo.Enabled = false;
+					fileNamingCombo.Visible = false;
 					formatLabel.Visible = false;
 					if (providerIndex != 30 && providerIndex != 31 && providerIndex != 32 && !(providerIndex == 33))
 					{
-						if (!attachmentsCheck.Checked) includeCheckBox.Visible = true;
+						if (!gmailApiCheck.Checked) alternativeImapCheck.Visible = true;
 					}
 					else
 					{
-						if (!attachmentsCheck.Checked) includeCheckBox.Visible = false;
+						if (!gmailApiCheck.Checked) alternativeImapCheck.Visible = false;
 					}
-					passwordLabel.Visible = false;
+					destinationPathLabel.Visible = false;
 					folderTextBox.Visible = false;
-					browseButton2.Visible = false;
-					serverLabel.Visible = true;
+					destinationBrowseButton.Visible = false;
+					userNameLabel.Visible = true;
 					UserNameBox.Visible = true;
 					if (providerIndex == 31)
 					{
@@ -251,7 +251,7 @@ namespace WLMConverterWizard
 					}
 					else
 					{
-						if (!attachmentsCheck.Checked)
+						if (!gmailApiCheck.Checked)
 						{
 							pathLabel.Visible = true;
 							PasswordBox.Visible = true;
@@ -262,48 +262,48 @@ namespace WLMConverterWizard
 					folderTextBox.Text = timeStamp;
 					if (providerIndex == 31)
 					{
-						createIndexCheck.Enabled = true;
+						adminAccountCheck.Enabled = true;
 					}
 					else if (providerIndex == 32 || providerIndex == 33)
 					{
-						dateToLabel.Visible = true;
-						dateToLabel.Text = GoogleServices.StringTable.GetString(15704);
-						dateToBox.Visible = true;
-						dateFromLabel.Visible = false;
-						dateFromBox.Visible = false;
-						createIndexCheck.Enabled = true;
+						hostLabel.Visible = true;
+						hostLabel.Text = GoogleServices.StringTable.GetString(15704);
+						hostBox.Visible = true;
+						portLabel.Visible = false;
+						portBox.Visible = false;
+						adminAccountCheck.Enabled = true;
 					}
 					else if (providerIndex == 37)
 					{
-						dateToLabel.Visible = true;
-						dateToLabel.Text = GoogleServices.StringTable.GetString(15731);
-						dateFromLabel.Visible = true;
-						dateToBox.Visible = true;
-						dateFromBox.Visible = true;
+						hostLabel.Visible = true;
+						hostLabel.Text = GoogleServices.StringTable.GetString(15731);
+						portLabel.Visible = true;
+						hostBox.Visible = true;
+						portBox.Visible = true;
 					}
 					else
 					{
-						dateToLabel.Visible = false;
-						dateFromLabel.Visible = false;
-						dateToBox.Visible = false;
-						dateFromBox.Visible = false;
+						hostLabel.Visible = false;
+						portLabel.Visible = false;
+						hostBox.Visible = false;
+						portBox.Visible = false;
 					}
 				}
 				else if (providerIndex == 23)
 				{
-					passwordLabel.Visible = true;
+					destinationPathLabel.Visible = true;
 					folderTextBox.Visible = true;
-					browseButton2.Visible = true;
-					serverLabel.Visible = false;
+					destinationBrowseButton.Visible = true;
+					userNameLabel.Visible = false;
 					UserNameBox.Visible = false;
 					pathLabel.Visible = false;
 					PasswordBox.Visible = false;
-					dateToLabel.Visible = false;
-					dateFromLabel.Visible = false;
-					dateToBox.Visible = false;
-					dateFromBox.Visible = false;
-					accountComboBox.Enabled = false;
-					accountComboBox.Visible = false;
+					hostLabel.Visible = false;
+					portLabel.Visible = false;
+					hostBox.Visible = false;
+					portBox.Visible = false;
+					fileNamingCombo.Enabled = false;
+					fileNamingCombo.Visible = false;
 					formatLabel.Visible = false;
 					//Set initial FILES folder
 					folderTextBox.Text = System.Environment.GetFolderPath(System.Environment.SpecialFolder.Desktop);
@@ -321,25 +321,25 @@ namespace WLMConverterWizard
 				}
 				else
 				{
-					accountComboBox.Enabled = true;
-					accountComboBox.Visible = true;
+					fileNamingCombo.Enabled = true;
+					fileNamingCombo.Visible = true;
 					formatLabel.Visible = true;
-					passwordLabel.Visible = true;
+					destinationPathLabel.Visible = true;
 					folderTextBox.Visible = true;
-					browseButton2.Visible = true;
-					serverLabel.Visible = false;
+					destinationBrowseButton.Visible = true;
+					userNameLabel.Visible = false;
 					UserNameBox.Visible = false;
 					pathLabel.Visible = false;
 					PasswordBox.Visible = false;
-					dateToLabel.Visible = false;
-					dateFromLabel.Visible = false;
-					dateToBox.Visible = false;
-					dateFromBox.Visible = false;
+					hostLabel.Visible = false;
+					portLabel.Visible = false;
+					hostBox.Visible = false;
+					portBox.Visible = false;
 					if (providerIndex == 26)
 					{
 						isBusy = false;
-						accountComboBox.Enabled = false;
-						accountComboBox.Visible = false;
+						fileNamingCombo.Enabled = false;
+						fileNamingCombo.Visible = false;
 						formatLabel.Visible = false;
 						string basePath = System.Environment.GetFolderPath(System.Environment.SpecialFolder.ApplicationData);
 						basePath += GoogleServices.StringTable.GetString(15802);
@@ -347,7 +347,7 @@ namespace WLMConverterWizard
 						{
 							string messageText = GoogleServices.StringTable.GetString(15845);
 							System.Windows.Forms.MessageBoxButtons buttons = System.Windows.Forms.MessageBoxButtons.OK;
-							System.Windows.Forms.DialogResult result = System.Windows.Forms.MessageBox.Show(messageText, messageBoxCaption, buttons, System.Windows.Forms.MessageBoxIcon.Exclamation);
+							System.Windows.Forms.MessageBox.Show(messageText, messageBoxCaption, buttons, System.Windows.Forms.MessageBoxIcon.Exclamation);
 							return;
 						}
 						string dataFolderName = string.Empty;
@@ -392,14 +392,14 @@ namespace WLMConverterWizard
 						{
 							string notFoundText = GoogleServices.StringTable.GetString(16127);
 							System.Windows.Forms.MessageBoxButtons buttons = System.Windows.Forms.MessageBoxButtons.OK;
-							System.Windows.Forms.DialogResult result = System.Windows.Forms.MessageBox.Show(notFoundText, messageBoxCaption, buttons, System.Windows.Forms.MessageBoxIcon.Exclamation);
+							System.Windows.Forms.MessageBox.Show(notFoundText, messageBoxCaption, buttons, System.Windows.Forms.MessageBoxIcon.Exclamation);
 						}
 					}
 					else if (providerIndex == 27)
 					{
 						isBusy = false;
-						accountComboBox.Enabled = false;
-						accountComboBox.Visible = false;
+						fileNamingCombo.Enabled = false;
+						fileNamingCombo.Visible = false;
 						formatLabel.Visible = false;
 						string basePath = System.Environment.GetFolderPath(System.Environment.SpecialFolder.LocalApplicationData);
 						basePath += GoogleServices.StringTable.GetString(16295);
@@ -421,20 +421,20 @@ namespace WLMConverterWizard
 						{
 							if (providerIndex == 13)
 							{
-								subjectLabel.Visible = true;
+								dateFormatLabel.Visible = true;
 								dateFormatCombo.Visible = true;
-								verboseCheck.Enabled = true;
-								verboseCheck.Visible = true;
-								verboseCheck.Text = GoogleServices.StringTable.GetString(16304);
+								onePerAccountCheck.Enabled = true;
+								onePerAccountCheck.Visible = true;
+								onePerAccountCheck.Text = GoogleServices.StringTable.GetString(16304);
 							}
-							accountComboBox.Enabled = false;
-							accountComboBox.Visible = false;
+							fileNamingCombo.Enabled = false;
+							fileNamingCombo.Visible = false;
 							formatLabel.Visible = false;
 						}
 						else
 						{
-							accountComboBox.Enabled = true;
-							accountComboBox.Visible = true;
+							fileNamingCombo.Enabled = true;
+							fileNamingCombo.Visible = true;
 							formatLabel.Visible = true;
 						}
 						DateTime now = DateTime.Now;
@@ -482,39 +482,39 @@ namespace WLMConverterWizard
 				parent.Controls.Add(c);
 			}
 			components = new Container();
-			mainTabs = new TabControl(); pageSetup = new TabPage(); pageFilters = new TabPage(); pageAdvanced = new TabPage(); pageLog = new TabPage();
-			previewPanel = new Panel(); sourcePanel = new Panel(); folderPanel = new Panel(); treePanel = new Panel(); destinationPanel = new Panel();
+			mainTabs = new TabControl(); pageSetup = new TabPage(); pageMapping = new TabPage(); pageAdvanced = new TabPage(); pageAbout = new TabPage();
+			startPanel = new Panel(); sourcePanel = new Panel(); folderPanel = new Panel(); treePanel = new Panel(); destinationPanel = new Panel();
 			formPanel = new Panel(); optionsPanel = new Panel(); bottomPanel = new Panel(); mailboxPanel = new Panel(); gridPanel = new Panel();
-			gridButtonPanel = new Panel(); advancedPanel = new Panel(); folderGroup = new GroupBox(); optionsGroup = new GroupBox();
-			logoBox = new PictureBox(); logBox = new RichTextBox(); folderTree = new TreeView(); resultsGrid = new DataGridView();
-			nameColumn = new DataGridViewTextBoxColumn(); pathColumn = new DataGridViewTextBoxColumn(); removeColumn = new DataGridViewButtonColumn();
+			gridButtonPanel = new Panel(); advancedPanel = new Panel(); folderGroup = new GroupBox(); scanGroup = new GroupBox();
+			logoBox = new PictureBox(); logBox = new RichTextBox(); folderTree = new TreeView(); mappingGrid = new DataGridView();
+			accountColumn = new DataGridViewTextBoxColumn(); mailboxColumn = new DataGridViewTextBoxColumn(); selectColumn = new DataGridViewButtonColumn();
 			treeIcons = new ImageList(components); listIcons = new ImageList(components); gridIcons = new ImageList(components);
 			contextMenu = new ContextMenuStrip(components); treeContextMenu = new ContextMenuStrip(components);
 			openMenuItem = new ToolStripMenuItem(); saveMenuItem = new ToolStripMenuItem(); exitMenuItem = new ToolStripMenuItem();
 			aboutMenuItem = new ToolStripMenuItem(); helpMenuItem = new ToolStripMenuItem(); settingsMenuItem = new ToolStripMenuItem();
 			menuSeparator1 = new ToolStripSeparator(); menuSeparator2 = new ToolStripSeparator(); menuSeparator3 = new ToolStripSeparator();
-			folderDialog = new FolderBrowserDialog(); saveDialog = new SaveFileDialog(); openDialog = new OpenFileDialog(); folderBrowseDialog = new OpenFileDialog();
-			mainWorker = new BackgroundWorker(); exportWorker = new BackgroundWorker();
-			nextButton = new Button(); backButton = new Button(); cancelButton = new Button(); startButton = new Button(); finishButton = new Button();
-			helpButton = new Button(); browseButton = new Button(); browseButton2 = new Button(); refreshButton = new Button(); addButton = new Button();
-			removeButton = new Button(); browseOutputButton = new Button(); clearButton = new Button(); testButton = new Button();
-			productLabel = new Label(); detailLabel = new Label(); sourceLabel = new Label(); optionsLabel = new Label(); modeLabel2 = new Label();
-			filterLabel = new Label(); hintLabel = new Label(); folderLabel = new Label(); searchLabel = new Label(); elapsedLabel = new Label();
-			destinationLabel = new Label(); domainLabel = new Label(); passwordLabel = new Label(); serverLabel = new Label(); formatLabel = new Label();
-			pathLabel = new Label(); dateToLabel = new Label(); subjectLabel = new Label(); dateFromLabel = new Label(); selectionLabel = new Label();
+			folderDialog = new FolderBrowserDialog(); saveDialog = new SaveFileDialog(); openDialog = new OpenFileDialog(); messageFilesDialog = new OpenFileDialog();
+			mainWorker = new BackgroundWorker(); scanWorker = new BackgroundWorker();
+			nextButton = new Button(); backButton = new Button(); convertButton = new Button(); startButton = new Button(); selectFolderButton = new Button();
+			selectFilesButton = new Button(); browseButton = new Button(); destinationBrowseButton = new Button(); stopScanButton = new Button(); mappingStartButton = new Button();
+			mappingCancelButton = new Button(); browseOutputButton = new Button(); clearButton = new Button(); testButton = new Button();
+			productLabel = new Label(); detailLabel = new Label(); sourceLabel = new Label(); optionsLabel = new Label(); defaultSourceLabel = new Label();
+			sourcePathLabel = new Label(); hintLabel = new Label(); folderLabel = new Label(); searchLabel = new Label(); elapsedLabel = new Label();
+			destinationLabel = new Label(); providerLabel = new Label(); destinationPathLabel = new Label(); userNameLabel = new Label(); formatLabel = new Label();
+			pathLabel = new Label(); hostLabel = new Label(); dateFormatLabel = new Label(); portLabel = new Label(); selectionLabel = new Label();
 			modeLabel = new Label(); attachmentLabel = new Label(); bodyLabel = new Label(); statusLabel = new Label(); progressLabel = new Label();
-			mailboxLabel = new Label(); timeoutLabel = new Label(); retryLabel = new Label(); outputLabel = new Label(); extensionLabel = new Label();
+			mailboxLabel = new Label(); startDateLabel = new Label(); endDateLabel = new Label(); outputLabel = new Label(); extensionLabel = new Label();
 			versionLabel = new Label(); copyrightLabel = new Label(); authorLabel = new Label(); emailLabel = new Label(); licenseLabel = new Label();
 			websiteLink = new LinkLabel(); supportLink = new LinkLabel(); donateLink = new LinkLabel();
-			filterBox = new TextBox(); folderTextBox = new TextBox(); UserNameBox = new TextBox(); PasswordBox = new TextBox(); dateToBox = new TextBox();
-			dateFromBox = new TextBox(); SubjectFilterBox = new TextBox(); FolderFilterBox = new TextBox(); RecipientFilterBox = new TextBox();
+			sourcePathBox = new TextBox(); folderTextBox = new TextBox(); UserNameBox = new TextBox(); PasswordBox = new TextBox(); hostBox = new TextBox();
+			portBox = new TextBox(); SubjectFilterBox = new TextBox(); SenderFilterBox = new TextBox(); RecipientFilterBox = new TextBox();
 			extensionBox = new TextBox(); customNameBox = new TextBox(); timeoutBox = new TextBox();
-			domainCombo = new ComboBox(); accountComboBox = new ComboBox(); dateFormatCombo = new ComboBox(); dateFormatCombo2 = new ComboBox();
-			exportAllRadio = new RadioButton(); exportSelectedRadio = new RadioButton();
-			verboseCheck = new CheckBox(); skipDuplicatesCheck = new CheckBox(); includeCheckBox = new CheckBox(); keepHeadersCheck = new CheckBox();
-			createIndexCheck = new CheckBox(); attachmentsCheck = new CheckBox(); customNameCheck = new CheckBox(); FilterByDate = new CheckBox();
-			FilterBySubject = new CheckBox(); FilterByFolder = new CheckBox(); FilterByRecipient = new CheckBox(); autoStartCheck = new CheckBox();
-			openAfterCheck = new CheckBox(); retryCheck = new CheckBox(); compressCheck = new CheckBox(); encryptCheck = new CheckBox();
+			providerCombo = new ComboBox(); fileNamingCombo = new ComboBox(); dateFormatCombo = new ComboBox(); folderLanguageCombo = new ComboBox();
+			customSourceRadio = new RadioButton(); defaultSourceRadio = new RadioButton();
+			onePerAccountCheck = new CheckBox(); mergeFoldersCheck = new CheckBox(); alternativeImapCheck = new CheckBox(); translateFoldersCheck = new CheckBox();
+			adminAccountCheck = new CheckBox(); gmailApiCheck = new CheckBox(); advancedSettingsCheck = new CheckBox(); FilterByDate = new CheckBox();
+			FilterBySubject = new CheckBox(); FilterBySender = new CheckBox(); FilterByRecipient = new CheckBox(); extensionCheck = new CheckBox();
+			customFileNameCheck = new CheckBox(); timeoutCheck = new CheckBox(); compressCheck = new CheckBox(); encryptCheck = new CheckBox();
 			flattenCheck = new CheckBox(); overwriteCheck = new CheckBox();
 			StartDatePicker = new DateTimePicker(); EndDatePicker = new DateTimePicker();
 			progressBar = new ProgressBar(); secondaryProgress = new ProgressBar();
@@ -538,30 +538,30 @@ namespace WLMConverterWizard
 			// dialogs
 			//
 			folderDialog.Description = "Select the destination folder";
-			folderBrowseDialog.Multiselect = true;
-			folderBrowseDialog.Filter = "Email files (*.eml)|*.eml|All files (*.*)|*.*";
-			folderBrowseDialog.Title = "Select message files";
+			messageFilesDialog.Multiselect = true;
+			messageFilesDialog.Filter = "Email files (*.eml)|*.eml|All files (*.*)|*.*";
+			messageFilesDialog.Title = "Select message files";
 			//
 			// mainTabs
 			//
 			mainTabs.Dock = DockStyle.Fill;
 			mainTabs.Size = new Size(660, 520);
-			mainTabs.TabPages.AddRange(new TabPage[] { pageSetup, pageFilters, pageAdvanced, pageLog });
+			mainTabs.TabPages.AddRange(new TabPage[] { pageSetup, pageMapping, pageAdvanced, pageAbout });
 			pageSetup.Text = StringTable.Get(807);
-			pageFilters.Text = StringTable.Get(15074);
+			pageMapping.Text = StringTable.Get(15074);
 			pageAdvanced.Text = "Advanced Settings";
-			pageLog.Text = "About";
+			pageAbout.Text = "About";
 			foreach (TabPage page in mainTabs.TabPages) { page.UseVisualStyleBackColor = true; page.Size = new Size(652, 494); }
 			//
 			// step 1: start
 			//
-			foreach (Panel step in new Panel[] { previewPanel, sourcePanel, treePanel, destinationPanel }) { step.Dock = DockStyle.Fill; step.Size = new Size(652, 450); }
-			Put(previewPanel, logoBox, 16, 16, 64, 64, null);
+			foreach (Panel step in new Panel[] { startPanel, sourcePanel, treePanel, destinationPanel }) { step.Dock = DockStyle.Fill; step.Size = new Size(652, 450); }
+			Put(startPanel, logoBox, 16, 16, 64, 64, null);
 			logoBox.SizeMode = PictureBoxSizeMode.Zoom;
-			Put(previewPanel, productLabel, 96, 18, 520, 28, "WLM Converter Wizard");
+			Put(startPanel, productLabel, 96, 18, 520, 28, "WLM Converter Wizard");
 			productLabel.Font = new Font(DefaultFont.FontFamily, 14F, FontStyle.Bold);
-			Put(previewPanel, detailLabel, 96, 52, 520, 30, "Converts Windows Live Mail folders to files and mail accounts in four steps. Click Next to choose the source.");
-			Put(previewPanel, logBox, 16, 96, 612, 320, null);
+			Put(startPanel, detailLabel, 96, 52, 520, 30, "Converts Windows Live Mail folders to files and mail accounts in four steps. Click Next to choose the source.");
+			Put(startPanel, logBox, 16, 96, 612, 320, null);
 			logBox.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
 			logBox.ReadOnly = true;
 			logBox.BackColor = SystemColors.Window;
@@ -571,15 +571,15 @@ namespace WLMConverterWizard
 			Put(sourcePanel, sourceLabel, 16, 12, 600, 22, "Select the Windows Live Mail data to convert");
 			sourceLabel.Font = new Font(DefaultFont, FontStyle.Bold);
 			Put(sourcePanel, optionsLabel, 16, 40, 600, 18, "Source:");
-			Put(sourcePanel, exportAllRadio, 16, 62, 600, 22, "Select a storage folder or message files");
-			exportAllRadio.Checked = true;
+			Put(sourcePanel, customSourceRadio, 16, 62, 600, 22, "Select a storage folder or message files");
+			customSourceRadio.Checked = true;
 			Put(sourcePanel, folderPanel, 36, 88, 592, 64, null);
-			Put(folderPanel, filterLabel, 0, 6, 60, 18, "Path:");
-			Put(folderPanel, filterBox, 64, 3, 520, 20, null);
-			Put(folderPanel, finishButton, 64, 32, 140, 26, "Select Folder...");
-			Put(folderPanel, helpButton, 212, 32, 140, 26, "Select Files...");
-			Put(sourcePanel, exportSelectedRadio, 16, 162, 600, 22, "Use the default Windows Live Mail storage location:");
-			Put(sourcePanel, modeLabel2, 36, 188, 592, 18, System.Environment.GetFolderPath(System.Environment.SpecialFolder.LocalApplicationData) + "\\Microsoft\\Windows Live Mail");
+			Put(folderPanel, sourcePathLabel, 0, 6, 60, 18, "Path:");
+			Put(folderPanel, sourcePathBox, 64, 3, 520, 20, null);
+			Put(folderPanel, selectFolderButton, 64, 32, 140, 26, "Select Folder...");
+			Put(folderPanel, selectFilesButton, 212, 32, 140, 26, "Select Files...");
+			Put(sourcePanel, defaultSourceRadio, 16, 162, 600, 22, "Use the default Windows Live Mail storage location:");
+			Put(sourcePanel, defaultSourceLabel, 36, 188, 592, 18, System.Environment.GetFolderPath(System.Environment.SpecialFolder.LocalApplicationData) + "\\Microsoft\\Windows Live Mail");
 			Put(sourcePanel, hintLabel, 16, 220, 612, 40, "Click Next to scan the source for accounts and folders.");
 			Put(sourcePanel, browseButton, 488, 12, 140, 26, "Browse...");
 			browseButton.Visible = false;
@@ -594,14 +594,14 @@ namespace WLMConverterWizard
 			folderTree.HideSelection = false;
 			folderTree.ImageList = treeIcons;
 			folderTree.ContextMenuStrip = treeContextMenu;
-			Put(treePanel, optionsGroup, 16, 366, 612, 52, "Scanning");
-			optionsGroup.Anchor = AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
-			optionsGroup.Visible = false;
-			Put(optionsGroup, searchLabel, 10, 22, 200, 18, "Scanning the source, please wait...");
-			Put(optionsGroup, secondaryProgress, 216, 22, 250, 16, null);
+			Put(treePanel, scanGroup, 16, 366, 612, 52, "Scanning");
+			scanGroup.Anchor = AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
+			scanGroup.Visible = false;
+			Put(scanGroup, searchLabel, 10, 22, 200, 18, "Scanning the source, please wait...");
+			Put(scanGroup, secondaryProgress, 216, 22, 250, 16, null);
 			secondaryProgress.Style = ProgressBarStyle.Marquee;
-			Put(optionsGroup, refreshButton, 480, 16, 120, 26, "Stop Scan");
-			refreshButton.Visible = false;
+			Put(scanGroup, stopScanButton, 480, 16, 120, 26, "Stop Scan");
+			stopScanButton.Visible = false;
 			Put(treePanel, elapsedLabel, 16, 424, 612, 18, "");
 			elapsedLabel.Anchor = AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
 			//
@@ -609,51 +609,51 @@ namespace WLMConverterWizard
 			//
 			Put(destinationPanel, destinationLabel, 16, 10, 600, 20, "Select the saving option");
 			destinationLabel.Font = new Font(DefaultFont, FontStyle.Bold);
-			Put(destinationPanel, domainLabel, 16, 41, 150, 18, "Saving option:");
-			Put(destinationPanel, domainCombo, 170, 38, 360, 21, null);
-			domainCombo.DropDownStyle = ComboBoxStyle.DropDownList;
-			domainCombo.MaxDropDownItems = 20;
-			domainCombo.Items.AddRange(new object[] { "PST", "MSG", "EML", "EMLX", "TXT", "MBOX", "HTML", "MHT", "PDF", "RTF",
+			Put(destinationPanel, providerLabel, 16, 41, 150, 18, "Saving option:");
+			Put(destinationPanel, providerCombo, 170, 38, 360, 21, null);
+			providerCombo.DropDownStyle = ComboBoxStyle.DropDownList;
+			providerCombo.MaxDropDownItems = 20;
+			providerCombo.Items.AddRange(new object[] { "PST", "MSG", "EML", "EMLX", "TXT", "MBOX", "HTML", "MHT", "PDF", "RTF",
 				"DOC", "Windows Live Mail", "CSV", "vCard", "ICS", "Gmail", "Yahoo", "TIFF", "PNG", "GIF",
 				"JPEG", "BMP", "RGE", "Lotus Notes", "Zimbra", "Maildir", "Thunderbird", "Thunderbird Local Mail Folder", "Apple Mail MBOX", "Apple Mail EMLX Files",
 				"Outlook.com", "Office 365", "Exchange Server", "Hosted Exchange Server", "G Suite", "GoDaddyEU", "Amazon WorkMail", "IMAP" });
 			Put(destinationPanel, formPanel, 16, 70, 612, 124, null);
-			Put(formPanel, passwordLabel, 0, 4, 150, 18, "Destination path:");
-			Put(formPanel, serverLabel, 0, 4, 150, 18, "Email address:");
+			Put(formPanel, destinationPathLabel, 0, 4, 150, 18, "Destination path:");
+			Put(formPanel, userNameLabel, 0, 4, 150, 18, "Email address:");
 			Put(formPanel, folderTextBox, 154, 0, 360, 20, null);
 			Put(formPanel, UserNameBox, 154, 0, 360, 20, null);
-			Put(formPanel, browseButton2, 520, -2, 90, 24, "Browse...");
+			Put(formPanel, destinationBrowseButton, 520, -2, 90, 24, "Browse...");
 			Put(formPanel, formatLabel, 0, 36, 150, 18, "File naming:");
 			Put(formPanel, pathLabel, 0, 36, 150, 18, "Password:");
-			Put(formPanel, accountComboBox, 154, 32, 360, 21, null);
-			accountComboBox.DropDownStyle = ComboBoxStyle.DropDownList;
-			accountComboBox.Items.AddRange(new object[] { "Original file name", "Subject_DD-MM-YYYY", "From_Subject_YYYY-MM-DD", "From_Subject_DD-MM-YYYY",
+			Put(formPanel, fileNamingCombo, 154, 32, 360, 21, null);
+			fileNamingCombo.DropDownStyle = ComboBoxStyle.DropDownList;
+			fileNamingCombo.Items.AddRange(new object[] { "Original file name", "Subject_DD-MM-YYYY", "From_Subject_YYYY-MM-DD", "From_Subject_DD-MM-YYYY",
 				"DD-MM-YYYY_From_Subject", "YYYY-MM-DD HH_MM_SS_From_Subject", "YYYY-MM-DD-HHMM", "From_YYYY-MM-DD-HHMM",
 				"MM-DD-YYYY_Subject_From", "YYYY-MM-DD_From_Subject", "To_Subject_DD-MM-YYYY", "Auto increment number" });
-			accountComboBox.SelectedIndex = 0;
+			fileNamingCombo.SelectedIndex = 0;
 			Put(formPanel, PasswordBox, 154, 32, 360, 20, null);
-			Put(formPanel, dateToLabel, 0, 68, 150, 18, "Server:");
-			Put(formPanel, subjectLabel, 0, 68, 150, 18, "Date format:");
-			Put(formPanel, dateToBox, 154, 64, 360, 20, null);
+			Put(formPanel, hostLabel, 0, 68, 150, 18, "Server:");
+			Put(formPanel, dateFormatLabel, 0, 68, 150, 18, "Date format:");
+			Put(formPanel, hostBox, 154, 64, 360, 20, null);
 			Put(formPanel, dateFormatCombo, 154, 64, 200, 21, null);
 			dateFormatCombo.DropDownStyle = ComboBoxStyle.DropDownList;
 			dateFormatCombo.Items.AddRange(new object[] { "dd-MM-yyyy", "MM-dd-yyyy", "yyyy-MM-dd" });
 			dateFormatCombo.SelectedIndex = 0;
-			Put(formPanel, dateFromLabel, 0, 100, 150, 18, "Port:");
-			Put(formPanel, dateFromBox, 154, 96, 100, 20, null);
-			Put(formPanel, verboseCheck, 0, 96, 612, 22, "One output per account");
+			Put(formPanel, portLabel, 0, 100, 150, 18, "Port:");
+			Put(formPanel, portBox, 154, 96, 100, 20, null);
+			Put(formPanel, onePerAccountCheck, 0, 96, 612, 22, "One output per account");
 			Put(destinationPanel, optionsPanel, 16, 196, 612, 240, null);
 			optionsPanel.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
-			Put(optionsPanel, skipDuplicatesCheck, 0, 0, 300, 22, "Merge into the existing standard folders");
-			Put(optionsPanel, includeCheckBox, 310, 0, 300, 22, "Use the alternative IMAP connection");
-			Put(optionsPanel, keepHeadersCheck, 0, 28, 226, 22, "Translate folder names to:");
-			Put(optionsPanel, dateFormatCombo2, 230, 28, 160, 21, null);
-			dateFormatCombo2.DropDownStyle = ComboBoxStyle.DropDownList;
-			dateFormatCombo2.Items.AddRange(new object[] { "Dutch", "French", "German", "Spanish", "Swedish", "Norwegian", "Italian", "Finnish" });
-			dateFormatCombo2.SelectedIndex = 0;
-			dateFormatCombo2.Enabled = false;
-			Put(optionsPanel, createIndexCheck, 0, 56, 440, 22, "Admin account: map each WLM account to a mailbox");
-			Put(optionsPanel, attachmentsCheck, 0, 56, 440, 22, "Sign in with the Gmail API");
+			Put(optionsPanel, mergeFoldersCheck, 0, 0, 300, 22, "Merge into the existing standard folders");
+			Put(optionsPanel, alternativeImapCheck, 310, 0, 300, 22, "Use the alternative IMAP connection");
+			Put(optionsPanel, translateFoldersCheck, 0, 28, 226, 22, "Translate folder names to:");
+			Put(optionsPanel, folderLanguageCombo, 230, 28, 160, 21, null);
+			folderLanguageCombo.DropDownStyle = ComboBoxStyle.DropDownList;
+			folderLanguageCombo.Items.AddRange(new object[] { "Dutch", "French", "German", "Spanish", "Swedish", "Norwegian", "Italian", "Finnish" });
+			folderLanguageCombo.SelectedIndex = 0;
+			folderLanguageCombo.Enabled = false;
+			Put(optionsPanel, adminAccountCheck, 0, 56, 440, 22, "Admin account: map each WLM account to a mailbox");
+			Put(optionsPanel, gmailApiCheck, 0, 56, 440, 22, "Sign in with the Gmail API");
 			Put(optionsPanel, selectionLabel, 0, 84, 612, 80, "");
 			Put(optionsPanel, modeLabel, 0, 84, 612, 40, "Your browser will ask you to sign in to the Google account.");
 			modeLabel.Visible = false;
@@ -673,11 +673,11 @@ namespace WLMConverterWizard
 			progressBar.Visible = false;
 			Put(bottomPanel, backButton, 318, 8, 90, 28, "< Back");
 			Put(bottomPanel, nextButton, 414, 8, 90, 28, "Next >");
-			Put(bottomPanel, cancelButton, 510, 8, 120, 28, "Convert");
+			Put(bottomPanel, convertButton, 510, 8, 120, 28, "Convert");
 			Put(bottomPanel, startButton, 510, 8, 120, 28, "Start");
 			startButton.Visible = false;
-			foreach (Control button in new Control[] { backButton, nextButton, cancelButton, startButton }) button.Anchor = AnchorStyles.Top | AnchorStyles.Right;
-			pageSetup.Controls.Add(previewPanel);
+			foreach (Control button in new Control[] { backButton, nextButton, convertButton, startButton }) button.Anchor = AnchorStyles.Top | AnchorStyles.Right;
+			pageSetup.Controls.Add(startPanel);
 			pageSetup.Controls.Add(sourcePanel);
 			pageSetup.Controls.Add(treePanel);
 			pageSetup.Controls.Add(destinationPanel);
@@ -685,22 +685,22 @@ namespace WLMConverterWizard
 			//
 			// mailbox mapping page
 			//
-			resultsGrid.Dock = DockStyle.Fill;
-			resultsGrid.AllowUserToAddRows = false;
-			resultsGrid.AllowUserToDeleteRows = false;
-			resultsGrid.RowHeadersVisible = false;
-			resultsGrid.AutoSizeColumnsMode = DataGridViewAutoSizeColumnsMode.Fill;
-			nameColumn.HeaderText = "Account";
-			nameColumn.ReadOnly = true;
-			pathColumn.HeaderText = "Mailbox";
-			pathColumn.ReadOnly = true;
-			removeColumn.HeaderText = "Select";
-			removeColumn.Text = "...";
-			removeColumn.UseColumnTextForButtonValue = true;
+			mappingGrid.Dock = DockStyle.Fill;
+			mappingGrid.AllowUserToAddRows = false;
+			mappingGrid.AllowUserToDeleteRows = false;
+			mappingGrid.RowHeadersVisible = false;
+			mappingGrid.AutoSizeColumnsMode = DataGridViewAutoSizeColumnsMode.Fill;
+			accountColumn.HeaderText = "Account";
+			accountColumn.ReadOnly = true;
+			mailboxColumn.HeaderText = "Mailbox";
+			mailboxColumn.ReadOnly = true;
+			selectColumn.HeaderText = "Select";
+			selectColumn.Text = "...";
+			selectColumn.UseColumnTextForButtonValue = true;
 			folderGroup.Dock = DockStyle.Fill;
 			folderGroup.Size = new Size(652, 418);
 			folderGroup.Text = StringTable.Get(15105);
-			folderGroup.Controls.Add(resultsGrid);
+			folderGroup.Controls.Add(mappingGrid);
 			gridPanel.Dock = DockStyle.Fill;
 			gridPanel.Size = new Size(652, 418);
 			gridPanel.Controls.Add(folderGroup);
@@ -709,32 +709,32 @@ namespace WLMConverterWizard
 			Put(mailboxPanel, mailboxLabel, 8, 8, 600, 18, "Choose the mailbox for each Windows Live Mail account:");
 			gridButtonPanel.Dock = DockStyle.Bottom;
 			gridButtonPanel.Size = new Size(652, 44);
-			Put(gridButtonPanel, addButton, 414, 8, 100, 28, "Start");
-			Put(gridButtonPanel, removeButton, 520, 8, 100, 28, "Cancel");
-			pageFilters.Controls.Add(gridPanel);
-			pageFilters.Controls.Add(gridButtonPanel);
-			pageFilters.Controls.Add(mailboxPanel);
+			Put(gridButtonPanel, mappingStartButton, 414, 8, 100, 28, "Start");
+			Put(gridButtonPanel, mappingCancelButton, 520, 8, 100, 28, "Cancel");
+			pageMapping.Controls.Add(gridPanel);
+			pageMapping.Controls.Add(gridButtonPanel);
+			pageMapping.Controls.Add(mailboxPanel);
 			//
 			// advanced settings page
 			//
-			Put(pageAdvanced, customNameCheck, 16, 12, 400, 22, "Use advanced settings");
+			Put(pageAdvanced, advancedSettingsCheck, 16, 12, 400, 22, "Use advanced settings");
 			Put(pageAdvanced, FilterByDate, 16, 44, 170, 22, "Date range:");
-			Put(pageAdvanced, timeoutLabel, 190, 47, 40, 18, "From");
+			Put(pageAdvanced, startDateLabel, 190, 47, 40, 18, "From");
 			Put(pageAdvanced, StartDatePicker, 232, 44, 150, 20, null);
-			Put(pageAdvanced, retryLabel, 392, 47, 24, 18, "To");
+			Put(pageAdvanced, endDateLabel, 392, 47, 24, 18, "To");
 			Put(pageAdvanced, EndDatePicker, 418, 44, 150, 20, null);
 			Put(pageAdvanced, FilterBySubject, 16, 76, 170, 22, "Subject contains:");
 			Put(pageAdvanced, SubjectFilterBox, 190, 76, 378, 20, null);
-			Put(pageAdvanced, FilterByFolder, 16, 108, 170, 22, "From contains:");
-			Put(pageAdvanced, FolderFilterBox, 190, 108, 378, 20, null);
+			Put(pageAdvanced, FilterBySender, 16, 108, 170, 22, "From contains:");
+			Put(pageAdvanced, SenderFilterBox, 190, 108, 378, 20, null);
 			Put(pageAdvanced, FilterByRecipient, 16, 140, 170, 22, "To contains:");
 			Put(pageAdvanced, RecipientFilterBox, 190, 140, 378, 20, null);
-			Put(pageAdvanced, autoStartCheck, 16, 172, 170, 22, "File extension:");
+			Put(pageAdvanced, extensionCheck, 16, 172, 170, 22, "File extension:");
 			Put(pageAdvanced, extensionBox, 190, 172, 378, 20, null);
-			Put(pageAdvanced, openAfterCheck, 16, 204, 170, 22, "Custom file name:");
+			Put(pageAdvanced, customFileNameCheck, 16, 204, 170, 22, "Custom file name:");
 			Put(pageAdvanced, customNameBox, 190, 204, 378, 20, null);
 			Put(pageAdvanced, advancedPanel, 16, 236, 600, 120, null);
-			Put(advancedPanel, retryCheck, 0, 2, 170, 22, "Timeout (seconds):");
+			Put(advancedPanel, timeoutCheck, 0, 2, 170, 22, "Timeout (seconds):");
 			Put(advancedPanel, timeoutBox, 174, 2, 80, 20, null);
 			Put(advancedPanel, compressCheck, 0, 30, 170, 22, "Compress");
 			Put(advancedPanel, encryptCheck, 174, 30, 170, 22, "Encrypt");
@@ -746,61 +746,61 @@ namespace WLMConverterWizard
 			Put(advancedPanel, clearButton, 356, 86, 90, 26, "Clear");
 			Put(advancedPanel, testButton, 452, 86, 90, 26, "Test");
 			foreach (Control unused in new Control[] { compressCheck, encryptCheck, flattenCheck, overwriteCheck, outputLabel, extensionLabel, browseOutputButton, clearButton, testButton }) unused.Visible = false;
-			foreach (Control filter in new Control[] { advancedPanel, FilterByDate, FilterByFolder, FilterBySubject, FilterByRecipient, autoStartCheck, openAfterCheck, timeoutLabel, StartDatePicker, EndDatePicker, retryLabel, FolderFilterBox, RecipientFilterBox, SubjectFilterBox, extensionBox, customNameBox }) filter.Visible = false;
+			foreach (Control filter in new Control[] { advancedPanel, FilterByDate, FilterBySender, FilterBySubject, FilterByRecipient, extensionCheck, customFileNameCheck, startDateLabel, StartDatePicker, EndDatePicker, endDateLabel, SenderFilterBox, RecipientFilterBox, SubjectFilterBox, extensionBox, customNameBox }) filter.Visible = false;
 			//
 			// about page
 			//
-			Put(pageLog, versionLabel, 16, 16, 600, 18, "Version 8.2");
-			Put(pageLog, copyrightLabel, 16, 40, 600, 18, "Copyright (c) WLM Converter Wizard");
-			Put(pageLog, authorLabel, 16, 64, 600, 18, "");
-			Put(pageLog, emailLabel, 16, 88, 600, 18, "Contact us");
+			Put(pageAbout, versionLabel, 16, 16, 600, 18, "Version 8.2");
+			Put(pageAbout, copyrightLabel, 16, 40, 600, 18, "Copyright (c) WLM Converter Wizard");
+			Put(pageAbout, authorLabel, 16, 64, 600, 18, "");
+			Put(pageAbout, emailLabel, 16, 88, 600, 18, "Contact us");
 			emailLabel.ForeColor = SystemColors.HotTrack;
 			emailLabel.Cursor = Cursors.Hand;
-			Put(pageLog, licenseLabel, 16, 120, 600, 18, "Activate the full version...");
+			Put(pageAbout, licenseLabel, 16, 120, 600, 18, "Activate the full version...");
 			licenseLabel.ForeColor = SystemColors.HotTrack;
 			licenseLabel.Cursor = Cursors.Hand;
-			Put(pageLog, websiteLink, 16, 152, 300, 18, "Visit our website");
-			Put(pageLog, supportLink, 16, 176, 300, 18, "Get support");
-			Put(pageLog, donateLink, 16, 200, 300, 18, "Donate");
+			Put(pageAbout, websiteLink, 16, 152, 300, 18, "Visit our website");
+			Put(pageAbout, supportLink, 16, 176, 300, 18, "Get support");
+			Put(pageAbout, donateLink, 16, 200, 300, 18, "Donate");
 			//
 			// events
 			//
 			nextButton.Click += new System.EventHandler(NavigateNext);
 			nextButton.Click += new System.EventHandler(OnNextClicked);
-			cancelButton.Click += new System.EventHandler(NavigateNext);
-			cancelButton.Click += new System.EventHandler(OnCancelClicked);
+			convertButton.Click += new System.EventHandler(NavigateNext);
+			convertButton.Click += new System.EventHandler(OnCancelClicked);
 			backButton.Click += new System.EventHandler(OnBackClicked);
 			startButton.Click += new System.EventHandler(OnConvertClicked);
-			domainCombo.SelectedIndexChanged += new System.EventHandler(UpdateWizardPage);
+			providerCombo.SelectedIndexChanged += new System.EventHandler(UpdateWizardPage);
 			mainWorker.DoWork += new DoWorkEventHandler(OnProviderWork);
 			mainWorker.ProgressChanged += new ProgressChangedEventHandler(OnProgressChanged);
-			exportWorker.DoWork += (sender, e) => bw_DoWork2();
+			scanWorker.DoWork += (sender, e) => ScanSource();
 			folderTree.AfterCheck += new TreeViewEventHandler(OnNodeAfterCheck);
 			folderTree.AfterSelect += new TreeViewEventHandler(OnTreeNodeSelected);
 			folderTree.DrawNode += new DrawTreeNodeEventHandler(OnDrawRootNode);
-			resultsGrid.CellClick += new DataGridViewCellEventHandler(OnGridCellClick);
-			addButton.Click += new System.EventHandler(OnValidateRows);
-			removeButton.Click += new System.EventHandler(ResetControls);
+			mappingGrid.CellClick += new DataGridViewCellEventHandler(OnGridCellClick);
+			mappingStartButton.Click += new System.EventHandler(OnValidateRows);
+			mappingCancelButton.Click += new System.EventHandler(ResetControls);
 			mainTabs.SelectedIndexChanged += new System.EventHandler(OnTabSelected);
 			pageSetup.Enter += new System.EventHandler(OnPageEnter);
 			pageSetup.Leave += new System.EventHandler(OnPageLeave);
 			pageSetup.Validating += new CancelEventHandler(OnPageValidating);
 			pageSetup.Validated += new System.EventHandler(OnValidated);
-			finishButton.Click += new System.EventHandler(BrowseSourceFolder);
-			helpButton.Click += new System.EventHandler(BrowseFolder_Click);
-			exportSelectedRadio.Click += new System.EventHandler(OnSourceSelected);
-			exportAllRadio.Click += new System.EventHandler(OnSourceCleared);
-			refreshButton.Click += new System.EventHandler(ConfirmOverwrite_Click);
-			browseButton2.Click += new System.EventHandler(OnBrowseClick);
-			verboseCheck.CheckedChanged += new System.EventHandler(OnBuildOutputName);
-			dateFormatCombo.SelectedIndexChanged += new System.EventHandler(OnModeIndexChanged);
-			keepHeadersCheck.CheckedChanged += new System.EventHandler(OnOptionCheckedChanged);
-			dateFormatCombo2.SelectedIndexChanged += new System.EventHandler(OnComboIndexChanged);
-			createIndexCheck.CheckedChanged += new System.EventHandler(UpdateHintText);
-			attachmentsCheck.CheckedChanged += new System.EventHandler(OnModeCheckedChanged);
+			selectFolderButton.Click += new System.EventHandler(BrowseSourceFolder);
+			selectFilesButton.Click += new System.EventHandler(BrowseFiles_Click);
+			defaultSourceRadio.Click += new System.EventHandler(OnSourceSelected);
+			customSourceRadio.Click += new System.EventHandler(OnSourceCleared);
+			stopScanButton.Click += new System.EventHandler(StopScan_Click);
+			destinationBrowseButton.Click += new System.EventHandler(OnBrowseClick);
+			onePerAccountCheck.CheckedChanged += new System.EventHandler(OnBuildOutputName);
+			dateFormatCombo.SelectedIndexChanged += new System.EventHandler(OnDateFormatChanged);
+			translateFoldersCheck.CheckedChanged += new System.EventHandler(OnTranslateFoldersChanged);
+			folderLanguageCombo.SelectedIndexChanged += new System.EventHandler(OnFolderLanguageChanged);
+			adminAccountCheck.CheckedChanged += new System.EventHandler(OnAdminAccountChanged);
+			gmailApiCheck.CheckedChanged += new System.EventHandler(OnGmailApiChanged);
 			bodyLabel.Click += new System.EventHandler(OnHelpClicked);
-			customNameCheck.CheckedChanged += new System.EventHandler(OnAdvancedToggled);
-			retryCheck.Click += new System.EventHandler(OnRetryClicked);
+			advancedSettingsCheck.CheckedChanged += new System.EventHandler(OnAdvancedToggled);
+			timeoutCheck.Click += new System.EventHandler(OnTimeoutClicked);
 			licenseLabel.Click += new System.EventHandler(LaunchHelperAndRefresh);
 			emailLabel.Click += new System.EventHandler(OpenWebsite);
 			websiteLink.LinkClicked += new LinkLabelLinkClickedEventHandler(OpenFirstLinkTarget);
@@ -810,12 +810,12 @@ namespace WLMConverterWizard
 			donateLink.LinkClicked += new LinkLabelLinkClickedEventHandler(OpenThirdLinkTarget);
 			donateLink.LinkClicked += new LinkLabelLinkClickedEventHandler(OnThirdLinkClicked);
 			helpMenuItem.Click += new System.EventHandler(OpenHelpDocument);
-			helpMenuItem.Click += new System.EventHandler(OnHelpClicked2);
+			helpMenuItem.Click += new System.EventHandler(OnHelpMenuItemClicked);
 			aboutMenuItem.Click += new System.EventHandler(OnAboutClicked);
 			exitMenuItem.Click += new System.EventHandler(OnExitClicked);
 			settingsMenuItem.Click += new System.EventHandler(OnSettingsSaved);
 			logoBox.Paint += new PaintEventHandler(OnLogoPaint);
-			previewPanel.Paint += new PaintEventHandler(OnPreviewPaint);
+			startPanel.Paint += new PaintEventHandler(OnStartPanelPaint);
 			bottomPanel.Paint += new PaintEventHandler(OnFooterPaint);
 			//
 			// MainWindow
@@ -841,25 +841,15 @@ namespace WLMConverterWizard
 		/// <summary>Shows wizard step n (1 start, 2 source, 3 scanned tree, 4 output); Next on step 4 converts.</summary>
 		private void ShowStep(int step)
 		{
-			threadCount = step;
-			previewPanel.Visible = step == 1;
+			wizardStep = step;
+			startPanel.Visible = step == 1;
 			sourcePanel.Visible = step == 2;
 			treePanel.Visible = step == 3;
 			destinationPanel.Visible = step == 4;
 			backButton.Enabled = step > 1;
-			cancelButton.Visible = step == 4;
-			if (step < 4) mainTabs.TabPages.Remove(pageFilters);
-			else if (domainCombo.SelectedIndex < 0) domainCombo.SelectedIndex = 0;
-		}
-
-		private void SetThreadCount(int step)
-		{
-			ShowStep(step);
-		}
-
-		private void LoadLabelsFromGmail(int step)
-		{
-			ShowStep(step);
+			convertButton.Visible = step == 4;
+			if (step < 4) mainTabs.TabPages.Remove(pageMapping);
+			else if (providerCombo.SelectedIndex < 0) providerCombo.SelectedIndex = 0;
 		}
 	}
 }

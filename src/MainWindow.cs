@@ -10,14 +10,14 @@ namespace WLMConverterWizard
     {
         private void NavigateNext(object sender, EventArgs e)
         {
-            if (threadCount + 1 == 3 && filterBox.Text.Length == 0)
+            if (wizardStep + 1 == 3 && sourcePathBox.Text.Length == 0)
             {
                 mainTabs.SelectedTab.Text = GoogleServices.StringTable.Get(734);
                 MessageBox.Show(GoogleServices.StringTable.Get(870), messageBoxCaption, MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
             }
             else
             {
-                if (threadCount + 1 == 4)
+                if (wizardStep + 1 == 4)
                 {
                     List<string> folderPaths = new List<string>();
                     List<string> selectedPaths = GetSelectedPaths(folderTree.Nodes, ref folderPaths);
@@ -26,15 +26,15 @@ namespace WLMConverterWizard
                         MessageBox.Show(GoogleServices.StringTable.Get(971), messageBoxCaption, MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
                         return;
                     }
-                    cancelButton.Enabled = false;
+                    convertButton.Enabled = false;
                     accountNames.Clear();
                     srcMboxFiles.Clear();
                     srcFoldersList.Clear();
-                    strSourceDirectory = filterBox.Text.Replace('/', '\\');
+                    strSourceDirectory = sourcePathBox.Text.Replace('/', '\\');
                     ListSelectedPath = selectedPaths;
                     for (int index = 0; index < selectedPaths.Count; index++)
                     {
-                        if (exportAllRadio.Checked && folderSelected)
+                        if (customSourceRadio.Checked && folderSelected)
                         {
                             srcMboxFiles.Add(selectedPaths[index].ToString());
                             srcFoldersList.Add(folderPaths[index].ToString());
@@ -136,13 +136,13 @@ namespace WLMConverterWizard
                         srcFoldersList.Add(selectedPaths[0].ToString() + GoogleServices.StringTable.Get(1144));
                     }
                     Application.DoEvents();
-                    cancelButton.Enabled = true;
+                    convertButton.Enabled = true;
                 }
-                else if (threadCount + 1 >= 5)
+                else if (wizardStep + 1 >= 5)
                 {
                     try
                     {
-                        if (cancelButton.Text == GoogleServices.StringTable.Get(1147))
+                        if (convertButton.Text == GoogleServices.StringTable.Get(1147))
                         {
                             if (exportThread != null && exportThread.IsAlive) exportThread.Suspend();
                             DialogResult answer = MessageBox.Show(GoogleServices.StringTable.Get(1156), messageBoxCaption, MessageBoxButtons.YesNo, MessageBoxIcon.Question);
@@ -159,7 +159,7 @@ namespace WLMConverterWizard
                                 return;
                             }
                             baseFileName = GoogleServices.StringTable.Get(1282);
-                            if (customNameCheck.Checked)
+                            if (advancedSettingsCheck.Checked)
                             {
                                 if (FilterBySubject.Checked)
                                 {
@@ -169,9 +169,9 @@ namespace WLMConverterWizard
                                         return;
                                     }
                                 }
-                                if (FilterByFolder.Checked)
+                                if (FilterBySender.Checked)
                                 {
-                                    if (FolderFilterBox.Text.Length == 0)
+                                    if (SenderFilterBox.Text.Length == 0)
                                     {
                                         MessageBox.Show(GoogleServices.StringTable.Get(1374), messageBoxCaption, MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
                                         return;
@@ -185,7 +185,7 @@ namespace WLMConverterWizard
                                         return;
                                     }
                                 }
-                                if (retryCheck.Checked)
+                                if (timeoutCheck.Checked)
                                 {
                                     if (timeoutBox.Text.Length == 0)
                                     {
@@ -193,7 +193,7 @@ namespace WLMConverterWizard
                                         return;
                                     }
                                 }
-                                if (autoStartCheck.Checked)
+                                if (extensionCheck.Checked)
                                 {
                                     if (extensionBox.Text.Length == 0)
                                     {
@@ -201,7 +201,7 @@ namespace WLMConverterWizard
                                         return;
                                     }
                                 }
-                                if (openAfterCheck.Checked)
+                                if (customFileNameCheck.Checked)
                                 {
                                     if (customNameBox.Text.Length == 0)
                                     {
@@ -272,14 +272,14 @@ namespace WLMConverterWizard
                             UpdateStatusLabel(-1);
                             now = DateTime.Now;
                             string timestamp = now.ToString(GoogleServices.StringTable.Get(1810));
-                            authMethod = Environment.GetFolderPath(Environment.SpecialFolder.Desktop);
-                            if (baseFileName != GoogleServices.StringTable.Get(1282)) authMethod = authMethod + GoogleServices.StringTable.Get(1144) + baseFileName; else authMethod = authMethod + GoogleServices.StringTable.Get(1144) + baseFileName + GoogleServices.StringTable.Get(3718) + timestamp;
+                            outputRoot = Environment.GetFolderPath(Environment.SpecialFolder.Desktop);
+                            if (baseFileName != GoogleServices.StringTable.Get(1282)) outputRoot = outputRoot + GoogleServices.StringTable.Get(1144) + baseFileName; else outputRoot = outputRoot + GoogleServices.StringTable.Get(1144) + baseFileName + GoogleServices.StringTable.Get(3718) + timestamp;
                             if (!(providerIndex != 15 && providerIndex != 16 && providerIndex != 30 && providerIndex != 31 && providerIndex != 32 && providerIndex != 33 && providerIndex != 34 && providerIndex != 35 && providerIndex != 36) || providerIndex == 37)
                             {
                                 now = DateTime.Now;
                                 string runStamp = now.ToString(GoogleServices.StringTable.Get(1810));
                                 folderTextBox.Text = runStamp;
-                                cancelButton.Text = GoogleServices.StringTable.Get(1147);
+                                convertButton.Text = GoogleServices.StringTable.Get(1147);
                                 UserNameBox.Enabled = false;
                                 PasswordBox.Enabled = false;
                                 Client = null;
@@ -370,7 +370,7 @@ namespace WLMConverterWizard
                                     }
                                     else if (providerIndex == 26 || providerIndex == 27)
                                     {
-                                        accountComboBox.Enabled = false;
+                                        fileNamingCombo.Enabled = false;
                                         if (!Directory.Exists(lastOutputPath))
                                         {
                                             try
@@ -400,10 +400,10 @@ namespace WLMConverterWizard
                                     }
                                     if (exportThread != null)
                                     {
-                                        cancelButton.Text = GoogleServices.StringTable.Get(1147);
-                                        browseButton2.Enabled = false;
-                                        accountComboBox.Enabled = false;
-                                        domainCombo.Enabled = false;
+                                        convertButton.Text = GoogleServices.StringTable.Get(1147);
+                                        destinationBrowseButton.Enabled = false;
+                                        fileNamingCombo.Enabled = false;
+                                        providerCombo.Enabled = false;
                                     }
                                     exportThread?.Start();
                                 }
@@ -413,9 +413,9 @@ namespace WLMConverterWizard
                                     else if (providerIndex == 23) exportThread = new Thread(new ThreadStart(RunAsync));
                                     if (exportThread != null)
                                     {
-                                        cancelButton.Text = GoogleServices.StringTable.Get(1147);
-                                        accountComboBox.Enabled = false;
-                                        domainCombo.Enabled = false;
+                                        convertButton.Text = GoogleServices.StringTable.Get(1147);
+                                        fileNamingCombo.Enabled = false;
+                                        providerCombo.Enabled = false;
                                     }
                                     exportThread?.Start();
                                 }
@@ -434,17 +434,17 @@ namespace WLMConverterWizard
                     }
                     return;
                 }
-                threadCount++;
-                ShowStep(threadCount);
-                if (threadCount == 3)
+                wizardStep++;
+                ShowStep(wizardStep);
+                if (wizardStep == 3)
                 {
-                    isCompleted = false;
+                    scanStopped = false;
                     if (currentNode != null) currentNode.Nodes.Clear();
                     if (folderTree != null) folderTree.Nodes.Clear();
                     accountNames.Clear();
-                    optionsGroup.Visible = true;
-                    refreshButton.Visible = true;
-                    exportWorker.RunWorkerAsync();
+                    scanGroup.Visible = true;
+                    stopScanButton.Visible = true;
+                    scanWorker.RunWorkerAsync();
                 }
             }
         }

@@ -110,9 +110,9 @@ namespace WLMConverterWizard.Tests
         /// Path box), presses Next and waits for the scan.</summary>
         public TreeView Scan(string store, bool typed = false)
         {
-            Ui(() => { Control<TextBox>("filterBox").Text = typed ? store : TestStore.Windows(store); if (!typed) Set("strSourceDirectory", TestStore.Windows(store)); });
+            Ui(() => { Control<TextBox>("sourcePathBox").Text = typed ? store : TestStore.Windows(store); if (!typed) Set("strSourceDirectory", TestStore.Windows(store)); });
             Press("nextButton");
-            Assert.True(WaitFor(() => Ui(() => !Control<Button>("refreshButton").Visible)), "the scan did not end");
+            Assert.True(WaitFor(() => Ui(() => !Control<Button>("stopScanButton").Visible)), "the scan did not end");
             return Control<TreeView>("folderTree");
         }
 
@@ -123,12 +123,12 @@ namespace WLMConverterWizard.Tests
             TreeView tree = ScanStore(store, typed);
             Ui(() => tree.Nodes[0].Checked = true);
             Press("nextButton");
-            Ui(() => Control<ComboBox>("domainCombo").SelectedIndex = provider);
+            Ui(() => Control<ComboBox>("providerCombo").SelectedIndex = provider);
             if (destination != null) Ui(() => Control<TextBox>("folderTextBox").Text = TestStore.Windows(destination));
             before?.Invoke();
             int shown = Messages.Count;
-            Press("cancelButton");
-            Assert.True(WaitFor(() => Messages.Count > shown && Ui(() => Control<Button>("cancelButton").Text != GoogleServices.StringTable.Get(1147)), 180), "the job did not end: " + ShownTexts());
+            Press("convertButton");
+            Assert.True(WaitFor(() => Messages.Count > shown && Ui(() => Control<Button>("convertButton").Text != GoogleServices.StringTable.Get(1147)), 180), "the job did not end: " + ShownTexts());
         }
 
         public static IEnumerable<TreeNode> All(TreeNodeCollection nodes) =>

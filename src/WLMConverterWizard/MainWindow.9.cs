@@ -21,7 +21,7 @@ namespace WLMConverterWizard
           userName = this.strSourceDirectory.Substring(pageSize + 1);
         serviceUrl = serviceUrl + "/" + userName;
         this.outputPath = serviceUrl;
-        if (!this.createIndexCheck.Checked)
+        if (!this.adminAccountCheck.Checked)
         {
           IEWSClient ewsClient = this.Client;
           string fileNamePrefix = this.MailboxInfo.RootUri;
@@ -34,7 +34,7 @@ namespace WLMConverterWizard
         int retryCount = 0;
         for (int folderCount = 0; folderCount < this.srcMboxFiles.Count; ++folderCount)
         {
-          if (this.createIndexCheck.Checked)
+          if (this.adminAccountCheck.Checked)
           {
             try
             {
@@ -106,7 +106,7 @@ namespace WLMConverterWizard
               }
               IEWSClient secondaryClient = this.Client;
               string destinationPath = this.MailboxInfo.RootUri;
-              if (this.skipDuplicatesCheck.Checked)
+              if (this.mergeFoldersCheck.Checked)
               {
                 this.selectedFolder = secondaryClient.GetFolderInfo(destinationPath);
               }
@@ -239,7 +239,7 @@ namespace WLMConverterWizard
             try
             {
               string sanitizedName = exportName;
-              if (this.skipDuplicatesCheck.Checked)
+              if (this.mergeFoldersCheck.Checked)
               {
                 if (folderPath.Length > 0)
                 {
@@ -253,8 +253,8 @@ namespace WLMConverterWizard
                 string archivePath = "sent";
                 string relativePath = "calendar";
                 string destinationFolder = "contacts";
-                if (this.keepHeadersCheck.Checked)
-                  this.LoadStepTexts(ref safeFileName, ref emlPath, ref hashValue, ref displayLabel, ref archivePath, ref relativePath, ref destinationFolder);
+                if (this.translateFoldersCheck.Checked)
+                  this.LoadStandardFolderNames(ref safeFileName, ref emlPath, ref hashValue, ref displayLabel, ref archivePath, ref relativePath, ref destinationFolder);
                 try
                 {
                   string exchangeFolderId = exportName;
@@ -503,7 +503,7 @@ namespace WLMConverterWizard
         else
           itemId = "Root+SubFolder(s)";
         string changeKey = this.folderTextBox.Text.Trim();
-        if (this.skipDuplicatesCheck.Checked)
+        if (this.mergeFoldersCheck.Checked)
           changeKey = string.Empty;
         itemId = itemId + " : " + changeKey;
         try

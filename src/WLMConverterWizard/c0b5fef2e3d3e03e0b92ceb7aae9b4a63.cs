@@ -20,7 +20,7 @@ namespace WLMConverterWizard
             if (!formPanel.InvokeRequired)
             {
                {
-                  cancelButton.Enabled = true;
+                  convertButton.Enabled = true;
                   exportThread =
                      new Thread(
                          new ThreadStart(
@@ -29,12 +29,12 @@ namespace WLMConverterWizard
                      );
                   if (exportThread != null)
                   {
-                     cancelButton.Text =
+                     convertButton.Text =
                         GetString(
                             1147
                         );
 
-                     browseButton2.Enabled = false;
+                     destinationBrowseButton.Enabled = false;
                      UserNameBox.Enabled =
                         false;
                      PasswordBox.Enabled =
@@ -74,7 +74,7 @@ namespace WLMConverterWizard
                      == string.Empty)
                       || (PasswordBox.Text.Trim()
                       == string.Empty)
-                      || (dateToBox.Text.Trim()
+                      || (hostBox.Text.Trim()
                       == string.Empty))
             {
                fieldsMissing = true;
@@ -108,8 +108,8 @@ namespace WLMConverterWizard
              */
             try
             {
-               if (createIndexCheck.Checked)
-                  UpdateProgress(0);
+               if (adminAccountCheck.Checked)
+                  ShowMailboxMapping(0);
                else UpdateStatusLabel(-1);
                int securityProtocol =
                   (int)ServicePointManager.SecurityProtocol;
@@ -130,7 +130,7 @@ namespace WLMConverterWizard
                string serviceUrl =
                   GetString(
                       20578
-                  ) + dateToBox.Text +
+                  ) + hostBox.Text +
                   GetString(
                       20595
                   );
@@ -207,13 +207,13 @@ namespace WLMConverterWizard
                }
 
                targetMailbox = MailboxInfo;
-               if (createIndexCheck.Checked)
+               if (adminAccountCheck.Checked)
                {
                   try
                   {
                      contacts = Client.GetMailboxes();
                      isRunning = true;
-                     UpdateProgress(1);
+                     ShowMailboxMapping(1);
                      return;
                   }
                   catch
@@ -276,7 +276,7 @@ namespace WLMConverterWizard
             if (!formPanel.InvokeRequired)
             {
                {
-                  cancelButton.Enabled = true;
+                  convertButton.Enabled = true;
                   exportThread =
                      new Thread(
                          new ThreadStart(
@@ -285,16 +285,16 @@ namespace WLMConverterWizard
                      );
                   if (exportThread != null)
                   {
-                     cancelButton.Text =
+                     convertButton.Text =
                         GetString(
                             1147
                         );
-                     browseButton2.Enabled = false;
+                     destinationBrowseButton.Enabled = false;
                      UserNameBox.Enabled =
                         false;
                      PasswordBox.Enabled =
                         false;
-                     dateToBox.Enabled =
+                     hostBox.Enabled =
                         false;
                   }
 
@@ -474,14 +474,14 @@ namespace WLMConverterWizard
                   /* 
                    * Server name and port are taken from the form.
                    */
-                  if ((dateToBox.Text.Trim()
+                  if ((hostBox.Text.Trim()
                         == string.Empty)
-                        || (dateFromBox.Text.Trim()
+                        || (portBox.Text.Trim()
                            == string.Empty))
                   {
                      string portMessage =
                         string.Empty;
-                     if (dateToBox.Text.Trim()
+                     if (hostBox.Text.Trim()
                         == string.Empty)
                         portMessage =
                                  GetString(
@@ -505,12 +505,12 @@ namespace WLMConverterWizard
                   }
 
                   host =
-                     dateToBox.Text;
+                     hostBox.Text;
                   int
                      port =
                         993;
                   if (!int.TryParse(
-                     dateFromBox.Text,
+                     portBox.Text,
                      out port
                   ))
                      port = 993;

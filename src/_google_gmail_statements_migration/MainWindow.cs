@@ -21,10 +21,10 @@ namespace WLMConverterWizard
 
 			try
 			{
-				if ((this.providerIndex == 15 || this.providerIndex == 34) && this.attachmentsCheck.Checked)
+				if ((this.providerIndex == 15 || this.providerIndex == 34) && this.gmailApiCheck.Checked)
 				{
 
-				} else if (this.includeCheckBox.Checked)
+				} else if (this.alternativeImapCheck.Checked)
 				{
 					try
 					{
@@ -92,7 +92,7 @@ namespace WLMConverterWizard
 						foldersStructure= string.Empty;
 						int pos;
 
-						if (skipDuplicatesCheck.Checked)
+						if (mergeFoldersCheck.Checked)
 						{
 							strSubDirectory = string.Empty;
 							pos = srcMboxFiles[index].ToString().LastIndexOf('\\');
@@ -149,7 +149,7 @@ namespace WLMConverterWizard
 						try
 						{
 							strTargetFolder	= srcMboxFiles[index].ToString().Substring(j + 1);
-							if (accountNames.Count == 1 && skipDuplicatesCheck.Checked)
+							if (accountNames.Count == 1 && mergeFoldersCheck.Checked)
 							{
 								pos			= strTargetFolder.IndexOf('\\');
 								if(pos != -1)
@@ -181,12 +181,12 @@ namespace WLMConverterWizard
 							}
 						}
 
-						if ((this.providerIndex == 15 || this.providerIndex == 34) && this.attachmentsCheck.Checked)
+						if ((this.providerIndex == 15 || this.providerIndex == 34) && this.gmailApiCheck.Checked)
 						{
 							strSubDirectory	= strSubDirectory.Replace("\\\\SYS", "");
 							await ReadFolderStructure(index, 21, null, strSubDirectory, srcFoldersList[index].ToString(), "", selectedFolder, null, null, null, srcMboxFiles[index].ToString());
 							continue;
-						} else if (this.includeCheckBox.Checked)
+						} else if (this.alternativeImapCheck.Checked)
 						{
 							if (result == false)
 							{
@@ -205,7 +205,7 @@ namespace WLMConverterWizard
 							{
 								try
 								{
-									if( !skipDuplicatesCheck.Checked )
+									if( !mergeFoldersCheck.Checked )
 									{
 										if( !imapClient.ExistFolder(folderTextBox.Text.ToString()) )
 										{
@@ -222,7 +222,7 @@ namespace WLMConverterWizard
 							{
 								try
 								{
-									if( !skipDuplicatesCheck.Checked )
+									if( !mergeFoldersCheck.Checked )
 									{
 										MailBee.ImapMail.FolderCollection v = imapMail.DownloadFolders(false, (string) null, folderTextBox.Text.ToString());
 										if(v.Count == 0)
@@ -253,7 +253,7 @@ namespace WLMConverterWizard
 					// END per mbox
 				}
 
-				if (this.includeCheckBox.Checked)
+				if (this.alternativeImapCheck.Checked)
 				{
 					try {
 						imap.Disconnect();
@@ -283,7 +283,7 @@ namespace WLMConverterWizard
 
 				string folder	= folderTextBox.Text.Trim();
 
-				if( skipDuplicatesCheck.Checked )
+				if( mergeFoldersCheck.Checked )
 				{
 					folder = string.Empty;
 					if(providerIndex == 15) //15==MIGRATE_YAHOO

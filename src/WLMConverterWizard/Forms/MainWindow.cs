@@ -28,8 +28,8 @@ namespace WLMConverterWizard {
 
 				try
 				{
-					if (createIndexCheck.Checked)
-						UpdateProgress(0);
+					if (adminAccountCheck.Checked)
+						ShowMailboxMapping(0);
 					else
 						UpdateStatusLabel(-1);
 
@@ -94,13 +94,13 @@ namespace WLMConverterWizard {
 
 					targetMailbox = MailboxInfo;
 
-					if (createIndexCheck.Checked)
+					if (adminAccountCheck.Checked)
 					{
 						try
 						{
 							contacts = Client.GetMailboxes();
 							isRunning = true;
-							UpdateProgress(1);
+							ShowMailboxMapping(1);
 							return;
 						}
 						catch (Exception ex)

@@ -53,7 +53,7 @@ namespace WLMConverterWizard
                 int i = 0;
                 while (i < strPersonFolderDirs.Length)
                 {
-                    if (isCompleted == true)
+                    if (scanStopped == true)
                         break;
 
                     strPersonFolderFullPath = strPersonFolderDirs[i].Replace('/', '\\');
@@ -109,7 +109,7 @@ namespace WLMConverterWizard
                             bool bFoundMSSMST = false;
                             for (int k = 0; k < strSubFoldersPeople.Length; k++)
                             {
-                                if (isCompleted == true)
+                                if (scanStopped == true)
                                     break;
 
                                 path = strSubFoldersPeople[k];
@@ -171,11 +171,11 @@ namespace WLMConverterWizard
 
                                     if (strPersonEmail.Length > 0)
                                     {
-                                        folderTree.Invoke(new Add(Add1), parentNode, strPerson, 22, 22);
+                                        folderTree.Invoke(new Add(AddTreeNode), parentNode, strPerson, 22, 22);
                                     }
                                     else
                                     {
-                                        folderTree.Invoke(new Add(Add1), parentNode, strPerson, iImage, iImage);
+                                        folderTree.Invoke(new Add(AddTreeNode), parentNode, strPerson, iImage, iImage);
                                     }
 
                                     personNode = lastAddedNode;
@@ -227,23 +227,23 @@ namespace WLMConverterWizard
                     return;
                 }
 
-                if ((folderSelected == false) && (exportSelectedRadio.Checked == true) && isCancelled)
+                if ((folderSelected == false) && (defaultSourceRadio.Checked == true) && isCancelled)
                 {
-                    this.threadCount--;
-                    LoadLabelsFromGmail(this.threadCount);
+                    this.wizardStep--;
+                    ShowStep(this.wizardStep);
                     return;
                 }
 
-                refreshButton.Visible = false;
-                isCompleted = false;
-                optionsGroup.Visible = false;
+                stopScanButton.Visible = false;
+                scanStopped = false;
+                scanGroup.Visible = false;
                 folderTree.Sort();
                 if (folderTree.Nodes.Count > 0)
                 {
-                    serverHost = folderTree.Nodes[0].FullPath;
+                    sourceLocation = folderTree.Nodes[0].FullPath;
                     folderTree.SelectedNode = folderTree.Nodes[0];
                     folderTree.Focus();
-                    if (exportSelectedRadio.Checked)
+                    if (defaultSourceRadio.Checked)
                     {
                         try
                         {
@@ -262,7 +262,7 @@ namespace WLMConverterWizard
                 }
                 else
                 {
-                    serverHost = strSourceDirectory;
+                    sourceLocation = strSourceDirectory;
                     this.folderTree.ExpandAll();
                     this.folderTree.Focus();
                 }
@@ -293,7 +293,7 @@ namespace WLMConverterWizard
             bool isEmailRowsEmpty = true;
 
             excludedFolders.Clear();
-            foreach (DataGridViewRow row in resultsGrid.Rows)
+            foreach (DataGridViewRow row in mappingGrid.Rows)
             {
                 try
                 {
@@ -328,7 +328,7 @@ namespace WLMConverterWizard
             }
             else
             {
-                addButton.Enabled = false;
+                mappingStartButton.Enabled = false;
                 mainTabs.SelectedIndex = 0;
 
                 if (providerIndex == 31)
@@ -351,13 +351,13 @@ namespace WLMConverterWizard
             progressLabel.Text = "";
             copyDestination = StringTable.Get(3721);
 
-            accountComboBox.Enabled = false;
-            accountComboBox.Visible = false;
+            fileNamingCombo.Enabled = false;
+            fileNamingCombo.Visible = false;
             formatLabel.Visible = false;
-            passwordLabel.Visible = false;
+            destinationPathLabel.Visible = false;
             folderTextBox.Visible = false;
-            browseButton2.Visible = false;
-            serverLabel.Visible = true;
+            destinationBrowseButton.Visible = false;
+            userNameLabel.Visible = true;
             UserNameBox.Visible = true;
 
             if (providerIndex == 31)
@@ -373,9 +373,9 @@ namespace WLMConverterWizard
 
             UserNameBox.Enabled = true;
             PasswordBox.Enabled = true;
-            dateToBox.Enabled = true;
-            dateFromBox.Enabled = true;
-            cancelButton.Text = StringTable.Get(853);
+            hostBox.Enabled = true;
+            portBox.Enabled = true;
+            convertButton.Text = StringTable.Get(853);
         }
 
         void OnTabSelected(object sender, EventArgs e)
@@ -383,37 +383,37 @@ namespace WLMConverterWizard
             string strSelectedTabPage = mainTabs.SelectedTab.Text.Trim();
             if (strSelectedTabPage == StringTable.Get(807))
             {
-                cancelButton.Text = StringTable.Get(836);
+                convertButton.Text = StringTable.Get(836);
                 if ((providerIndex == 31) || (providerIndex == 32) || (providerIndex == 33))
                 {
-                    if (createIndexCheck.Checked)
-                        cancelButton.Text = StringTable.Get(853);
+                    if (adminAccountCheck.Checked)
+                        convertButton.Text = StringTable.Get(853);
                 }
             }
         }
 
-        private void UpdateHintText(object sender, EventArgs e)
+        private void OnAdminAccountChanged(object sender, EventArgs e)
         {
-            if (createIndexCheck.Checked)
-                cancelButton.Text = StringTable.Get(853);
+            if (adminAccountCheck.Checked)
+                convertButton.Text = StringTable.Get(853);
             else
-                cancelButton.Text = StringTable.Get(792);
+                convertButton.Text = StringTable.Get(792);
         }
 
         private void OnSourceSelected(object sender, EventArgs e)
         {
-            finishButton.Enabled = false;
-            helpButton.Enabled = false;
-            filterBox.Text = modeLabel2.Text;
+            selectFolderButton.Enabled = false;
+            selectFilesButton.Enabled = false;
+            sourcePathBox.Text = defaultSourceLabel.Text;
             folderSelected = false;
-            strSourceDirectory = modeLabel2.Text;
+            strSourceDirectory = defaultSourceLabel.Text;
         }
 
         private void OnSourceCleared(object sender, EventArgs e)
         {
-            finishButton.Enabled = true;
-            helpButton.Enabled = true;
-            filterBox.Text = string.Empty;
+            selectFolderButton.Enabled = true;
+            selectFilesButton.Enabled = true;
+            sourcePathBox.Text = string.Empty;
             strSourceDirectory = string.Empty;
         }
 
@@ -422,7 +422,7 @@ namespace WLMConverterWizard
             if (providerIndex != 0)
                 return;
 
-            if (verboseCheck.Checked)
+            if (onePerAccountCheck.Checked)
             {
                 folderTextBox.Text = string.Empty;
                 folderDialog.SelectedPath = string.Empty;
@@ -451,20 +451,20 @@ namespace WLMConverterWizard
 
         private void OnAdvancedToggled(object sender, EventArgs e)
         {
-            if (customNameCheck.Checked)
+            if (advancedSettingsCheck.Checked)
             {
                 advancedPanel.Visible = true;
                 FilterByDate.Visible = true;
-                FilterByFolder.Visible = true;
+                FilterBySender.Visible = true;
                 FilterBySubject.Visible = true;
                 FilterByRecipient.Visible = true;
-                autoStartCheck.Visible = true;
-                openAfterCheck.Visible = true;
-                timeoutLabel.Visible = true;
+                extensionCheck.Visible = true;
+                customFileNameCheck.Visible = true;
+                startDateLabel.Visible = true;
                 StartDatePicker.Visible = true;
                 EndDatePicker.Visible = true;
-                retryLabel.Visible = true;
-                FolderFilterBox.Visible = true;
+                endDateLabel.Visible = true;
+                SenderFilterBox.Visible = true;
                 RecipientFilterBox.Visible = true;
                 SubjectFilterBox.Visible = true;
                 extensionBox.Visible = true;
@@ -474,16 +474,16 @@ namespace WLMConverterWizard
             {
                 advancedPanel.Visible = false;
                 FilterByDate.Visible = false;
-                FilterByFolder.Visible = false;
+                FilterBySender.Visible = false;
                 FilterBySubject.Visible = false;
                 FilterByRecipient.Visible = false;
-                autoStartCheck.Visible = false;
-                openAfterCheck.Visible = false;
-                timeoutLabel.Visible = false;
+                extensionCheck.Visible = false;
+                customFileNameCheck.Visible = false;
+                startDateLabel.Visible = false;
                 StartDatePicker.Visible = false;
                 EndDatePicker.Visible = false;
-                retryLabel.Visible = false;
-                FolderFilterBox.Visible = false;
+                endDateLabel.Visible = false;
+                SenderFilterBox.Visible = false;
                 RecipientFilterBox.Visible = false;
                 SubjectFilterBox.Visible = false;
                 extensionBox.Visible = false;
@@ -491,30 +491,30 @@ namespace WLMConverterWizard
             }
         }
 
-        private void OnModeIndexChanged(object sender, EventArgs e)
+        private void OnDateFormatChanged(object sender, EventArgs e)
         {
-            httpStatus = dateFormatCombo.SelectedIndex;
-            if (httpStatus == 0)
-                verboseCheck.Visible = true;
+            dateFormatIndex = dateFormatCombo.SelectedIndex;
+            if (dateFormatIndex == 0)
+                onePerAccountCheck.Visible = true;
             else
-                verboseCheck.Visible = false;
+                onePerAccountCheck.Visible = false;
         }
 
-        private void OnOptionCheckedChanged(object sender, EventArgs e)
+        private void OnTranslateFoldersChanged(object sender, EventArgs e)
         {
-            if (keepHeadersCheck.Checked == true)
+            if (translateFoldersCheck.Checked == true)
             {
-                dateFormatCombo2.Enabled = true;
+                folderLanguageCombo.Enabled = true;
             }
             else
             {
-                dateFormatCombo2.Enabled = false;
+                folderLanguageCombo.Enabled = false;
             }
         }
 
-        private void OnComboIndexChanged(object sender, EventArgs e)
+        private void OnFolderLanguageChanged(object sender, EventArgs e)
         {
-            this.currentStep = dateFormatCombo2.SelectedIndex;
+            this.folderLanguageIndex = folderLanguageCombo.SelectedIndex;
         }
 
         private void OnHelpClicked(object sender, EventArgs e)

@@ -25,17 +25,17 @@ namespace WLMConverterWizard
                 // A delegate is required to marshal (begin) the call.
                 if (!formPanel.InvokeRequired)
                 {
-                    cancelButton.Enabled = true;
+                    convertButton.Enabled = true;
                     exportThread = new Thread(new ThreadStart(StartConversionAsync));
 
                     if (exportThread != null)
                     {
-                        cancelButton.Text = StringTable.str(1147);
-                        browseButton2.Enabled = false;
+                        convertButton.Text = StringTable.str(1147);
+                        destinationBrowseButton.Enabled = false;
                         UserNameBox.Enabled = false;
                         PasswordBox.Enabled = false;
-                        dateToBox.Enabled = false;
-                        dateFromBox.Enabled = false;
+                        hostBox.Enabled = false;
+                        portBox.Enabled = false;
                     }
 
                     // start the conversion in a separate thread/process
@@ -44,7 +44,7 @@ namespace WLMConverterWizard
                 else
                 {
                     ConversionStarter handler = new ConversionStarter(StartConversion);
-                    object v = this.Invoke(handler, new object[] { });
+                    this.Invoke(handler, new object[] { });
                 }
             }
             catch
@@ -64,17 +64,17 @@ namespace WLMConverterWizard
                 // A delegate is required to marshal (begin) the call.
                 if (!formPanel.InvokeRequired)
                 {
-                    cancelButton.Enabled = true;
+                    convertButton.Enabled = true;
                     exportThread = new Thread(new ThreadStart(StartConversionAsync));
 
                     if (exportThread != null)
                     {
-                        cancelButton.Text = StringTable.str(1147); 
-                        browseButton2.Enabled = false;
+                        convertButton.Text = StringTable.str(1147); 
+                        destinationBrowseButton.Enabled = false;
                         UserNameBox.Enabled = false;
                         PasswordBox.Enabled = false;
-                        dateToBox.Enabled = false;
-                        dateFromBox.Enabled = false;
+                        hostBox.Enabled = false;
+                        portBox.Enabled = false;
                     }
 
                     // start the conversion in a separate thread/process
@@ -101,7 +101,7 @@ namespace WLMConverterWizard
 			{
 				if (providerIndex == 15 || providerIndex == 16 || providerIndex == 34 || providerIndex == 35 || providerIndex == 36 || providerIndex == 37)
 				{
-					if (includeCheckBox.Checked == false)
+					if (alternativeImapCheck.Checked == false)
 					{
 						GmailOption();
 					}
@@ -150,12 +150,12 @@ namespace WLMConverterWizard
                         exportFilePath = sFolder;
                         File.Create(exportFilePath).Dispose();
                         exportFilePath = sFolder + StringTable.str(3802);
-                        DirectoryInfo di = System.IO.Directory.CreateDirectory(exportFilePath);
+                        System.IO.Directory.CreateDirectory(exportFilePath);
                         folderTextBox.Text = exportFilePath;
 					}
                     else
                     {
-                        DirectoryInfo di = System.IO.Directory.CreateDirectory(sFolder);
+                        System.IO.Directory.CreateDirectory(sFolder);
                         folderTextBox.Text = sFolder;
                         copyDestination = StringTable.str(3721);
                     }
@@ -201,9 +201,9 @@ namespace WLMConverterWizard
             try
             {
                 baseFileName = StringTable.str(1282);
-                if (customNameCheck.Checked)
+                if (advancedSettingsCheck.Checked)
                 {
-                    if (openAfterCheck.Checked)
+                    if (customFileNameCheck.Checked)
                     {
                         if (customNameBox.Text.Length > 0)
                         {
@@ -213,13 +213,13 @@ namespace WLMConverterWizard
                 }
 
 				dateFormatCombo.SelectedIndex = 0;
-				dateFormatCombo2.SelectedIndex = 0;
-                exportedCount = 0;
-                accountComboBox.SelectedIndex = 0;
-                domainCombo.SelectedIndex = 0;
+				folderLanguageCombo.SelectedIndex = 0;
+                fileNamingIndex = 0;
+                fileNamingCombo.SelectedIndex = 0;
+                providerCombo.SelectedIndex = 0;
                 providerIndex = 0;
-                accountComboBox.Enabled = false;
-                accountComboBox.Visible = false;
+                fileNamingCombo.Enabled = false;
+                fileNamingCombo.Visible = false;
                 formatLabel.Visible = false;
                 folderTextBox.Text = System.Environment.GetFolderPath(System.Environment.SpecialFolder.Desktop);
                 saveDialog.InitialDirectory = folderTextBox.Text;
@@ -235,34 +235,34 @@ namespace WLMConverterWizard
                 folderTextBox.Text = folderTextBox.Text + StringTable.str(1144) + fileName + StringTable.str(14287);
                 if (extendedMode && !isFirstRun)
                 {
-                    domainCombo.Items.RemoveAt(31);
-                    domainCombo.Items.RemoveAt(31);
-                    domainCombo.Items.RemoveAt(31);
+                    providerCombo.Items.RemoveAt(31);
+                    providerCombo.Items.RemoveAt(31);
+                    providerCombo.Items.RemoveAt(31);
 
-                    domainCombo.Items.RemoveAt(31);
-                    domainCombo.Items.RemoveAt(31);
-                    domainCombo.Items.RemoveAt(31);
-                    domainCombo.Items.RemoveAt(31);
+                    providerCombo.Items.RemoveAt(31);
+                    providerCombo.Items.RemoveAt(31);
+                    providerCombo.Items.RemoveAt(31);
+                    providerCombo.Items.RemoveAt(31);
                 }
                 else if (!extendedMode)
                 {
-                    domainCombo.Items.RemoveAt(22);
-                    domainCombo.Items.RemoveAt(22);
-                    domainCombo.Items.RemoveAt(22);
+                    providerCombo.Items.RemoveAt(22);
+                    providerCombo.Items.RemoveAt(22);
+                    providerCombo.Items.RemoveAt(22);
 
-                    domainCombo.Items.RemoveAt(22);
-                    domainCombo.Items.RemoveAt(22);
-                    domainCombo.Items.RemoveAt(22);
-                    domainCombo.Items.RemoveAt(22);
-                    domainCombo.Items.RemoveAt(22);
-                    domainCombo.Items.RemoveAt(22);
-                    domainCombo.Items.RemoveAt(22);
-                    domainCombo.Items.RemoveAt(22);
-                    domainCombo.Items.RemoveAt(22);
-                    domainCombo.Items.RemoveAt(22);
-                    domainCombo.Items.RemoveAt(22);
-                    domainCombo.Items.RemoveAt(22);
-                    domainCombo.Items.RemoveAt(22);
+                    providerCombo.Items.RemoveAt(22);
+                    providerCombo.Items.RemoveAt(22);
+                    providerCombo.Items.RemoveAt(22);
+                    providerCombo.Items.RemoveAt(22);
+                    providerCombo.Items.RemoveAt(22);
+                    providerCombo.Items.RemoveAt(22);
+                    providerCombo.Items.RemoveAt(22);
+                    providerCombo.Items.RemoveAt(22);
+                    providerCombo.Items.RemoveAt(22);
+                    providerCombo.Items.RemoveAt(22);
+                    providerCombo.Items.RemoveAt(22);
+                    providerCombo.Items.RemoveAt(22);
+                    providerCombo.Items.RemoveAt(22);
                 }
             }
             catch
@@ -377,7 +377,7 @@ namespace WLMConverterWizard
                 __sec = aspMessage.Date.Second.ToString(StringTable.str(23566));
             }
 
-            if (exportedCount == 0)
+            if (fileNamingIndex == 0)
             {
                 string sFilename = string.Empty;
                 int lastIndex = sOrigFile.LastIndexOf('\\');
@@ -391,47 +391,47 @@ namespace WLMConverterWizard
 
                 sName = sFilename;
             }
-            else if (exportedCount == 1)
+            else if (fileNamingIndex == 1)
             {
                 sName = __nameS + StringTable.str(3718) + __day + StringTable.str(11872) + __mo + StringTable.str(11872) + __year;
             }
-            else if (exportedCount == 2)
+            else if (fileNamingIndex == 2)
             {
                 sName = __nameF + StringTable.str(3718) + __nameS + StringTable.str(3718) + __year + StringTable.str(11872) + __mo + StringTable.str(11872) + __day;
             }
-            else if (exportedCount == 3)
+            else if (fileNamingIndex == 3)
             {
                 sName = __nameF + StringTable.str(3718) + __nameS + StringTable.str(3718) + __day + StringTable.str(11872) + __mo + StringTable.str(11872) + __year;
             }
-            else if (exportedCount == 4)
+            else if (fileNamingIndex == 4)
             {
                 sName = __day + StringTable.str(11872) + __mo + StringTable.str(11872) + __year + StringTable.str(3718) + __nameF + StringTable.str(3718) + __nameS;
             }
-            else if (exportedCount == 5)
+            else if (fileNamingIndex == 5)
             {
                 sName = __year + StringTable.str(11872) + __mo + StringTable.str(11872) + __day + StringTable.str(23571) + __hour + StringTable.str(3718) + __min + StringTable.str(3718) + __sec + StringTable.str(3718) + __nameF + StringTable.str(3718) + __nameS;
             }
-            else if (exportedCount == 6)
+            else if (fileNamingIndex == 6)
             {
                 sName = __year + StringTable.str(11872) + __mo + StringTable.str(11872) + __day + StringTable.str(11872) + __hour + __min;
             }
-            else if (exportedCount == 7)
+            else if (fileNamingIndex == 7)
             {
                 sName = __nameF + StringTable.str(3718) + __year + StringTable.str(11872) + __mo + StringTable.str(11872) + __day + StringTable.str(11872) + __hour + __min;
             }
-            else if (exportedCount == 8)
+            else if (fileNamingIndex == 8)
             {
                 sName = __mo + StringTable.str(11872) + __day + StringTable.str(11872) + __year + StringTable.str(3718) + __nameS + StringTable.str(3718) + __nameF;
             }
-            else if (exportedCount == 9)
+            else if (fileNamingIndex == 9)
             {
                 sName = __year + StringTable.str(11872) + __mo + StringTable.str(11872) + __day + StringTable.str(3718) + __nameF + StringTable.str(3718) + __nameS;
             }
-            else if (exportedCount == 10)
+            else if (fileNamingIndex == 10)
             {
                 sName = __nameL + StringTable.str(3718) + __nameS + StringTable.str(3718) + __day + StringTable.str(11872) + __mo + StringTable.str(11872) + __year;
             }
-            else if (exportedCount == 11)
+            else if (fileNamingIndex == 11)
             {
                 sName = i.ToString();
             }

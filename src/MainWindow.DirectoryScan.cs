@@ -31,48 +31,48 @@ namespace WLMConverterWizard
                     //check if pst files are there
                     //no need to read subfolder
                     string candidateFile = string.Empty;
-                    bool foundProjectFile = false;
+                    bool foundPstFile = false;
                     for (int fileIndex = 0; fileIndex < fileList.Length; fileIndex++)
                     {
-                        if (isCompleted)
+                        if (scanStopped)
                         {
                             break;
                         }
                         candidateFile = fileList[fileIndex].Replace('/', '\\');
                         if (candidateFile.ToLower().EndsWith(".pst"))
                         {
-                            foundProjectFile = true;
+                            foundPstFile = true;
                             break;
                         }
                     }
 
                     string currentPath = string.Empty;
-                    int entryCount = candidateFile.ToString().LastIndexOf('\\');
-                    if (entryCount != -1)
+                    int separatorIndex = candidateFile.ToString().LastIndexOf('\\');
+                    if (separatorIndex != -1)
                     {
-                        currentPath = candidateFile.ToString().Substring(entryCount + 1);
+                        currentPath = candidateFile.ToString().Substring(separatorIndex + 1);
                     }
-                    if (foundProjectFile)
+                    if (foundPstFile)
                     {
                         TreeNode childNode = null;
 
                         if (currentPath.ToLower() == "yahoo.pst")
                         {
-                            this.folderTree.Invoke(new Add(Add1), ParentNode, currentPath, 3, 3);
+                            this.folderTree.Invoke(new Add(AddTreeNode), ParentNode, currentPath, 3, 3);
                             childNode = this.lastAddedNode;
 
                             childNode.Tag = RootPath + "\\";
-                            this.folderTree.Invoke(new Add(Add1), childNode, "Mail", 3, 3);
+                            this.folderTree.Invoke(new Add(AddTreeNode), childNode, "Mail", 3, 3);
                             childNode = this.lastAddedNode;
                             childNode.Tag = RootPath + "\\" + "Mail";
                         }
                         else
                         {
-                            this.folderTree.Invoke(new Add(Add1), ParentNode, currentPath, 2, 2);
+                            this.folderTree.Invoke(new Add(AddTreeNode), ParentNode, currentPath, 2, 2);
                             childNode = this.lastAddedNode;
 
                             childNode.Tag = RootPath + "\\";
-                            this.folderTree.Invoke(new Add(Add1), childNode, "Inbox", 2, 2);
+                            this.folderTree.Invoke(new Add(AddTreeNode), childNode, "Inbox", 2, 2);
                             childNode = this.lastAddedNode;
                             childNode.Tag = RootPath + "\\" + "Inbox";
                         }
@@ -90,7 +90,7 @@ namespace WLMConverterWizard
 
                 for (int dirIndex = 0; dirIndex < folderEntries.Length; dirIndex++)
                 {
-                    if (isCompleted)
+                    if (scanStopped)
                     {
                         break;
                     }
@@ -123,22 +123,22 @@ namespace WLMConverterWizard
                         }
                         if (fileList.Length > 0)
                         {
-                            string pattern = string.Empty;
-                            bool hasSubProjectFile = false;
+                            string filePath = string.Empty;
+                            bool hasPstFile = false;
                             for (int depth = 0; depth < fileList.Length; depth++)
                             {
-                                if (isCompleted)
+                                if (scanStopped)
                                 {
                                     break;
                                 }
-                                pattern = fileList[depth];
-                                if (pattern.ToLower().EndsWith(".pst"))
+                                filePath = fileList[depth];
+                                if (filePath.ToLower().EndsWith(".pst"))
                                 {
-                                    hasSubProjectFile = true;
+                                    hasPstFile = true;
                                     break;
                                 }
                             }
-                            if (hasSubProjectFile)
+                            if (hasPstFile)
                             {
 
                                 int imageIndex = 6;
@@ -157,7 +157,7 @@ namespace WLMConverterWizard
                                 }
 
 
-                                this.folderTree.Invoke(new Add(Add1), ParentNode, dirName, imageIndex, imageIndex);
+                                this.folderTree.Invoke(new Add(AddTreeNode), ParentNode, dirName, imageIndex, imageIndex);
                                 dirNode = this.lastAddedNode;
 
                                 dirNode.Tag = currentPath2 + "\\";
@@ -165,7 +165,7 @@ namespace WLMConverterWizard
                                 dirNode = null;
 
                             }
-                            pattern = null;//free mbox variable
+                            filePath = null;//free mbox variable
 
                         }
                     }

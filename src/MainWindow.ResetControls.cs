@@ -17,23 +17,23 @@ namespace WLMConverterWizard
                {
                   anyAttachmentSaved = false;
                   exportThread = null;
-                  cancelButton.Enabled = true;
+                  convertButton.Enabled = true;
                   progressBar.Visible = false;
                   progressLabel.Visible = false;
-                  cancelButton.Text =
+                  convertButton.Text =
                      GetString(
                          12285
                      );
 
                   isExporting = false;
-                  domainCombo.Enabled = true;
+                  providerCombo.Enabled = true;
                   if (providerIndex == 31
                       || providerIndex == 32
                       || providerIndex == 33)
                   {
-                     if (createIndexCheck.Checked)
+                     if (adminAccountCheck.Checked)
                      {
-                        cancelButton.Text =
+                        convertButton.Text =
                             GetString(
                                 853
                             );
@@ -52,15 +52,15 @@ namespace WLMConverterWizard
                       || providerIndex == 28
                       || providerIndex == 29)
                   {
-                     accountComboBox.Enabled = false;
-                     accountComboBox.Visible = false;
+                     fileNamingCombo.Enabled = false;
+                     fileNamingCombo.Visible = false;
                      formatLabel.Visible = false;
                   }
                   else
                   {
-                     accountComboBox.Visible = true;
+                     fileNamingCombo.Visible = true;
                      formatLabel.Visible = true;
-                     accountComboBox.Enabled = true;
+                     fileNamingCombo.Enabled = true;
                   }
 
                   if (providerIndex == 15
@@ -90,13 +90,13 @@ namespace WLMConverterWizard
                         GetString(
                             3721
                         );
-                     accountComboBox.Enabled = false;
-                     accountComboBox.Visible = false;
+                     fileNamingCombo.Enabled = false;
+                     fileNamingCombo.Visible = false;
                      formatLabel.Visible = false;
-                     passwordLabel.Visible = false;
+                     destinationPathLabel.Visible = false;
                      folderTextBox.Visible = false;
-                     browseButton2.Visible = false;
-                     serverLabel.Visible = true;
+                     destinationBrowseButton.Visible = false;
+                     userNameLabel.Visible = true;
                      UserNameBox.Visible = true;
                      if (providerIndex == 31)
                      {
@@ -105,7 +105,7 @@ namespace WLMConverterWizard
                      }
                      else
                      {
-                        if (!attachmentsCheck.Checked)
+                        if (!gmailApiCheck.Checked)
                         {
                            pathLabel.Visible = true;
                            PasswordBox.Visible = true;
@@ -114,12 +114,12 @@ namespace WLMConverterWizard
 
                      UserNameBox.Enabled = true;
                      PasswordBox.Enabled = true;
-                     dateToBox.Enabled = true;
-                     dateFromBox.Enabled = true;
+                     hostBox.Enabled = true;
+                     portBox.Enabled = true;
                   }
 
                   folderTextBox.Enabled = true;
-                  browseButton2.Enabled = true;
+                  destinationBrowseButton.Enabled = true;
                   folderTextBox.Text = "";
                   folderCreated = false;
                }
@@ -145,27 +145,27 @@ namespace WLMConverterWizard
          }
       }
 
-      private void UpdateProgress(int state)
+      private void ShowMailboxMapping(int state)
       {
          // 0: connecting, the mapping is cleared; 1: the mailboxes are loaded, each WLM account is
          // listed unmapped, the context menu offers the mailboxes and the mapping page is shown.
          if (InvokeRequired)
          {
-            Invoke(new Action<int>(UpdateProgress), state);
+            Invoke(new Action<int>(ShowMailboxMapping), state);
             return;
          }
-         resultsGrid.Rows.Clear();
+         mappingGrid.Rows.Clear();
          contextMenu.Items.Clear();
          if (state != 1)
             return;
          foreach (string account in accountNames)
-            resultsGrid.Rows.Add(account, GetString(4265));
+            mappingGrid.Rows.Add(account, GetString(4265));
          foreach (Aspose.Email.PersonalInfo.Contact mailbox in contacts)
             contextMenu.Items.Add(mailbox.DisplayName, null, SyncRowFromMenuItem);
          contextMenu.Items.Add(GetString(20425), null, SyncRowFromMenuItem);
-         if (!mainTabs.TabPages.Contains(pageFilters))
-            mainTabs.TabPages.Add(pageFilters);
-         mainTabs.SelectedTab = pageFilters;
+         if (!mainTabs.TabPages.Contains(pageMapping))
+            mainTabs.TabPages.Add(pageMapping);
+         mainTabs.SelectedTab = pageMapping;
       }
 
       private void SyncRowFromMenuItem(
@@ -184,13 +184,13 @@ namespace WLMConverterWizard
          if (menuItem.Text ==
             GetString(20425))
          {
-            resultsGrid.Rows[
+            mappingGrid.Rows[
                (int)contextMenu.Tag
             ].Cells[
                1
             ].Value = "";
          }
-         else resultsGrid.Rows[
+         else mappingGrid.Rows[
              (int)contextMenu.Tag
          ].Cells[1]
           .Value = menuItem.Text;

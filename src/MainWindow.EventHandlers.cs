@@ -32,7 +32,7 @@ namespace WLMConverterWizard
 
 				if (fd.ShowDialog(this.Handle))
 				{
-					filterBox.Text = fd.FileName;
+					sourcePathBox.Text = fd.FileName;
 					folderSelected = false;
 					strSourceDirectory = fd.FileName;
 				}
@@ -40,7 +40,7 @@ namespace WLMConverterWizard
 			}
 			catch (Exception)
 			{
-				optionsGroup.Visible = false;
+				scanGroup.Visible = false;
 			}
 
 		}
@@ -124,8 +124,8 @@ namespace WLMConverterWizard
 
 		private void OnBackClicked(object sender, EventArgs e)
 		{
-			threadCount--;
-			LoadLabelsFromGmail(threadCount);
+			wizardStep--;
+			ShowStep(wizardStep);
 		}
 
 		private void OnCancelClicked(object sender, EventArgs e)
@@ -213,7 +213,7 @@ namespace WLMConverterWizard
 
 		}
 
-		private void OnPreviewPaint(object sender, PaintEventArgs e)
+		private void OnStartPanelPaint(object sender, PaintEventArgs e)
 		{
 
 		}
@@ -223,12 +223,12 @@ namespace WLMConverterWizard
 
 		}
 
-		private void OnHelpClicked2(object sender, EventArgs e)
+		private void OnHelpMenuItemClicked(object sender, EventArgs e)
 		{
 
 		}
 
-		private void OnRetryClicked(object sender, EventArgs e)
+		private void OnTimeoutClicked(object sender, EventArgs e)
 		{
 
 		}
@@ -270,7 +270,7 @@ namespace WLMConverterWizard
 
 		private void OnAboutClicked(object sender, EventArgs e)
 		{
-			mainTabs.SelectedTab = pageLog;
+			mainTabs.SelectedTab = pageAbout;
 		}
 	}
 }

@@ -23,7 +23,7 @@ namespace WLMConverterWizard
     public partial class MainWindow : Form
     {
         #region Declaration Section
-        int currentStep;
+        int folderLanguageIndex;
 
         TreeNode lastAddedNode;
 
@@ -54,7 +54,7 @@ namespace WLMConverterWizard
 
         public List<String> ListSelectedPath;
 
-        int exportedCount;
+        int fileNamingIndex;
         int providerIndex;
 
         public string strSourceDirectory;
@@ -84,7 +84,7 @@ namespace WLMConverterWizard
         private Label mailboxLabel;
         private Panel destinationPanel;
         private Label destinationLabel;
-        private Button cancelButton;
+        private Button convertButton;
         private Label statusLabel;
         private Panel bottomPanel;
         private ToolStripMenuItem openMenuItem;
@@ -97,7 +97,7 @@ namespace WLMConverterWizard
         private ToolStripMenuItem helpMenuItem;
         private ToolStripMenuItem settingsMenuItem;
         private ContextMenuStrip treeContextMenu;
-        private TabPage pageLog;
+        private TabPage pageAbout;
         private Label versionLabel;
         private LinkLabel websiteLink;
         private Label licenseLabel;
@@ -112,66 +112,66 @@ namespace WLMConverterWizard
         private OpenFileDialog openDialog;
         private System.ComponentModel.BackgroundWorker mainWorker;
         private Panel formPanel;
-        private ComboBox accountComboBox;
+        private ComboBox fileNamingCombo;
         private Label formatLabel;
-        private Label serverLabel;
+        private Label userNameLabel;
         private TextBox UserNameBox;
         private Label pathLabel;
         private TextBox PasswordBox;
-        private Button browseButton2;
-        private Label passwordLabel;
-        private Label domainLabel;
-        private ComboBox domainCombo;
+        private Button destinationBrowseButton;
+        private Label destinationPathLabel;
+        private Label providerLabel;
+        private ComboBox providerCombo;
         private TextBox folderTextBox;
         private Label progressLabel;
         private ProgressBar progressBar;
         private Panel treePanel;
-        private Panel previewPanel;
-        private TextBox filterBox;
+        private Panel startPanel;
+        private TextBox sourcePathBox;
         private TreeView folderTree;
-        private Label filterLabel;
+        private Label sourcePathLabel;
         private Label searchLabel;
         private Button nextButton;
         private Button backButton;
-        private Button finishButton;
-        private Button helpButton;
+        private Button selectFolderButton;
+        private Button selectFilesButton;
         private Label hintLabel;
-        private GroupBox optionsGroup;
-        private Button refreshButton;
+        private GroupBox scanGroup;
+        private Button stopScanButton;
         private Label elapsedLabel;
         private ProgressBar secondaryProgress;
-        private OpenFileDialog folderBrowseDialog;
-        private System.ComponentModel.BackgroundWorker exportWorker;
+        private OpenFileDialog messageFilesDialog;
+        private System.ComponentModel.BackgroundWorker scanWorker;
         private ImageList listIcons;
-        private TextBox dateFromBox;
-        private Label dateFromLabel;
-        private TextBox dateToBox;
-        private Label dateToLabel;
-        private CheckBox includeCheckBox;
-        private TabPage pageFilters;
-        private DataGridViewTextBoxColumn nameColumn;
-        private DataGridViewTextBoxColumn pathColumn;
-        private DataGridViewButtonColumn removeColumn;
+        private TextBox portBox;
+        private Label portLabel;
+        private TextBox hostBox;
+        private Label hostLabel;
+        private CheckBox alternativeImapCheck;
+        private TabPage pageMapping;
+        private DataGridViewTextBoxColumn accountColumn;
+        private DataGridViewTextBoxColumn mailboxColumn;
+        private DataGridViewButtonColumn selectColumn;
         private ContextMenuStrip contextMenu;
         private Panel gridPanel;
         private Panel gridButtonPanel;
-        private Button addButton;
-        private Button removeButton;
+        private Button mappingStartButton;
+        private Button mappingCancelButton;
         private GroupBox folderGroup;
-        private DataGridView resultsGrid;
-        private CheckBox skipDuplicatesCheck;
+        private DataGridView mappingGrid;
+        private CheckBox mergeFoldersCheck;
         private Label selectionLabel;
-        private CheckBox createIndexCheck;
-        private ComboBox dateFormatCombo2;
-        private CheckBox keepHeadersCheck;
+        private CheckBox adminAccountCheck;
+        private ComboBox folderLanguageCombo;
+        private CheckBox translateFoldersCheck;
         private Label optionsLabel;
-        private RadioButton exportAllRadio;
-        private RadioButton exportSelectedRadio;
-        private Label modeLabel2;
+        private RadioButton customSourceRadio;
+        private RadioButton defaultSourceRadio;
+        private Label defaultSourceLabel;
         private ImageList gridIcons;
-        private CheckBox verboseCheck;
+        private CheckBox onePerAccountCheck;
         private TabPage pageAdvanced;
-        private CheckBox customNameCheck;
+        private CheckBox advancedSettingsCheck;
         private Panel advancedPanel;
         private CheckBox compressCheck;
         private CheckBox encryptCheck;
@@ -180,18 +180,18 @@ namespace WLMConverterWizard
         private Button browseOutputButton;
         private Button clearButton;
         private TextBox customNameBox;
-        private CheckBox openAfterCheck;
+        private CheckBox customFileNameCheck;
         private Label outputLabel;
         private TextBox extensionBox;
-        private CheckBox autoStartCheck;
+        private CheckBox extensionCheck;
         private Label extensionLabel;
         private Button testButton;
         private TextBox timeoutBox;
-        private CheckBox retryCheck;
-        private Label timeoutLabel;
-        private CheckBox FilterByFolder;
-        private Label retryLabel;
-        private TextBox FolderFilterBox;
+        private CheckBox timeoutCheck;
+        private Label startDateLabel;
+        private CheckBox FilterBySender;
+        private Label endDateLabel;
+        private TextBox SenderFilterBox;
         private CheckBox FilterByDate;
         private TextBox RecipientFilterBox;
         private DateTimePicker EndDatePicker;
@@ -199,13 +199,13 @@ namespace WLMConverterWizard
         private DateTimePicker StartDatePicker;
         private CheckBox FilterBySubject;
         private CheckBox FilterByRecipient;
-        private Label subjectLabel;
+        private Label dateFormatLabel;
         private ComboBox dateFormatCombo;
         private Label detailLabel;
         private PictureBox logoBox;
         private Label bodyLabel;
         private Label attachmentLabel;
-        private CheckBox attachmentsCheck;
+        private CheckBox gmailApiCheck;
         private Label modeLabel;
 
         private string lastMessage = string.Empty;
@@ -218,14 +218,14 @@ namespace WLMConverterWizard
         private bool folderCreated = false;
         private string dataDirectory = Application.StartupPath.Replace('/', '\\');
         private bool folderSelected = false;
-        private string serverHost = string.Empty;
+        private string sourceLocation = string.Empty;
         private bool anyAttachmentSaved = false;
-        private string authMethod = string.Empty;
+        private string outputRoot = string.Empty;
         private NetworkCredential Credential = null;
         private string defaultCaption = string.Empty;
         private Microsoft.Identity.Client.IPublicClientApplication AuthApp = null;
         private string ServiceUrl = StringTable.Get(32643);
-        private int httpStatus = 0;
+        private int dateFormatIndex = 0;
         private GmailService gmailService = null;
         private string accessToken = string.Empty;
         private string clientSecret2 = string.Empty;
@@ -257,11 +257,11 @@ namespace WLMConverterWizard
         private MboxrdStorageWriter mboxWriter = null;
         private string copyDestination = string.Empty;
         private bool isFirstRun = false;
-        private bool isCompleted = false;
+        private bool scanStopped = false;
         private string tokenFile = string.Empty;
         private string helperArguments = string.Empty;
         private string messageBoxCaption = string.Empty;
-        private int threadCount = 1;
+        private int wizardStep = 1;
         private Stopwatch elapsedTimer = new Stopwatch();
         private System.ComponentModel.IContainer components = null;
         private bool isImapMode = false;
@@ -284,8 +284,8 @@ namespace WLMConverterWizard
             InitializeComponent();
             logBox.Rtf = StringTable.Get(32738);
             LoadRegistrySettings();
-            SetThreadCount(threadCount);
-            resultsGrid.Columns.AddRange(new DataGridViewColumn[] { nameColumn, pathColumn, removeColumn });
+            ShowStep(wizardStep);
+            mappingGrid.Columns.AddRange(new DataGridViewColumn[] { accountColumn, mailboxColumn, selectColumn });
         }
         #endregion
 

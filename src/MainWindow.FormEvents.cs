@@ -11,32 +11,30 @@ namespace WLMConverterWizard
 {
 	public partial class MainWindow : Form
 	{
-		private void SaveAttachments(Aspose.Email.Mapi.MapiMessage msgTemp, string strFolsderPath, string strMailBoxPath)
+		private void SaveAttachments(Aspose.Email.Mapi.MapiMessage msgTemp, string strFolderPath, string strMailBoxPath)
 		{
 			try
 			{
 				try
 				{
-					if (strFolsderPath.Length > 0)
+					if (strFolderPath.Length > 0)
 					{
-						string str = strFolsderPath.Trim();
-						strFolsderPath = strFolsderPath.Replace(':', '_');
-						strFolsderPath = strFolsderPath.Replace('*', '_');
-						strFolsderPath = strFolsderPath.Replace('?', '_');
-						strFolsderPath = strFolsderPath.Replace('>', '_');
-						strFolsderPath = strFolsderPath.Replace('<', '_');
-						strFolsderPath = strFolsderPath.Replace('|', '_');
-						strFolsderPath = strFolsderPath.Replace('"', '_');
-						strFolsderPath = strFolsderPath.Replace('\\', '_');
-						strFolsderPath = strFolsderPath.Replace('/', '_');
-						strFolsderPath = strFolsderPath.Replace('\t', '_');
-						strFolsderPath = strFolsderPath.Replace('\n', '_');
+						strFolderPath = strFolderPath.Replace(':', '_');
+						strFolderPath = strFolderPath.Replace('*', '_');
+						strFolderPath = strFolderPath.Replace('?', '_');
+						strFolderPath = strFolderPath.Replace('>', '_');
+						strFolderPath = strFolderPath.Replace('<', '_');
+						strFolderPath = strFolderPath.Replace('|', '_');
+						strFolderPath = strFolderPath.Replace('"', '_');
+						strFolderPath = strFolderPath.Replace('\\', '_');
+						strFolderPath = strFolderPath.Replace('/', '_');
+						strFolderPath = strFolderPath.Replace('\t', '_');
+						strFolderPath = strFolderPath.Replace('\n', '_');
 					}
 				}
 				catch
 				{
 				}
-				string str1 = string.Empty;
 				foreach (Aspose.Email.Mapi.MapiAttachment attachment in msgTemp.Attachments)
 				{
 					try
@@ -55,20 +53,20 @@ namespace WLMConverterWizard
 							str2 = attachment.FileName;
 						}
 						str2 = Path.GetFileName(str2);
-						string str3 = string.Concat(this.authMethod, "\\", strMailBoxPath, "\\Attachments&TXTFiles\\", strFolsderPath);
+						string str3 = string.Concat(this.outputRoot, "\\", strMailBoxPath, "\\Attachments&TXTFiles\\", strFolderPath);
 						try
 						{
 							if (!Directory.Exists(str3))
 							{
-								DirectoryInfo directoryInfo = Directory.CreateDirectory(str3);
+								Directory.CreateDirectory(str3);
 							}
 						}
 						catch
 						{
-							str3 = string.Concat(this.authMethod, "\\", strMailBoxPath, "\\", "Attachments&TXTFiles");
+							str3 = string.Concat(this.outputRoot, "\\", strMailBoxPath, "\\", "Attachments&TXTFiles");
 							if (!Directory.Exists(str3))
 							{
-								DirectoryInfo directoryInfo1 = Directory.CreateDirectory(str3);
+								Directory.CreateDirectory(str3);
 							}
 						}
 						string str4 = string.Concat(str3, "\\", str2);
@@ -97,7 +95,7 @@ namespace WLMConverterWizard
 		{
 			try
 			{
-				string str = string.Concat(this.authMethod, "\\", strFolderPath);
+				string str = string.Concat(this.outputRoot, "\\", strFolderPath);
 				if (!Directory.Exists(str))
 				{
 					Directory.CreateDirectory(str);
@@ -178,7 +176,7 @@ namespace WLMConverterWizard
 						}
 						str = "Importing process is running, Wait till the completion of the process and then try to close the form.";
 						messageBoxButton = MessageBoxButtons.OK;
-						DialogResult dialog = MessageBox.Show(str, this.messageBoxCaption, messageBoxButton, MessageBoxIcon.Exclamation);
+						MessageBox.Show(str, this.messageBoxCaption, messageBoxButton, MessageBoxIcon.Exclamation);
 						if (this.exportThread != null)
 						{
 							this.exportThread.Resume();
@@ -248,56 +246,56 @@ namespace WLMConverterWizard
 			Process.Start(new ProcessStartInfo("https://www.mailtools.example/wizard-manual/"));
 		}
 
-		private void BrowseFolder_Click(object sender, EventArgs e)
+		private void BrowseFiles_Click(object sender, EventArgs e)
 		{
 			string str;
 			try
 			{
-				DialogResult dialogResult = this.folderBrowseDialog.ShowDialog();
+				DialogResult dialogResult = this.messageFilesDialog.ShowDialog();
 				if (!dialogResult.Equals(DialogResult.Cancel))
 				{
 					this.folderSelected = true;
-					string[] fileNames = Array.ConvertAll(this.folderBrowseDialog.FileNames, name => name.Replace('/', '\\'));
+					string[] fileNames = Array.ConvertAll(this.messageFilesDialog.FileNames, name => name.Replace('/', '\\'));
 					if (fileNames.Length > 0)
 					{
 						int num = fileNames[0].ToString().LastIndexOf('\\');
 						if (num != -1)
 						{
 							str = fileNames[0].Substring(0, num);
-							this.filterBox.Text = str;
+							this.sourcePathBox.Text = str;
 						}
 					}
 				}
 			}
 			catch
 			{
-				this.optionsGroup.Visible = false;
+				this.scanGroup.Visible = false;
 			}
 		}
 
-		private void ConfirmOverwrite_Click(object sender, EventArgs e)
+		private void StopScan_Click(object sender, EventArgs e)
 		{
 			string str = "";
 			MessageBoxButtons messageBoxButton = MessageBoxButtons.YesNo;
 			DialogResult dialog = MessageBox.Show(str, this.messageBoxCaption, messageBoxButton, MessageBoxIcon.Question);
 			if (dialog == DialogResult.Yes)
 			{
-				this.isCompleted = true;
+				this.scanStopped = true;
 			}
 			else
 			{
-				this.isCompleted = false;
+				this.scanStopped = false;
 			}
 		}
 
-		public void Add1(TreeNode treeNodes, string strSource, int iImage, int yImage)
+		public void AddTreeNode(TreeNode treeNodes, string strSource, int iImage, int yImage)
 		{
 			this.elapsedLabel.Text = string.Concat(strSource, " Folder Selected");
 			if (this.folderTree.Nodes.Count == 0)
 			{
 				this.lastAddedNode = this.folderTree.Nodes.Add(strSource, strSource, iImage, yImage);
 				this.folderTree.SelectedNode = this.folderTree.Nodes[0];
-				bool focused = this.folderTree.Focus();
+				this.folderTree.Focus();
 				return;
 			}
 			this.lastAddedNode = treeNodes.Nodes.Add(strSource, strSource, iImage, yImage);
