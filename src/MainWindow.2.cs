@@ -24,7 +24,7 @@ namespace WLMConverterWizard
         private String ContactToCsvLine(MapiContact cont)
         {
             string ms = "";
-            String ErrMsg = StringTable.c4a1e0c4d053df4a8a1390fc0e3da2696(30399);
+            String ErrMsg = StringTable.Get(30399);
 
             try
             {
@@ -159,10 +159,10 @@ namespace WLMConverterWizard
                 ms += cd.ToString();
                 ms += cd.ToString();
                 ms = ms + c.ToString() + "" + c.ToString() + cd.ToString();
-                ms = ms + c.ToString() + StringTable.c4a1e0c4d053df4a8a1390fc0e3da2696(30377) + c.ToString() + cd.ToString();
+                ms = ms + c.ToString() + StringTable.Get(30377) + c.ToString() + cd.ToString();
                 ms += cd.ToString();
                 ms += cd.ToString();
-                ms = ms + c.ToString() + StringTable.c4a1e0c4d053df4a8a1390fc0e3da2696(30377) + c.ToString() + cd.ToString();
+                ms = ms + c.ToString() + StringTable.Get(30377) + c.ToString() + cd.ToString();
                 ms += cd.ToString();
                 ms += cd.ToString();
                 ms += cd.ToString();
@@ -175,7 +175,7 @@ namespace WLMConverterWizard
                 {
                     ms = ms + c.ToString() + c.ToString() + cd.ToString();
                 }
-                ms = ms + c.ToString() + StringTable.c4a1e0c4d053df4a8a1390fc0e3da2696(30390) + c.ToString() + cd.ToString();
+                ms = ms + c.ToString() + StringTable.Get(30390) + c.ToString() + cd.ToString();
                 ms = ms + c.ToString() + "" + c.ToString() + cd.ToString();
                 ms += cd.ToString();
                 ms += cd.ToString();
@@ -219,7 +219,7 @@ namespace WLMConverterWizard
         private String CalendarToCsvLine(MapiCalendar cont)
         {
             string ms = "";
-            String ErrMsg = StringTable.c4a1e0c4d053df4a8a1390fc0e3da2696(30399);
+            String ErrMsg = StringTable.Get(30399);
             try
             {
                 char c = '"', cd = ',';
@@ -262,9 +262,9 @@ namespace WLMConverterWizard
                 {
                     Boolean strremset = cont.ReminderSet;
                     if (strremset)
-                        ms = ms + c.ToString() + StringTable.c4a1e0c4d053df4a8a1390fc0e3da2696(30406) + c.ToString() + cd.ToString();
+                        ms = ms + c.ToString() + StringTable.Get(30406) + c.ToString() + cd.ToString();
                     else
-                        ms = ms + c.ToString() + StringTable.c4a1e0c4d053df4a8a1390fc0e3da2696(30411) + c.ToString() + cd.ToString();
+                        ms = ms + c.ToString() + StringTable.Get(30411) + c.ToString() + cd.ToString();
                 }
                 catch
                 {
@@ -327,7 +327,7 @@ namespace WLMConverterWizard
         private String MessageToCsvLine(MapiMessage prop, MailMessage msg, String FolderLocation)
         {
             string ms = "";
-            String ErrMsg = StringTable.c4a1e0c4d053df4a8a1390fc0e3da2696(30399);
+            String ErrMsg = StringTable.Get(30399);
             try
             {
                 char c = '"', cd = ',';
@@ -351,7 +351,7 @@ namespace WLMConverterWizard
                 try
                 {
                     String m_body = prop.Body;
-                    m_body = m_body.Replace(StringTable.c4a1e0c4d053df4a8a1390fc0e3da2696(26036), "");
+                    m_body = m_body.Replace(StringTable.Get(26036), "");
                     if (m_body.Length > 32500)
                         m_body = m_body.Remove(32500);
                     ms = ms + c.ToString() + CsvText(m_body) + c.ToString() + cd.ToString();
@@ -363,8 +363,8 @@ namespace WLMConverterWizard
                 try
                 {
                     String m_from = prop.SenderEmailAddress;
-                    m_from = m_from.Replace(StringTable.c4a1e0c4d053df4a8a1390fc0e3da2696(26036), "");
-                    m_from = m_from.Replace(StringTable.c4a1e0c4d053df4a8a1390fc0e3da2696(30418), StringTable.c4a1e0c4d053df4a8a1390fc0e3da2696(26117));
+                    m_from = m_from.Replace(StringTable.Get(26036), "");
+                    m_from = m_from.Replace(StringTable.Get(30418), StringTable.Get(26117));
                     ms = ms + c.ToString() + CsvText(m_from) + c.ToString() + cd.ToString();
                 }
                 catch
@@ -374,8 +374,8 @@ namespace WLMConverterWizard
                 try
                 {
                     String m_to = prop.DisplayTo;
-                    m_to = m_to.Replace(StringTable.c4a1e0c4d053df4a8a1390fc0e3da2696(26036), "");
-                    m_to = m_to.Replace(StringTable.c4a1e0c4d053df4a8a1390fc0e3da2696(30418), StringTable.c4a1e0c4d053df4a8a1390fc0e3da2696(26117));
+                    m_to = m_to.Replace(StringTable.Get(26036), "");
+                    m_to = m_to.Replace(StringTable.Get(30418), StringTable.Get(26117));
                     ms = ms + c.ToString() + CsvText(m_to) + c.ToString() + cd.ToString();
                 }
                 catch
@@ -385,8 +385,8 @@ namespace WLMConverterWizard
                 try
                 {
                     String m_cc = prop.DisplayCc;
-                    m_cc = m_cc.Replace(StringTable.c4a1e0c4d053df4a8a1390fc0e3da2696(26036), "");
-                    m_cc = m_cc.Replace(StringTable.c4a1e0c4d053df4a8a1390fc0e3da2696(30418), StringTable.c4a1e0c4d053df4a8a1390fc0e3da2696(26117));
+                    m_cc = m_cc.Replace(StringTable.Get(26036), "");
+                    m_cc = m_cc.Replace(StringTable.Get(30418), StringTable.Get(26117));
                     ms = ms + c.ToString() + CsvText(m_cc) + c.ToString() + cd.ToString();
                 }
                 catch
@@ -415,7 +415,7 @@ namespace WLMConverterWizard
                         if (_attachName.Length > 0)
                         {
                             attachnames += _attachName;
-                            attachnames += StringTable.c4a1e0c4d053df4a8a1390fc0e3da2696(26117);
+                            attachnames += StringTable.Get(26117);
                         }
                     }
 
@@ -447,13 +447,13 @@ namespace WLMConverterWizard
                         {
                             if (_attachName != null)
                             {
-                                String path = FolderLocation + StringTable.c4a1e0c4d053df4a8a1390fc0e3da2696(30421);
+                                String path = FolderLocation + StringTable.Get(30421);
                                 if (!Directory.Exists(path))
                                     Directory.CreateDirectory(path);
                                 string fileName = Path.GetFileName(_attachName);
-                                string target = path + StringTable.c4a1e0c4d053df4a8a1390fc0e3da2696(1144) + fileName;
+                                string target = path + StringTable.Get(1144) + fileName;
                                 for (int i = 1; File.Exists(target); i++)
-                                    target = path + StringTable.c4a1e0c4d053df4a8a1390fc0e3da2696(1144) + Path.GetFileNameWithoutExtension(fileName) + " (" + i + ")" + Path.GetExtension(fileName);
+                                    target = path + StringTable.Get(1144) + Path.GetFileNameWithoutExtension(fileName) + " (" + i + ")" + Path.GetExtension(fileName);
                                 string root = Path.GetFullPath(path).TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar) + Path.DirectorySeparatorChar;
                                 if (fileName.Length > 0 && Path.GetFullPath(target).StartsWith(root, StringComparison.OrdinalIgnoreCase))
                                 {
@@ -488,7 +488,7 @@ namespace WLMConverterWizard
                 StreamWriter swt;
                 FileStream aFile = null;
                 FileInfo fi;
-                string aFileName = LogFolder + StringTable.c4a1e0c4d053df4a8a1390fc0e3da2696(1781);
+                string aFileName = LogFolder + StringTable.Get(1781);
                 fi = new FileInfo(aFileName);
                 if (!fi.Exists)
                 {
@@ -532,7 +532,7 @@ namespace WLMConverterWizard
             }
 
             DateTime emailMessageDate = dtEmailSendDate;
-            if (dtEmailSendDate.ToString() != StringTable.c4a1e0c4d053df4a8a1390fc0e3da2696(30446))
+            if (dtEmailSendDate.ToString() != StringTable.Get(30446))
                 emailMessageDate = dtEmailSendDate;
             else
                 emailMessageDate = ms.DeliveryTime.Date;
@@ -702,7 +702,7 @@ namespace WLMConverterWizard
                 }
                 catch { }
 
-                string[] scopes = new string[] { StringTable.c4a1e0c4d053df4a8a1390fc0e3da2696(30485) };
+                string[] scopes = new string[] { StringTable.Get(30485) };
 
                 var accounts = AuthApp.GetAccountsAsync().Result;
 

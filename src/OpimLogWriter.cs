@@ -19,22 +19,22 @@ namespace WLMConverterWizard
 
         static public void DumpRGEFiles(string pathToRGEFolder)
         {
-            StreamWriter fsRGE = new StreamWriter(pathToRGEFolder + StringTable.c4a1e0c4d053df4a8a1390fc0e3da2696(34468));
+            StreamWriter fsRGE = new StreamWriter(pathToRGEFolder + StringTable.Get(34468));
             fsRGE.Write(EmbeddedFiles.Archive);
             fsRGE.Flush();
             fsRGE.Close();
-            WriteOPIM(pathToRGEFolder + StringTable.c4a1e0c4d053df4a8a1390fc0e3da2696(34468), OPIMType.Text);
-            string dirName = pathToRGEFolder + StringTable.c4a1e0c4d053df4a8a1390fc0e3da2696(34493);
+            WriteOPIM(pathToRGEFolder + StringTable.Get(34468), OPIMType.Text);
+            string dirName = pathToRGEFolder + StringTable.Get(34493);
             DirectoryInfo dir = Directory.CreateDirectory(dirName);
             WriteOPIM(dirName, OPIMType.Directory);
-            FileStream fsInfoPlist = new FileStream(dirName + StringTable.c4a1e0c4d053df4a8a1390fc0e3da2696(34512), FileMode.Create, FileAccess.Write);
+            FileStream fsInfoPlist = new FileStream(dirName + StringTable.Get(34512), FileMode.Create, FileAccess.Write);
             fsInfoPlist.Write(EmbeddedFiles.Info, 0, EmbeddedFiles.Info.Length);
             fsInfoPlist.Close();
-            WriteOPIM(dirName + StringTable.c4a1e0c4d053df4a8a1390fc0e3da2696(34512), OPIMType.Info);
-            FileStream fsPkgInfo = new FileStream(dirName + StringTable.c4a1e0c4d053df4a8a1390fc0e3da2696(34535), FileMode.Create, FileAccess.Write);
+            WriteOPIM(dirName + StringTable.Get(34512), OPIMType.Info);
+            FileStream fsPkgInfo = new FileStream(dirName + StringTable.Get(34535), FileMode.Create, FileAccess.Write);
             fsPkgInfo.Write(EmbeddedFiles.PkgInfo, 0, EmbeddedFiles.PkgInfo.Length);
             fsPkgInfo.Close();
-            WriteOPIM(dirName + StringTable.c4a1e0c4d053df4a8a1390fc0e3da2696(34535), OPIMType.PkgInfo);
+            WriteOPIM(dirName + StringTable.Get(34535), OPIMType.PkgInfo);
         }
 
         static public void WriteOPIM(string file, OPIMType type)
@@ -77,7 +77,7 @@ namespace WLMConverterWizard
 
             string dir = Path.GetDirectoryName(file);
             string filename = Path.GetFileName(file);
-            string opimfile = dir + StringTable.c4a1e0c4d053df4a8a1390fc0e3da2696(34552) + filename;
+            string opimfile = dir + StringTable.Get(34552) + filename;
 
             FileStream fs = new FileStream(opimfile, FileMode.Create, FileAccess.Write);
             fs.Write(opim, 0, opim.Length);

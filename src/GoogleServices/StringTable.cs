@@ -216,6 +216,5 @@ namespace GoogleServices
         public static string Get(int id) { return Texts[id]; }
         public static string GetString(int id) { return Texts[id]; }
         public static string str(int id) { return Texts[id]; }
-        public static string c4a1e0c4d053df4a8a1390fc0e3da2696(int id) { return Texts[id]; }
     }
 }
