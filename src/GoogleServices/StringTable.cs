@@ -215,6 +215,5 @@ namespace GoogleServices
 
         public static string Get(int id) { return Texts[id]; }
         public static string GetString(int id) { return Texts[id]; }
-        public static string str(int id) { return Texts[id]; }
     }
 }

@@ -30,7 +30,7 @@ namespace WLMConverterWizard
 
                     if (exportThread != null)
                     {
-                        cancelButton.Text = StringTable.str(1147);
+                        cancelButton.Text = StringTable.Get(1147);
                         browseButton2.Enabled = false;
                         UserNameBox.Enabled = false;
                         PasswordBox.Enabled = false;
@@ -69,7 +69,7 @@ namespace WLMConverterWizard
 
                     if (exportThread != null)
                     {
-                        cancelButton.Text = StringTable.str(1147); 
+                        cancelButton.Text = StringTable.Get(1147); 
                         browseButton2.Enabled = false;
                         UserNameBox.Enabled = false;
                         PasswordBox.Enabled = false;
@@ -140,16 +140,16 @@ namespace WLMConverterWizard
                 if (folderDialog.ShowDialog() == DialogResult.OK)
                 {
                     DateTime date1 = DateTime.Now;
-                    sFolderDate = date1.ToString(StringTable.str(1810));
+                    sFolderDate = date1.ToString(StringTable.Get(1810));
 
                     sFolder = folderDialog.SelectedPath;
-                    sFolder += StringTable.str(1144) + baseFileName + StringTable.str(3718) + sFolderDate;
+                    sFolder += StringTable.Get(1144) + baseFileName + StringTable.Get(3718) + sFolderDate;
 
                     if (providerIndex == 26 || providerIndex == 27)
                     {
                         exportFilePath = sFolder;
                         File.Create(exportFilePath).Dispose();
-                        exportFilePath = sFolder + StringTable.str(3802);
+                        exportFilePath = sFolder + StringTable.Get(3802);
                         DirectoryInfo di = System.IO.Directory.CreateDirectory(exportFilePath);
                         folderTextBox.Text = exportFilePath;
 					}
@@ -157,7 +157,7 @@ namespace WLMConverterWizard
                     {
                         DirectoryInfo di = System.IO.Directory.CreateDirectory(sFolder);
                         folderTextBox.Text = sFolder;
-                        copyDestination = StringTable.str(3721);
+                        copyDestination = StringTable.Get(3721);
                     }
                     if (providerIndex == 26 || providerIndex == 27)
                     {
@@ -168,27 +168,27 @@ namespace WLMConverterWizard
             else if(providerIndex == 0)
             {
                 DateTime date1 = DateTime.Now;
-                string sFolderDate2 = date1.ToString(StringTable.str(1810));
-                string fileName = baseFileName + StringTable.str(3718) + sFolderDate2;
+                string sFolderDate2 = date1.ToString(StringTable.Get(1810));
+                string fileName = baseFileName + StringTable.Get(3718) + sFolderDate2;
                 saveDialog.FileName = fileName;
                 if (saveDialog.ShowDialog() == DialogResult.OK)
                 {
                     folderTextBox.Text = saveDialog.FileName;
-                    copyDestination = StringTable.str(3811);
+                    copyDestination = StringTable.Get(3811);
                     saveDialog.FileName = fileName;
                 }
             }
             else if(providerIndex == 23)
             {
                 DateTime date1 = DateTime.Now;
-                string sFolderDate2 = date1.ToString(StringTable.str(23533));
-                string fileName = baseFileName + StringTable.str(3718) + sFolderDate2 ;
+                string sFolderDate2 = date1.ToString(StringTable.Get(23533));
+                string fileName = baseFileName + StringTable.Get(3718) + sFolderDate2 ;
                 saveDialog.FileName = fileName;
-                saveDialog.Filter = StringTable.str(15762);
+                saveDialog.Filter = StringTable.Get(15762);
                 if (saveDialog.ShowDialog() == DialogResult.OK)
                 {
                     folderTextBox.Text = saveDialog.FileName;
-                    copyDestination = StringTable.str(3811);
+                    copyDestination = StringTable.Get(3811);
                 }
             }
         }
@@ -200,7 +200,7 @@ namespace WLMConverterWizard
         {
             try
             {
-                baseFileName = StringTable.str(1282);
+                baseFileName = StringTable.Get(1282);
                 if (customNameCheck.Checked)
                 {
                     if (openAfterCheck.Checked)
@@ -223,16 +223,16 @@ namespace WLMConverterWizard
                 formatLabel.Visible = false;
                 folderTextBox.Text = System.Environment.GetFolderPath(System.Environment.SpecialFolder.Desktop);
                 saveDialog.InitialDirectory = folderTextBox.Text;
-                copyDestination = StringTable.str(3811);
+                copyDestination = StringTable.Get(3811);
 
                 
                 string sFolderDate;
                 DateTime date1 = DateTime.Now;
-                sFolderDate = date1.ToString(StringTable.str(1810));
-                string fileName = baseFileName + StringTable.str(3718) + sFolderDate;
+                sFolderDate = date1.ToString(StringTable.Get(1810));
+                string fileName = baseFileName + StringTable.Get(3718) + sFolderDate;
                 saveDialog.FileName = fileName;
 
-                folderTextBox.Text = folderTextBox.Text + StringTable.str(1144) + fileName + StringTable.str(14287);
+                folderTextBox.Text = folderTextBox.Text + StringTable.Get(1144) + fileName + StringTable.Get(14287);
                 if (extendedMode && !isFirstRun)
                 {
                     domainCombo.Items.RemoveAt(31);
@@ -359,22 +359,22 @@ namespace WLMConverterWizard
             }
             try
             {
-                __day = message.DeliveryTime.Day.ToString(StringTable.str(23566));
-                __mo = message.DeliveryTime.Month.ToString(StringTable.str(23566));
+                __day = message.DeliveryTime.Day.ToString(StringTable.Get(23566));
+                __mo = message.DeliveryTime.Month.ToString(StringTable.Get(23566));
                 __year = message.DeliveryTime.Year.ToString();
-                __hour = message.DeliveryTime.Hour.ToString(StringTable.str(23566));
-                __min = message.DeliveryTime.Minute.ToString(StringTable.str(23566));
-                __sec = message.DeliveryTime.Second.ToString(StringTable.str(23566));
+                __hour = message.DeliveryTime.Hour.ToString(StringTable.Get(23566));
+                __min = message.DeliveryTime.Minute.ToString(StringTable.Get(23566));
+                __sec = message.DeliveryTime.Second.ToString(StringTable.Get(23566));
             }
             catch
             {
                 // may prevent exception when Outlook PST is visiular corrupt and no MAPIMessage is returned
-                __day = aspMessage.Date.Day.ToString(StringTable.str(23566));
-                __mo = aspMessage.Date.Month.ToString(StringTable.str(23566));
+                __day = aspMessage.Date.Day.ToString(StringTable.Get(23566));
+                __mo = aspMessage.Date.Month.ToString(StringTable.Get(23566));
                 __year = aspMessage.Date.Year.ToString();
-                __hour = aspMessage.Date.Hour.ToString(StringTable.str(23566));
-                __min = aspMessage.Date.Minute.ToString(StringTable.str(23566));
-                __sec = aspMessage.Date.Second.ToString(StringTable.str(23566));
+                __hour = aspMessage.Date.Hour.ToString(StringTable.Get(23566));
+                __min = aspMessage.Date.Minute.ToString(StringTable.Get(23566));
+                __sec = aspMessage.Date.Second.ToString(StringTable.Get(23566));
             }
 
             if (exportedCount == 0)
@@ -393,43 +393,43 @@ namespace WLMConverterWizard
             }
             else if (exportedCount == 1)
             {
-                sName = __nameS + StringTable.str(3718) + __day + StringTable.str(11872) + __mo + StringTable.str(11872) + __year;
+                sName = __nameS + StringTable.Get(3718) + __day + StringTable.Get(11872) + __mo + StringTable.Get(11872) + __year;
             }
             else if (exportedCount == 2)
             {
-                sName = __nameF + StringTable.str(3718) + __nameS + StringTable.str(3718) + __year + StringTable.str(11872) + __mo + StringTable.str(11872) + __day;
+                sName = __nameF + StringTable.Get(3718) + __nameS + StringTable.Get(3718) + __year + StringTable.Get(11872) + __mo + StringTable.Get(11872) + __day;
             }
             else if (exportedCount == 3)
             {
-                sName = __nameF + StringTable.str(3718) + __nameS + StringTable.str(3718) + __day + StringTable.str(11872) + __mo + StringTable.str(11872) + __year;
+                sName = __nameF + StringTable.Get(3718) + __nameS + StringTable.Get(3718) + __day + StringTable.Get(11872) + __mo + StringTable.Get(11872) + __year;
             }
             else if (exportedCount == 4)
             {
-                sName = __day + StringTable.str(11872) + __mo + StringTable.str(11872) + __year + StringTable.str(3718) + __nameF + StringTable.str(3718) + __nameS;
+                sName = __day + StringTable.Get(11872) + __mo + StringTable.Get(11872) + __year + StringTable.Get(3718) + __nameF + StringTable.Get(3718) + __nameS;
             }
             else if (exportedCount == 5)
             {
-                sName = __year + StringTable.str(11872) + __mo + StringTable.str(11872) + __day + StringTable.str(23571) + __hour + StringTable.str(3718) + __min + StringTable.str(3718) + __sec + StringTable.str(3718) + __nameF + StringTable.str(3718) + __nameS;
+                sName = __year + StringTable.Get(11872) + __mo + StringTable.Get(11872) + __day + StringTable.Get(23571) + __hour + StringTable.Get(3718) + __min + StringTable.Get(3718) + __sec + StringTable.Get(3718) + __nameF + StringTable.Get(3718) + __nameS;
             }
             else if (exportedCount == 6)
             {
-                sName = __year + StringTable.str(11872) + __mo + StringTable.str(11872) + __day + StringTable.str(11872) + __hour + __min;
+                sName = __year + StringTable.Get(11872) + __mo + StringTable.Get(11872) + __day + StringTable.Get(11872) + __hour + __min;
             }
             else if (exportedCount == 7)
             {
-                sName = __nameF + StringTable.str(3718) + __year + StringTable.str(11872) + __mo + StringTable.str(11872) + __day + StringTable.str(11872) + __hour + __min;
+                sName = __nameF + StringTable.Get(3718) + __year + StringTable.Get(11872) + __mo + StringTable.Get(11872) + __day + StringTable.Get(11872) + __hour + __min;
             }
             else if (exportedCount == 8)
             {
-                sName = __mo + StringTable.str(11872) + __day + StringTable.str(11872) + __year + StringTable.str(3718) + __nameS + StringTable.str(3718) + __nameF;
+                sName = __mo + StringTable.Get(11872) + __day + StringTable.Get(11872) + __year + StringTable.Get(3718) + __nameS + StringTable.Get(3718) + __nameF;
             }
             else if (exportedCount == 9)
             {
-                sName = __year + StringTable.str(11872) + __mo + StringTable.str(11872) + __day + StringTable.str(3718) + __nameF + StringTable.str(3718) + __nameS;
+                sName = __year + StringTable.Get(11872) + __mo + StringTable.Get(11872) + __day + StringTable.Get(3718) + __nameF + StringTable.Get(3718) + __nameS;
             }
             else if (exportedCount == 10)
             {
-                sName = __nameL + StringTable.str(3718) + __nameS + StringTable.str(3718) + __day + StringTable.str(11872) + __mo + StringTable.str(11872) + __year;
+                sName = __nameL + StringTable.Get(3718) + __nameS + StringTable.Get(3718) + __day + StringTable.Get(11872) + __mo + StringTable.Get(11872) + __year;
             }
             else if (exportedCount == 11)
             {
