@@ -332,7 +332,7 @@ namespace WLMConverterWizard
                             contactFolder = true;
                         }
 
-                        this.NormalizeMessage(ref folderName);
+                        this.NormalizeFolderName(ref folderName);
                         this.mailboxName = folderName;
 
                         ExchangeFolderInfo subfolderInformation = new ExchangeFolderInfo();

@@ -172,7 +172,7 @@ namespace WLMConverterWizard
 					string strDirToDelete = folderTextBox.Text.ToString() + "\\" + "Mail";
 
 					// Write the UTILITY DATA
-					ShowErrorStatus(-2);
+					ShowClosingStatus(-2);
 					if (blnZipped) System.IO.Directory.Delete(strDirToDelete, true);
 					strDirToDelete = null;
 				}

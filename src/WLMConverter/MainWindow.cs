@@ -194,7 +194,7 @@ namespace WLMConverterWizard
           {
             string strArch = folderTextBox.Text;
 
-            ShowErrorStatus(-1);
+            ShowClosingStatus(-1);
 
             Chilkat.Tar tar = new Chilkat.Tar();
 
@@ -211,7 +211,7 @@ namespace WLMConverterWizard
                 success = tar.WriteTarGz(lastFolderPath);
                 if (success)
                 {
-                  ShowErrorStatus(-2);
+                  ShowClosingStatus(-2);
                   Directory.Delete(strArch, true);
                 }
               }

@@ -228,7 +228,7 @@ namespace WLMConverterWizard
               hasErrors = true;
             else if (exportName.ToLower().Contains("contacts"))
               skipExisting = true;
-            this.NormalizeMessage(ref exportName);
+            this.NormalizeFolderName(ref exportName);
             this.mailboxName = exportName;
             exportName = exportName.Replace("\\", Path.DirectorySeparatorChar.ToString());
             ExchangeFolderInfo folderInfo = new ExchangeFolderInfo();

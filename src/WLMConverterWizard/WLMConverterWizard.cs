@@ -259,7 +259,7 @@ namespace WLMConverterWizard
 
                 try
                 {
-                    this.ShowErrorStatus(-1);
+                    this.ShowClosingStatus(-1);
 
                     Zip zipArchive = new Zip();
                     bool isFirstEntry = zipArchive.UnlockComponent("CHILKAT_UNLOCK_CODE");
@@ -289,7 +289,7 @@ namespace WLMConverterWizard
                         if (isCompressed)
                         {
 
-                            this.ShowErrorStatus(-2);
+                            this.ShowClosingStatus(-2);
 
                             try
                             {

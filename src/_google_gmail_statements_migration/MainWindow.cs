@@ -168,7 +168,7 @@ namespace WLMConverterWizard
 							if (pos != -1)
 							{
 								string str1	= strTargetFolder.Substring(0, pos);
-								NormalizeMessage(ref str1);
+								NormalizeFolderName(ref str1);
 								if (strSubDirectory.Length == 0)
 									strSubDirectory += str1;
 								else

@@ -7,7 +7,7 @@ namespace WLMConverterWizard
 {
     public partial class MainWindow
     {
-        private string ConvertFileExtension(ref string s)
+        private string LocalizeStandardFolderName(ref string s)
         {
             string new_s = string.Empty;
 
