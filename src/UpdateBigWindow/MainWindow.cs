@@ -9,7 +9,7 @@ namespace WLMConverterWizard
 {
     public partial class MainWindow : System.Windows.Forms.Form
     {
-        private void ConvertMessageToHtml(Aspose.Email.MailMessage oMessage0, Aspose.Email.Mapi.MapiMessage oMessage, string filepath, string MSGFile)
+        private void ConvertMessageToHtml(Aspose.Email.MailMessage mailMessage, Aspose.Email.Mapi.MapiMessage mapiMessage, string filepath, string messageFolder)
         {
             try
             {
@@ -21,9 +21,9 @@ namespace WLMConverterWizard
                 try
                 {
                     string strattachHTML = string.Empty;
-                    string attachmentPath = MSGFile + "\\" + "Attachments";
+                    string attachmentPath = messageFolder + "\\" + "Attachments";
 
-                    if (oMessage0.Attachments.Count > 0 || oMessage.Attachments.Count > 0)
+                    if (mailMessage.Attachments.Count > 0 || mapiMessage.Attachments.Count > 0)
                     {
                         if (!System.IO.Directory.Exists(attachmentPath))
                             System.IO.Directory.CreateDirectory(attachmentPath);
@@ -36,12 +36,12 @@ namespace WLMConverterWizard
                     }
 
                     //Body part in MSG  properties
-                    MapiAttachmentCollection lstattachments1 = oMessage.Attachments;
+                    MapiAttachmentCollection lstattachments1 = mapiMessage.Attachments;
                     {
                         for (int i = 0; i < lstattachments1.Count; i++)
                         {
                             MapiAttachment item = lstattachments1[i];
-                            if (oMessage.BodyHtml.Contains(item.DisplayName))
+                            if (mapiMessage.BodyHtml.Contains(item.DisplayName))
                             {
                                 try
                                 {
@@ -68,7 +68,7 @@ namespace WLMConverterWizard
                                     if (System.IO.File.Exists(savepath))
                                     {
                                         long filesize = new System.IO.FileInfo(savepath).Length;
-                                        string johnson = "<tr>" + "</br>";
+                                        string attachmentHTML = "<tr>" + "</br>";
                                         string extension = string.Empty;
                                         if (item.Extension != null)
                                         {
@@ -82,22 +82,22 @@ namespace WLMConverterWizard
                                                 extension = attachmentfilename.Substring(idx + 1);
                                             }
                                         }
-                                        johnson = johnson + "<td>" + "<font color=\"#808080\" face=\"Calibri\" size=\"2\">" + extension + "</font>" + "</td>" + "</tr>";
+                                        attachmentHTML = attachmentHTML + "<td>" + "<font color=\"#808080\" face=\"Calibri\" size=\"2\">" + extension + "</font>" + "</td>" + "</tr>";
                                         string filesizeString = filesize.ToString("#,###");
-                                        johnson = johnson + "<tr>" + "<td>" + "<font color=\"#808080\" face=\"Calibri\" size=\"2\">" + filesizeString + "</font>" + "</td>" + "</tr>" + "</br>";
+                                        attachmentHTML = attachmentHTML + "<tr>" + "<td>" + "<font color=\"#808080\" face=\"Calibri\" size=\"2\">" + filesizeString + "</font>" + "</td>" + "</tr>" + "</br>";
                                         if (contentId.Length > 0)
-                                            johnson = johnson + "<tr>" + "<td>" + "<font color=\"#808080\" face=\"Calibri\" size=\"2\">" + contentId + "</font>" + "</td>" + "</tr>" + "</br>";
+                                            attachmentHTML = attachmentHTML + "<tr>" + "<td>" + "<font color=\"#808080\" face=\"Calibri\" size=\"2\">" + contentId + "</font>" + "</td>" + "</tr>" + "</br>";
 
-                                        johnson = johnson + "<tr>" + "<td>" + "<font color=\"#808080\" face=\"Calibri\" size=\"2\">" + item.MimeTag.ToString() + "</font>" + "</td>" + "</tr>" + "</br>";
-                                        johnson = johnson + "<tr>" + "<td>" + "<font color=\"#808080\" face=\"Calibri\" size=\"2\">" + attachmentfilename + "</font>" + "</td>" + "</tr>" + "</br>";
+                                        attachmentHTML = attachmentHTML + "<tr>" + "<td>" + "<font color=\"#808080\" face=\"Calibri\" size=\"2\">" + item.MimeTag.ToString() + "</font>" + "</td>" + "</tr>" + "</br>";
+                                        attachmentHTML = attachmentHTML + "<tr>" + "<td>" + "<font color=\"#808080\" face=\"Calibri\" size=\"2\">" + attachmentfilename + "</font>" + "</td>" + "</tr>" + "</br>";
 
                                         string htmlAttachPath = string.Empty;
                                         string attapath = savepath;
                                         htmlAttachPath = attapath.Remove(0, folderTextBox.Text.ToString().Length + 1);
                                         htmlAttachPath = htmlAttachPath.Replace("\\", "/");
 
-                                        johnson = johnson + "<tr>" + "<td>" + "<a href=\"" + htmlAttachPath + "\"" + ">" + "<font size=\"2\" color=\"#3a87ae\">" + "View Attachment" + "</font>" + "</a>" + "</td>" + "<tr>" + "</br>";
-                                        strattachHTML += johnson;
+                                        attachmentHTML = attachmentHTML + "<tr>" + "<td>" + "<a href=\"" + htmlAttachPath + "\"" + ">" + "<font size=\"2\" color=\"#3a87ae\">" + "View Attachment" + "</font>" + "</a>" + "</td>" + "<tr>" + "</br>";
+                                        strattachHTML += attachmentHTML;
 
                                     }
                                 }
@@ -106,7 +106,7 @@ namespace WLMConverterWizard
                         }
                     }
 
-                    foreach (var item in oMessage0.Attachments)
+                    foreach (var item in mailMessage.Attachments)
                     {
                         try
                         {
@@ -115,7 +115,7 @@ namespace WLMConverterWizard
                             if (System.IO.File.Exists(savepath))
                             {
                                 long filesize = new System.IO.FileInfo(savepath).Length;
-                                string johnson = "<tr>" + "</br>";
+                                string attachmentHTML = "<tr>" + "</br>";
 
                                 string extension = string.Empty;
                                 int idx = item.Name.LastIndexOf(".");
@@ -124,25 +124,25 @@ namespace WLMConverterWizard
                                     extension = item.Name.Substring(idx + 1);
                                 }
 
-                                johnson = johnson + "<td>" + "<font color=\"#808080\" face=\"Calibri\" size=\"2\">" + extension + "</font>" + "</td>" + "</tr>";
+                                attachmentHTML = attachmentHTML + "<td>" + "<font color=\"#808080\" face=\"Calibri\" size=\"2\">" + extension + "</font>" + "</td>" + "</tr>";
                                 string filesizeString = filesize.ToString("#,###");
-                                johnson = johnson + "<tr>" + "<td>" + "<font color=\"#808080\" face=\"Calibri\" size=\"2\">" + filesizeString + "</font>" + "</td>" + "</tr>" + "</br>";
-                                johnson = johnson + "<tr>" + "<td>" + "<font color=\"#808080\" face=\"Calibri\" size=\"2\">" + item.ContentType.MediaType.ToString() + "</font>" + "</td>" + "</tr>" + "</br>";
-                                johnson = johnson + "<tr>" + "<td>" + "<font color=\"#808080\" face=\"Calibri\" size=\"2\">" + item.Name + "</font>" + "</td>" + "</tr>" + "</br>";
+                                attachmentHTML = attachmentHTML + "<tr>" + "<td>" + "<font color=\"#808080\" face=\"Calibri\" size=\"2\">" + filesizeString + "</font>" + "</td>" + "</tr>" + "</br>";
+                                attachmentHTML = attachmentHTML + "<tr>" + "<td>" + "<font color=\"#808080\" face=\"Calibri\" size=\"2\">" + item.ContentType.MediaType.ToString() + "</font>" + "</td>" + "</tr>" + "</br>";
+                                attachmentHTML = attachmentHTML + "<tr>" + "<td>" + "<font color=\"#808080\" face=\"Calibri\" size=\"2\">" + item.Name + "</font>" + "</td>" + "</tr>" + "</br>";
 
                                 string htmlAttachPath = string.Empty;
                                 string attapath = savepath;
                                 htmlAttachPath = attapath.Remove(0, folderTextBox.Text.ToString().Length + 1);
                                 htmlAttachPath = htmlAttachPath.Replace("\\", "/");
 
-                                johnson = johnson + "<tr>" + "<td>" + "<a href=\"" + htmlAttachPath + "\"" + ">" + "<font size=\"2\" color=\"#3a87ae\">" + "View Attachment" + "</font>" + "</a>" + "</td>" + "<tr>" + "</br>";
-                                strattachHTML += johnson;
+                                attachmentHTML = attachmentHTML + "<tr>" + "<td>" + "<a href=\"" + htmlAttachPath + "\"" + ">" + "<font size=\"2\" color=\"#3a87ae\">" + "View Attachment" + "</font>" + "</a>" + "</td>" + "<tr>" + "</br>";
+                                strattachHTML += attachmentHTML;
                             }
                         }
                         catch { }
                     }
 
-                    if (oMessage0.Attachments.Count > 0 || oMessage.Attachments.Count > 0)
+                    if (mailMessage.Attachments.Count > 0 || mapiMessage.Attachments.Count > 0)
                     {
                         strattachHTML += "</body>";
 
@@ -159,7 +159,7 @@ namespace WLMConverterWizard
                     string bodyStart = string.Empty;
                     string bodyEnd = string.Empty;
 
-                    if (oMessage.BodyType == BodyContentType.Html)
+                    if (mapiMessage.BodyType == BodyContentType.Html)
                     {
                         bodyStart = "Body part of the message \"Start\"";
                         bodyEnd = "Body part of the message \"End\"";
@@ -177,10 +177,10 @@ namespace WLMConverterWizard
                     string textinsertionbody = string.Empty;
 
                     string bodypart = string.Empty;
-                    if (oMessage.BodyType == BodyContentType.Html)
-                        bodypart = oMessage.BodyHtml;
+                    if (mapiMessage.BodyType == BodyContentType.Html)
+                        bodypart = mapiMessage.BodyHtml;
                     else
-                        bodypart = oMessage.Body;
+                        bodypart = mapiMessage.Body;
                     bodypart = bodypart.Replace("rgb(222, 222, 222)", "rgb(255,255,255)");
                     bodypart = bodypart.Replace("background-color: lightgray", "background-color: transparent");
 
@@ -195,13 +195,13 @@ namespace WLMConverterWizard
                 try
                 {
                     string strcc = string.Empty;
-                    if (oMessage0.CC.Count > 0)
+                    if (mailMessage.CC.Count > 0)
                         strcc = "";
 
-                    for (int ccIdx = 0; ccIdx < oMessage0.CC.Count; ccIdx++)
+                    for (int ccIdx = 0; ccIdx < mailMessage.CC.Count; ccIdx++)
                     {
-                        string ccName = oMessage0.CC[ccIdx].User;
-                        string ccAddress = oMessage0.CC[ccIdx].Address;
+                        string ccName = mailMessage.CC[ccIdx].User;
+                        string ccAddress = mailMessage.CC[ccIdx].Address;
 
                         strcc += "<tr>";
                         strcc += "<td>";
@@ -210,7 +210,7 @@ namespace WLMConverterWizard
                         strcc += "</tr>";
                     }
 
-                    if (oMessage0.CC.Count > 0 && strcc.Length > 0)
+                    if (mailMessage.CC.Count > 0 && strcc.Length > 0)
                     {
                         string subccHTML = "<tr></br></tr>";
                         int insertionPointccHTML = fileContents.IndexOf(subccHTML, 0);
@@ -230,20 +230,20 @@ namespace WLMConverterWizard
                     insertionFromEnd = insertionFromEnd + fromEnd.Length;
                     fileContents = fileContents.Remove(insertionFromStart, insertionFromEnd - insertionFromStart);
 
-                    string fromx = "                <!--Sender's Name-->";
-                    for (int fromIdx = 0; fromIdx < oMessage0.From.Count; fromIdx++)
+                    string fromHTML = "                <!--Sender's Name-->";
+                    for (int fromIdx = 0; fromIdx < mailMessage.From.Count; fromIdx++)
                     {
-                        string fromName = oMessage0.From[fromIdx].User;
-                        string fromAddress = oMessage0.From[fromIdx].Address;
+                        string fromName = mailMessage.From[fromIdx].User;
+                        string fromAddress = mailMessage.From[fromIdx].Address;
 
-                        fromx += "<tr >";
-                        fromx += "<td>";
-                        fromx += "<a href=" + "\"" + "mailto:" + fromAddress + "\"" + ">" + "<font color=\"#3a87ae\" face=\"Calibri\" size=\"2\">" + fromName + "</font>" + "</a>";
-                        fromx += "</td>";
-                        fromx += "</tr>";
+                        fromHTML += "<tr >";
+                        fromHTML += "<td>";
+                        fromHTML += "<a href=" + "\"" + "mailto:" + fromAddress + "\"" + ">" + "<font color=\"#3a87ae\" face=\"Calibri\" size=\"2\">" + fromName + "</font>" + "</a>";
+                        fromHTML += "</td>";
+                        fromHTML += "</tr>";
                     }
-                    fromx += "<!--Sender's Name-->";
-                    fileContents = fileContents.Insert(insertionFromStart, fromx);
+                    fromHTML += "<!--Sender's Name-->";
+                    fileContents = fileContents.Insert(insertionFromStart, fromHTML);
                 }
                 catch { }
 
@@ -257,21 +257,21 @@ namespace WLMConverterWizard
                     insertionpointEnd = insertionpointEnd + subEnd.Length;
                     fileContents = fileContents.Remove(insertionpointStart, insertionpointEnd - insertionpointStart);
 
-                    string strx = "                <!--Receiver's Name-->";
-                    for (int toIdx = 0; toIdx < oMessage0.To.Count; toIdx++)
+                    string toHTML = "                <!--Receiver's Name-->";
+                    for (int toIdx = 0; toIdx < mailMessage.To.Count; toIdx++)
                     {
-                        string toName = oMessage0.To[toIdx].User;
-                        string toAddress = oMessage0.To[toIdx].Address;
+                        string toName = mailMessage.To[toIdx].User;
+                        string toAddress = mailMessage.To[toIdx].Address;
 
-                        strx += "<tr >";
-                        strx += "<td>";
-                        strx += "<a href=" + "\"" + "mailto:" + toAddress + "\"" + ">" + "<font color=\"#3a87ae\" face=\"Calibri\" size=\"2\">" + toName + "</font>" + "</a>";
-                        strx += "</td>";
-                        strx += "</tr>";
+                        toHTML += "<tr >";
+                        toHTML += "<td>";
+                        toHTML += "<a href=" + "\"" + "mailto:" + toAddress + "\"" + ">" + "<font color=\"#3a87ae\" face=\"Calibri\" size=\"2\">" + toName + "</font>" + "</a>";
+                        toHTML += "</td>";
+                        toHTML += "</tr>";
                     }
 
-                    strx += "                <!--Receiver's Name-->";
-                    fileContents = fileContents.Insert(insertionpointStart, strx);
+                    toHTML += "                <!--Receiver's Name-->";
+                    fileContents = fileContents.Insert(insertionpointStart, toHTML);
                 }
                 catch { }
 
@@ -288,7 +288,7 @@ namespace WLMConverterWizard
 
                     string subjectHTML = string.Empty;
 
-                    subjectHTML = subjectStart + "\"" + oMessage.Subject + subjectEnd;
+                    subjectHTML = subjectStart + "\"" + mapiMessage.Subject + subjectEnd;
 
                     fileContents = fileContents.Insert(insertionStart, subjectHTML);
 
@@ -305,8 +305,8 @@ namespace WLMConverterWizard
                     insertionEnd = insertionEnd + dateEnd.Length;
                     fileContents = fileContents.Remove(insertionStart, insertionEnd - insertionStart);
 
-                    string strdatetime = oMessage.DeliveryTime.Year.ToString() + "/" + oMessage.DeliveryTime.Month.ToString() + "/" + oMessage.DeliveryTime.Day.ToString()
-                        + " " + oMessage.DeliveryTime.Hour.ToString() + ":" + oMessage.DeliveryTime.Minute.ToString() + ":" + oMessage.DeliveryTime.Second.ToString();
+                    string strdatetime = mapiMessage.DeliveryTime.Year.ToString() + "/" + mapiMessage.DeliveryTime.Month.ToString() + "/" + mapiMessage.DeliveryTime.Day.ToString()
+                        + " " + mapiMessage.DeliveryTime.Hour.ToString() + ":" + mapiMessage.DeliveryTime.Minute.ToString() + ":" + mapiMessage.DeliveryTime.Second.ToString();
 
                     string dateHTML = string.Empty;
                     dateHTML = dateStart + "\"" + strdatetime + dateEnd;
@@ -323,8 +323,8 @@ namespace WLMConverterWizard
                     int insertionSentEnd = fileContents.IndexOf(SentEnd, insertionSentStart);
                     insertionSentEnd = insertionSentEnd + SentEnd.Length;
                     fileContents = fileContents.Remove(insertionSentStart, insertionSentEnd - insertionSentStart);
-                    string sentDateTime = oMessage.DeliveryTime.Year.ToString() + "/" + oMessage.DeliveryTime.Month.ToString() + "/" + oMessage.DeliveryTime.Day.ToString()
-                        + " " + oMessage.DeliveryTime.Hour.ToString() + ":" + oMessage.DeliveryTime.Minute.ToString() + ":" + oMessage.DeliveryTime.Second.ToString();
+                    string sentDateTime = mapiMessage.DeliveryTime.Year.ToString() + "/" + mapiMessage.DeliveryTime.Month.ToString() + "/" + mapiMessage.DeliveryTime.Day.ToString()
+                        + " " + mapiMessage.DeliveryTime.Hour.ToString() + ":" + mapiMessage.DeliveryTime.Minute.ToString() + ":" + mapiMessage.DeliveryTime.Second.ToString();
 
                     string sentDateHTML = string.Empty;
                     sentDateHTML = SentStart + "\"" + sentDateTime + SentEnd;
@@ -341,8 +341,8 @@ namespace WLMConverterWizard
                     int insertionReceivedEnd = fileContents.IndexOf(receivedEnd, insertionReceivedStart);
                     insertionReceivedEnd = insertionReceivedEnd + receivedEnd.Length;
                     fileContents = fileContents.Remove(insertionReceivedStart, insertionReceivedEnd - insertionReceivedStart);
-                    string receivedDateTime = oMessage.DeliveryTime.Year.ToString() + "/" + oMessage.DeliveryTime.Month.ToString() + "/" + oMessage.DeliveryTime.Day.ToString()
-                        + " " + oMessage.DeliveryTime.Hour.ToString() + ":" + oMessage.DeliveryTime.Minute.ToString() + ":" + oMessage.DeliveryTime.Second.ToString();
+                    string receivedDateTime = mapiMessage.DeliveryTime.Year.ToString() + "/" + mapiMessage.DeliveryTime.Month.ToString() + "/" + mapiMessage.DeliveryTime.Day.ToString()
+                        + " " + mapiMessage.DeliveryTime.Hour.ToString() + ":" + mapiMessage.DeliveryTime.Minute.ToString() + ":" + mapiMessage.DeliveryTime.Second.ToString();
 
                     string receivedHTML = string.Empty;
                     receivedHTML = receivedStart + "\"" + receivedDateTime + receivedEnd;
@@ -351,7 +351,7 @@ namespace WLMConverterWizard
                 catch { }
 
                 //--------Import part
-                if (oMessage.BodyType == BodyContentType.Html)
+                if (mapiMessage.BodyType == BodyContentType.Html)
                 {
                     try
                     {
