@@ -7,17 +7,17 @@ namespace WLMConverterWizard
 {
     public partial class MainWindow : Form
     {
-        private string BuildFileName(MapiMessage objMsg, MailMessage objMssg, int counter)
+        private string BuildFileName(MapiMessage mapiMessage, MailMessage mailMessage, int counter)
         {
             string outputFileName = string.Empty;
             string subject = string.Empty, sender = string.Empty;
             string dateday = string.Empty, datemonth = string.Empty, dateyear = string.Empty, datehr = string.Empty, datemin = string.Empty, datesec = string.Empty;
-            string reciver = string.Empty;
+            string receiver = string.Empty;
             try
             {
-                if (objMssg.Subject.ToString().Length > 0)
+                if (mailMessage.Subject.ToString().Length > 0)
                 {
-                    subject = objMssg.Subject.ToString();
+                    subject = mailMessage.Subject.ToString();
 
                     subject = subject.Trim();
                     subject = subject.Replace(':', '_');
@@ -39,9 +39,9 @@ namespace WLMConverterWizard
             }
             try
             {
-                if (objMssg.From.ToString().Length > 0)
+                if (mailMessage.From.ToString().Length > 0)
                 {
-                    sender = objMssg.From.ToString();
+                    sender = mailMessage.From.ToString();
                     sender = sender.Trim();
                     sender = sender.Replace(':', '_');
                     sender = sender.Replace('*', '_');
@@ -62,22 +62,22 @@ namespace WLMConverterWizard
 
             try
             {
-                reciver = objMssg.To[0].Address;
+                receiver = mailMessage.To[0].Address;
 
-                if (reciver.Length == 0)
-                    reciver = objMssg.To[0].DisplayName;
-                reciver = reciver.Trim();
-                reciver = reciver.Replace(':', '_');
-                reciver = reciver.Replace('*', '_');
-                reciver = reciver.Replace('?', '_');
-                reciver = reciver.Replace('>', '_');
-                reciver = reciver.Replace('<', '_');
-                reciver = reciver.Replace('|', '_');
-                reciver = reciver.Replace('"', '_');
-                reciver = reciver.Replace('\\', '_');
-                reciver = reciver.Replace('/', '_');
-                reciver = reciver.Replace('\t', '_');
-                reciver = reciver.Replace('\n', '_');
+                if (receiver.Length == 0)
+                    receiver = mailMessage.To[0].DisplayName;
+                receiver = receiver.Trim();
+                receiver = receiver.Replace(':', '_');
+                receiver = receiver.Replace('*', '_');
+                receiver = receiver.Replace('?', '_');
+                receiver = receiver.Replace('>', '_');
+                receiver = receiver.Replace('<', '_');
+                receiver = receiver.Replace('|', '_');
+                receiver = receiver.Replace('"', '_');
+                receiver = receiver.Replace('\\', '_');
+                receiver = receiver.Replace('/', '_');
+                receiver = receiver.Replace('\t', '_');
+                receiver = receiver.Replace('\n', '_');
             }
             catch
             {
@@ -86,32 +86,32 @@ namespace WLMConverterWizard
             int t;
             try
             {
-                t = objMsg.DeliveryTime.Day;
+                t = mapiMessage.DeliveryTime.Day;
                 dateday = t.ToString("00");
-                t = objMsg.DeliveryTime.Month;
+                t = mapiMessage.DeliveryTime.Month;
                 datemonth = t.ToString("00");
-                t = objMsg.DeliveryTime.Year;
+                t = mapiMessage.DeliveryTime.Year;
                 dateyear = t.ToString();
-                t = objMsg.DeliveryTime.Hour;
+                t = mapiMessage.DeliveryTime.Hour;
                 datehr = t.ToString("00");
-                t = objMsg.DeliveryTime.Minute;
+                t = mapiMessage.DeliveryTime.Minute;
                 datemin = t.ToString("00");
-                t = objMsg.DeliveryTime.Second;
+                t = mapiMessage.DeliveryTime.Second;
                 datesec = t.ToString("00");
             }
             catch
             {
-                t = objMssg.Date.Day;
+                t = mailMessage.Date.Day;
                 dateday = t.ToString("00");
-                t = objMssg.Date.Month;
+                t = mailMessage.Date.Month;
                 datemonth = t.ToString("00");
-                t = objMssg.Date.Year;
+                t = mailMessage.Date.Year;
                 dateyear = t.ToString();
-                t = objMssg.Date.Hour;
+                t = mailMessage.Date.Hour;
                 datehr = t.ToString("00");
-                t = objMssg.Date.Minute;
+                t = mailMessage.Date.Minute;
                 datemin = t.ToString("00");
-                t = objMssg.Date.Second;
+                t = mailMessage.Date.Second;
                 datesec = t.ToString("00");
             }
 
@@ -153,7 +153,7 @@ namespace WLMConverterWizard
             }
             else if (exportedCount == 9)
             {   /*RecieverMail_SbujectName*/
-                outputFileName = reciver + " " + subject + " " + dateday + "-" + datemonth + "-" + dateyear;
+                outputFileName = receiver + " " + subject + " " + dateday + "-" + datemonth + "-" + dateyear;
             }
             else if (exportedCount == 10)
             {   /*NumberOnly*/
