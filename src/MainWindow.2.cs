@@ -21,7 +21,7 @@ namespace WLMConverterWizard
         {
             return (text ?? string.Empty).Replace("\"", "\"\"");
         }
-        private String ContactToCsvLine(MapiContact cont)
+        private String ContactToCsvLine(MapiContact contact)
         {
             string ms = "";
             String ErrMsg = StringTable.Get(30399);
@@ -31,11 +31,11 @@ namespace WLMConverterWizard
                 char c = '"', cd = ',';
                 try
                 {
-                    ms = ms + c.ToString() + CsvText(cont.NameInfo.DisplayNamePrefix) + c.ToString() + cd.ToString();
-                    ms = ms + c.ToString() + CsvText(cont.NameInfo.GivenName) + c.ToString() + cd.ToString();
-                    ms = ms + c.ToString() + CsvText(cont.NameInfo.MiddleName) + c.ToString() + cd.ToString();
-                    ms = ms + c.ToString() + CsvText(cont.NameInfo.Surname) + c.ToString() + cd.ToString();
-                    ms = ms + c.ToString() + CsvText(cont.NameInfo.Generation) + c.ToString() + cd.ToString();
+                    ms = ms + c.ToString() + CsvText(contact.NameInfo.DisplayNamePrefix) + c.ToString() + cd.ToString();
+                    ms = ms + c.ToString() + CsvText(contact.NameInfo.GivenName) + c.ToString() + cd.ToString();
+                    ms = ms + c.ToString() + CsvText(contact.NameInfo.MiddleName) + c.ToString() + cd.ToString();
+                    ms = ms + c.ToString() + CsvText(contact.NameInfo.Surname) + c.ToString() + cd.ToString();
+                    ms = ms + c.ToString() + CsvText(contact.NameInfo.Generation) + c.ToString() + cd.ToString();
                 }
                 catch
                 {
@@ -47,9 +47,9 @@ namespace WLMConverterWizard
                 }
                 try
                 {
-                    ms = ms + c.ToString() + CsvText(cont.ProfessionalInfo.CompanyName) + c.ToString() + cd.ToString();
-                    ms = ms + c.ToString() + CsvText(cont.ProfessionalInfo.DepartmentName) + c.ToString() + cd.ToString();
-                    ms = ms + c.ToString() + CsvText(cont.ProfessionalInfo.Title) + c.ToString() + cd.ToString();
+                    ms = ms + c.ToString() + CsvText(contact.ProfessionalInfo.CompanyName) + c.ToString() + cd.ToString();
+                    ms = ms + c.ToString() + CsvText(contact.ProfessionalInfo.DepartmentName) + c.ToString() + cd.ToString();
+                    ms = ms + c.ToString() + CsvText(contact.ProfessionalInfo.Title) + c.ToString() + cd.ToString();
                 }
 
                 catch
@@ -60,7 +60,7 @@ namespace WLMConverterWizard
                 }
                 try
                 {
-                    ms = ms + c.ToString() + CsvText(cont.PhysicalAddresses.WorkAddress.Street) + c.ToString() + cd.ToString();
+                    ms = ms + c.ToString() + CsvText(contact.PhysicalAddresses.WorkAddress.Street) + c.ToString() + cd.ToString();
                 }
                 catch
                 {
@@ -70,10 +70,10 @@ namespace WLMConverterWizard
                 ms += cd.ToString();
                 try
                 {
-                    ms = ms + c.ToString() + CsvText(cont.PhysicalAddresses.WorkAddress.City) + c.ToString() + cd.ToString();
-                    ms = ms + c.ToString() + CsvText(cont.PhysicalAddresses.WorkAddress.StateOrProvince) + c.ToString() + cd.ToString();
-                    ms = ms + c.ToString() + CsvText(cont.PhysicalAddresses.WorkAddress.PostalCode) + c.ToString() + cd.ToString();
-                    ms = ms + c.ToString() + CsvText(cont.PhysicalAddresses.WorkAddress.Country) + c.ToString() + cd.ToString();
+                    ms = ms + c.ToString() + CsvText(contact.PhysicalAddresses.WorkAddress.City) + c.ToString() + cd.ToString();
+                    ms = ms + c.ToString() + CsvText(contact.PhysicalAddresses.WorkAddress.StateOrProvince) + c.ToString() + cd.ToString();
+                    ms = ms + c.ToString() + CsvText(contact.PhysicalAddresses.WorkAddress.PostalCode) + c.ToString() + cd.ToString();
+                    ms = ms + c.ToString() + CsvText(contact.PhysicalAddresses.WorkAddress.Country) + c.ToString() + cd.ToString();
                 }
 
                 catch
@@ -85,7 +85,7 @@ namespace WLMConverterWizard
                 }
                 try
                 {
-                    ms = ms + c.ToString() + CsvText(cont.PhysicalAddresses.HomeAddress.Street) + c.ToString() + cd.ToString();
+                    ms = ms + c.ToString() + CsvText(contact.PhysicalAddresses.HomeAddress.Street) + c.ToString() + cd.ToString();
                 }
                 catch
                 {
@@ -96,10 +96,10 @@ namespace WLMConverterWizard
                 ms += cd.ToString();
                 try
                 {
-                    ms = ms + c.ToString() + CsvText(cont.PhysicalAddresses.HomeAddress.City) + c.ToString() + cd.ToString();
-                    ms = ms + c.ToString() + CsvText(cont.PhysicalAddresses.HomeAddress.StateOrProvince) + c.ToString() + cd.ToString();
-                    ms = ms + c.ToString() + CsvText(cont.PhysicalAddresses.HomeAddress.PostalCode) + c.ToString() + cd.ToString();
-                    ms = ms + c.ToString() + CsvText(cont.PhysicalAddresses.HomeAddress.Country) + c.ToString() + cd.ToString();
+                    ms = ms + c.ToString() + CsvText(contact.PhysicalAddresses.HomeAddress.City) + c.ToString() + cd.ToString();
+                    ms = ms + c.ToString() + CsvText(contact.PhysicalAddresses.HomeAddress.StateOrProvince) + c.ToString() + cd.ToString();
+                    ms = ms + c.ToString() + CsvText(contact.PhysicalAddresses.HomeAddress.PostalCode) + c.ToString() + cd.ToString();
+                    ms = ms + c.ToString() + CsvText(contact.PhysicalAddresses.HomeAddress.Country) + c.ToString() + cd.ToString();
                 }
                 catch
                 {
@@ -118,8 +118,8 @@ namespace WLMConverterWizard
                 ms += cd.ToString();
                 try
                 {
-                    ms = ms + c.ToString() + CsvText(cont.ElectronicAddresses.BusinessFax.FaxNumber) + c.ToString() + cd.ToString();
-                    ms = ms + c.ToString() + CsvText(cont.Telephones.BusinessTelephoneNumber) + c.ToString() + cd.ToString();
+                    ms = ms + c.ToString() + CsvText(contact.ElectronicAddresses.BusinessFax.FaxNumber) + c.ToString() + cd.ToString();
+                    ms = ms + c.ToString() + CsvText(contact.Telephones.BusinessTelephoneNumber) + c.ToString() + cd.ToString();
                 }
 
                 catch
@@ -134,7 +134,7 @@ namespace WLMConverterWizard
                 ms += cd.ToString();
                 try
                 {
-                    ms = ms + c.ToString() + CsvText(cont.Telephones.HomeTelephoneNumber) + c.ToString() + cd.ToString();
+                    ms = ms + c.ToString() + CsvText(contact.Telephones.HomeTelephoneNumber) + c.ToString() + cd.ToString();
                 }
                 catch
                 {
@@ -145,7 +145,7 @@ namespace WLMConverterWizard
                 ms += cd.ToString();
                 try
                 {
-                    ms = ms + c.ToString() + CsvText(cont.Telephones.MobileTelephoneNumber) + c.ToString() + cd.ToString();
+                    ms = ms + c.ToString() + CsvText(contact.Telephones.MobileTelephoneNumber) + c.ToString() + cd.ToString();
                 }
                 catch
                 {
@@ -169,7 +169,7 @@ namespace WLMConverterWizard
                 ms += cd.ToString();
                 try
                 {
-                    ms = ms + c.ToString() + CsvText(cont.ElectronicAddresses.Email1.EmailAddress) + c.ToString() + cd.ToString();
+                    ms = ms + c.ToString() + CsvText(contact.ElectronicAddresses.Email1.EmailAddress) + c.ToString() + cd.ToString();
                 }
                 catch
                 {
@@ -185,7 +185,7 @@ namespace WLMConverterWizard
                 ms += cd.ToString();
                 try
                 {
-                    ms = ms + c.ToString() + cont.PersonalInfo.Gender.ToString() + c.ToString() + cd.ToString();
+                    ms = ms + c.ToString() + contact.PersonalInfo.Gender.ToString() + c.ToString() + cd.ToString();
                 }
                 catch
                 {
@@ -203,7 +203,7 @@ namespace WLMConverterWizard
                 ms += cd.ToString();
                 try
                 {
-                    ms = ms + c.ToString() + CsvText(cont.PersonalInfo.Notes) + c.ToString() + cd.ToString();
+                    ms = ms + c.ToString() + CsvText(contact.PersonalInfo.Notes) + c.ToString() + cd.ToString();
                 }
                 catch
                 {
@@ -216,7 +216,7 @@ namespace WLMConverterWizard
             }
             return ms;
         }
-        private String CalendarToCsvLine(MapiCalendar cont)
+        private String CalendarToCsvLine(MapiCalendar calendar)
         {
             string ms = "";
             String ErrMsg = StringTable.Get(30399);
@@ -225,7 +225,7 @@ namespace WLMConverterWizard
                 char c = '"', cd = ',';
                 try
                 {
-                    ms = ms + c.ToString() + CsvText(cont.Subject) + c.ToString() + cd.ToString();
+                    ms = ms + c.ToString() + CsvText(calendar.Subject) + c.ToString() + cd.ToString();
                 }
                 catch
                 {
@@ -233,7 +233,7 @@ namespace WLMConverterWizard
                 }
                 try
                 {
-                    DateTime strStartDate = Convert.ToDateTime(cont.StartDate);
+                    DateTime strStartDate = Convert.ToDateTime(calendar.StartDate);
                     ms = ms + c.ToString() + strStartDate + c.ToString() + cd.ToString();
                 }
                 catch
@@ -242,7 +242,7 @@ namespace WLMConverterWizard
                 }
                 try
                 {
-                    DateTime strEndDate = Convert.ToDateTime(cont.EndDate);
+                    DateTime strEndDate = Convert.ToDateTime(calendar.EndDate);
                     ms = ms + c.ToString() + strEndDate + c.ToString() + cd.ToString();
                 }
                 catch
@@ -251,7 +251,7 @@ namespace WLMConverterWizard
                 }
                 try
                 {
-                    Boolean strIsAllDay = cont.IsAllDay;
+                    Boolean strIsAllDay = calendar.IsAllDay;
                     ms = ms + c.ToString() + strIsAllDay + c.ToString() + cd.ToString();
                 }
                 catch
@@ -260,7 +260,7 @@ namespace WLMConverterWizard
                 }
                 try
                 {
-                    Boolean strremset = cont.ReminderSet;
+                    Boolean strremset = calendar.ReminderSet;
                     if (strremset)
                         ms = ms + c.ToString() + StringTable.Get(30406) + c.ToString() + cd.ToString();
                     else
@@ -272,7 +272,7 @@ namespace WLMConverterWizard
                 }
                 try
                 {
-                    String strremtime = cont.ReminderFileParameter;
+                    String strremtime = calendar.ReminderFileParameter;
                     ms = ms + c.ToString() + CsvText(strremtime) + c.ToString() + cd.ToString();
                 }
                 catch
@@ -283,7 +283,7 @@ namespace WLMConverterWizard
                 ms += cd.ToString();
                 try
                 {
-                    String strbill = cont.Billing;
+                    String strbill = calendar.Billing;
                     ms = ms + c.ToString() + CsvText(strbill) + c.ToString() + cd.ToString();
                 }
                 catch
@@ -292,7 +292,7 @@ namespace WLMConverterWizard
                 }
                 try
                 {
-                    String[] lstCat = cont.Categories;
+                    String[] lstCat = calendar.Categories;
                     ms = ms + c.ToString() + CsvText(lstCat[0]) + c.ToString() + cd.ToString();
                 }
                 catch
@@ -301,7 +301,7 @@ namespace WLMConverterWizard
                 }
                 try
                 {
-                    String strLocation = cont.Location;
+                    String strLocation = calendar.Location;
                     ms = ms + c.ToString() + CsvText(strLocation) + c.ToString() + cd.ToString();
                 }
                 catch
@@ -310,7 +310,7 @@ namespace WLMConverterWizard
                 }
                 try
                 {
-                    String strMile = cont.Mileage;
+                    String strMile = calendar.Mileage;
                     ms = ms + c.ToString() + CsvText(strMile) + c.ToString() + cd.ToString();
                 }
                 catch
@@ -324,7 +324,7 @@ namespace WLMConverterWizard
             }
             return ms;
         }
-        private String MessageToCsvLine(MapiMessage prop, MailMessage msg, String FolderLocation)
+        private String MessageToCsvLine(MapiMessage mapiMessage, MailMessage msg, String FolderLocation)
         {
             string ms = "";
             String ErrMsg = StringTable.Get(30399);
@@ -333,7 +333,7 @@ namespace WLMConverterWizard
                 char c = '"', cd = ',';
                 try
                 {
-                    DateTime m_Received = prop.DeliveryTime;
+                    DateTime m_Received = mapiMessage.DeliveryTime;
                     ms = ms + c.ToString() + m_Received + c.ToString() + cd.ToString();
                 }
                 catch
@@ -342,7 +342,7 @@ namespace WLMConverterWizard
                 }
                 try
                 {
-                    ms = ms + c.ToString() + CsvText(prop.Subject) + c.ToString() + cd.ToString();
+                    ms = ms + c.ToString() + CsvText(mapiMessage.Subject) + c.ToString() + cd.ToString();
                 }
                 catch
                 {
@@ -350,7 +350,7 @@ namespace WLMConverterWizard
                 }
                 try
                 {
-                    String m_body = prop.Body;
+                    String m_body = mapiMessage.Body;
                     m_body = m_body.Replace(StringTable.Get(26036), "");
                     if (m_body.Length > 32500)
                         m_body = m_body.Remove(32500);
@@ -362,7 +362,7 @@ namespace WLMConverterWizard
                 }
                 try
                 {
-                    String m_from = prop.SenderEmailAddress;
+                    String m_from = mapiMessage.SenderEmailAddress;
                     m_from = m_from.Replace(StringTable.Get(26036), "");
                     m_from = m_from.Replace(StringTable.Get(30418), StringTable.Get(26117));
                     ms = ms + c.ToString() + CsvText(m_from) + c.ToString() + cd.ToString();
@@ -373,7 +373,7 @@ namespace WLMConverterWizard
                 }
                 try
                 {
-                    String m_to = prop.DisplayTo;
+                    String m_to = mapiMessage.DisplayTo;
                     m_to = m_to.Replace(StringTable.Get(26036), "");
                     m_to = m_to.Replace(StringTable.Get(30418), StringTable.Get(26117));
                     ms = ms + c.ToString() + CsvText(m_to) + c.ToString() + cd.ToString();
@@ -384,7 +384,7 @@ namespace WLMConverterWizard
                 }
                 try
                 {
-                    String m_cc = prop.DisplayCc;
+                    String m_cc = mapiMessage.DisplayCc;
                     m_cc = m_cc.Replace(StringTable.Get(26036), "");
                     m_cc = m_cc.Replace(StringTable.Get(30418), StringTable.Get(26117));
                     ms = ms + c.ToString() + CsvText(m_cc) + c.ToString() + cd.ToString();
@@ -396,7 +396,7 @@ namespace WLMConverterWizard
                 try
                 {
                     String attachnames = string.Empty;
-                    foreach (MapiAttachment _att in prop.Attachments)
+                    foreach (MapiAttachment _att in mapiMessage.Attachments)
                     {
                         string _attachName = string.Empty;
                         if (_att.LongFileName != null)
@@ -428,7 +428,7 @@ namespace WLMConverterWizard
                 try
                 {
                     String attachpath = string.Empty;
-                    foreach (MapiAttachment _att in prop.Attachments)
+                    foreach (MapiAttachment _att in mapiMessage.Attachments)
                     {
                         string _attachName = string.Empty;
                         if (_att.LongFileName != null)
@@ -507,9 +507,9 @@ namespace WLMConverterWizard
             {
             }
         }
-        private bool MatchesFilters(Aspose.Email.Mapi.MapiMessage prop, string msgFrom, DateTime dtEmailSendDate)
+        private bool MatchesFilters(Aspose.Email.Mapi.MapiMessage mapiMessage, string msgFrom, DateTime dtEmailSendDate)
         {
-            MapiMessage ms = prop;
+            MapiMessage ms = mapiMessage;
             string subject = ms.Subject;
 
             string FromEmailAddress = string.Empty;
@@ -537,14 +537,14 @@ namespace WLMConverterWizard
             else
                 emailMessageDate = ms.DeliveryTime.Date;
 
-           int Counter = 0;
-            int ConsumeFilter = 0;
+           int activeFilters = 0;
+            int matchedFilters = 0;
 
             try
             {
                 if (FilterBySubject.Checked)
                 {
-                    Counter++;
+                    activeFilters++;
 
                     if (subject.Length > 0)
                     {
@@ -567,7 +567,7 @@ namespace WLMConverterWizard
                     {
                         if (subject.ToLower().IndexOf(SearchKey.ToLower(), 0) != -1)
                         {
-                            ConsumeFilter++;
+                            matchedFilters++;
                         }
                     }
                 }
@@ -581,7 +581,7 @@ namespace WLMConverterWizard
             {
                 if (FilterByFolder.Checked)
                 {
-                    Counter++;
+                    activeFilters++;
                     if (FromEmailAddress.Length > 0)
                     {
                         FromEmailAddress.Trim();
@@ -603,7 +603,7 @@ namespace WLMConverterWizard
                     {
                         if (FromEmailAddress.ToLower().IndexOf(SearchKey.ToLower(), 0) != -1)
                         {
-                            ConsumeFilter++;
+                            matchedFilters++;
                         }
                     }
                 }
@@ -616,7 +616,7 @@ namespace WLMConverterWizard
             {
                 if (FilterByRecipient.Checked)
                 {
-                    Counter++;
+                    activeFilters++;
                     if (ToEmailAddress.Length > 0)
                     {
                         String str = ToEmailAddress.Trim();
@@ -637,7 +637,7 @@ namespace WLMConverterWizard
                     {
                         if (ToEmailAddress.ToLower().IndexOf(SearchKey.ToLower(), 0) != -1)
                         {
-                            ConsumeFilter++;
+                            matchedFilters++;
                         }
                     }
 
@@ -651,23 +651,23 @@ namespace WLMConverterWizard
             {
                 if (FilterByDate.Checked)
                 {
-                    Counter++;
+                    activeFilters++;
 
-                    DateTime dtTest = this.StartDatePicker.Value;
+                    DateTime startDate = this.StartDatePicker.Value;
 
-                    DateTime date = this.EndDatePicker.Value;
+                    DateTime endDate = this.EndDatePicker.Value;
 
-                    DateTime cmp1 = new DateTime(dtTest.Year, dtTest.Month, dtTest.Day);
+                    DateTime cmp1 = new DateTime(startDate.Year, startDate.Month, startDate.Day);
                     DateTime cmp2 = new DateTime(emailMessageDate.Year, emailMessageDate.Month, emailMessageDate.Day);
 
                     int result1 = DateTime.Compare(cmp2, cmp1);
                     if (!(result1 < 0))
                     {
-                        DateTime cmp3 = new DateTime(date.Year, date.Month, date.Day);
+                        DateTime cmp3 = new DateTime(endDate.Year, endDate.Month, endDate.Day);
                         result1 = DateTime.Compare(cmp2, cmp3);
                         if (result1 <= 0)
                         {
-                            ConsumeFilter++;
+                            matchedFilters++;
                         }
                     }
                 }
@@ -679,13 +679,13 @@ namespace WLMConverterWizard
 
 
 
-            if (Counter == 0)
+            if (activeFilters == 0)
                 return true;
             else
             {
-                if (ConsumeFilter > 0)
+                if (matchedFilters > 0)
                 {
-                    if (Counter == ConsumeFilter)
+                    if (activeFilters == matchedFilters)
                         return true;
 
                 }
