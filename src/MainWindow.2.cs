@@ -24,7 +24,6 @@ namespace WLMConverterWizard
         private String ContactToCsvLine(MapiContact contact)
         {
             string ms = "";
-            String ErrMsg = StringTable.Get(30399);
 
             try
             {
@@ -219,7 +218,6 @@ namespace WLMConverterWizard
         private String CalendarToCsvLine(MapiCalendar calendar)
         {
             string ms = "";
-            String ErrMsg = StringTable.Get(30399);
             try
             {
                 char c = '"', cd = ',';
@@ -233,8 +231,7 @@ namespace WLMConverterWizard
                 }
                 try
                 {
-                    DateTime strStartDate = Convert.ToDateTime(calendar.StartDate);
-                    ms = ms + c.ToString() + strStartDate + c.ToString() + cd.ToString();
+                    ms = ms + c.ToString() + calendar.StartDate + c.ToString() + cd.ToString();
                 }
                 catch
                 {
@@ -242,8 +239,7 @@ namespace WLMConverterWizard
                 }
                 try
                 {
-                    DateTime strEndDate = Convert.ToDateTime(calendar.EndDate);
-                    ms = ms + c.ToString() + strEndDate + c.ToString() + cd.ToString();
+                    ms = ms + c.ToString() + calendar.EndDate + c.ToString() + cd.ToString();
                 }
                 catch
                 {
@@ -251,8 +247,7 @@ namespace WLMConverterWizard
                 }
                 try
                 {
-                    Boolean strIsAllDay = calendar.IsAllDay;
-                    ms = ms + c.ToString() + strIsAllDay + c.ToString() + cd.ToString();
+                    ms = ms + c.ToString() + calendar.IsAllDay + c.ToString() + cd.ToString();
                 }
                 catch
                 {
@@ -260,8 +255,7 @@ namespace WLMConverterWizard
                 }
                 try
                 {
-                    Boolean strremset = calendar.ReminderSet;
-                    if (strremset)
+                    if (calendar.ReminderSet)
                         ms = ms + c.ToString() + StringTable.Get(30406) + c.ToString() + cd.ToString();
                     else
                         ms = ms + c.ToString() + StringTable.Get(30411) + c.ToString() + cd.ToString();
@@ -272,8 +266,7 @@ namespace WLMConverterWizard
                 }
                 try
                 {
-                    String strremtime = calendar.ReminderFileParameter;
-                    ms = ms + c.ToString() + CsvText(strremtime) + c.ToString() + cd.ToString();
+                    ms = ms + c.ToString() + CsvText(calendar.ReminderFileParameter) + c.ToString() + cd.ToString();
                 }
                 catch
                 {
@@ -283,8 +276,7 @@ namespace WLMConverterWizard
                 ms += cd.ToString();
                 try
                 {
-                    String strbill = calendar.Billing;
-                    ms = ms + c.ToString() + CsvText(strbill) + c.ToString() + cd.ToString();
+                    ms = ms + c.ToString() + CsvText(calendar.Billing) + c.ToString() + cd.ToString();
                 }
                 catch
                 {
@@ -292,8 +284,7 @@ namespace WLMConverterWizard
                 }
                 try
                 {
-                    String[] lstCat = calendar.Categories;
-                    ms = ms + c.ToString() + CsvText(lstCat[0]) + c.ToString() + cd.ToString();
+                    ms = ms + c.ToString() + CsvText(calendar.Categories[0]) + c.ToString() + cd.ToString();
                 }
                 catch
                 {
@@ -301,8 +292,7 @@ namespace WLMConverterWizard
                 }
                 try
                 {
-                    String strLocation = calendar.Location;
-                    ms = ms + c.ToString() + CsvText(strLocation) + c.ToString() + cd.ToString();
+                    ms = ms + c.ToString() + CsvText(calendar.Location) + c.ToString() + cd.ToString();
                 }
                 catch
                 {
@@ -310,8 +300,7 @@ namespace WLMConverterWizard
                 }
                 try
                 {
-                    String strMile = calendar.Mileage;
-                    ms = ms + c.ToString() + CsvText(strMile) + c.ToString() + cd.ToString();
+                    ms = ms + c.ToString() + CsvText(calendar.Mileage) + c.ToString() + cd.ToString();
                 }
                 catch
                 {
@@ -327,14 +316,12 @@ namespace WLMConverterWizard
         private String MessageToCsvLine(MapiMessage mapiMessage, MailMessage msg, String FolderLocation)
         {
             string ms = "";
-            String ErrMsg = StringTable.Get(30399);
             try
             {
                 char c = '"', cd = ',';
                 try
                 {
-                    DateTime m_Received = mapiMessage.DeliveryTime;
-                    ms = ms + c.ToString() + m_Received + c.ToString() + cd.ToString();
+                    ms = ms + c.ToString() + mapiMessage.DeliveryTime + c.ToString() + cd.ToString();
                 }
                 catch
                 {
@@ -509,8 +496,7 @@ namespace WLMConverterWizard
         }
         private bool MatchesFilters(Aspose.Email.Mapi.MapiMessage mapiMessage, string msgFrom, DateTime dtEmailSendDate)
         {
-            MapiMessage ms = mapiMessage;
-            string subject = ms.Subject;
+            string subject = mapiMessage.Subject;
 
             string FromEmailAddress = string.Empty;
             try
@@ -524,7 +510,7 @@ namespace WLMConverterWizard
             string ToEmailAddress = string.Empty;
             try
             {
-                ToEmailAddress = ms.DisplayTo;
+                ToEmailAddress = mapiMessage.DisplayTo;
             }
             catch
             {
@@ -535,7 +521,7 @@ namespace WLMConverterWizard
             if (dtEmailSendDate.ToString() != StringTable.Get(30446))
                 emailMessageDate = dtEmailSendDate;
             else
-                emailMessageDate = ms.DeliveryTime.Date;
+                emailMessageDate = mapiMessage.DeliveryTime.Date;
 
            int activeFilters = 0;
             int matchedFilters = 0;
@@ -548,7 +534,6 @@ namespace WLMConverterWizard
 
                     if (subject.Length > 0)
                     {
-                        string Fldsub = subject.Trim();
                         subject = subject.Replace(':', '_');
                         subject = subject.Replace('*', '_');
                         subject = subject.Replace('?', '_');
@@ -562,7 +547,7 @@ namespace WLMConverterWizard
                         subject = subject.Replace('\n', '_');
                     }
 
-                    string SearchKey = this.SubjectFilterBox.Text.ToString();
+                    string SearchKey = this.SubjectFilterBox.Text;
                     if (subject.Length > 0 && SearchKey.Length > 0)
                     {
                         if (subject.ToLower().IndexOf(SearchKey.ToLower(), 0) != -1)
@@ -584,7 +569,6 @@ namespace WLMConverterWizard
                     activeFilters++;
                     if (FromEmailAddress.Length > 0)
                     {
-                        FromEmailAddress.Trim();
                         FromEmailAddress = FromEmailAddress.Replace(':', '_');
                         FromEmailAddress = FromEmailAddress.Replace('*', '_');
                         FromEmailAddress = FromEmailAddress.Replace('?', '_');
@@ -598,7 +582,7 @@ namespace WLMConverterWizard
                         FromEmailAddress = FromEmailAddress.Replace('\n', '_');
                     }
 
-                    string SearchKey = FolderFilterBox.Text.ToString();
+                    string SearchKey = FolderFilterBox.Text;
                     if (FromEmailAddress.Length > 0 && SearchKey.Length > 0)
                     {
                         if (FromEmailAddress.ToLower().IndexOf(SearchKey.ToLower(), 0) != -1)
@@ -619,7 +603,6 @@ namespace WLMConverterWizard
                     activeFilters++;
                     if (ToEmailAddress.Length > 0)
                     {
-                        String str = ToEmailAddress.Trim();
                         ToEmailAddress = ToEmailAddress.Replace(':', '_');
                         ToEmailAddress = ToEmailAddress.Replace('*', '_');
                         ToEmailAddress = ToEmailAddress.Replace('?', '_');
@@ -632,7 +615,7 @@ namespace WLMConverterWizard
                         ToEmailAddress = ToEmailAddress.Replace('\t', '_');
                         ToEmailAddress = ToEmailAddress.Replace('\n', '_');
                     }
-                    string SearchKey = this.RecipientFilterBox.Text.ToString();
+                    string SearchKey = this.RecipientFilterBox.Text;
                     if (ToEmailAddress.Length > 0 && SearchKey.Length > 0)
                     {
                         if (ToEmailAddress.ToLower().IndexOf(SearchKey.ToLower(), 0) != -1)
@@ -709,8 +692,7 @@ namespace WLMConverterWizard
                 var result = AuthApp.AcquireTokenSilent(scopes, accounts.FirstOrDefault())
                 .WithForceRefresh(true)
                 .ExecuteAsync().Result;
-                String Token = result.AccessToken;
-                Credential = new Aspose.Email.Clients.OAuthNetworkCredential(Token);
+                Credential = new Aspose.Email.Clients.OAuthNetworkCredential(result.AccessToken);
 
                 if (Credential != null)
                     Client = Aspose.Email.Clients.Exchange.WebService.EWSClient.GetEWSClient(ServiceUrl, Credential);

@@ -92,8 +92,7 @@ namespace WLMConverterWizard
                                         attachmentHTML = attachmentHTML + "<tr>" + "<td>" + "<font color=\"#808080\" face=\"Calibri\" size=\"2\">" + attachmentfilename + "</font>" + "</td>" + "</tr>" + "</br>";
 
                                         string htmlAttachPath = string.Empty;
-                                        string attapath = savepath;
-                                        htmlAttachPath = attapath.Remove(0, folderTextBox.Text.ToString().Length + 1);
+                                        htmlAttachPath = savepath.Remove(0, folderTextBox.Text.Length + 1);
                                         htmlAttachPath = htmlAttachPath.Replace("\\", "/");
 
                                         attachmentHTML = attachmentHTML + "<tr>" + "<td>" + "<a href=\"" + htmlAttachPath + "\"" + ">" + "<font size=\"2\" color=\"#3a87ae\">" + "View Attachment" + "</font>" + "</a>" + "</td>" + "<tr>" + "</br>";
@@ -131,8 +130,7 @@ namespace WLMConverterWizard
                                 attachmentHTML = attachmentHTML + "<tr>" + "<td>" + "<font color=\"#808080\" face=\"Calibri\" size=\"2\">" + item.Name + "</font>" + "</td>" + "</tr>" + "</br>";
 
                                 string htmlAttachPath = string.Empty;
-                                string attapath = savepath;
-                                htmlAttachPath = attapath.Remove(0, folderTextBox.Text.ToString().Length + 1);
+                                htmlAttachPath = savepath.Remove(0, folderTextBox.Text.Length + 1);
                                 htmlAttachPath = htmlAttachPath.Replace("\\", "/");
 
                                 attachmentHTML = attachmentHTML + "<tr>" + "<td>" + "<a href=\"" + htmlAttachPath + "\"" + ">" + "<font size=\"2\" color=\"#3a87ae\">" + "View Attachment" + "</font>" + "</a>" + "</td>" + "<tr>" + "</br>";

@@ -15,9 +15,9 @@ namespace WLMConverterWizard
             string receiver = string.Empty;
             try
             {
-                if (mailMessage.Subject.ToString().Length > 0)
+                if (mailMessage.Subject.Length > 0)
                 {
-                    subject = mailMessage.Subject.ToString();
+                    subject = mailMessage.Subject;
 
                     subject = subject.Trim();
                     subject = subject.Replace(':', '_');
