@@ -3,7 +3,7 @@ using GoogleServices;
 
 namespace WLMConverterWizard
 {
-    // End-of-job texts of the template worker (WLMConverterWizard/MainWindow.7.cs).
+    // End-of-job texts of the template worker.
     public static class StringResources
     {
         public static string messageTypeUnique { get { return StringTable.Get(39887); } }
