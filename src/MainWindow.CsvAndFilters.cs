@@ -21,21 +21,20 @@ namespace WLMConverterWizard
         {
             return (text ?? string.Empty).Replace("\"", "\"\"");
         }
-        private String ContactToCsvLine(MapiContact cont)
+        private String ContactToCsvLine(MapiContact contact)
         {
             string ms = "";
-            String ErrMsg = StringTable.c4a1e0c4d053df4a8a1390fc0e3da2696(30399);
 
             try
             {
                 char c = '"', cd = ',';
                 try
                 {
-                    ms = ms + c.ToString() + CsvText(cont.NameInfo.DisplayNamePrefix) + c.ToString() + cd.ToString();
-                    ms = ms + c.ToString() + CsvText(cont.NameInfo.GivenName) + c.ToString() + cd.ToString();
-                    ms = ms + c.ToString() + CsvText(cont.NameInfo.MiddleName) + c.ToString() + cd.ToString();
-                    ms = ms + c.ToString() + CsvText(cont.NameInfo.Surname) + c.ToString() + cd.ToString();
-                    ms = ms + c.ToString() + CsvText(cont.NameInfo.Generation) + c.ToString() + cd.ToString();
+                    ms = ms + c.ToString() + CsvText(contact.NameInfo.DisplayNamePrefix) + c.ToString() + cd.ToString();
+                    ms = ms + c.ToString() + CsvText(contact.NameInfo.GivenName) + c.ToString() + cd.ToString();
+                    ms = ms + c.ToString() + CsvText(contact.NameInfo.MiddleName) + c.ToString() + cd.ToString();
+                    ms = ms + c.ToString() + CsvText(contact.NameInfo.Surname) + c.ToString() + cd.ToString();
+                    ms = ms + c.ToString() + CsvText(contact.NameInfo.Generation) + c.ToString() + cd.ToString();
                 }
                 catch
                 {
@@ -47,9 +46,9 @@ namespace WLMConverterWizard
                 }
                 try
                 {
-                    ms = ms + c.ToString() + CsvText(cont.ProfessionalInfo.CompanyName) + c.ToString() + cd.ToString();
-                    ms = ms + c.ToString() + CsvText(cont.ProfessionalInfo.DepartmentName) + c.ToString() + cd.ToString();
-                    ms = ms + c.ToString() + CsvText(cont.ProfessionalInfo.Title) + c.ToString() + cd.ToString();
+                    ms = ms + c.ToString() + CsvText(contact.ProfessionalInfo.CompanyName) + c.ToString() + cd.ToString();
+                    ms = ms + c.ToString() + CsvText(contact.ProfessionalInfo.DepartmentName) + c.ToString() + cd.ToString();
+                    ms = ms + c.ToString() + CsvText(contact.ProfessionalInfo.Title) + c.ToString() + cd.ToString();
                 }
 
                 catch
@@ -60,7 +59,7 @@ namespace WLMConverterWizard
                 }
                 try
                 {
-                    ms = ms + c.ToString() + CsvText(cont.PhysicalAddresses.WorkAddress.Street) + c.ToString() + cd.ToString();
+                    ms = ms + c.ToString() + CsvText(contact.PhysicalAddresses.WorkAddress.Street) + c.ToString() + cd.ToString();
                 }
                 catch
                 {
@@ -70,10 +69,10 @@ namespace WLMConverterWizard
                 ms += cd.ToString();
                 try
                 {
-                    ms = ms + c.ToString() + CsvText(cont.PhysicalAddresses.WorkAddress.City) + c.ToString() + cd.ToString();
-                    ms = ms + c.ToString() + CsvText(cont.PhysicalAddresses.WorkAddress.StateOrProvince) + c.ToString() + cd.ToString();
-                    ms = ms + c.ToString() + CsvText(cont.PhysicalAddresses.WorkAddress.PostalCode) + c.ToString() + cd.ToString();
-                    ms = ms + c.ToString() + CsvText(cont.PhysicalAddresses.WorkAddress.Country) + c.ToString() + cd.ToString();
+                    ms = ms + c.ToString() + CsvText(contact.PhysicalAddresses.WorkAddress.City) + c.ToString() + cd.ToString();
+                    ms = ms + c.ToString() + CsvText(contact.PhysicalAddresses.WorkAddress.StateOrProvince) + c.ToString() + cd.ToString();
+                    ms = ms + c.ToString() + CsvText(contact.PhysicalAddresses.WorkAddress.PostalCode) + c.ToString() + cd.ToString();
+                    ms = ms + c.ToString() + CsvText(contact.PhysicalAddresses.WorkAddress.Country) + c.ToString() + cd.ToString();
                 }
 
                 catch
@@ -85,7 +84,7 @@ namespace WLMConverterWizard
                 }
                 try
                 {
-                    ms = ms + c.ToString() + CsvText(cont.PhysicalAddresses.HomeAddress.Street) + c.ToString() + cd.ToString();
+                    ms = ms + c.ToString() + CsvText(contact.PhysicalAddresses.HomeAddress.Street) + c.ToString() + cd.ToString();
                 }
                 catch
                 {
@@ -96,10 +95,10 @@ namespace WLMConverterWizard
                 ms += cd.ToString();
                 try
                 {
-                    ms = ms + c.ToString() + CsvText(cont.PhysicalAddresses.HomeAddress.City) + c.ToString() + cd.ToString();
-                    ms = ms + c.ToString() + CsvText(cont.PhysicalAddresses.HomeAddress.StateOrProvince) + c.ToString() + cd.ToString();
-                    ms = ms + c.ToString() + CsvText(cont.PhysicalAddresses.HomeAddress.PostalCode) + c.ToString() + cd.ToString();
-                    ms = ms + c.ToString() + CsvText(cont.PhysicalAddresses.HomeAddress.Country) + c.ToString() + cd.ToString();
+                    ms = ms + c.ToString() + CsvText(contact.PhysicalAddresses.HomeAddress.City) + c.ToString() + cd.ToString();
+                    ms = ms + c.ToString() + CsvText(contact.PhysicalAddresses.HomeAddress.StateOrProvince) + c.ToString() + cd.ToString();
+                    ms = ms + c.ToString() + CsvText(contact.PhysicalAddresses.HomeAddress.PostalCode) + c.ToString() + cd.ToString();
+                    ms = ms + c.ToString() + CsvText(contact.PhysicalAddresses.HomeAddress.Country) + c.ToString() + cd.ToString();
                 }
                 catch
                 {
@@ -118,8 +117,8 @@ namespace WLMConverterWizard
                 ms += cd.ToString();
                 try
                 {
-                    ms = ms + c.ToString() + CsvText(cont.ElectronicAddresses.BusinessFax.FaxNumber) + c.ToString() + cd.ToString();
-                    ms = ms + c.ToString() + CsvText(cont.Telephones.BusinessTelephoneNumber) + c.ToString() + cd.ToString();
+                    ms = ms + c.ToString() + CsvText(contact.ElectronicAddresses.BusinessFax.FaxNumber) + c.ToString() + cd.ToString();
+                    ms = ms + c.ToString() + CsvText(contact.Telephones.BusinessTelephoneNumber) + c.ToString() + cd.ToString();
                 }
 
                 catch
@@ -134,7 +133,7 @@ namespace WLMConverterWizard
                 ms += cd.ToString();
                 try
                 {
-                    ms = ms + c.ToString() + CsvText(cont.Telephones.HomeTelephoneNumber) + c.ToString() + cd.ToString();
+                    ms = ms + c.ToString() + CsvText(contact.Telephones.HomeTelephoneNumber) + c.ToString() + cd.ToString();
                 }
                 catch
                 {
@@ -145,7 +144,7 @@ namespace WLMConverterWizard
                 ms += cd.ToString();
                 try
                 {
-                    ms = ms + c.ToString() + CsvText(cont.Telephones.MobileTelephoneNumber) + c.ToString() + cd.ToString();
+                    ms = ms + c.ToString() + CsvText(contact.Telephones.MobileTelephoneNumber) + c.ToString() + cd.ToString();
                 }
                 catch
                 {
@@ -159,23 +158,23 @@ namespace WLMConverterWizard
                 ms += cd.ToString();
                 ms += cd.ToString();
                 ms = ms + c.ToString() + "" + c.ToString() + cd.ToString();
-                ms = ms + c.ToString() + StringTable.c4a1e0c4d053df4a8a1390fc0e3da2696(30377) + c.ToString() + cd.ToString();
+                ms = ms + c.ToString() + StringTable.Get(30377) + c.ToString() + cd.ToString();
                 ms += cd.ToString();
                 ms += cd.ToString();
-                ms = ms + c.ToString() + StringTable.c4a1e0c4d053df4a8a1390fc0e3da2696(30377) + c.ToString() + cd.ToString();
+                ms = ms + c.ToString() + StringTable.Get(30377) + c.ToString() + cd.ToString();
                 ms += cd.ToString();
                 ms += cd.ToString();
                 ms += cd.ToString();
                 ms += cd.ToString();
                 try
                 {
-                    ms = ms + c.ToString() + CsvText(cont.ElectronicAddresses.Email1.EmailAddress) + c.ToString() + cd.ToString();
+                    ms = ms + c.ToString() + CsvText(contact.ElectronicAddresses.Email1.EmailAddress) + c.ToString() + cd.ToString();
                 }
                 catch
                 {
                     ms = ms + c.ToString() + c.ToString() + cd.ToString();
                 }
-                ms = ms + c.ToString() + StringTable.c4a1e0c4d053df4a8a1390fc0e3da2696(30390) + c.ToString() + cd.ToString();
+                ms = ms + c.ToString() + StringTable.Get(30390) + c.ToString() + cd.ToString();
                 ms = ms + c.ToString() + "" + c.ToString() + cd.ToString();
                 ms += cd.ToString();
                 ms += cd.ToString();
@@ -185,7 +184,7 @@ namespace WLMConverterWizard
                 ms += cd.ToString();
                 try
                 {
-                    ms = ms + c.ToString() + cont.PersonalInfo.Gender.ToString() + c.ToString() + cd.ToString();
+                    ms = ms + c.ToString() + contact.PersonalInfo.Gender.ToString() + c.ToString() + cd.ToString();
                 }
                 catch
                 {
@@ -203,7 +202,7 @@ namespace WLMConverterWizard
                 ms += cd.ToString();
                 try
                 {
-                    ms = ms + c.ToString() + CsvText(cont.PersonalInfo.Notes) + c.ToString() + cd.ToString();
+                    ms = ms + c.ToString() + CsvText(contact.PersonalInfo.Notes) + c.ToString() + cd.ToString();
                 }
                 catch
                 {
@@ -216,16 +215,15 @@ namespace WLMConverterWizard
             }
             return ms;
         }
-        private String CalendarToCsvLine(MapiCalendar cont)
+        private String CalendarToCsvLine(MapiCalendar calendar)
         {
             string ms = "";
-            String ErrMsg = StringTable.c4a1e0c4d053df4a8a1390fc0e3da2696(30399);
             try
             {
                 char c = '"', cd = ',';
                 try
                 {
-                    ms = ms + c.ToString() + CsvText(cont.Subject) + c.ToString() + cd.ToString();
+                    ms = ms + c.ToString() + CsvText(calendar.Subject) + c.ToString() + cd.ToString();
                 }
                 catch
                 {
@@ -233,8 +231,7 @@ namespace WLMConverterWizard
                 }
                 try
                 {
-                    DateTime strStartDate = Convert.ToDateTime(cont.StartDate);
-                    ms = ms + c.ToString() + strStartDate + c.ToString() + cd.ToString();
+                    ms = ms + c.ToString() + calendar.StartDate + c.ToString() + cd.ToString();
                 }
                 catch
                 {
@@ -242,8 +239,7 @@ namespace WLMConverterWizard
                 }
                 try
                 {
-                    DateTime strEndDate = Convert.ToDateTime(cont.EndDate);
-                    ms = ms + c.ToString() + strEndDate + c.ToString() + cd.ToString();
+                    ms = ms + c.ToString() + calendar.EndDate + c.ToString() + cd.ToString();
                 }
                 catch
                 {
@@ -251,8 +247,7 @@ namespace WLMConverterWizard
                 }
                 try
                 {
-                    Boolean strIsAllDay = cont.IsAllDay;
-                    ms = ms + c.ToString() + strIsAllDay + c.ToString() + cd.ToString();
+                    ms = ms + c.ToString() + calendar.IsAllDay + c.ToString() + cd.ToString();
                 }
                 catch
                 {
@@ -260,11 +255,10 @@ namespace WLMConverterWizard
                 }
                 try
                 {
-                    Boolean strremset = cont.ReminderSet;
-                    if (strremset)
-                        ms = ms + c.ToString() + StringTable.c4a1e0c4d053df4a8a1390fc0e3da2696(30406) + c.ToString() + cd.ToString();
+                    if (calendar.ReminderSet)
+                        ms = ms + c.ToString() + StringTable.Get(30406) + c.ToString() + cd.ToString();
                     else
-                        ms = ms + c.ToString() + StringTable.c4a1e0c4d053df4a8a1390fc0e3da2696(30411) + c.ToString() + cd.ToString();
+                        ms = ms + c.ToString() + StringTable.Get(30411) + c.ToString() + cd.ToString();
                 }
                 catch
                 {
@@ -272,8 +266,7 @@ namespace WLMConverterWizard
                 }
                 try
                 {
-                    String strremtime = cont.ReminderFileParameter;
-                    ms = ms + c.ToString() + CsvText(strremtime) + c.ToString() + cd.ToString();
+                    ms = ms + c.ToString() + CsvText(calendar.ReminderFileParameter) + c.ToString() + cd.ToString();
                 }
                 catch
                 {
@@ -283,8 +276,7 @@ namespace WLMConverterWizard
                 ms += cd.ToString();
                 try
                 {
-                    String strbill = cont.Billing;
-                    ms = ms + c.ToString() + CsvText(strbill) + c.ToString() + cd.ToString();
+                    ms = ms + c.ToString() + CsvText(calendar.Billing) + c.ToString() + cd.ToString();
                 }
                 catch
                 {
@@ -292,8 +284,7 @@ namespace WLMConverterWizard
                 }
                 try
                 {
-                    String[] lstCat = cont.Categories;
-                    ms = ms + c.ToString() + CsvText(lstCat[0]) + c.ToString() + cd.ToString();
+                    ms = ms + c.ToString() + CsvText(calendar.Categories[0]) + c.ToString() + cd.ToString();
                 }
                 catch
                 {
@@ -301,8 +292,7 @@ namespace WLMConverterWizard
                 }
                 try
                 {
-                    String strLocation = cont.Location;
-                    ms = ms + c.ToString() + CsvText(strLocation) + c.ToString() + cd.ToString();
+                    ms = ms + c.ToString() + CsvText(calendar.Location) + c.ToString() + cd.ToString();
                 }
                 catch
                 {
@@ -310,8 +300,7 @@ namespace WLMConverterWizard
                 }
                 try
                 {
-                    String strMile = cont.Mileage;
-                    ms = ms + c.ToString() + CsvText(strMile) + c.ToString() + cd.ToString();
+                    ms = ms + c.ToString() + CsvText(calendar.Mileage) + c.ToString() + cd.ToString();
                 }
                 catch
                 {
@@ -324,17 +313,15 @@ namespace WLMConverterWizard
             }
             return ms;
         }
-        private String MessageToCsvLine(MapiMessage prop, MailMessage msg, String FolderLocation)
+        private String MessageToCsvLine(MapiMessage mapiMessage, MailMessage msg, String FolderLocation)
         {
             string ms = "";
-            String ErrMsg = StringTable.c4a1e0c4d053df4a8a1390fc0e3da2696(30399);
             try
             {
                 char c = '"', cd = ',';
                 try
                 {
-                    DateTime m_Received = prop.DeliveryTime;
-                    ms = ms + c.ToString() + m_Received + c.ToString() + cd.ToString();
+                    ms = ms + c.ToString() + mapiMessage.DeliveryTime + c.ToString() + cd.ToString();
                 }
                 catch
                 {
@@ -342,7 +329,7 @@ namespace WLMConverterWizard
                 }
                 try
                 {
-                    ms = ms + c.ToString() + CsvText(prop.Subject) + c.ToString() + cd.ToString();
+                    ms = ms + c.ToString() + CsvText(mapiMessage.Subject) + c.ToString() + cd.ToString();
                 }
                 catch
                 {
@@ -350,8 +337,8 @@ namespace WLMConverterWizard
                 }
                 try
                 {
-                    String m_body = prop.Body;
-                    m_body = m_body.Replace(StringTable.c4a1e0c4d053df4a8a1390fc0e3da2696(26036), "");
+                    String m_body = mapiMessage.Body;
+                    m_body = m_body.Replace(StringTable.Get(26036), "");
                     if (m_body.Length > 32500)
                         m_body = m_body.Remove(32500);
                     ms = ms + c.ToString() + CsvText(m_body) + c.ToString() + cd.ToString();
@@ -362,9 +349,9 @@ namespace WLMConverterWizard
                 }
                 try
                 {
-                    String m_from = prop.SenderEmailAddress;
-                    m_from = m_from.Replace(StringTable.c4a1e0c4d053df4a8a1390fc0e3da2696(26036), "");
-                    m_from = m_from.Replace(StringTable.c4a1e0c4d053df4a8a1390fc0e3da2696(30418), StringTable.c4a1e0c4d053df4a8a1390fc0e3da2696(26117));
+                    String m_from = mapiMessage.SenderEmailAddress;
+                    m_from = m_from.Replace(StringTable.Get(26036), "");
+                    m_from = m_from.Replace(StringTable.Get(30418), StringTable.Get(26117));
                     ms = ms + c.ToString() + CsvText(m_from) + c.ToString() + cd.ToString();
                 }
                 catch
@@ -373,9 +360,9 @@ namespace WLMConverterWizard
                 }
                 try
                 {
-                    String m_to = prop.DisplayTo;
-                    m_to = m_to.Replace(StringTable.c4a1e0c4d053df4a8a1390fc0e3da2696(26036), "");
-                    m_to = m_to.Replace(StringTable.c4a1e0c4d053df4a8a1390fc0e3da2696(30418), StringTable.c4a1e0c4d053df4a8a1390fc0e3da2696(26117));
+                    String m_to = mapiMessage.DisplayTo;
+                    m_to = m_to.Replace(StringTable.Get(26036), "");
+                    m_to = m_to.Replace(StringTable.Get(30418), StringTable.Get(26117));
                     ms = ms + c.ToString() + CsvText(m_to) + c.ToString() + cd.ToString();
                 }
                 catch
@@ -384,9 +371,9 @@ namespace WLMConverterWizard
                 }
                 try
                 {
-                    String m_cc = prop.DisplayCc;
-                    m_cc = m_cc.Replace(StringTable.c4a1e0c4d053df4a8a1390fc0e3da2696(26036), "");
-                    m_cc = m_cc.Replace(StringTable.c4a1e0c4d053df4a8a1390fc0e3da2696(30418), StringTable.c4a1e0c4d053df4a8a1390fc0e3da2696(26117));
+                    String m_cc = mapiMessage.DisplayCc;
+                    m_cc = m_cc.Replace(StringTable.Get(26036), "");
+                    m_cc = m_cc.Replace(StringTable.Get(30418), StringTable.Get(26117));
                     ms = ms + c.ToString() + CsvText(m_cc) + c.ToString() + cd.ToString();
                 }
                 catch
@@ -396,7 +383,7 @@ namespace WLMConverterWizard
                 try
                 {
                     String attachnames = string.Empty;
-                    foreach (MapiAttachment _att in prop.Attachments)
+                    foreach (MapiAttachment _att in mapiMessage.Attachments)
                     {
                         string _attachName = string.Empty;
                         if (_att.LongFileName != null)
@@ -415,7 +402,7 @@ namespace WLMConverterWizard
                         if (_attachName.Length > 0)
                         {
                             attachnames += _attachName;
-                            attachnames += StringTable.c4a1e0c4d053df4a8a1390fc0e3da2696(26117);
+                            attachnames += StringTable.Get(26117);
                         }
                     }
 
@@ -428,7 +415,7 @@ namespace WLMConverterWizard
                 try
                 {
                     String attachpath = string.Empty;
-                    foreach (MapiAttachment _att in prop.Attachments)
+                    foreach (MapiAttachment _att in mapiMessage.Attachments)
                     {
                         string _attachName = string.Empty;
                         if (_att.LongFileName != null)
@@ -447,13 +434,13 @@ namespace WLMConverterWizard
                         {
                             if (_attachName != null)
                             {
-                                String path = FolderLocation + StringTable.c4a1e0c4d053df4a8a1390fc0e3da2696(30421);
+                                String path = FolderLocation + StringTable.Get(30421);
                                 if (!Directory.Exists(path))
                                     Directory.CreateDirectory(path);
                                 string fileName = Path.GetFileName(_attachName);
-                                string target = path + StringTable.c4a1e0c4d053df4a8a1390fc0e3da2696(1144) + fileName;
+                                string target = path + StringTable.Get(1144) + fileName;
                                 for (int i = 1; File.Exists(target); i++)
-                                    target = path + StringTable.c4a1e0c4d053df4a8a1390fc0e3da2696(1144) + Path.GetFileNameWithoutExtension(fileName) + " (" + i + ")" + Path.GetExtension(fileName);
+                                    target = path + StringTable.Get(1144) + Path.GetFileNameWithoutExtension(fileName) + " (" + i + ")" + Path.GetExtension(fileName);
                                 string root = Path.GetFullPath(path).TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar) + Path.DirectorySeparatorChar;
                                 if (fileName.Length > 0 && Path.GetFullPath(target).StartsWith(root, StringComparison.OrdinalIgnoreCase))
                                 {
@@ -488,7 +475,7 @@ namespace WLMConverterWizard
                 StreamWriter swt;
                 FileStream aFile = null;
                 FileInfo fi;
-                string aFileName = LogFolder + StringTable.c4a1e0c4d053df4a8a1390fc0e3da2696(1781);
+                string aFileName = LogFolder + StringTable.Get(1781);
                 fi = new FileInfo(aFileName);
                 if (!fi.Exists)
                 {
@@ -507,10 +494,9 @@ namespace WLMConverterWizard
             {
             }
         }
-        private bool MatchesFilters(Aspose.Email.Mapi.MapiMessage prop, string msgFrom, DateTime dtEmailSendDate)
+        private bool MatchesFilters(Aspose.Email.Mapi.MapiMessage mapiMessage, string msgFrom, DateTime dtEmailSendDate)
         {
-            MapiMessage ms = prop;
-            string subject = ms.Subject;
+            string subject = mapiMessage.Subject;
 
             string FromEmailAddress = string.Empty;
             try
@@ -524,7 +510,7 @@ namespace WLMConverterWizard
             string ToEmailAddress = string.Empty;
             try
             {
-                ToEmailAddress = ms.DisplayTo;
+                ToEmailAddress = mapiMessage.DisplayTo;
             }
             catch
             {
@@ -532,23 +518,22 @@ namespace WLMConverterWizard
             }
 
             DateTime emailMessageDate = dtEmailSendDate;
-            if (dtEmailSendDate.ToString() != StringTable.c4a1e0c4d053df4a8a1390fc0e3da2696(30446))
+            if (dtEmailSendDate.ToString() != StringTable.Get(30446))
                 emailMessageDate = dtEmailSendDate;
             else
-                emailMessageDate = ms.DeliveryTime.Date;
+                emailMessageDate = mapiMessage.DeliveryTime.Date;
 
-           int Counter = 0;
-            int ConsumeFilter = 0;
+           int activeFilters = 0;
+            int matchedFilters = 0;
 
             try
             {
                 if (FilterBySubject.Checked)
                 {
-                    Counter++;
+                    activeFilters++;
 
                     if (subject.Length > 0)
                     {
-                        string Fldsub = subject.Trim();
                         subject = subject.Replace(':', '_');
                         subject = subject.Replace('*', '_');
                         subject = subject.Replace('?', '_');
@@ -562,12 +547,12 @@ namespace WLMConverterWizard
                         subject = subject.Replace('\n', '_');
                     }
 
-                    string SearchKey = this.SubjectFilterBox.Text.ToString();
+                    string SearchKey = this.SubjectFilterBox.Text;
                     if (subject.Length > 0 && SearchKey.Length > 0)
                     {
                         if (subject.ToLower().IndexOf(SearchKey.ToLower(), 0) != -1)
                         {
-                            ConsumeFilter++;
+                            matchedFilters++;
                         }
                     }
                 }
@@ -581,10 +566,9 @@ namespace WLMConverterWizard
             {
                 if (FilterBySender.Checked)
                 {
-                    Counter++;
+                    activeFilters++;
                     if (FromEmailAddress.Length > 0)
                     {
-                        FromEmailAddress.Trim();
                         FromEmailAddress = FromEmailAddress.Replace(':', '_');
                         FromEmailAddress = FromEmailAddress.Replace('*', '_');
                         FromEmailAddress = FromEmailAddress.Replace('?', '_');
@@ -598,12 +582,12 @@ namespace WLMConverterWizard
                         FromEmailAddress = FromEmailAddress.Replace('\n', '_');
                     }
 
-                    string SearchKey = SenderFilterBox.Text.ToString();
+                    string SearchKey = SenderFilterBox.Text;
                     if (FromEmailAddress.Length > 0 && SearchKey.Length > 0)
                     {
                         if (FromEmailAddress.ToLower().IndexOf(SearchKey.ToLower(), 0) != -1)
                         {
-                            ConsumeFilter++;
+                            matchedFilters++;
                         }
                     }
                 }
@@ -616,10 +600,9 @@ namespace WLMConverterWizard
             {
                 if (FilterByRecipient.Checked)
                 {
-                    Counter++;
+                    activeFilters++;
                     if (ToEmailAddress.Length > 0)
                     {
-                        String str = ToEmailAddress.Trim();
                         ToEmailAddress = ToEmailAddress.Replace(':', '_');
                         ToEmailAddress = ToEmailAddress.Replace('*', '_');
                         ToEmailAddress = ToEmailAddress.Replace('?', '_');
@@ -632,12 +615,12 @@ namespace WLMConverterWizard
                         ToEmailAddress = ToEmailAddress.Replace('\t', '_');
                         ToEmailAddress = ToEmailAddress.Replace('\n', '_');
                     }
-                    string SearchKey = this.RecipientFilterBox.Text.ToString();
+                    string SearchKey = this.RecipientFilterBox.Text;
                     if (ToEmailAddress.Length > 0 && SearchKey.Length > 0)
                     {
                         if (ToEmailAddress.ToLower().IndexOf(SearchKey.ToLower(), 0) != -1)
                         {
-                            ConsumeFilter++;
+                            matchedFilters++;
                         }
                     }
 
@@ -651,23 +634,23 @@ namespace WLMConverterWizard
             {
                 if (FilterByDate.Checked)
                 {
-                    Counter++;
+                    activeFilters++;
 
-                    DateTime dtTest = this.StartDatePicker.Value;
+                    DateTime startDate = this.StartDatePicker.Value;
 
-                    DateTime date = this.EndDatePicker.Value;
+                    DateTime endDate = this.EndDatePicker.Value;
 
-                    DateTime cmp1 = new DateTime(dtTest.Year, dtTest.Month, dtTest.Day);
+                    DateTime cmp1 = new DateTime(startDate.Year, startDate.Month, startDate.Day);
                     DateTime cmp2 = new DateTime(emailMessageDate.Year, emailMessageDate.Month, emailMessageDate.Day);
 
                     int result1 = DateTime.Compare(cmp2, cmp1);
                     if (!(result1 < 0))
                     {
-                        DateTime cmp3 = new DateTime(date.Year, date.Month, date.Day);
+                        DateTime cmp3 = new DateTime(endDate.Year, endDate.Month, endDate.Day);
                         result1 = DateTime.Compare(cmp2, cmp3);
                         if (result1 <= 0)
                         {
-                            ConsumeFilter++;
+                            matchedFilters++;
                         }
                     }
                 }
@@ -679,13 +662,13 @@ namespace WLMConverterWizard
 
 
 
-            if (Counter == 0)
+            if (activeFilters == 0)
                 return true;
             else
             {
-                if (ConsumeFilter > 0)
+                if (matchedFilters > 0)
                 {
-                    if (Counter == ConsumeFilter)
+                    if (activeFilters == matchedFilters)
                         return true;
 
                 }
@@ -702,15 +685,14 @@ namespace WLMConverterWizard
                 }
                 catch { }
 
-                string[] scopes = new string[] { StringTable.c4a1e0c4d053df4a8a1390fc0e3da2696(30485) };
+                string[] scopes = new string[] { StringTable.Get(30485) };
 
                 var accounts = AuthApp.GetAccountsAsync().Result;
 
                 var result = AuthApp.AcquireTokenSilent(scopes, accounts.FirstOrDefault())
                 .WithForceRefresh(true)
                 .ExecuteAsync().Result;
-                String Token = result.AccessToken;
-                Credential = new Aspose.Email.Clients.OAuthNetworkCredential(Token);
+                Credential = new Aspose.Email.Clients.OAuthNetworkCredential(result.AccessToken);
 
                 if (Credential != null)
                     Client = Aspose.Email.Clients.Exchange.WebService.EWSClient.GetEWSClient(ServiceUrl, Credential);
