@@ -9,7 +9,7 @@ namespace WLMConverterWizard
 {
     public partial class MainWindow : Form
     {
-        private async void StartSaveAsync()
+        private async void UploadToExchangeAsync()
         {
             try
             {

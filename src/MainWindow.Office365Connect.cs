@@ -124,7 +124,7 @@ namespace WLMConverterWizard {
 					return;
 				}
 
-				StartWorker();
+				StartOffice365Upload();
 			}
 			catch (Exception)
 			{

@@ -10,7 +10,7 @@ namespace WLMConverterWizard
 {
   public partial class MainWindow : Form
   {
-    private async void StartValidationAsync()
+    private async void UploadToOffice365Async()
     {
       try
       {

@@ -11,9 +11,9 @@ namespace WLMConverterWizard
 {
    public partial class MainWindow : Form
    {
-      private void StartWorker()
+      private void StartOffice365Upload()
       {
-         // Starts the validation thread, marshalling the call
+         // Starts the Office 365 upload thread, marshalling the call
          // to the UI thread when needed.
          try
          {
@@ -24,7 +24,7 @@ namespace WLMConverterWizard
                   exportThread =
                      new Thread(
                          new ThreadStart(
-                             StartValidationAsync
+                             UploadToOffice365Async
                          )
                      );
                   if (exportThread != null)
@@ -51,7 +51,7 @@ namespace WLMConverterWizard
                 */
                ClosingHandler closingHandler =
                   new ClosingHandler(
-                     StartWorker
+                     StartOffice365Upload
                   );
                object invokeResult =
                   Invoke(closingHandler);
@@ -246,7 +246,7 @@ namespace WLMConverterWizard
                return;
             }
 
-            StartMailboxWorker();
+            StartExchangeUpload();
          }
          catch (Exception)
          {
@@ -267,9 +267,9 @@ namespace WLMConverterWizard
          }
       }
 
-      private void StartMailboxWorker()
+      private void StartExchangeUpload()
       {
-         // Starts the thread that loads the mailboxes from the Exchange Server,
+         // Starts the Exchange upload thread,
          // marshalling the call to the UI thread when needed.
          try
          {
@@ -280,7 +280,7 @@ namespace WLMConverterWizard
                   exportThread =
                      new Thread(
                          new ThreadStart(
-                             StartSaveAsync
+                             UploadToExchangeAsync
                          )
                      );
                   if (exportThread != null)
@@ -308,7 +308,7 @@ namespace WLMConverterWizard
                 */
                RefreshHandler refreshHandler =
                   new RefreshHandler(
-                     StartMailboxWorker
+                     StartExchangeUpload
                   );
                Invoke(refreshHandler);
             }

@@ -333,11 +333,11 @@ namespace WLMConverterWizard
 
                 if (providerIndex == 31)
                 {
-                    StartWorker();
+                    StartOffice365Upload();
                 }
                 else if (providerIndex == 32 || providerIndex == 33)
                 {
-                    StartMailboxWorker();
+                    StartExchangeUpload();
                 }
             }
         }
