@@ -16,9 +16,9 @@ namespace WLMConverterWizard
       {
         string serviceUrl = this.folderTextBox.Text.ToString();
         string userName = string.Empty;
-        int pageSize = this.strSourceDirectory.LastIndexOf('\\');
-        if (pageSize != -1)
-          userName = this.strSourceDirectory.Substring(pageSize + 1);
+        int dirSlash = this.strSourceDirectory.LastIndexOf('\\');
+        if (dirSlash != -1)
+          userName = this.strSourceDirectory.Substring(dirSlash + 1);
         serviceUrl = serviceUrl + "/" + userName;
         this.outputPath = serviceUrl;
         if (!this.createIndexCheck.Checked)
@@ -29,9 +29,9 @@ namespace WLMConverterWizard
         }
         string folderPath = string.Empty;
         string mailboxAddress = string.Empty;
-        int maxItems = this.strSourceDirectory.Length;
+        int sourceRootLength = this.strSourceDirectory.Length;
         string exportFolder = string.Empty;
-        int retryCount = 0;
+        int folderFileCount = 0;
         for (int folderCount = 0; folderCount < this.srcMboxFiles.Count; ++folderCount)
         {
           if (this.createIndexCheck.Checked)
@@ -41,9 +41,9 @@ namespace WLMConverterWizard
               string currentFolderName = string.Empty;
               string currentFolderPath = this.srcMboxFiles[folderCount].ToString();
               currentFolderPath = currentFolderPath.Substring(this.strSourceDirectory.Length + 1);
-              int itemCount = currentFolderPath.IndexOf('\\');
-              if (itemCount != -1)
-                currentFolderPath = currentFolderPath.Substring(0, itemCount);
+              int accountSlash = currentFolderPath.IndexOf('\\');
+              if (accountSlash != -1)
+                currentFolderPath = currentFolderPath.Substring(0, accountSlash);
               if (currentFolderPath == "")
                 continue;
               for (int itemIndex = 0; itemIndex < this.accountNames.Count; ++itemIndex)
@@ -80,16 +80,16 @@ namespace WLMConverterWizard
                 }
                 ExchangeMailboxInfo mailboxInfo = this.Client.GetMailboxInfo(currentFolderName);
                 this.MailboxInfo = mailboxInfo;
-                string messageSubject = currentFolderName;
-                if (messageSubject != mailboxAddress)
+                string impersonatedAddress = currentFolderName;
+                if (impersonatedAddress != mailboxAddress)
                 {
-                  if (messageSubject.Length > 0)
+                  if (impersonatedAddress.Length > 0)
                   {
                     try
                     {
                       string logLine = "Source: " + currentFolderPath;
                       this.AppendLogLine(logLine);
-                      logLine = "Destination: " + messageSubject;
+                      logLine = "Destination: " + impersonatedAddress;
                       this.AppendLogLine(logLine);
                     }
                     catch
@@ -97,7 +97,7 @@ namespace WLMConverterWizard
                     }
                   }
                   folderPath = currentFolderPath;
-                  mailboxAddress = messageSubject;
+                  mailboxAddress = impersonatedAddress;
                 }
               }
               catch (Exception)
@@ -134,12 +134,12 @@ namespace WLMConverterWizard
                 {
                   string folderDisplayName = this.srcMboxFiles[folderCount].ToString().Substring(0, subfolderIndex);
                   this.strSourceDirectory = folderDisplayName;
-                  maxItems = this.strSourceDirectory.Length;
+                  sourceRootLength = this.strSourceDirectory.Length;
                 }
                 else
                 {
                   this.strSourceDirectory = this.srcMboxFiles[folderCount].ToString().Substring(0, 3);
-                  maxItems = this.strSourceDirectory.Length;
+                  sourceRootLength = this.strSourceDirectory.Length;
                 }
               }
             }
@@ -147,72 +147,72 @@ namespace WLMConverterWizard
             {
             }
             userName = string.Empty;
-            pageSize = this.strSourceDirectory.LastIndexOf('\\');
-            if (pageSize != -1)
-              userName = this.strSourceDirectory.Substring(pageSize + 1);
+            dirSlash = this.strSourceDirectory.LastIndexOf('\\');
+            if (dirSlash != -1)
+              userName = this.strSourceDirectory.Substring(dirSlash + 1);
             this.mailboxName = string.Empty;
-            if (maxItems + 1 < this.srcMboxFiles[folderCount].ToString().Length)
+            if (sourceRootLength + 1 < this.srcMboxFiles[folderCount].ToString().Length)
             {
-              string rawFolderName = this.srcMboxFiles[folderCount].ToString().Substring(maxItems + 1);
-              int messageCount = rawFolderName.LastIndexOf(Path.DirectorySeparatorChar.ToString());
-              if (messageCount != -1)
+              string rawFolderName = this.srcMboxFiles[folderCount].ToString().Substring(sourceRootLength + 1);
+              int lastSeparator = rawFolderName.LastIndexOf(Path.DirectorySeparatorChar.ToString());
+              if (lastSeparator != -1)
               {
-                rawFolderName = rawFolderName.Substring(0, messageCount);
+                rawFolderName = rawFolderName.Substring(0, lastSeparator);
                 this.mailboxName = rawFolderName;
-                int processedCount = this.srcMboxFiles[folderCount].ToString().LastIndexOf('\\');
-                this.errorContext = this.srcMboxFiles[folderCount].ToString().Substring(0, processedCount);
-                string fileExtension = this.errorContext;
-                if (fileExtension.Length > 40)
+                int fileSlash = this.srcMboxFiles[folderCount].ToString().LastIndexOf('\\');
+                this.errorContext = this.srcMboxFiles[folderCount].ToString().Substring(0, fileSlash);
+                string shortContext = this.errorContext;
+                if (shortContext.Length > 40)
                 {
-                  fileExtension = fileExtension.Remove(0, fileExtension.Length - 40);
-                  fileExtension = "...." + fileExtension;
+                  shortContext = shortContext.Remove(0, shortContext.Length - 40);
+                  shortContext = "...." + shortContext;
                 }
-                this.errorContext = fileExtension;
+                this.errorContext = shortContext;
               }
             }
             else
             {
-              int sequenceNumber = this.srcMboxFiles[folderCount].ToString().LastIndexOf('\\');
-              this.errorContext = this.srcMboxFiles[folderCount].ToString().Substring(0, sequenceNumber);
-              string mimeFileName = this.errorContext;
-              if (mimeFileName.Length > 40)
+              int fileSlash = this.srcMboxFiles[folderCount].ToString().LastIndexOf('\\');
+              this.errorContext = this.srcMboxFiles[folderCount].ToString().Substring(0, fileSlash);
+              string shortContext = this.errorContext;
+              if (shortContext.Length > 40)
               {
-                mimeFileName = mimeFileName.Remove(0, mimeFileName.Length - 40);
-                mimeFileName = "...." + mimeFileName;
+                shortContext = shortContext.Remove(0, shortContext.Length - 40);
+                shortContext = "...." + shortContext;
               }
-              this.errorContext = mimeFileName;
+              this.errorContext = shortContext;
             }
             string localPath = string.Empty;
-            int totalCount = this.srcMboxFiles[folderCount].ToString().LastIndexOf('\\');
-            if (totalCount != -1)
+            int folderEnd = this.srcMboxFiles[folderCount].ToString().LastIndexOf('\\');
+            if (folderEnd != -1)
             {
-              localPath = this.srcMboxFiles[folderCount].ToString().Substring(0, totalCount);
+              localPath = this.srcMboxFiles[folderCount].ToString().Substring(0, folderEnd);
               if (localPath == exportFolder || exportFolder.Length == 0)
-                ++retryCount;
+                ++folderFileCount;
               else
-                retryCount = 1;
+                folderFileCount = 1;
               exportFolder = localPath;
             }
             else
-              retryCount = folderCount;
+              folderFileCount = folderCount;
             string exportName = string.Empty;
             try
             {
-              string outputFileName = this.srcMboxFiles[folderCount].ToString().Substring(maxItems + 1);
-              pageSize = this.strSourceDirectory.LastIndexOf('\\');
-              if (pageSize != -1)
+              string pathRest = this.srcMboxFiles[folderCount].ToString().Substring(sourceRootLength + 1);
+              dirSlash = this.strSourceDirectory.LastIndexOf('\\');
+              if (dirSlash != -1)
               {
-                while (pageSize != -1)
+                while (dirSlash != -1)
                 {
-                  pageSize = outputFileName.IndexOf('\\');
-                  if (pageSize != -1)
+                  dirSlash = pathRest.IndexOf('\\');
+                  if (dirSlash != -1)
                   {
-                    string parentPath = outputFileName.Substring(0, pageSize);
+                    string parentPath = pathRest.Substring(0, dirSlash);
                     if (exportName.Length == 0)
                       exportName += parentPath;
                     else
                       exportName = exportName + "\\" + parentPath;
-                    outputFileName = outputFileName.Remove(0, pageSize + 1);
+                    pathRest = pathRest.Remove(0, dirSlash + 1);
                   }
                   else
                     break;
@@ -222,20 +222,20 @@ namespace WLMConverterWizard
             catch
             {
             }
-            bool hasErrors = false;
-            bool skipExisting = false;
+            bool calendarFolder = false;
+            bool contactsFolder = false;
             if (exportName.ToLower().Contains("calendar"))
-              hasErrors = true;
+              calendarFolder = true;
             else if (exportName.ToLower().Contains("contacts"))
-              skipExisting = true;
+              contactsFolder = true;
             this.NormalizeMessage(ref exportName);
             this.mailboxName = exportName;
             exportName = exportName.Replace("\\", Path.DirectorySeparatorChar.ToString());
             ExchangeFolderInfo folderInfo = new ExchangeFolderInfo();
             this.searchText = exportName;
             this.errorText = folderPath;
-            this.isGmailMode = hasErrors;
-            this.isDirty = skipExisting;
+            this.isGmailMode = calendarFolder;
+            this.isDirty = contactsFolder;
             try
             {
               string sanitizedName = exportName;
@@ -246,15 +246,15 @@ namespace WLMConverterWizard
                   sanitizedName = sanitizedName.Replace(folderPath + Path.DirectorySeparatorChar.ToString(), "");
                   exportName = sanitizedName;
                 }
-                string safeFileName = "deleted items";
-                string emlPath = "inbox";
-                string hashValue = "outbox";
-                string displayLabel = "drafts";
-                string archivePath = "sent";
-                string relativePath = "calendar";
-                string destinationFolder = "contacts";
+                string deletedItemsName = "deleted items";
+                string inboxName = "inbox";
+                string outboxName = "outbox";
+                string draftsName = "drafts";
+                string sentName = "sent";
+                string calendarName = "calendar";
+                string contactsName = "contacts";
                 if (this.keepHeadersCheck.Checked)
-                  this.LoadStepTexts(ref safeFileName, ref emlPath, ref hashValue, ref displayLabel, ref archivePath, ref relativePath, ref destinationFolder);
+                  this.LoadStepTexts(ref deletedItemsName, ref inboxName, ref outboxName, ref draftsName, ref sentName, ref calendarName, ref contactsName);
                 try
                 {
                   string exchangeFolderId = exportName;
@@ -274,9 +274,9 @@ namespace WLMConverterWizard
                     folderInfo = this.Client.GetFolderInfo(this.MailboxInfo.OutboxUri);
                   else if (exchangeFolderId.ToLower().EndsWith("journal"))
                     folderInfo = this.Client.GetFolderInfo(this.MailboxInfo.JournalUri);
-                  else if (exchangeFolderId.ToLower().EndsWith("calendar") && !exchangeFolderId.ToLower().EndsWith("contact calendar") || hasErrors)
+                  else if (exchangeFolderId.ToLower().EndsWith("calendar") && !exchangeFolderId.ToLower().EndsWith("contact calendar") || calendarFolder)
                     folderInfo = this.Client.GetFolderInfo(this.MailboxInfo.CalendarUri);
-                  else if (exchangeFolderId.ToLower().EndsWith("contacts") && !exchangeFolderId.ToLower().EndsWith("all contacts") || skipExisting)
+                  else if (exchangeFolderId.ToLower().EndsWith("contacts") && !exchangeFolderId.ToLower().EndsWith("all contacts") || contactsFolder)
                     folderInfo = this.Client.GetFolderInfo(this.MailboxInfo.ContactsUri);
                   else if (sanitizedName.IndexOf("Notes", StringComparison.OrdinalIgnoreCase) != -1)
                   {
@@ -300,11 +300,11 @@ namespace WLMConverterWizard
                     if (folderInfo == null)
                       folderInfo = this.Client.CreateFolder(this.MailboxInfo.TasksUri, serverName);
                   }
-                  else if (sanitizedName.IndexOf("Mailbox", StringComparison.OrdinalIgnoreCase) != -1 || sanitizedName.IndexOf(emlPath + Path.DirectorySeparatorChar.ToString(), StringComparison.OrdinalIgnoreCase) != -1)
+                  else if (sanitizedName.IndexOf("Mailbox", StringComparison.OrdinalIgnoreCase) != -1 || sanitizedName.IndexOf(inboxName + Path.DirectorySeparatorChar.ToString(), StringComparison.OrdinalIgnoreCase) != -1)
                   {
-                    int batchSize = sanitizedName.IndexOf(emlPath + Path.DirectorySeparatorChar.ToString(), StringComparison.OrdinalIgnoreCase);
+                    int batchSize = sanitizedName.IndexOf(inboxName + Path.DirectorySeparatorChar.ToString(), StringComparison.OrdinalIgnoreCase);
                     if (batchSize != -1)
-                      sanitizedName = sanitizedName.Remove(batchSize, emlPath.Length + 1);
+                      sanitizedName = sanitizedName.Remove(batchSize, inboxName.Length + 1);
                     batchSize = sanitizedName.IndexOf("Mailbox", StringComparison.OrdinalIgnoreCase);
                     if (batchSize != -1)
                       sanitizedName = sanitizedName.Remove(batchSize, 8);
@@ -314,11 +314,11 @@ namespace WLMConverterWizard
                     if (folderInfo == null)
                       folderInfo = this.Client.CreateFolder(this.MailboxInfo.InboxUri, domainName);
                   }
-                  else if (sanitizedName.IndexOf("Deleted", StringComparison.OrdinalIgnoreCase) != -1 || sanitizedName.IndexOf(safeFileName + Path.DirectorySeparatorChar.ToString(), StringComparison.OrdinalIgnoreCase) != -1)
+                  else if (sanitizedName.IndexOf("Deleted", StringComparison.OrdinalIgnoreCase) != -1 || sanitizedName.IndexOf(deletedItemsName + Path.DirectorySeparatorChar.ToString(), StringComparison.OrdinalIgnoreCase) != -1)
                   {
-                    int depth = sanitizedName.IndexOf(safeFileName + Path.DirectorySeparatorChar.ToString(), StringComparison.OrdinalIgnoreCase);
+                    int depth = sanitizedName.IndexOf(deletedItemsName + Path.DirectorySeparatorChar.ToString(), StringComparison.OrdinalIgnoreCase);
                     if (depth != -1)
-                      sanitizedName = sanitizedName.Remove(depth, safeFileName.Length + 1);
+                      sanitizedName = sanitizedName.Remove(depth, deletedItemsName.Length + 1);
                     depth = sanitizedName.IndexOf("Deleted", StringComparison.OrdinalIgnoreCase);
                     if (depth != -1)
                       sanitizedName = sanitizedName.Remove(depth, 14);
@@ -328,11 +328,11 @@ namespace WLMConverterWizard
                     if (folderInfo == null)
                       folderInfo = this.Client.CreateFolder(this.MailboxInfo.DeletedItemsUri, storeName);
                   }
-                  else if (sanitizedName.IndexOf("Draft", StringComparison.OrdinalIgnoreCase) != -1 || sanitizedName.IndexOf(displayLabel + Path.DirectorySeparatorChar.ToString(), StringComparison.OrdinalIgnoreCase) != -1)
+                  else if (sanitizedName.IndexOf("Draft", StringComparison.OrdinalIgnoreCase) != -1 || sanitizedName.IndexOf(draftsName + Path.DirectorySeparatorChar.ToString(), StringComparison.OrdinalIgnoreCase) != -1)
                   {
-                    int position = sanitizedName.IndexOf(displayLabel + Path.DirectorySeparatorChar.ToString(), StringComparison.OrdinalIgnoreCase);
+                    int position = sanitizedName.IndexOf(draftsName + Path.DirectorySeparatorChar.ToString(), StringComparison.OrdinalIgnoreCase);
                     if (position != -1)
-                      sanitizedName = sanitizedName.Remove(position, displayLabel.Length + 1);
+                      sanitizedName = sanitizedName.Remove(position, draftsName.Length + 1);
                     position = sanitizedName.IndexOf("Draft", StringComparison.OrdinalIgnoreCase);
                     if (position != -1)
                       sanitizedName = sanitizedName.Remove(position, 7);
@@ -344,12 +344,12 @@ namespace WLMConverterWizard
                   }
                   else
                   {
-                    bool isSentFolder = sanitizedName.IndexOf("Sent Items", StringComparison.OrdinalIgnoreCase) != -1 || sanitizedName.IndexOf(archivePath + Path.DirectorySeparatorChar.ToString(), StringComparison.OrdinalIgnoreCase) != -1;
+                    bool isSentFolder = sanitizedName.IndexOf("Sent Items", StringComparison.OrdinalIgnoreCase) != -1 || sanitizedName.IndexOf(sentName + Path.DirectorySeparatorChar.ToString(), StringComparison.OrdinalIgnoreCase) != -1;
                     if (isSentFolder)
                     {
-                      int chunkSize = sanitizedName.IndexOf(archivePath + Path.DirectorySeparatorChar.ToString(), StringComparison.OrdinalIgnoreCase);
+                      int chunkSize = sanitizedName.IndexOf(sentName + Path.DirectorySeparatorChar.ToString(), StringComparison.OrdinalIgnoreCase);
                       if (chunkSize != -1)
-                        sanitizedName = sanitizedName.Remove(chunkSize, archivePath.Length + 1);
+                        sanitizedName = sanitizedName.Remove(chunkSize, sentName.Length + 1);
                       chunkSize = sanitizedName.IndexOf("Sent Items", StringComparison.OrdinalIgnoreCase);
                       if (chunkSize != -1)
                         sanitizedName = sanitizedName.Remove(chunkSize, 11);
@@ -395,11 +395,11 @@ namespace WLMConverterWizard
                       if (folderInfo == null)
                         folderInfo = this.Client.CreateFolder(this.MailboxInfo.JunkeMailsUri, requestXml);
                     }
-                    else if (sanitizedName.IndexOf("Calendar", StringComparison.OrdinalIgnoreCase) != -1 || sanitizedName.IndexOf(relativePath + Path.DirectorySeparatorChar.ToString(), StringComparison.OrdinalIgnoreCase) != -1)
+                    else if (sanitizedName.IndexOf("Calendar", StringComparison.OrdinalIgnoreCase) != -1 || sanitizedName.IndexOf(calendarName + Path.DirectorySeparatorChar.ToString(), StringComparison.OrdinalIgnoreCase) != -1)
                     {
-                      int timeoutSeconds = sanitizedName.IndexOf(relativePath + Path.DirectorySeparatorChar.ToString(), StringComparison.OrdinalIgnoreCase);
+                      int timeoutSeconds = sanitizedName.IndexOf(calendarName + Path.DirectorySeparatorChar.ToString(), StringComparison.OrdinalIgnoreCase);
                       if (timeoutSeconds != -1)
-                        sanitizedName = sanitizedName.Remove(timeoutSeconds, relativePath.Length + 1);
+                        sanitizedName = sanitizedName.Remove(timeoutSeconds, calendarName.Length + 1);
                       timeoutSeconds = sanitizedName.IndexOf("Calendar", StringComparison.OrdinalIgnoreCase);
                       if (timeoutSeconds != -1)
                         sanitizedName = sanitizedName.Remove(timeoutSeconds, 9);
@@ -413,11 +413,11 @@ namespace WLMConverterWizard
                         this.Client.UseSlashAsFolderSeparator = true;
                       }
                     }
-                    else if (sanitizedName.IndexOf("Contacts", StringComparison.OrdinalIgnoreCase) != -1 || sanitizedName.IndexOf(destinationFolder + Path.DirectorySeparatorChar.ToString(), StringComparison.OrdinalIgnoreCase) != -1)
+                    else if (sanitizedName.IndexOf("Contacts", StringComparison.OrdinalIgnoreCase) != -1 || sanitizedName.IndexOf(contactsName + Path.DirectorySeparatorChar.ToString(), StringComparison.OrdinalIgnoreCase) != -1)
                     {
-                      int resultCode = sanitizedName.IndexOf(destinationFolder + Path.DirectorySeparatorChar.ToString(), StringComparison.OrdinalIgnoreCase);
+                      int resultCode = sanitizedName.IndexOf(contactsName + Path.DirectorySeparatorChar.ToString(), StringComparison.OrdinalIgnoreCase);
                       if (resultCode != -1)
-                        sanitizedName = sanitizedName.Remove(resultCode, destinationFolder.Length + 1);
+                        sanitizedName = sanitizedName.Remove(resultCode, contactsName.Length + 1);
                       resultCode = sanitizedName.IndexOf("Contacts", StringComparison.OrdinalIgnoreCase);
                       if (resultCode != -1)
                         sanitizedName = sanitizedName.Remove(resultCode, 9);
@@ -454,7 +454,7 @@ namespace WLMConverterWizard
                   continue;
                 }
               }
-              else if (hasErrors)
+              else if (calendarFolder)
               {
                 string senderAddress = sanitizedName.Replace(Path.DirectorySeparatorChar.ToString(), "/");
                 string recipientAddress = this.outputPath + "/" + senderAddress;
@@ -466,7 +466,7 @@ namespace WLMConverterWizard
                   this.Client.UseSlashAsFolderSeparator = true;
                 }
               }
-              else if (skipExisting)
+              else if (contactsFolder)
               {
                 string dateText = sanitizedName.Replace(Path.DirectorySeparatorChar.ToString(), "/");
                 string attachmentName = this.outputPath + "/" + dateText;
@@ -490,26 +490,26 @@ namespace WLMConverterWizard
               this.AppendLogLine(this.srcMboxFiles[folderCount].ToString() + " : " + ex.Message);
               continue;
             }
-            await this.ReadFolderStructure(retryCount, 11, null, "", this.srcFoldersList[folderCount].ToString(), "", folderInfo, null, null, null, this.srcMboxFiles[folderCount].ToString());
+            await this.ReadFolderStructure(folderFileCount, 11, null, "", this.srcFoldersList[folderCount].ToString(), "", folderInfo, null, null, null, this.srcMboxFiles[folderCount].ToString());
           }
           catch (Exception ex)
           {
             this.AppendLogLine(this.srcMboxFiles[folderCount].ToString() + " : " + ex.Message);
           }
         }
-        string itemId = string.Empty;
+        string doneMessage = string.Empty;
         if (this.isExporting)
-          itemId = "Current Folder";
+          doneMessage = "Current Folder";
         else
-          itemId = "Root+SubFolder(s)";
-        string changeKey = this.folderTextBox.Text.Trim();
+          doneMessage = "Root+SubFolder(s)";
+        string targetFolderText = this.folderTextBox.Text.Trim();
         if (this.skipDuplicatesCheck.Checked)
-          changeKey = string.Empty;
-        itemId = itemId + " : " + changeKey;
+          targetFolderText = string.Empty;
+        doneMessage = doneMessage + " : " + targetFolderText;
         try
         {
-          string internalName = "Mailbox:" + changeKey;
-          this.AppendLogLine(internalName);
+          string logText = "Mailbox:" + targetFolderText;
+          this.AppendLogLine(logText);
           if (this.isExporting)
             this.AppendLogLine("Current Folder");
           else
@@ -519,11 +519,11 @@ namespace WLMConverterWizard
         {
         }
         this.ResetControls();
-        MainWindow.TopMostMessageBox.Show(itemId, this.messageBoxCaption);
+        MainWindow.TopMostMessageBox.Show(doneMessage, this.messageBoxCaption);
         if (this.useDefaultSettings)
         {
-          itemId = "Mailbox Folders Structure Created Successfully." + Environment.NewLine + "Migration Verification in progress.";
-          MainWindow.TopMostMessageBox.Show(itemId, this.messageBoxCaption);
+          doneMessage = "Mailbox Folders Structure Created Successfully." + Environment.NewLine + "Migration Verification in progress.";
+          MainWindow.TopMostMessageBox.Show(doneMessage, this.messageBoxCaption);
         }
         string logFilePath = this.LogFolder + "\\MigrationLog.txt";
         if (File.Exists(logFilePath))
