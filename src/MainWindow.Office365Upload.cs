@@ -23,9 +23,7 @@ namespace WLMConverterWizard
         this.outputPath = serviceUrl;
         if (!this.createIndexCheck.Checked)
         {
-          IEWSClient ewsClient = this.Client;
-          string fileNamePrefix = this.MailboxInfo.RootUri;
-          this.selectedFolder = ewsClient.CreateFolder(fileNamePrefix, serviceUrl);
+          this.selectedFolder = this.Client.CreateFolder(this.MailboxInfo.RootUri, serviceUrl);
         }
         string folderPath = string.Empty;
         string mailboxAddress = string.Empty;
@@ -78,8 +76,7 @@ namespace WLMConverterWizard
                   this.Client.ImpersonateUser(ItemChoice.SmtpAddress, currentFolderName);
                   this.lastLogLine = currentFolderName;
                 }
-                ExchangeMailboxInfo mailboxInfo = this.Client.GetMailboxInfo(currentFolderName);
-                this.MailboxInfo = mailboxInfo;
+                this.MailboxInfo = this.Client.GetMailboxInfo(currentFolderName);
                 string impersonatedAddress = currentFolderName;
                 if (impersonatedAddress != mailboxAddress)
                 {
@@ -132,8 +129,7 @@ namespace WLMConverterWizard
                 int subfolderIndex = this.srcMboxFiles[folderCount].ToString().IndexOf(Path.DirectorySeparatorChar.ToString(), 3);
                 if (subfolderIndex != -1)
                 {
-                  string folderDisplayName = this.srcMboxFiles[folderCount].ToString().Substring(0, subfolderIndex);
-                  this.strSourceDirectory = folderDisplayName;
+                  this.strSourceDirectory = this.srcMboxFiles[folderCount].ToString().Substring(0, subfolderIndex);
                   sourceRootLength = this.strSourceDirectory.Length;
                 }
                 else
