@@ -186,7 +186,7 @@ namespace WLMConverterWizard
                                     fullPath = fullPath.Replace(GetString(30987), "");
                                     string subPath = fullPath.Replace(GetString(1144), GetString(20632));
                                     Client.FolderExists(MailboxInfo.CalendarUri, subPath, out targetFolder);
-                                    if (targetFolder == null) { Client.UseSlashAsFolderSeparator = false; targetFolder = Client.CreateFolder(MailboxInfo.CalendarUri, subPath, ExchangeFolderType.Calendar); Client.UseSlashAsFolderSeparator = true; }
+                                    if (targetFolder == null) { Client.UseSlashAsFolderSeparator = false; targetFolder = Client.CreateFolder(MailboxInfo.CalendarUri, subPath, ExchangeFolderType.Appointment); Client.UseSlashAsFolderSeparator = true; }
                                     return;
                                 }
                                 else if (fullPath.IndexOf(GetString(31006), StringComparison.OrdinalIgnoreCase) != -1 || fullPath.IndexOf(JunkEmail + GetString(1144), StringComparison.OrdinalIgnoreCase) != -1)
@@ -198,7 +198,7 @@ namespace WLMConverterWizard
                                     fullPath = fullPath.Replace(GetString(31025), "");
                                     string subPath = fullPath.Replace(GetString(1144), GetString(20632));
                                     Client.FolderExists(MailboxInfo.ContactsUri, subPath, out targetFolder);
-                                    if (targetFolder == null) { Client.UseSlashAsFolderSeparator = false; targetFolder = Client.CreateFolder(MailboxInfo.ContactsUri, subPath, ExchangeFolderType.Contacts); Client.UseSlashAsFolderSeparator = true; }
+                                    if (targetFolder == null) { Client.UseSlashAsFolderSeparator = false; targetFolder = Client.CreateFolder(MailboxInfo.ContactsUri, subPath, ExchangeFolderType.Contact); Client.UseSlashAsFolderSeparator = true; }
                                     return;
                                 }
                                 else
@@ -217,14 +217,14 @@ namespace WLMConverterWizard
                             string subPath = fullPath.Replace(GetString(1144), GetString(20632));
                             string checkPath = outputPath + GetString(20632) + subPath;
                             bool fe = Client.FolderExists(MailboxInfo.CalendarUri, checkPath, out targetFolder);
-                            if (targetFolder == null) { Client.UseSlashAsFolderSeparator = false; targetFolder = Client.CreateFolder(MailboxInfo.CalendarUri, checkPath, ExchangeFolderType.Calendar); Client.UseSlashAsFolderSeparator = true; }
+                            if (targetFolder == null) { Client.UseSlashAsFolderSeparator = false; targetFolder = Client.CreateFolder(MailboxInfo.CalendarUri, checkPath, ExchangeFolderType.Appointment); Client.UseSlashAsFolderSeparator = true; }
                         }
                         else if (isContacts)
                         {
                             string subPath = fullPath.Replace(GetString(1144), GetString(20632));
                             string checkPath = outputPath + GetString(20632) + subPath;
                             bool fe = Client.FolderExists(MailboxInfo.ContactsUri, checkPath, out targetFolder);
-                            if (targetFolder == null) { Client.UseSlashAsFolderSeparator = false; targetFolder = Client.CreateFolder(MailboxInfo.ContactsUri, checkPath, ExchangeFolderType.Contacts); Client.UseSlashAsFolderSeparator = true; }
+                            if (targetFolder == null) { Client.UseSlashAsFolderSeparator = false; targetFolder = Client.CreateFolder(MailboxInfo.ContactsUri, checkPath, ExchangeFolderType.Contact); Client.UseSlashAsFolderSeparator = true; }
                         }
                         else
                         {

@@ -405,7 +405,7 @@ namespace WLMConverterWizard
                       if (folderInfo == null)
                       {
                         this.Client.UseSlashAsFolderSeparator = false;
-                        folderInfo = this.Client.CreateFolder(this.MailboxInfo.CalendarUri, responseText, ExchangeFolderType.Calendar);
+                        folderInfo = this.Client.CreateFolder(this.MailboxInfo.CalendarUri, responseText, ExchangeFolderType.Appointment);
                         this.Client.UseSlashAsFolderSeparator = true;
                       }
                     }
@@ -458,7 +458,7 @@ namespace WLMConverterWizard
                 if (folderInfo == null)
                 {
                   this.Client.UseSlashAsFolderSeparator = false;
-                  folderInfo = this.Client.CreateFolder(this.MailboxInfo.CalendarUri, recipientAddress, ExchangeFolderType.Calendar);
+                  folderInfo = this.Client.CreateFolder(this.MailboxInfo.CalendarUri, recipientAddress, ExchangeFolderType.Appointment);
                   this.Client.UseSlashAsFolderSeparator = true;
                 }
               }

@@ -32,7 +32,7 @@ namespace Aspose.Email.Clients.Exchange
 {
     public enum ItemChoice { SmtpAddress }
 
-    public enum ExchangeFolderType { Appointment, Calendar, Contact, Contacts }
+    public enum ExchangeFolderType { Appointment, Contact }
 
     /// <summary>A folder of a mailbox, named by its URI.</summary>
     public class ExchangeFolderInfo
