@@ -50,16 +50,16 @@ namespace WLMConverterWizard
                             fullPath = fullPath.Replace(rootFolderName + GetString(1144), "");
                             folderPath = fullPath;
                         }
-                        string DeletedItems = GetString(27497);
-                        string Inbox = GetString(23522);
-                        string Outbox = GetString(27524);
-                        string Sent = GetString(27537);
-                        string SentItems = GetString(27550);
-                        string JunkEmails = GetString(27571);
-                        string JunkEmail = GetString(4272);
+                        string deletedItemsName = GetString(27497);
+                        string inboxName = GetString(23522);
+                        string outboxName = GetString(27524);
+                        string draftsName = GetString(27537);
+                        string sentName = GetString(27550);
+                        string calendarName = GetString(27571);
+                        string contactsName = GetString(4272);
 
                         if (keepHeadersCheck.Checked) {
-                            LoadStepTexts(ref DeletedItems, ref Inbox, ref Outbox, ref Sent, ref SentItems, ref JunkEmails, ref JunkEmail);
+                            LoadStepTexts(ref deletedItemsName, ref inboxName, ref outboxName, ref draftsName, ref sentName, ref calendarName, ref contactsName);
                         }
 
                         try
@@ -97,10 +97,10 @@ namespace WLMConverterWizard
                                     if(targetFolder==null) targetFolder = Client.CreateFolder(MailboxInfo.TasksUri, subPath);
                                     return;
                                 }
-                                else if (fullPath.IndexOf(GetString(30685), StringComparison.OrdinalIgnoreCase) != -1 || fullPath.IndexOf(Inbox + GetString(1144), StringComparison.OrdinalIgnoreCase) != -1)
+                                else if (fullPath.IndexOf(GetString(30685), StringComparison.OrdinalIgnoreCase) != -1 || fullPath.IndexOf(inboxName + GetString(1144), StringComparison.OrdinalIgnoreCase) != -1)
                                 {
-                                    int startIndex = fullPath.IndexOf(Inbox + GetString(1144), StringComparison.OrdinalIgnoreCase);
-                                    if (startIndex != -1) fullPath = fullPath.Remove(startIndex, Inbox.Length + 1);
+                                    int startIndex = fullPath.IndexOf(inboxName + GetString(1144), StringComparison.OrdinalIgnoreCase);
+                                    if (startIndex != -1) fullPath = fullPath.Remove(startIndex, inboxName.Length + 1);
                                     startIndex = fullPath.IndexOf(GetString(30685), StringComparison.OrdinalIgnoreCase);
                                     if (startIndex != -1) fullPath = fullPath.Remove(startIndex, 6);
                                     fullPath = fullPath.Replace(GetString(30698), "");
@@ -109,10 +109,10 @@ namespace WLMConverterWizard
                                     if(targetFolder==null) targetFolder = Client.CreateFolder(MailboxInfo.InboxUri, subPath);
                                     return;
                                 }
-                                else if (fullPath.IndexOf(GetString(30711), StringComparison.OrdinalIgnoreCase) != -1 || fullPath.IndexOf(DeletedItems + GetString(1144), StringComparison.OrdinalIgnoreCase) != -1)
+                                else if (fullPath.IndexOf(GetString(30711), StringComparison.OrdinalIgnoreCase) != -1 || fullPath.IndexOf(deletedItemsName + GetString(1144), StringComparison.OrdinalIgnoreCase) != -1)
                                 {
-                                    int startIndex = fullPath.IndexOf(DeletedItems + GetString(1144), StringComparison.OrdinalIgnoreCase);
-                                    if (startIndex != -1) fullPath = fullPath.Remove(startIndex, DeletedItems.Length + 1);
+                                    int startIndex = fullPath.IndexOf(deletedItemsName + GetString(1144), StringComparison.OrdinalIgnoreCase);
+                                    if (startIndex != -1) fullPath = fullPath.Remove(startIndex, deletedItemsName.Length + 1);
                                     startIndex = fullPath.IndexOf(GetString(30711), StringComparison.OrdinalIgnoreCase);
                                     if (startIndex != -1) fullPath = fullPath.Remove(startIndex, 14);
                                     fullPath = fullPath.Replace(GetString(30740), "");
@@ -121,10 +121,10 @@ namespace WLMConverterWizard
                                     if(targetFolder==null) targetFolder = Client.CreateFolder(MailboxInfo.DeletedItemsUri, subPath);
                                     return;
                                 }
-                                else if (fullPath.IndexOf(GetString(30769), StringComparison.OrdinalIgnoreCase) != -1 || fullPath.IndexOf(Sent + GetString(1144), StringComparison.OrdinalIgnoreCase) != -1)
+                                else if (fullPath.IndexOf(GetString(30769), StringComparison.OrdinalIgnoreCase) != -1 || fullPath.IndexOf(draftsName + GetString(1144), StringComparison.OrdinalIgnoreCase) != -1)
                                 {
-                                    int startIndex = fullPath.IndexOf(Sent + GetString(1144), StringComparison.OrdinalIgnoreCase);
-                                    if (startIndex != -1) fullPath = fullPath.Remove(startIndex, Sent.Length + 1);
+                                    int startIndex = fullPath.IndexOf(draftsName + GetString(1144), StringComparison.OrdinalIgnoreCase);
+                                    if (startIndex != -1) fullPath = fullPath.Remove(startIndex, draftsName.Length + 1);
                                     startIndex = fullPath.IndexOf(GetString(30769), StringComparison.OrdinalIgnoreCase);
                                     if (startIndex != -1) fullPath = fullPath.Remove(startIndex, 7);
                                     fullPath = fullPath.Replace(GetString(30784), "");
@@ -133,10 +133,10 @@ namespace WLMConverterWizard
                                     if(targetFolder==null) targetFolder = Client.CreateFolder(MailboxInfo.DraftsUri, subPath);
                                     return;
                                 }
-                                else if (fullPath.IndexOf(GetString(30799), StringComparison.OrdinalIgnoreCase) != -1 || fullPath.IndexOf(GetString(30822), StringComparison.OrdinalIgnoreCase) != -1 || fullPath.IndexOf(SentItems + GetString(1144), StringComparison.OrdinalIgnoreCase) != -1)
+                                else if (fullPath.IndexOf(GetString(30799), StringComparison.OrdinalIgnoreCase) != -1 || fullPath.IndexOf(GetString(30822), StringComparison.OrdinalIgnoreCase) != -1 || fullPath.IndexOf(sentName + GetString(1144), StringComparison.OrdinalIgnoreCase) != -1)
                                 {
-                                    int startIndex = fullPath.IndexOf(SentItems + GetString(1144), StringComparison.OrdinalIgnoreCase);
-                                    if (startIndex != -1) fullPath = fullPath.Remove(startIndex, SentItems.Length + 1);
+                                    int startIndex = fullPath.IndexOf(sentName + GetString(1144), StringComparison.OrdinalIgnoreCase);
+                                    if (startIndex != -1) fullPath = fullPath.Remove(startIndex, sentName.Length + 1);
                                     startIndex = fullPath.IndexOf(GetString(30799), StringComparison.OrdinalIgnoreCase);
                                     if (startIndex != -1) fullPath = fullPath.Remove(startIndex, 11);
                                     startIndex = fullPath.IndexOf(GetString(30822), StringComparison.OrdinalIgnoreCase);
@@ -177,10 +177,10 @@ namespace WLMConverterWizard
                                     if(targetFolder==null) targetFolder = Client.CreateFolder(MailboxInfo.JunkeMailsUri, subPath);
                                     return;
                                 }
-                                else if (fullPath.IndexOf(GetString(30968), StringComparison.OrdinalIgnoreCase) != -1 || fullPath.IndexOf(JunkEmails + GetString(1144), StringComparison.OrdinalIgnoreCase) != -1)
+                                else if (fullPath.IndexOf(GetString(30968), StringComparison.OrdinalIgnoreCase) != -1 || fullPath.IndexOf(calendarName + GetString(1144), StringComparison.OrdinalIgnoreCase) != -1)
                                 {
-                                    int startIndex = fullPath.IndexOf(JunkEmails + GetString(1144), StringComparison.OrdinalIgnoreCase);
-                                    if (startIndex != -1) fullPath = fullPath.Remove(startIndex, JunkEmails.Length + 1);
+                                    int startIndex = fullPath.IndexOf(calendarName + GetString(1144), StringComparison.OrdinalIgnoreCase);
+                                    if (startIndex != -1) fullPath = fullPath.Remove(startIndex, calendarName.Length + 1);
                                     startIndex = fullPath.IndexOf(GetString(30968), StringComparison.OrdinalIgnoreCase);
                                     if (startIndex != -1) fullPath = fullPath.Remove(startIndex, 9);
                                     fullPath = fullPath.Replace(GetString(30987), "");
@@ -189,10 +189,10 @@ namespace WLMConverterWizard
                                     if (targetFolder == null) { Client.UseSlashAsFolderSeparator = false; targetFolder = Client.CreateFolder(MailboxInfo.CalendarUri, subPath, ExchangeFolderType.Appointment); Client.UseSlashAsFolderSeparator = true; }
                                     return;
                                 }
-                                else if (fullPath.IndexOf(GetString(31006), StringComparison.OrdinalIgnoreCase) != -1 || fullPath.IndexOf(JunkEmail + GetString(1144), StringComparison.OrdinalIgnoreCase) != -1)
+                                else if (fullPath.IndexOf(GetString(31006), StringComparison.OrdinalIgnoreCase) != -1 || fullPath.IndexOf(contactsName + GetString(1144), StringComparison.OrdinalIgnoreCase) != -1)
                                 {
-                                    int startIndex = fullPath.IndexOf(JunkEmail + GetString(1144), StringComparison.OrdinalIgnoreCase);
-                                    if (startIndex != -1) fullPath = fullPath.Remove(startIndex, JunkEmail.Length + 1);
+                                    int startIndex = fullPath.IndexOf(contactsName + GetString(1144), StringComparison.OrdinalIgnoreCase);
+                                    if (startIndex != -1) fullPath = fullPath.Remove(startIndex, contactsName.Length + 1);
                                     startIndex = fullPath.IndexOf(GetString(31006), StringComparison.OrdinalIgnoreCase);
                                     if (startIndex != -1) fullPath = fullPath.Remove(startIndex, 9);
                                     fullPath = fullPath.Replace(GetString(31025), "");
