@@ -14,27 +14,27 @@ namespace WLMConverterWizard
         private bool TestImapConnection()
         {
             Imap imap = null;
-            bool flag = false;
+            bool connectFailed = false;
 
             if (string.IsNullOrWhiteSpace(UserNameBox.Text) || string.IsNullOrWhiteSpace(PasswordBox.Text))
             {
-                string strCompare = string.Empty;
+                string credentialsMessage = string.Empty;
 
                 if (providerIndex == 15)
-                    strCompare = StringTable.Get(20825);
+                    credentialsMessage = StringTable.Get(20825);
                 else if (providerIndex == 16)
-                    strCompare = StringTable.Get(20920);
+                    credentialsMessage = StringTable.Get(20920);
                 else if (providerIndex == 34)
-                    strCompare = StringTable.Get(21015);
+                    credentialsMessage = StringTable.Get(21015);
                 else if (providerIndex == 35)
-                    strCompare = StringTable.Get(21114);
+                    credentialsMessage = StringTable.Get(21114);
                 else if (providerIndex == 36)
-                    strCompare = StringTable.Get(21217);
+                    credentialsMessage = StringTable.Get(21217);
                 else if (providerIndex == 37)
-                    strCompare = StringTable.Get(21332);
+                    credentialsMessage = StringTable.Get(21332);
 
                 MessageBoxButtons buttons = MessageBoxButtons.OK;
-                DialogResult result = MessageBox.Show(strCompare, messageBoxCaption, buttons, MessageBoxIcon.Warning);
+                DialogResult result = MessageBox.Show(credentialsMessage, messageBoxCaption, buttons, MessageBoxIcon.Warning);
                 this.ResetControls();
                 return false;
             }
@@ -47,7 +47,7 @@ namespace WLMConverterWizard
                     UpdateStatusLabel(-1);
 
                     string suffix = string.Empty;
-                    string strConnectServer;
+                    string loginName;
 
                     if (providerIndex == 15 || providerIndex == 34)
                     {
@@ -77,15 +77,15 @@ namespace WLMConverterWizard
                     {
                         if (dateToBox.Text.Trim() == string.Empty || dateFromBox.Text.Trim() == string.Empty)
                         {
-                            string temp = string.Empty;
+                            string hostPortMessage = string.Empty;
 
                             if (dateToBox.Text.Trim() == string.Empty)
-                                temp = StringTable.Get(21799);
+                                hostPortMessage = StringTable.Get(21799);
                             else
-                                temp = StringTable.Get(21856);
+                                hostPortMessage = StringTable.Get(21856);
 
                             MessageBoxButtons buttons = MessageBoxButtons.OK;
-                            MessageBox.Show(temp, messageBoxCaption, buttons, MessageBoxIcon.Warning);
+                            MessageBox.Show(hostPortMessage, messageBoxCaption, buttons, MessageBoxIcon.Warning);
                             this.ResetControls();
                             return false;
                         }
@@ -98,25 +98,25 @@ namespace WLMConverterWizard
 
                     imapHost = UserNameBox.Text;
                     exchangeUrl = PasswordBox.Text;
-                    strConnectServer = imapHost;
+                    loginName = imapHost;
 
                     imap = new Imap();
 
                     if (imap.Connect(host, imapPort))
                     {
-                        bool bres = false;
+                        bool loggedIn = false;
 
                         if (imapHost.ToLower().Trim().Contains(suffix))
                         {
-                            bres = imap.Login(strConnectServer, exchangeUrl);
+                            loggedIn = imap.Login(loginName, exchangeUrl);
                         }
                         else
                         {
-                            bres = imap.Login(strConnectServer + suffix, exchangeUrl);
-                            strConnectServer += suffix;
+                            loggedIn = imap.Login(loginName + suffix, exchangeUrl);
+                            loginName += suffix;
                         }
 
-                        if (bres)
+                        if (loggedIn)
                         {
                             bool isChanged = imap.SelectFolder(StringTable.Get(23279));
                             FolderCollection folders = imap.DownloadFolders(false, null, folderName);
@@ -125,28 +125,28 @@ namespace WLMConverterWizard
                             {
                                 if (!imap.CreateFolder(folderName))
                                 {
-                                    flag = true;
+                                    connectFailed = true;
                                 }
 
-                                if (flag)
+                                if (connectFailed)
                                 {
                                     folderName = StringTable.Get(23290) + folderName;
 
                                     if (imap.CreateFolder(folderName))
                                     {
-                                        flag = false;
+                                        connectFailed = false;
                                         SetPathText(folderName);
                                         folderCreated = true;
                                     }
                                 }
                             }
 
-                            if (!flag)
-                                imapHost = strConnectServer;
+                            if (!connectFailed)
+                                imapHost = loginName;
                         }
                         else
                         {
-                            flag = true;
+                            connectFailed = true;
                         }
 
                         bool b = imap.Disconnect();
@@ -154,11 +154,11 @@ namespace WLMConverterWizard
                 }
                 catch (Exception)
                 {
-                    flag = true;  // Only when an exception occurs
+                    connectFailed = true;  // Only when an exception occurs
                     try { imap?.Disconnect(); } catch { }
                 }
 
-                if (flag)
+                if (connectFailed)
                 {
                     if (providerIndex == 35)
                     {
@@ -171,7 +171,7 @@ namespace WLMConverterWizard
                         imapPort = 993;
                     }
 
-                    flag = false;
+                    connectFailed = false;
 
                     try
                     {
@@ -180,11 +180,11 @@ namespace WLMConverterWizard
                         imap = new Imap();
                         if (imap.Connect(host, imapPort))
                         {
-                            bool bres = false;
+                            bool loggedIn = false;
 
-                            bres = imap.Login(imapHost, exchangeUrl);
+                            loggedIn = imap.Login(imapHost, exchangeUrl);
 
-                            if (bres)
+                            if (loggedIn)
                             {
                                 bool isChanged = imap.SelectFolder(StringTable.Get(23279));
                                 FolderCollection folders = imap.DownloadFolders(false, null, folderName);
@@ -193,16 +193,16 @@ namespace WLMConverterWizard
                                 {
                                     if (!imap.CreateFolder(folderName))
                                     {
-                                        flag = true;
+                                        connectFailed = true;
                                     }
 
-                                    if (flag)
+                                    if (connectFailed)
                                     {
                                         folderName = StringTable.Get(23290) + folderName;
 
                                         if (imap.CreateFolder(folderName))
                                         {
-                                            flag = false;
+                                            connectFailed = false;
                                             SetPathText(folderName);
                                             folderCreated = true;
                                         }
@@ -211,7 +211,7 @@ namespace WLMConverterWizard
                             }
                             else
                             {
-                                flag = true;
+                                connectFailed = true;
                             }
 
                             bool b = imap.Disconnect();
@@ -219,19 +219,19 @@ namespace WLMConverterWizard
                     }
                     catch
                     {
-                        flag = true;
+                        connectFailed = true;
                         try { imap?.Disconnect(); } catch { }
                     }
                 }
 
-                if (flag && providerIndex == 36)
+                if (connectFailed && providerIndex == 36)
                 {
                     if (providerIndex == 36)
                     {
                         host = StringTable.Get(21984);
                         imapPort = 993;
                     }
-                    flag = false;
+                    connectFailed = false;
                     try
                     {
                         folderName = folderTextBox.Text;
@@ -239,11 +239,11 @@ namespace WLMConverterWizard
                         imap = new Imap();
                         if (imap.Connect(host, imapPort))
                         {
-                            bool bres = false;
+                            bool loggedIn = false;
 
-                            bres = imap.Login(imapHost, exchangeUrl);
+                            loggedIn = imap.Login(imapHost, exchangeUrl);
 
-                            if (bres)
+                            if (loggedIn)
                             {
                                 bool isChanged = imap.SelectFolder(StringTable.Get(23279));
                                 FolderCollection folders = imap.DownloadFolders(false, null, folderName);
@@ -252,16 +252,16 @@ namespace WLMConverterWizard
                                 {
                                     if (!imap.CreateFolder(folderName))
                                     {
-                                        flag = true;
+                                        connectFailed = true;
                                     }
 
-                                    if (flag)
+                                    if (connectFailed)
                                     {
                                         folderName = StringTable.Get(23290) + folderName;
 
                                         if (imap.CreateFolder(folderName))
                                         {
-                                            flag = false;
+                                            connectFailed = false;
                                             SetPathText(folderName);
                                             folderCreated = true;
                                         }
@@ -270,7 +270,7 @@ namespace WLMConverterWizard
                             }
                             else
                             {
-                                flag = true;
+                                connectFailed = true;
                             }
 
                             bool b = imap.Disconnect();
@@ -278,12 +278,12 @@ namespace WLMConverterWizard
                     }
                     catch
                     {
-                        flag = true;
+                        connectFailed = true;
                         try { imap?.Disconnect(); } catch { }
                     }
                 }
 
-                if (flag)
+                if (connectFailed)
                 {
                     return false;
                 }
@@ -305,33 +305,33 @@ namespace WLMConverterWizard
 
                     if (string.IsNullOrWhiteSpace(UserNameBox.Text))
                     {
-                        string temp = string.Empty;
+                        string hostPortMessage = string.Empty;
 
                         if (providerIndex == 15)
-                            temp = StringTable.Get(20825);
+                            hostPortMessage = StringTable.Get(20825);
                         else if (providerIndex == 34)
-                            temp = StringTable.Get(23360);
+                            hostPortMessage = StringTable.Get(23360);
 
                         MessageBoxButtons buttons = MessageBoxButtons.OK;
-                        DialogResult result = MessageBox.Show(temp, messageBoxCaption, buttons, MessageBoxIcon.Warning);
+                        DialogResult result = MessageBox.Show(hostPortMessage, messageBoxCaption, buttons, MessageBoxIcon.Warning);
                         this.ResetControls();
                         return;
                     }
 
                     UpdateStatusLabel(-1);
 
-                    string new_path = string.Empty;
+                    string newAccessToken = string.Empty;
 
                     if (!Directory.Exists(dataDirectory + StringTable.Get(23477)))
                     {
                         DirectoryInfo created = Directory.CreateDirectory(dataDirectory + StringTable.Get(23477));
                     }
 
-                    gmailService = GmailServiceFactory.CreateGmailService(applicationName, clientId, clientSecret2, defaultSignature, UserNameBox.Text, dataDirectory, tokenFile, ref new_path, ref credential, dataDirectory + StringTable.Get(23477));
+                    gmailService = GmailServiceFactory.CreateGmailService(applicationName, clientId, clientSecret2, defaultSignature, UserNameBox.Text, dataDirectory, tokenFile, ref newAccessToken, ref credential, dataDirectory + StringTable.Get(23477));
 
-                    if (new_path.Length > 0)
+                    if (newAccessToken.Length > 0)
                     {
-                        accessToken = new_path;
+                        accessToken = newAccessToken;
 
                         string email = UserNameBox.Text;
 
@@ -357,8 +357,8 @@ namespace WLMConverterWizard
                 return;
             }
 
-            bool checked2 = TestImapConnection();
-            if (checked2)
+            bool imapConnected = TestImapConnection();
+            if (imapConnected)
             {
                 connectionState = 1;
                 StartConversionDeferred();
@@ -371,27 +371,27 @@ namespace WLMConverterWizard
 
                 try
                 {
-                    string strCompare;
+                    string credentialsMessage;
 
                     if (string.IsNullOrWhiteSpace(UserNameBox.Text) || string.IsNullOrWhiteSpace(PasswordBox.Text))
                     {
-                        strCompare = string.Empty;
+                        credentialsMessage = string.Empty;
 
                         if (providerIndex == 15)
-                            strCompare = StringTable.Get(20825);
+                            credentialsMessage = StringTable.Get(20825);
                         else if (providerIndex == 16)
-                            strCompare = StringTable.Get(20920);
+                            credentialsMessage = StringTable.Get(20920);
                         else if (providerIndex == 34)
-                            strCompare = StringTable.Get(21015);
+                            credentialsMessage = StringTable.Get(21015);
                         else if (providerIndex == 35)
-                            strCompare = StringTable.Get(21114);
+                            credentialsMessage = StringTable.Get(21114);
                         else if (providerIndex == 36)
-                            strCompare = StringTable.Get(21217);
+                            credentialsMessage = StringTable.Get(21217);
                         else if (providerIndex == 37)
-                            strCompare = StringTable.Get(21332);
+                            credentialsMessage = StringTable.Get(21332);
 
                         MessageBoxButtons buttons = MessageBoxButtons.OK;
-                        DialogResult result = MessageBox.Show(strCompare, messageBoxCaption, buttons, MessageBoxIcon.Warning);
+                        DialogResult result = MessageBox.Show(credentialsMessage, messageBoxCaption, buttons, MessageBoxIcon.Warning);
                         this.ResetControls();
                         return;
                     }
@@ -403,7 +403,7 @@ namespace WLMConverterWizard
                         UpdateStatusLabel(-1);
 
                         string suffix = string.Empty;
-                        string strConnectServer;
+                        string loginName;
 
                         if (providerIndex == 15 || providerIndex == 34)
                         {
@@ -433,15 +433,15 @@ namespace WLMConverterWizard
                         {
                             if (dateToBox.Text.Trim() == string.Empty || dateFromBox.Text.Trim() == string.Empty)
                             {
-                                string temp = string.Empty;
+                                string hostPortMessage = string.Empty;
 
                                 if (dateToBox.Text.Trim() == string.Empty)
-                                    temp = StringTable.Get(21799);
+                                    hostPortMessage = StringTable.Get(21799);
                                 else
-                                    temp = StringTable.Get(21856);
+                                    hostPortMessage = StringTable.Get(21856);
 
                                 MessageBoxButtons buttons = MessageBoxButtons.OK;
-                                MessageBox.Show(temp, messageBoxCaption, buttons, MessageBoxIcon.Warning);
+                                MessageBox.Show(hostPortMessage, messageBoxCaption, buttons, MessageBoxIcon.Warning);
                                 this.ResetControls();
                                 return;
                             }
@@ -454,16 +454,16 @@ namespace WLMConverterWizard
 
                         imapHost = UserNameBox.Text;
                         exchangeUrl = PasswordBox.Text;
-                        strConnectServer = imapHost;
+                        loginName = imapHost;
 
                         if (imapHost.ToLower().Trim().Contains(suffix))
                         {
-                            client = new ImapClient(host, imapPort, strConnectServer, exchangeUrl);
+                            client = new ImapClient(host, imapPort, loginName, exchangeUrl);
                         }
                         else
                         {
-                            client = new ImapClient(host, imapPort, strConnectServer + suffix, exchangeUrl);
-                            strConnectServer += suffix;
+                            client = new ImapClient(host, imapPort, loginName + suffix, exchangeUrl);
+                            loginName += suffix;
                         }
 
                         client.Timeout = 40000;
@@ -485,7 +485,7 @@ namespace WLMConverterWizard
                         }
 
                         client.Dispose();
-                        imapHost = strConnectServer;
+                        imapHost = loginName;
                     }
                     catch (Exception)
                     {
