@@ -10,14 +10,14 @@ namespace WLMConverterWizard
 
 		private async void StartConversionAsync()
 		{
-			int j= strSourceDirectory.Length;
+			int sourceRootLength= strSourceDirectory.Length;
 
 			string strSubDirectory;
 			string foldersStructure;
 			Chilkat.Imap imap = null;
 			Aspose.Email.Clients.Imap.ImapClient imapClient = null;
 			MailBee.ImapMail.Imap imapMail = new MailBee.ImapMail.Imap();
-			bool result = true;
+			bool chilkatLoggedIn = true;
 
 			try
 			{
@@ -42,10 +42,10 @@ namespace WLMConverterWizard
 					bool success = imap.Connect(host);
 					if (success == true)
 					{
-						result = imap.Login(imapHost, exchangeUrl);
+						chilkatLoggedIn = imap.Login(imapHost, exchangeUrl);
 					} else
 					{
-						result = false;
+						chilkatLoggedIn = false;
 					}
 
 				} else
@@ -98,14 +98,14 @@ namespace WLMConverterWizard
 							pos = srcMboxFiles[index].ToString().LastIndexOf('\\');
 							errorContext = srcMboxFiles[index].ToString().Substring(0, pos);
 
-							string s = errorContext;
-							if (s.Length > 40)
+							string shortContext = errorContext;
+							if (shortContext.Length > 40)
 							{
-								s = s.Remove(0, s.Length - 40);
-								s = "...\\" + s;
+								shortContext = shortContext.Remove(0, shortContext.Length - 40);
+								shortContext = "...\\" + shortContext;
 							}
-							errorContext = s;
-							s = null;
+							errorContext = shortContext;
+							shortContext = null;
 
 						} else {
 							pos = this.strSourceDirectory.ToString().LastIndexOf('\\');
@@ -116,13 +116,13 @@ namespace WLMConverterWizard
 								pos				= srcMboxFiles[index].ToString().LastIndexOf('\\');
 								errorContext	= srcMboxFiles[index].ToString().Substring(0, pos);
 
-								string s		= errorContext;
-								if (s.Length > 40)
+								string shortContext		= errorContext;
+								if (shortContext.Length > 40)
 								{
-									s			= s.Remove(0, s.Length - 40);
-									s			= "...\\" + s;
+									shortContext			= shortContext.Remove(0, shortContext.Length - 40);
+									shortContext			= "...\\" + shortContext;
 								}
-								errorContext	= s;
+								errorContext	= shortContext;
 
 								strSubDirectory	= foldersStructure;
 
@@ -130,14 +130,14 @@ namespace WLMConverterWizard
 									strSubDirectory = folderTextBox.Text + "\\" + strSubDirectory;
 									if (strSubDirectory.Length > 5)
 									{
-										string c5 = strSubDirectory.Substring(strSubDirectory.Length - 5, 5);
-										if (c5 == "\\\\SYS")
+										string lastFive = strSubDirectory.Substring(strSubDirectory.Length - 5, 5);
+										if (lastFive == "\\\\SYS")
 											strSubDirectory = strSubDirectory.Replace("\\\\SYS", "");
-										c5 = null;
+										lastFive = null;
 									}
 								} catch{
 								}
-								s = null;
+								shortContext = null;
 							} else
 							{
 								strSubDirectory	= folderTextBox.Text;
@@ -148,7 +148,7 @@ namespace WLMConverterWizard
 						string strTargetFolder = string.Empty;
 						try
 						{
-							strTargetFolder	= srcMboxFiles[index].ToString().Substring(j + 1);
+							strTargetFolder	= srcMboxFiles[index].ToString().Substring(sourceRootLength + 1);
 							if (accountNames.Count == 1 && skipDuplicatesCheck.Checked)
 							{
 								pos			= strTargetFolder.IndexOf('\\');
@@ -167,15 +167,15 @@ namespace WLMConverterWizard
 							pos				= strTargetFolder.IndexOf('\\');
 							if (pos != -1)
 							{
-								string str1	= strTargetFolder.Substring(0, pos);
-								NormalizeMessage(ref str1);
+								string folderPart	= strTargetFolder.Substring(0, pos);
+								NormalizeMessage(ref folderPart);
 								if (strSubDirectory.Length == 0)
-									strSubDirectory += str1;
+									strSubDirectory += folderPart;
 								else
-									strSubDirectory		= strSubDirectory +  "\\" + str1 ;
+									strSubDirectory		= strSubDirectory +  "\\" + folderPart ;
 
 								strTargetFolder		= strTargetFolder.Remove(0, pos+1);
-								str1				= null;
+								folderPart				= null;
 							} else {
 								break;
 							}
@@ -188,7 +188,7 @@ namespace WLMConverterWizard
 							continue;
 						} else if (this.includeCheckBox.Checked)
 						{
-							if (result == false)
+							if (chilkatLoggedIn == false)
 							{
 								continue;
 							}
@@ -224,12 +224,12 @@ namespace WLMConverterWizard
 								{
 									if( !skipDuplicatesCheck.Checked )
 									{
-										MailBee.ImapMail.FolderCollection v = imapMail.DownloadFolders(false, (string) null, folderTextBox.Text.ToString());
-										if(v.Count == 0)
+										MailBee.ImapMail.FolderCollection foundFolders = imapMail.DownloadFolders(false, (string) null, folderTextBox.Text.ToString());
+										if(foundFolders.Count == 0)
 										{
 											bool w = imapMail.CreateFolder(folderTextBox.Text.ToString());
 										}
-										v = null;
+										foundFolders = null;
 									} else
 									{
 										bool w = imapMail.DeleteFolder(folderTextBox.Text.ToString());
