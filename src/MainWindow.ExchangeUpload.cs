@@ -222,14 +222,14 @@ namespace WLMConverterWizard
                         if (lookupSource + 1 < srcMboxFiles[i].ToString().Length)
                         {
                             string teststring = srcMboxFiles[i].ToString().Substring(lookupSource + 1);
-                            var containerDot = teststring.LastIndexOf("\\");
-                            if (containerDot != -1)
+                            var lastSeparator = teststring.LastIndexOf("\\");
+                            if (lastSeparator != -1)
                             {
-                                teststring = teststring.Substring(0, containerDot);
+                                teststring = teststring.Substring(0, lastSeparator);
                                 this.mailboxName = teststring;
 
-                                var dotSearch = srcMboxFiles[i].ToString().LastIndexOf('\\');
-                                this.errorContext = srcMboxFiles[i].ToString().Substring(0, dotSearch);
+                                var fileSlash = srcMboxFiles[i].ToString().LastIndexOf('\\');
+                                this.errorContext = srcMboxFiles[i].ToString().Substring(0, fileSlash);
 
                                 string checkerFolderPath = this.errorContext;
                                 if (checkerFolderPath.Length > 40)
@@ -246,8 +246,8 @@ namespace WLMConverterWizard
                         }
                         else
                         {
-                            var dotSearch = srcMboxFiles[i].ToString().LastIndexOf('\\');
-                            this.errorContext = srcMboxFiles[i].ToString().Substring(0, dotSearch);
+                            var fileSlash = srcMboxFiles[i].ToString().LastIndexOf('\\');
+                            this.errorContext = srcMboxFiles[i].ToString().Substring(0, fileSlash);
 
                             string checkerFolderPath = this.errorContext;
                             if (checkerFolderPath.Length > 40)
@@ -261,10 +261,10 @@ namespace WLMConverterWizard
                         }
 
                         string relativePath = string.Empty;
-                        var oldRCnt = srcMboxFiles[i].ToString().LastIndexOf('\\');
-                        if (oldRCnt != -1)
+                        var separatorPos = srcMboxFiles[i].ToString().LastIndexOf('\\');
+                        if (separatorPos != -1)
                         {
-                            relativePath = srcMboxFiles[i].ToString().Substring(0, oldRCnt);
+                            relativePath = srcMboxFiles[i].ToString().Substring(0, separatorPos);
                             if (relativePath == oldRelative || oldRelative.Length == 0)
                             {
                                 RootCnt = RootCnt + 1;
@@ -288,13 +288,13 @@ namespace WLMConverterWizard
                             var structureString = String.Empty;
                             structureString = srcMboxFiles[i].ToString().Substring(lookupSource + 1);
 
-                            oldRCnt = strSourceDirectory.ToString().LastIndexOf('\\');
-                            while (oldRCnt != -1)
+                            separatorPos = strSourceDirectory.ToString().LastIndexOf('\\');
+                            while (separatorPos != -1)
                             {
-                                oldRCnt = structureString.IndexOf('\\');
-                                if (oldRCnt != -1)
+                                separatorPos = structureString.IndexOf('\\');
+                                if (separatorPos != -1)
                                 {
-                                    var tempString = structureString.Substring(0, oldRCnt);
+                                    var tempString = structureString.Substring(0, separatorPos);
                                     if (folderName.Length == 0)
                                     {
                                         folderName = folderName + tempString;
@@ -303,7 +303,7 @@ namespace WLMConverterWizard
                                     {
                                         folderName = folderName + "\\" + tempString;
                                     }
-                                    structureString = structureString.Remove(0, oldRCnt + 1);
+                                    structureString = structureString.Remove(0, separatorPos + 1);
 
                                     tempString = null;
                                 }
@@ -407,10 +407,10 @@ namespace WLMConverterWizard
                                     }
                                     else if (testString.IndexOf("Notes", StringComparison.OrdinalIgnoreCase) != -1)
                                     {
-                                        var folder_id = testString.IndexOf("Notes", StringComparison.OrdinalIgnoreCase);
-                                        if (folder_id != -1)
+                                        var matchAt = testString.IndexOf("Notes", StringComparison.OrdinalIgnoreCase);
+                                        if (matchAt != -1)
                                         {
-                                            testString = testString.Remove(folder_id, 6);
+                                            testString = testString.Remove(matchAt, 6);
                                         }
 
                                         testString = testString.Replace(@"Notes", "");
@@ -426,10 +426,10 @@ namespace WLMConverterWizard
                                     }
                                     else if (testString.IndexOf("Tasks", StringComparison.OrdinalIgnoreCase) != -1)
                                     {
-                                        var folder_id = testString.IndexOf("Tasks", StringComparison.OrdinalIgnoreCase);
-                                        if (folder_id != -1)
+                                        var matchAt = testString.IndexOf("Tasks", StringComparison.OrdinalIgnoreCase);
+                                        if (matchAt != -1)
                                         {
-                                            testString = testString.Remove(folder_id, 6);
+                                            testString = testString.Remove(matchAt, 6);
                                         }
 
                                         testString = testString.Replace(@"Tasks", "");
@@ -445,16 +445,16 @@ namespace WLMConverterWizard
                                     }
                                     else if (testString.IndexOf("Inbox", StringComparison.OrdinalIgnoreCase) != -1 || testString.IndexOf(inboxLocation + @"\", StringComparison.OrdinalIgnoreCase) != -1)
                                     {
-                                        int teststr = testString.IndexOf(inboxLocation + @"\", StringComparison.OrdinalIgnoreCase);
-                                        if (teststr != -1)
+                                        int matchAt = testString.IndexOf(inboxLocation + @"\", StringComparison.OrdinalIgnoreCase);
+                                        if (matchAt != -1)
                                         {
-                                            testString = testString.Remove(teststr, inboxLocation.Length + 1);
+                                            testString = testString.Remove(matchAt, inboxLocation.Length + 1);
                                         }
 
-                                        teststr = testString.IndexOf("Inbox", StringComparison.OrdinalIgnoreCase);
-                                        if (teststr != -1)
+                                        matchAt = testString.IndexOf("Inbox", StringComparison.OrdinalIgnoreCase);
+                                        if (matchAt != -1)
                                         {
-                                            testString = testString.Remove(teststr, 6);
+                                            testString = testString.Remove(matchAt, 6);
                                         }
 
                                         testString = testString.Replace(@"Inbox", "");
@@ -468,16 +468,16 @@ namespace WLMConverterWizard
                                     }
                                     else if (testString.IndexOf("Deleted Items", StringComparison.OrdinalIgnoreCase) != -1 || testString.IndexOf(deletedItemsLocation + @"\", StringComparison.OrdinalIgnoreCase) != -1)
                                     {
-                                        int teststr = testString.IndexOf(deletedItemsLocation + @"\", StringComparison.OrdinalIgnoreCase);
-                                        if (teststr != -1)
+                                        int matchAt = testString.IndexOf(deletedItemsLocation + @"\", StringComparison.OrdinalIgnoreCase);
+                                        if (matchAt != -1)
                                         {
-                                            testString = testString.Remove(teststr, deletedItemsLocation.Length + 1);
+                                            testString = testString.Remove(matchAt, deletedItemsLocation.Length + 1);
                                         }
 
-                                        teststr = testString.IndexOf("Deleted Items", StringComparison.OrdinalIgnoreCase);
-                                        if (teststr != -1)
+                                        matchAt = testString.IndexOf("Deleted Items", StringComparison.OrdinalIgnoreCase);
+                                        if (matchAt != -1)
                                         {
-                                            testString = testString.Remove(teststr, 14);
+                                            testString = testString.Remove(matchAt, 14);
                                         }
 
                                         testString = testString.Replace(@"Deleted Items", "");
@@ -491,16 +491,16 @@ namespace WLMConverterWizard
                                     }
                                     else if (testString.IndexOf("Drafts", StringComparison.OrdinalIgnoreCase) != -1 || testString.IndexOf(draftsLocation + @"\", StringComparison.OrdinalIgnoreCase) != -1)
                                     {
-                                        int teststr = testString.IndexOf(draftsLocation + @"\", StringComparison.OrdinalIgnoreCase);
-                                        if (teststr != -1)
+                                        int matchAt = testString.IndexOf(draftsLocation + @"\", StringComparison.OrdinalIgnoreCase);
+                                        if (matchAt != -1)
                                         {
-                                            testString = testString.Remove(teststr, draftsLocation.Length + 1);
+                                            testString = testString.Remove(matchAt, draftsLocation.Length + 1);
                                         }
 
-                                        teststr = testString.IndexOf("Drafts", StringComparison.OrdinalIgnoreCase);
-                                        if (teststr != -1)
+                                        matchAt = testString.IndexOf("Drafts", StringComparison.OrdinalIgnoreCase);
+                                        if (matchAt != -1)
                                         {
-                                            testString = testString.Remove(teststr, 7);
+                                            testString = testString.Remove(matchAt, 7);
                                         }
 
                                         testString = testString.Replace(@"Drafts", "");
@@ -514,22 +514,22 @@ namespace WLMConverterWizard
                                     }
                                     else if (testString.IndexOf("Sent Items", StringComparison.OrdinalIgnoreCase) != -1 || testString.IndexOf(@"Sent\", StringComparison.OrdinalIgnoreCase) != -1 || testString.IndexOf(sentItemsLocation + @"\", StringComparison.OrdinalIgnoreCase) != -1)
                                     {
-                                        int teststr = testString.IndexOf(sentItemsLocation + @"\", StringComparison.OrdinalIgnoreCase);
-                                        if (teststr != -1)
+                                        int matchAt = testString.IndexOf(sentItemsLocation + @"\", StringComparison.OrdinalIgnoreCase);
+                                        if (matchAt != -1)
                                         {
-                                            testString = testString.Remove(teststr, sentItemsLocation.Length + 1);
+                                            testString = testString.Remove(matchAt, sentItemsLocation.Length + 1);
                                         }
 
-                                        teststr = testString.IndexOf("Sent Items", StringComparison.OrdinalIgnoreCase);
-                                        if (teststr != -1)
+                                        matchAt = testString.IndexOf("Sent Items", StringComparison.OrdinalIgnoreCase);
+                                        if (matchAt != -1)
                                         {
-                                            testString = testString.Remove(teststr, 11);
+                                            testString = testString.Remove(matchAt, 11);
                                         }
 
-                                        teststr = testString.IndexOf(@"Sent\", StringComparison.OrdinalIgnoreCase);
-                                        if (teststr != -1)
+                                        matchAt = testString.IndexOf(@"Sent\", StringComparison.OrdinalIgnoreCase);
+                                        if (matchAt != -1)
                                         {
-                                            testString = testString.Remove(teststr, 5);
+                                            testString = testString.Remove(matchAt, 5);
                                         }
 
                                         testString = testString.Replace(@"Sent Items", "");
@@ -543,10 +543,10 @@ namespace WLMConverterWizard
                                     }
                                     else if (testString.IndexOf("Outbox", StringComparison.OrdinalIgnoreCase) != -1)
                                     {
-                                        int teststr = testString.IndexOf("Outbox", StringComparison.OrdinalIgnoreCase);
-                                        if (teststr != -1)
+                                        int matchAt = testString.IndexOf("Outbox", StringComparison.OrdinalIgnoreCase);
+                                        if (matchAt != -1)
                                         {
-                                            testString = testString.Remove(teststr, 7);
+                                            testString = testString.Remove(matchAt, 7);
                                         }
 
                                         testString = testString.Replace(@"Outbox", "");
@@ -560,10 +560,10 @@ namespace WLMConverterWizard
                                     }
                                     else if (testString.IndexOf("Journal", StringComparison.OrdinalIgnoreCase) != -1)
                                     {
-                                        int teststr = testString.IndexOf("Journal", StringComparison.OrdinalIgnoreCase);
-                                        if (teststr != -1)
+                                        int matchAt = testString.IndexOf("Journal", StringComparison.OrdinalIgnoreCase);
+                                        if (matchAt != -1)
                                         {
-                                            testString = testString.Remove(teststr, 8);
+                                            testString = testString.Remove(matchAt, 8);
                                         }
 
                                         testString = testString.Replace(@"Journal", "");
@@ -577,10 +577,10 @@ namespace WLMConverterWizard
                                     }
                                     else if (testString.IndexOf(@"Junk Email\", StringComparison.OrdinalIgnoreCase) != -1)
                                     {
-                                        int teststr = testString.IndexOf(@"Junk Email\", StringComparison.OrdinalIgnoreCase);
-                                        if (teststr != -1)
+                                        int matchAt = testString.IndexOf(@"Junk Email\", StringComparison.OrdinalIgnoreCase);
+                                        if (matchAt != -1)
                                         {
-                                            testString = testString.Remove(teststr, 11);
+                                            testString = testString.Remove(matchAt, 11);
                                         }
 
                                         testString = testString.Replace(@"Junk Email", "");
@@ -594,16 +594,16 @@ namespace WLMConverterWizard
                                     }
                                     else if (testString.IndexOf("Calendar", StringComparison.OrdinalIgnoreCase) != -1 || testString.IndexOf(calendarLocation + @"\", StringComparison.OrdinalIgnoreCase) != -1)
                                     {
-                                        int teststr = testString.IndexOf(calendarLocation + @"\", StringComparison.OrdinalIgnoreCase);
-                                        if (teststr != -1)
+                                        int matchAt = testString.IndexOf(calendarLocation + @"\", StringComparison.OrdinalIgnoreCase);
+                                        if (matchAt != -1)
                                         {
-                                            testString = testString.Remove(teststr, calendarLocation.Length + 1);
+                                            testString = testString.Remove(matchAt, calendarLocation.Length + 1);
                                         }
 
-                                        teststr = testString.IndexOf("Calendar", StringComparison.OrdinalIgnoreCase);
-                                        if (teststr != -1)
+                                        matchAt = testString.IndexOf("Calendar", StringComparison.OrdinalIgnoreCase);
+                                        if (matchAt != -1)
                                         {
-                                            testString = testString.Remove(teststr, 9);
+                                            testString = testString.Remove(matchAt, 9);
                                         }
 
                                         testString = testString.Replace(@"Calendar", "");
@@ -625,16 +625,16 @@ namespace WLMConverterWizard
                                     }
                                     else if (testString.IndexOf("Contacts", StringComparison.OrdinalIgnoreCase) != -1 || testString.IndexOf(contactsLocation + @"\", StringComparison.OrdinalIgnoreCase) != -1)
                                     {
-                                        int teststr = testString.IndexOf(contactsLocation + @"\", StringComparison.OrdinalIgnoreCase);
-                                        if (teststr != -1)
+                                        int matchAt = testString.IndexOf(contactsLocation + @"\", StringComparison.OrdinalIgnoreCase);
+                                        if (matchAt != -1)
                                         {
-                                            testString = testString.Remove(teststr, contactsLocation.Length + 1);
+                                            testString = testString.Remove(matchAt, contactsLocation.Length + 1);
                                         }
 
-                                        teststr = testString.IndexOf("Contacts", StringComparison.OrdinalIgnoreCase);
-                                        if (teststr != -1)
+                                        matchAt = testString.IndexOf("Contacts", StringComparison.OrdinalIgnoreCase);
+                                        if (matchAt != -1)
                                         {
-                                            testString = testString.Remove(teststr, 9);
+                                            testString = testString.Remove(matchAt, 9);
                                         }
 
                                         testString = testString.Replace(@"Contacts", "");
