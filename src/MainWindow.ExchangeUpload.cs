@@ -742,7 +742,7 @@ namespace WLMConverterWizard
                             continue;
                         }
 
-                        int time_in_second = await ReadFolderStructure(RootCnt, 24, null, "", srcFoldersList[i].ToString(), "", subfolderInformation, null, null, null, srcMboxFiles[i].ToString());
+                        await ReadFolderStructure(RootCnt, 24, null, "", srcFoldersList[i].ToString(), "", subfolderInformation, null, null, null, srcMboxFiles[i].ToString());
 
                         relativePath = null;
                         folderName = null;
@@ -785,18 +785,18 @@ namespace WLMConverterWizard
                 }
 
                 this.ResetControls();
-                System.Windows.Forms.DialogResult retResult = TopMostMessageBox.Show(msgText, messageBoxCaption);
+                TopMostMessageBox.Show(msgText, messageBoxCaption);
 
                 if (useDefaultSettings)
                 {
                     msgText = "Click OK to open the PST file location in Explorer";
-                    System.Windows.Forms.DialogResult retlocResult = TopMostMessageBox.Show(msgText, messageBoxCaption);
+                    TopMostMessageBox.Show(msgText, messageBoxCaption);
                 }
 
                 string strPath = LogFolder + "//importCompleteRTF.rtf";
                 if (File.Exists(strPath))
                 {
-                    Process exePro = Process.Start("notepad.exe", strPath);
+                    Process.Start("notepad.exe", strPath);
                 }
             }
             catch (Exception ex)

@@ -34,7 +34,7 @@ namespace WLMConverterWizard
                     credentialsMessage = StringTable.Get(21332);
 
                 MessageBoxButtons buttons = MessageBoxButtons.OK;
-                DialogResult result = MessageBox.Show(credentialsMessage, messageBoxCaption, buttons, MessageBoxIcon.Warning);
+                MessageBox.Show(credentialsMessage, messageBoxCaption, buttons, MessageBoxIcon.Warning);
                 this.ResetControls();
                 return false;
             }
@@ -118,7 +118,7 @@ namespace WLMConverterWizard
 
                         if (loggedIn)
                         {
-                            bool isChanged = imap.SelectFolder(StringTable.Get(23279));
+                            imap.SelectFolder(StringTable.Get(23279));
                             FolderCollection folders = imap.DownloadFolders(false, null, folderName);
 
                             if (folders.Count == 0)
@@ -149,7 +149,7 @@ namespace WLMConverterWizard
                             connectFailed = true;
                         }
 
-                        bool b = imap.Disconnect();
+                        imap.Disconnect();
                     }
                 }
                 catch (Exception)
@@ -186,7 +186,7 @@ namespace WLMConverterWizard
 
                             if (loggedIn)
                             {
-                                bool isChanged = imap.SelectFolder(StringTable.Get(23279));
+                                imap.SelectFolder(StringTable.Get(23279));
                                 FolderCollection folders = imap.DownloadFolders(false, null, folderName);
 
                                 if (folders.Count == 0)
@@ -214,7 +214,7 @@ namespace WLMConverterWizard
                                 connectFailed = true;
                             }
 
-                            bool b = imap.Disconnect();
+                            imap.Disconnect();
                         }
                     }
                     catch
@@ -245,7 +245,7 @@ namespace WLMConverterWizard
 
                             if (loggedIn)
                             {
-                                bool isChanged = imap.SelectFolder(StringTable.Get(23279));
+                                imap.SelectFolder(StringTable.Get(23279));
                                 FolderCollection folders = imap.DownloadFolders(false, null, folderName);
 
                                 if (folders.Count == 0)
@@ -273,7 +273,7 @@ namespace WLMConverterWizard
                                 connectFailed = true;
                             }
 
-                            bool b = imap.Disconnect();
+                            imap.Disconnect();
                         }
                     }
                     catch
@@ -313,7 +313,7 @@ namespace WLMConverterWizard
                             hostPortMessage = StringTable.Get(23360);
 
                         MessageBoxButtons buttons = MessageBoxButtons.OK;
-                        DialogResult result = MessageBox.Show(hostPortMessage, messageBoxCaption, buttons, MessageBoxIcon.Warning);
+                        MessageBox.Show(hostPortMessage, messageBoxCaption, buttons, MessageBoxIcon.Warning);
                         this.ResetControls();
                         return;
                     }
@@ -324,7 +324,7 @@ namespace WLMConverterWizard
 
                     if (!Directory.Exists(dataDirectory + StringTable.Get(23477)))
                     {
-                        DirectoryInfo created = Directory.CreateDirectory(dataDirectory + StringTable.Get(23477));
+                        Directory.CreateDirectory(dataDirectory + StringTable.Get(23477));
                     }
 
                     gmailService = GmailServiceFactory.CreateGmailService(applicationName, clientId, clientSecret2, defaultSignature, UserNameBox.Text, dataDirectory, tokenFile, ref newAccessToken, ref credential, dataDirectory + StringTable.Get(23477));
@@ -391,7 +391,7 @@ namespace WLMConverterWizard
                             credentialsMessage = StringTable.Get(21332);
 
                         MessageBoxButtons buttons = MessageBoxButtons.OK;
-                        DialogResult result = MessageBox.Show(credentialsMessage, messageBoxCaption, buttons, MessageBoxIcon.Warning);
+                        MessageBox.Show(credentialsMessage, messageBoxCaption, buttons, MessageBoxIcon.Warning);
                         this.ResetControls();
                         return;
                     }
@@ -467,7 +467,7 @@ namespace WLMConverterWizard
                         }
 
                         client.Timeout = 40000;
-                        ImapFolderInfo inboxInfo = client.GetFolderInfo(StringTable.Get(23522));
+                        client.GetFolderInfo(StringTable.Get(23522));
 
                         if (!client.ExistFolder(folderName))
                         {
@@ -508,7 +508,7 @@ namespace WLMConverterWizard
                                 client.Dispose();
                             client = new ImapClient(host, imapPort, imapHost, exchangeUrl);
                             client.Timeout = 15000;
-                            ImapFolderInfo inboxInfo = client.GetFolderInfo(StringTable.Get(23522));
+                            client.GetFolderInfo(StringTable.Get(23522));
 
                             if (!client.ExistFolder(folderName))
                             {
@@ -555,7 +555,7 @@ namespace WLMConverterWizard
                                     client.Dispose();
                                 client = new ImapClient(host, imapPort, imapHost, exchangeUrl);
                                 client.Timeout = 15000;
-                                ImapFolderInfo inboxInfo = client.GetFolderInfo(StringTable.Get(23522));
+                                client.GetFolderInfo(StringTable.Get(23522));
 
                                 if (!client.ExistFolder(folderName))
                                 {
@@ -597,7 +597,7 @@ namespace WLMConverterWizard
                 {
                     string message = StringTable.Get(20752);
                     MessageBoxButtons buttons = MessageBoxButtons.OK;
-                    DialogResult result = MessageBox.Show(message, messageBoxCaption, buttons, MessageBoxIcon.Warning);
+                    MessageBox.Show(message, messageBoxCaption, buttons, MessageBoxIcon.Warning);
                     this.ResetControls();
                 }
             }

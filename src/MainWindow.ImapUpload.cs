@@ -78,7 +78,7 @@ namespace WLMConverterWizard
 								return;
 							}
 						} catch (Exception ex) {
-							DialogResult result3 = MessageBox.Show(ex.Message);
+							MessageBox.Show(ex.Message);
 							ResetControls();
 							return;
 						}
@@ -224,15 +224,15 @@ namespace WLMConverterWizard
 								{
 									if( !skipDuplicatesCheck.Checked )
 									{
-										MailBee.ImapMail.FolderCollection foundFolders = imapMail.DownloadFolders(false, (string) null, folderTextBox.Text.ToString());
+										MailBee.ImapMail.FolderCollection foundFolders = imapMail.DownloadFolders(false, null, folderTextBox.Text.ToString());
 										if(foundFolders.Count == 0)
 										{
-											bool w = imapMail.CreateFolder(folderTextBox.Text.ToString());
+											imapMail.CreateFolder(folderTextBox.Text.ToString());
 										}
 										foundFolders = null;
 									} else
 									{
-										bool w = imapMail.DeleteFolder(folderTextBox.Text.ToString());
+										imapMail.DeleteFolder(folderTextBox.Text.ToString());
 									}
 								} catch
 								{
@@ -246,7 +246,7 @@ namespace WLMConverterWizard
 					
 					} catch (Exception ex)
 					{
-						DialogResult result2 = MessageBox.Show(ex.Message);
+						MessageBox.Show(ex.Message);
 						ResetControls();
 						return;
 					}
@@ -344,12 +344,12 @@ namespace WLMConverterWizard
 
 				ResetControls();
 
-				DialogResult dialogResult = MainWindow.TopMostMessageBox.Show(messageText, messageBoxCaption);
+				MainWindow.TopMostMessageBox.Show(messageText, messageBoxCaption);
 
 				if (this.useDefaultSettings == true)
 				{
 					messageText		= "You can click the OK button yet, as you might like to navigate to the target folders and let the search index work. The summarized results will be opened in your default text editor.";
-					dialogResult	= MainWindow.TopMostMessageBox.Show(messageText, messageBoxCaption);
+					MainWindow.TopMostMessageBox.Show(messageText, messageBoxCaption);
 				}
 
 				string resultsSummaryFile = LogFolder + "\\results_summary.txt";
@@ -366,7 +366,7 @@ namespace WLMConverterWizard
 				resultsSummaryFile	= null;
 			} catch (Exception ex)
 			{
-				DialogResult result_text = System.Windows.Forms.MessageBox.Show(ex.Message);
+				System.Windows.Forms.MessageBox.Show(ex.Message);
 				ResetControls();
 				return;
 			}

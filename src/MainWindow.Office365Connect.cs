@@ -70,9 +70,9 @@ namespace WLMConverterWizard {
 						try
 						{
 							if (providerIndex == 31)
-								Client = EWSClient.GetEWSClient(endPoints[index], (ICredentials) Credential);
+								Client = EWSClient.GetEWSClient(endPoints[index], Credential);
 							else
-								Client = EWSClient.GetEWSClient(endPoints[index], (ICredentials) credential);
+								Client = EWSClient.GetEWSClient(endPoints[index], credential);
 							ServiceUrl = endPoints[index];
 							break;
 						}

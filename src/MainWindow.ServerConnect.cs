@@ -53,8 +53,7 @@ namespace WLMConverterWizard
                   new ClosingHandler(
                      StartOffice365Upload
                   );
-               object invokeResult =
-                  Invoke(closingHandler);
+               Invoke(closingHandler);
             }
          }
          catch
