@@ -452,33 +452,33 @@ namespace WLMConverterWizard
               }
               else if (calendarFolder)
               {
-                string senderAddress = sanitizedName.Replace(Path.DirectorySeparatorChar.ToString(), "/");
-                string recipientAddress = this.outputPath + "/" + senderAddress;
-                this.Client.FolderExists(this.MailboxInfo.CalendarUri, recipientAddress, out folderInfo);
+                string slashPath = sanitizedName.Replace(Path.DirectorySeparatorChar.ToString(), "/");
+                string createPath = this.outputPath + "/" + slashPath;
+                this.Client.FolderExists(this.MailboxInfo.CalendarUri, createPath, out folderInfo);
                 if (folderInfo == null)
                 {
                   this.Client.UseSlashAsFolderSeparator = false;
-                  folderInfo = this.Client.CreateFolder(this.MailboxInfo.CalendarUri, recipientAddress, ExchangeFolderType.Appointment);
+                  folderInfo = this.Client.CreateFolder(this.MailboxInfo.CalendarUri, createPath, ExchangeFolderType.Appointment);
                   this.Client.UseSlashAsFolderSeparator = true;
                 }
               }
               else if (contactsFolder)
               {
-                string dateText = sanitizedName.Replace(Path.DirectorySeparatorChar.ToString(), "/");
-                string attachmentName = this.outputPath + "/" + dateText;
-                this.Client.FolderExists(this.MailboxInfo.ContactsUri, attachmentName, out folderInfo);
+                string slashPath = sanitizedName.Replace(Path.DirectorySeparatorChar.ToString(), "/");
+                string createPath = this.outputPath + "/" + slashPath;
+                this.Client.FolderExists(this.MailboxInfo.ContactsUri, createPath, out folderInfo);
                 if (folderInfo == null)
                 {
                   this.Client.UseSlashAsFolderSeparator = false;
-                  folderInfo = this.Client.CreateFolder(this.MailboxInfo.ContactsUri, attachmentName, ExchangeFolderType.Contact);
+                  folderInfo = this.Client.CreateFolder(this.MailboxInfo.ContactsUri, createPath, ExchangeFolderType.Contact);
                   this.Client.UseSlashAsFolderSeparator = true;
                 }
               }
               else
               {
-                string threadId = sanitizedName.Replace(Path.DirectorySeparatorChar.ToString(), "/");
-                string messageId = this.outputPath + "/" + threadId;
-                folderInfo = this.Client.CreateFolder(this.MailboxInfo.RootUri, messageId);
+                string slashPath = sanitizedName.Replace(Path.DirectorySeparatorChar.ToString(), "/");
+                string createPath = this.outputPath + "/" + slashPath;
+                folderInfo = this.Client.CreateFolder(this.MailboxInfo.RootUri, createPath);
               }
             }
             catch (Exception ex)
