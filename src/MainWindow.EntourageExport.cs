@@ -17,7 +17,7 @@ namespace WLMConverterWizard
 {
     public partial class MainWindow : System.Windows.Forms.Form
     {
-        private async void RunConvertAsync()
+        private async void ExportToEntourageArchive()
         {
             try
             {

@@ -13,7 +13,7 @@ namespace WLMConverterWizard
 {
     public partial class MainWindow : System.Windows.Forms.Form
     {
-		private async void RunAsync()
+		private async void ExportToNotesDatabase()
 		{
             string strNSFTemplate = "";
             string strNSFTemplateTemp = "";

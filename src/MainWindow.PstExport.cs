@@ -13,7 +13,7 @@ namespace WLMConverterWizard
     public partial class MainWindow : System.Windows.Forms.Form
     {
         
-        public async void RunLocalExport()
+        public async void ExportToPst()
         {
             Aspose.Email.Storage.Pst.PersonalStorage personalStorage = null;
             bool bDirectPST = false;

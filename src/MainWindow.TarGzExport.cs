@@ -7,7 +7,7 @@ namespace WLMConverterWizard
 { 
   public partial class MainWindow : Form
   {
-    public async void ConvertAsync()
+    public async void ExportToTarGz()
     {
       try 
       {

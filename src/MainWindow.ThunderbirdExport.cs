@@ -8,7 +8,7 @@ namespace WLMConverterWizard
 {
     public partial class MainWindow : Form
     {
-        private async void RunBackupAsync()
+        private async void ExportToThunderbirdMbox()
         {
 
              try

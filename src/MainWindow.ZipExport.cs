@@ -9,7 +9,7 @@ namespace WLMConverterWizard
 {
 	public partial class MainWindow : Form
 	{
-		private async void RunExportAsync()
+		private async void ExportToZipFile()
 		{
 			try
 			{

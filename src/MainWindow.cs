@@ -340,7 +340,7 @@ namespace WLMConverterWizard
                                     }
                                     else if (providerIndex == 13)
                                     {
-                                        exportThread = new Thread(new ThreadStart(RunExportAsync));
+                                        exportThread = new Thread(new ThreadStart(ExportToZipFile));
                                     }
                                     else if (providerIndex == 14)
                                     {
@@ -352,7 +352,7 @@ namespace WLMConverterWizard
                                     }
                                     else if (providerIndex == 22)
                                     {
-                                        exportThread = new Thread(new ThreadStart(RunConvertAsync));
+                                        exportThread = new Thread(new ThreadStart(ExportToEntourageArchive));
                                     }
                                     else if (providerIndex == 24)
                                     {
@@ -362,7 +362,7 @@ namespace WLMConverterWizard
                                         lastFolderPath = lastFolderPath + GoogleServices.StringTable.Get(1144) + dateStamp + GoogleServices.StringTable.Get(3759);
                                         folderTextBox.Text = folderTextBox.Text + GoogleServices.StringTable.Get(3768);
                                         Directory.CreateDirectory(folderTextBox.Text);
-                                        exportThread = new Thread(new ThreadStart(ConvertAsync));
+                                        exportThread = new Thread(new ThreadStart(ExportToTarGz));
                                     }
                                     else if (providerIndex == 25)
                                     {
@@ -388,7 +388,7 @@ namespace WLMConverterWizard
                                         exportFilePath = lastOutputPath + GoogleServices.StringTable.Get(1144) + GoogleServices.StringTable.Get(3783) + backupStamp + GoogleServices.StringTable.Get(3802);
                                         Directory.CreateDirectory(exportFilePath);
                                         folderTextBox.Text = exportFilePath;
-                                        exportThread = new Thread(new ThreadStart(RunBackupAsync));
+                                        exportThread = new Thread(new ThreadStart(ExportToThunderbirdMbox));
                                     }
                                     else if (providerIndex == 28)
                                     {
@@ -409,8 +409,8 @@ namespace WLMConverterWizard
                                 }
                                 else if (copyDestination == GoogleServices.StringTable.Get(3811))
                                 {
-                                    if (providerIndex == 0) exportThread = new Thread(new ThreadStart(RunLocalExport));
-                                    else if (providerIndex == 23) exportThread = new Thread(new ThreadStart(RunAsync));
+                                    if (providerIndex == 0) exportThread = new Thread(new ThreadStart(ExportToPst));
+                                    else if (providerIndex == 23) exportThread = new Thread(new ThreadStart(ExportToNotesDatabase));
                                     if (exportThread != null)
                                     {
                                         cancelButton.Text = GoogleServices.StringTable.Get(1147);
