@@ -19,10 +19,10 @@ namespace WLMConverterWizard
             bool bDirectPST = false;
             string strSourcePath = string.Empty;
             string strSubjectName = string.Empty;
-            string strCheck = string.Empty;
+            string strLastParent = string.Empty;
             int iMboxDirLen = -1;
             string strParentFolder = string.Empty;
-            string strPreviousParent = string.Empty;
+            string strCurrentParent = string.Empty;
             string strPreviousRoot = string.Empty;
             
             try
@@ -40,9 +40,9 @@ namespace WLMConverterWizard
                 }
 
                 bool bFirstMbox = true;
-                string sPreviousRootFolder = string.Empty;
-                int inCount = 0;
-                int intParentFolder = 0;
+                string sRootFolder = string.Empty;
+                int iFolderIndex = 0;
+                int iParentEnd = 0;
                 
                 for (int iCount = 0; iCount < srcMboxFiles.Count; iCount++)
                 {
@@ -92,9 +92,9 @@ namespace WLMConverterWizard
                                 {
                                     int iSubIndex = srcMboxFiles[iCount].ToString().IndexOf(StringTable.Get(1144), iSubFolderPos);
                                     if (iSubIndex != -1)
-                                        sPreviousRootFolder = srcMboxFiles[iCount].ToString().Substring(iSubFolderPos, iSubIndex - iSubFolderPos);
+                                        sRootFolder = srcMboxFiles[iCount].ToString().Substring(iSubFolderPos, iSubIndex - iSubFolderPos);
                                     else
-                                        sPreviousRootFolder = srcMboxFiles[iCount].ToString().Substring(iSubFolderPos, srcMboxFiles[iCount].ToString().Length - iSubFolderPos);
+                                        sRootFolder = srcMboxFiles[iCount].ToString().Substring(iSubFolderPos, srcMboxFiles[iCount].ToString().Length - iSubFolderPos);
                                 }
                                 else
                                 {
@@ -107,38 +107,38 @@ namespace WLMConverterWizard
                                         if (iNextPos != -1)
                                         {
                                             bChangeDirectory = true;
-                                            sPreviousRootFolder = srcMboxFiles[iCount].ToString().Substring(iSubIndex, iNextPos - iSubIndex);
+                                            sRootFolder = srcMboxFiles[iCount].ToString().Substring(iSubIndex, iNextPos - iSubIndex);
                                             iMboxDirLen = iSubIndex + iNextPos - iSubIndex;
 
                                         }
                                         else
-                                            sPreviousRootFolder = srcMboxFiles[iCount].ToString().Substring(iSubIndex, srcMboxFiles[iCount].ToString().Length - iSubIndex);
+                                            sRootFolder = srcMboxFiles[iCount].ToString().Substring(iSubIndex, srcMboxFiles[iCount].ToString().Length - iSubIndex);
                                     }
 
                                 }
 
                             }
 
-                            if (strPreviousRoot != sPreviousRootFolder && sPreviousRootFolder.Length > 0) //Start off by re-creating the PST so the MB name is correct
+                            if (strPreviousRoot != sRootFolder && sRootFolder.Length > 0) //Start off by re-creating the PST so the MB name is correct
                             {
                                 if (personalStorage != null) personalStorage.Dispose();
                                 string strPSTPath = folderTextBox.Text.Substring(0, folderTextBox.Text.Length);
-                                strPSTPath = strPSTPath + StringTable.Get(1144) + sPreviousRootFolder + StringTable.Get(14287);
+                                strPSTPath = strPSTPath + StringTable.Get(1144) + sRootFolder + StringTable.Get(14287);
                                 personalStorage = Aspose.Email.Storage.Pst.PersonalStorage.Create(strPSTPath.Trim(), Aspose.Email.Storage.Pst.FileFormatVersion.Unicode);
-                                sCurrentFolderName = saveDialog.FileName + StringTable.Get(11872) + sPreviousRootFolder;
+                                sCurrentFolderName = saveDialog.FileName + StringTable.Get(11872) + sRootFolder;
                                 personalStorage.Store.ChangeDisplayName(sCurrentFolderName);
-                                strPreviousRoot = sPreviousRootFolder;
+                                strPreviousRoot = sRootFolder;
                                 strPSTPath = null;
                             }
                         }
 
-                        Aspose.Email.Storage.Pst.FolderInfo foldInfo0 = null;
+                        Aspose.Email.Storage.Pst.FolderInfo pstFolder = null;
                         int iDirLen = 0;
                         if (bChangeDirectory)
                         {
                             try
                             {
-                                foldInfo0 = personalStorage.RootFolder;
+                                pstFolder = personalStorage.RootFolder;
                             }
                             catch
                             {
@@ -156,32 +156,32 @@ namespace WLMConverterWizard
                                 {
                                     string strTempDirectory = srcMboxFiles[iCount].ToString().Substring(iMBIndex + 1);
                                     errorContext = srcMboxFiles[iCount].ToString().Substring(0, iMBIndex);
-                                    string strChkVal = errorContext;
-                                    if (strChkVal.Length > 40)
+                                    string strShortFolder = errorContext;
+                                    if (strShortFolder.Length > 40)
                                     {
-                                        strChkVal = strChkVal.Remove(0, strChkVal.Length - 40);
-                                        strChkVal = StringTable.Get(4265) + strChkVal;
+                                        strShortFolder = strShortFolder.Remove(0, strShortFolder.Length - 40);
+                                        strShortFolder = StringTable.Get(4265) + strShortFolder;
                                     }
-                                    errorContext = strChkVal;
+                                    errorContext = strShortFolder;
                                     strTempDirectory = null;
-                                    strChkVal = null;
+                                    strShortFolder = null;
                                 }
                                 sDestFolder = strSourceDirectory.ToString().Substring(iDirLen + 1);
                                 if (sDestFolder == string.Empty) sDestFolder = StringTable.Get(39764);
                                 try
                                 {
-                                    foldInfo0 = personalStorage.CreatePredefinedFolder(sDestFolder, Aspose.Email.Storage.Pst.StandardIpmFolder.Inbox);
+                                    pstFolder = personalStorage.CreatePredefinedFolder(sDestFolder, Aspose.Email.Storage.Pst.StandardIpmFolder.Inbox);
                                 }
                                 catch
                                 {
                                   
-                                    foldInfo0 = personalStorage.GetPredefinedFolder(Aspose.Email.Storage.Pst.StandardIpmFolder.Inbox);
+                                    pstFolder = personalStorage.GetPredefinedFolder(Aspose.Email.Storage.Pst.StandardIpmFolder.Inbox);
                                 }
                             }
                             else
                             {
                                
-                                foldInfo0 = personalStorage.CreatePredefinedFolder(StringTable.Get(23279), Aspose.Email.Storage.Pst.StandardIpmFolder.Inbox);
+                                pstFolder = personalStorage.CreatePredefinedFolder(StringTable.Get(23279), Aspose.Email.Storage.Pst.StandardIpmFolder.Inbox);
                             }
                             sDestFolder = null;
                         }
@@ -201,15 +201,15 @@ namespace WLMConverterWizard
                                     {
                                         string strTempDirectory = srcMboxFiles[iCount].ToString().Substring(iMBIndex + 1);
                                         errorContext = srcMboxFiles[iCount].ToString().Substring(0, iMBIndex);
-                                        string strChkVal = errorContext;
-                                        if (strChkVal.Length > 40)
+                                        string strShortFolder = errorContext;
+                                        if (strShortFolder.Length > 40)
                                         {
-                                            strChkVal = strChkVal.Remove(0, strChkVal.Length - 40);
-                                            strChkVal = StringTable.Get(4265) + strChkVal;
+                                            strShortFolder = strShortFolder.Remove(0, strShortFolder.Length - 40);
+                                            strShortFolder = StringTable.Get(4265) + strShortFolder;
                                         }
-                                        errorContext = strChkVal;
+                                        errorContext = strShortFolder;
                                         strTempDirectory = null;
-                                        strChkVal = null;
+                                        strShortFolder = null;
                                     }
                                     bool bIsSent = false; bool bIsDeleted = false;
                                     if (sourceparentpath.ToLower().Contains(StringTable.Get(27571)))
@@ -228,19 +228,19 @@ namespace WLMConverterWizard
                                             strParentFolder = sourceparentpath.Substring(0, iDirLen);
                                             if (strParentFolder != StringTable.Get(39773) && strParentFolder != StringTable.Get(39780) && strParentFolder != StringTable.Get(39787))
                                             {
-                                                Aspose.Email.Storage.Pst.FolderInfo foldInfo1 = foldInfo0.GetSubFolder(strParentFolder);
-                                                if (foldInfo1 == null)
+                                                Aspose.Email.Storage.Pst.FolderInfo pstSubFolder = pstFolder.GetSubFolder(strParentFolder);
+                                                if (pstSubFolder == null)
                                                 {
                                                     if (bIsSent)
-                                                        foldInfo0 = foldInfo0.AddSubFolder(strParentFolder, StringTable.Get(39794));
+                                                        pstFolder = pstFolder.AddSubFolder(strParentFolder, StringTable.Get(39794));
                                                     else if (bIsDeleted)
-                                                        foldInfo0 = foldInfo0.AddSubFolder(strParentFolder, StringTable.Get(39825));
+                                                        pstFolder = pstFolder.AddSubFolder(strParentFolder, StringTable.Get(39825));
                                                     else
-                                                        foldInfo0 = foldInfo0.AddSubFolder(strParentFolder);
+                                                        pstFolder = pstFolder.AddSubFolder(strParentFolder);
                                                 }
                                                 else
-                                                    foldInfo0 = foldInfo1;
-                                                foldInfo1 = null;
+                                                    pstFolder = pstSubFolder;
+                                                pstSubFolder = null;
                                             }
                                             sourceparentpath = sourceparentpath.Remove(0, iDirLen + 1);
                                             strParentFolder = null;
@@ -254,26 +254,26 @@ namespace WLMConverterWizard
                                 sourceparentpath = null;
                             }
 
-                            strPreviousParent = string.Empty;
-                            intParentFolder = srcMboxFiles[iCount].ToString().LastIndexOf('\\');
-                            if (intParentFolder != -1)
+                            strCurrentParent = string.Empty;
+                            iParentEnd = srcMboxFiles[iCount].ToString().LastIndexOf('\\');
+                            if (iParentEnd != -1)
                             {
-                                strPreviousParent = srcMboxFiles[iCount].ToString().Substring(0, intParentFolder); ;
-                                if (strPreviousParent == strCheck || strCheck.Length == 0)
+                                strCurrentParent = srcMboxFiles[iCount].ToString().Substring(0, iParentEnd); ;
+                                if (strCurrentParent == strLastParent || strLastParent.Length == 0)
                                 {
-                                    inCount = inCount + 1;
+                                    iFolderIndex = iFolderIndex + 1;
                                 }
                                 else
-                                    inCount = 1;
-                                strCheck = strPreviousParent;
+                                    iFolderIndex = 1;
+                                strLastParent = strCurrentParent;
                             }
-                            else inCount = iCount;
+                            else iFolderIndex = iCount;
 
-                            await ReadFolderStructure(inCount, 0, foldInfo0, "", srcFoldersList[iCount].ToString(),"",null,null,null,null,srcMboxFiles[iCount].ToString());
+                            await ReadFolderStructure(iFolderIndex, 0, pstFolder, "", srcFoldersList[iCount].ToString(),"",null,null,null,null,srcMboxFiles[iCount].ToString());
 
                             sCurrentFolderName = null;
-                            foldInfo0 = null;
-                            strPreviousParent = null;
+                            pstFolder = null;
+                            strCurrentParent = null;
                         }
 
                         catch (Exception ex) { AppendLogLine(srcMboxFiles[iCount].ToString() + " : " + ex.Message); }
@@ -335,9 +335,9 @@ namespace WLMConverterWizard
                 personalStorage = null;
                 strSourcePath = null;
                 strSubjectName = null;
-                sPreviousRootFolder = null;
+                sRootFolder = null;
                 strPreviousRoot = null;
-                strCheck = null;
+                strLastParent = null;
                 strTitleText = null;
                 strTargetPath = null;
                 strOutputFolder = null;
