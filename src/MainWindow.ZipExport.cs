@@ -41,11 +41,11 @@ namespace WLMConverterWizard
 						string strSourceFile = string.Empty;
 
 						//|>--Determine the folder of the mailbox file
-						int intColonPosition = srcMboxFiles[intLoop].ToString().LastIndexOf('\\');
-						if (intColonPosition != -1)
+						int intPosition = srcMboxFiles[intLoop].ToString().LastIndexOf('\\');
+						if (intPosition != -1)
 						{
-							strSourceFile = srcMboxFiles[intLoop].ToString().Substring(intColonPosition + 1);
-							errorContext = srcMboxFiles[intLoop].ToString().Substring(0, intColonPosition);
+							strSourceFile = srcMboxFiles[intLoop].ToString().Substring(intPosition + 1);
+							errorContext = srcMboxFiles[intLoop].ToString().Substring(0, intPosition);
 							//|>--Shorten long folder names for display.
 							string strMailFolder = errorContext;
 							if (strMailFolder.Length > 40)
@@ -56,8 +56,8 @@ namespace WLMConverterWizard
 							errorContext = strMailFolder;
 
 							//|>--Remove file extension
-							intColonPosition = strSourceFile.ToString().LastIndexOf('.');
-							if (intColonPosition != -1) strSourceFile = strSourceFile.ToString().Substring(0, intColonPosition);
+							intPosition = strSourceFile.ToString().LastIndexOf('.');
+							if (intPosition != -1) strSourceFile = strSourceFile.ToString().Substring(0, intPosition);
 							strMailFolder = null;
 						}
 
@@ -66,10 +66,10 @@ namespace WLMConverterWizard
 						string strTargDirectory = string.Empty;
 
 						//|>--Determine the destination directory
-						intColonPosition = strSourceDirectory.ToString().LastIndexOf('\\');
-						if (intColonPosition != -1)
+						intPosition = strSourceDirectory.ToString().LastIndexOf('\\');
+						if (intPosition != -1)
 						{
-							strSourceDir = strSourceDirectory.ToString().Substring(intColonPosition + 1);
+							strSourceDir = strSourceDirectory.ToString().Substring(intPosition + 1);
 							strTargDirectory = strSourceDir;
 
 							try
@@ -92,22 +92,22 @@ namespace WLMConverterWizard
 						if ((intSourceDirLength + 1) < srcMboxFiles[intLoop].ToString().Length)
 						{
 							string strOutDir = srcMboxFiles[intLoop].ToString().Substring((intSourceDirLength + 1));
-							intColonPosition = strSourceDirectory.ToString().LastIndexOf('\\');
-							if (intColonPosition != -1)
+							intPosition = strSourceDirectory.ToString().LastIndexOf('\\');
+							if (intPosition != -1)
 							{
-								while (intColonPosition != -1)
+								while (intPosition != -1)
 								{
-									intColonPosition = strOutDir.IndexOf('\\');
-									if (intColonPosition != -1)
+									intPosition = strOutDir.IndexOf('\\');
+									if (intPosition != -1)
 									{
-										string strSubDirName = strOutDir.Substring(0, intColonPosition);
+										string strSubDirName = strOutDir.Substring(0, intPosition);
 										if (!Directory.Exists(strTargDirectory + "\\" + strSubDirName))
 										{
 											strTargDirectory += "\\" + strSubDirName;
 											DirectoryInfo dir = Directory.CreateDirectory(strTargDirectory);
 										}
 										else strTargDirectory += "\\" + strSubDirName;
-										strOutDir = strOutDir.Remove(0, intColonPosition + 1);
+										strOutDir = strOutDir.Remove(0, intPosition + 1);
 									}
 									else break;
 								}
@@ -115,15 +115,15 @@ namespace WLMConverterWizard
 							strOutDir = null;
 						}
 
-						string strCurrentMailFile = string.Empty;
+						string strCurrentDirectory = string.Empty;
 						//|>--Determine folder directory and the index of the file within it
 						int intSeparatorPosition = srcMboxFiles[intLoop].ToString().LastIndexOf('\\');
 						if (intSeparatorPosition != -1)
 						{
-							strCurrentMailFile = srcMboxFiles[intLoop].ToString().Substring(0, intSeparatorPosition);
-							if (strCurrentMailFile == strPreviousDirectory || strPreviousDirectory.Length == 0) intFolderIndex++;
+							strCurrentDirectory = srcMboxFiles[intLoop].ToString().Substring(0, intSeparatorPosition);
+							if (strCurrentDirectory == strPreviousDirectory || strPreviousDirectory.Length == 0) intFolderIndex++;
 							else intFolderIndex = 1;
-							strPreviousDirectory = strCurrentMailFile;
+							strPreviousDirectory = strCurrentDirectory;
 						}
 						else intFolderIndex = intLoop;
 
@@ -134,7 +134,7 @@ namespace WLMConverterWizard
 						strSourceFile = null;
 						strTargDirectory = null;
 						strSourceDir = null;
-						strCurrentMailFile = null;
+						strCurrentDirectory = null;
 					}
 					catch (Exception ex)
 					{
@@ -211,8 +211,8 @@ namespace WLMConverterWizard
 				}
 
 				// Open the Log File
-				string strIndexFile = LogFolder + @"\MigrationHistory.log";
-				if (File.Exists(strIndexFile)) { Process pLogging = System.Diagnostics.Process.Start("explorer.exe", strIndexFile); }
+				string strLogFile = LogFolder + @"\MigrationHistory.log";
+				if (File.Exists(strLogFile)) { Process pLogging = System.Diagnostics.Process.Start("explorer.exe", strLogFile); }
 
 				// Open the Target Folder in Explorer
 				if (Directory.Exists(strOutputFolder)) { Process pOutputDirectory = System.Diagnostics.Process.Start("explorer.exe", strOutputFolder); }
@@ -221,7 +221,7 @@ namespace WLMConverterWizard
 				strPreviousDirectory = null;
 				strMsg = null;
 				strOutputFolder = null;
-				strIndexFile = null;
+				strLogFile = null;
 			}
 			catch (Exception ex)
 			{
