@@ -105,11 +105,11 @@ namespace WLMConverterWizard
                         {
                             if (this.rootPath.Length == 0)
                             {
-                                int bodyOffset = srcMboxFiles[mboxIndex].ToString().IndexOf(@"\", 3);
+                                int rootEnd = srcMboxFiles[mboxIndex].ToString().IndexOf(@"\", 3);
 
-                                if (bodyOffset != -1)
+                                if (rootEnd != -1)
                                 {
-                                    string driveRoot = srcMboxFiles[mboxIndex].ToString().Substring(0, bodyOffset);
+                                    string driveRoot = srcMboxFiles[mboxIndex].ToString().Substring(0, rootEnd);
                                     this.strSourceDirectory = driveRoot;
                                     sourceDirLength = this.strSourceDirectory.Length;
                                 }
@@ -127,48 +127,48 @@ namespace WLMConverterWizard
                         }
                         // ------------------------------
 
-                        string currentSubject = string.Empty;
+                        string fileName = string.Empty;
 
                         // get the mail file name without its extension and its folder
-                        int entryIndex = srcMboxFiles[mboxIndex].ToString().LastIndexOf('\\');
-                        if (entryIndex != -1)
+                        int separatorIndex = srcMboxFiles[mboxIndex].ToString().LastIndexOf('\\');
+                        if (separatorIndex != -1)
                         {
 
-                            currentSubject = srcMboxFiles[mboxIndex].ToString().Substring(entryIndex + 1);
+                            fileName = srcMboxFiles[mboxIndex].ToString().Substring(separatorIndex + 1);
 
-                            this.errorContext = srcMboxFiles[mboxIndex].ToString().Substring(0, entryIndex);
+                            this.errorContext = srcMboxFiles[mboxIndex].ToString().Substring(0, separatorIndex);
 
                             // truncate this path name down to make it tidier
-                            string dateText = this.errorContext;
-                            if (dateText.Length > 40)
+                            string shortPath = this.errorContext;
+                            if (shortPath.Length > 40)
                             {
-                                dateText = dateText.Remove(0, dateText.Length - 40);
-                                dateText = @"..." + dateText;
+                                shortPath = shortPath.Remove(0, shortPath.Length - 40);
+                                shortPath = @"..." + shortPath;
                             }
-                            this.errorContext = dateText;
+                            this.errorContext = shortPath;
 
-                            entryIndex = currentSubject.ToString().LastIndexOf('.');
-                            if (entryIndex != -1)
-                                currentSubject = currentSubject.ToString().Substring(0, entryIndex);
+                            separatorIndex = fileName.ToString().LastIndexOf('.');
+                            if (separatorIndex != -1)
+                                fileName = fileName.ToString().Substring(0, separatorIndex);
                         }
 
-                        string messageId = string.Empty;
+                        string targetFolder = string.Empty;
 
-                        string sender = string.Empty;
+                        string sourceFolderName = string.Empty;
                         // create a directory under Files\Inbox named after the last part of the source directory
-                        entryIndex = this.strSourceDirectory.ToString().LastIndexOf('\\');
-                        if (entryIndex != -1)
+                        separatorIndex = this.strSourceDirectory.ToString().LastIndexOf('\\');
+                        if (separatorIndex != -1)
                         {
-                            sender = this.strSourceDirectory.ToString().Substring(entryIndex + 1);
-                            messageId = sender;
+                            sourceFolderName = this.strSourceDirectory.ToString().Substring(separatorIndex + 1);
+                            targetFolder = sourceFolderName;
 
                             try
                             {
-                                messageId = archiveName + @"\" + messageId;
-                                if (!System.IO.Directory.Exists(messageId))
+                                targetFolder = archiveName + @"\" + targetFolder;
+                                if (!System.IO.Directory.Exists(targetFolder))
                                 {
-                                    System.IO.DirectoryInfo createdFolder = System.IO.Directory.CreateDirectory(messageId);
-                                    OpimLogWriter.WriteOPIM(messageId, OPIMType.Directory);
+                                    System.IO.DirectoryInfo createdFolder = System.IO.Directory.CreateDirectory(targetFolder);
+                                    OpimLogWriter.WriteOPIM(targetFolder, OPIMType.Directory);
                                 }
                             }
                             catch
@@ -177,7 +177,7 @@ namespace WLMConverterWizard
                         }
                         else
                         {
-                            messageId = archiveName;
+                            targetFolder = archiveName;
                         }
 
 
@@ -186,27 +186,27 @@ namespace WLMConverterWizard
 
                         if (sourceDirLength + 1 < srcMboxFiles[mboxIndex].ToString().Length)
                         {
-                            string attachmentName = srcMboxFiles[mboxIndex].ToString().Substring(sourceDirLength + 1);
-                            entryIndex = this.strSourceDirectory.ToString().LastIndexOf('\\');
-                            if (entryIndex != -1)
+                            string remainingPath = srcMboxFiles[mboxIndex].ToString().Substring(sourceDirLength + 1);
+                            separatorIndex = this.strSourceDirectory.ToString().LastIndexOf('\\');
+                            if (separatorIndex != -1)
                             {
-                                while (entryIndex != -1)
+                                while (separatorIndex != -1)
                                 {
 
-                                    entryIndex = attachmentName.IndexOf('\\');
-                                    if (entryIndex != -1)
+                                    separatorIndex = remainingPath.IndexOf('\\');
+                                    if (separatorIndex != -1)
                                     {
-                                        string pathSegment = attachmentName.Substring(0, entryIndex);
-                                        if (!System.IO.Directory.Exists(messageId + @"\" + pathSegment))
+                                        string pathSegment = remainingPath.Substring(0, separatorIndex);
+                                        if (!System.IO.Directory.Exists(targetFolder + @"\" + pathSegment))
                                         {
-                                            messageId += @"\" + pathSegment;
-                                            System.IO.DirectoryInfo createdSubfolder = System.IO.Directory.CreateDirectory(messageId);
-                                            OpimLogWriter.WriteOPIM(messageId, OPIMType.Directory);
+                                            targetFolder += @"\" + pathSegment;
+                                            System.IO.DirectoryInfo createdSubfolder = System.IO.Directory.CreateDirectory(targetFolder);
+                                            OpimLogWriter.WriteOPIM(targetFolder, OPIMType.Directory);
                                         }
                                         else
-                                            messageId += @"\" + pathSegment;
+                                            targetFolder += @"\" + pathSegment;
 
-                                        attachmentName = attachmentName.Remove(0, entryIndex + 1);
+                                        remainingPath = remainingPath.Remove(0, separatorIndex + 1);
                                     }
                                     else
                                         break;
@@ -216,10 +216,10 @@ namespace WLMConverterWizard
 
                         string currentFolderName = string.Empty;
 
-                        int headerOffset = srcMboxFiles[mboxIndex].ToString().LastIndexOf('\\');
-                        if (headerOffset != -1)
+                        int lastSeparatorIndex = srcMboxFiles[mboxIndex].ToString().LastIndexOf('\\');
+                        if (lastSeparatorIndex != -1)
                         {
-                            currentFolderName = srcMboxFiles[mboxIndex].ToString().Substring(0, headerOffset);
+                            currentFolderName = srcMboxFiles[mboxIndex].ToString().Substring(0, lastSeparatorIndex);
 
                             if (currentFolderName == previousFolder || previousFolder.Length == 0)
                             {
@@ -235,12 +235,12 @@ namespace WLMConverterWizard
                             folderIndex = mboxIndex;
                         }
 
-                        await this.ReadFolderStructure(folderIndex, 22, null, messageId, srcFoldersList[mboxIndex].ToString(), String.Empty, null, null, null, null, srcMboxFiles[mboxIndex].ToString());
+                        await this.ReadFolderStructure(folderIndex, 22, null, targetFolder, srcFoldersList[mboxIndex].ToString(), String.Empty, null, null, null, null, srcMboxFiles[mboxIndex].ToString());
 
 
-                        currentSubject = null;
-                        messageId = null;
-                        sender = null;
+                        fileName = null;
+                        targetFolder = null;
+                        sourceFolderName = null;
                         currentFolderName = null;
 
                     }
@@ -255,7 +255,7 @@ namespace WLMConverterWizard
                 bool isCompressed = false;
 
                 // the zip goes beside the output folder, which is deleted once it is in the zip
-                string relativePath = this.folderTextBox.Text + @"\..\DominoData.zip";
+                string zipPath = this.folderTextBox.Text + @"\..\DominoData.zip";
 
                 try
                 {
@@ -265,7 +265,7 @@ namespace WLMConverterWizard
                     bool isFirstEntry = zipArchive.UnlockComponent("CHILKAT_UNLOCK_CODE");
                     if (isFirstEntry)
                     {
-                        isFirstEntry = zipArchive.NewZip(relativePath);
+                        isFirstEntry = zipArchive.NewZip(zipPath);
                         if (isFirstEntry)
                         {
 
@@ -340,13 +340,13 @@ namespace WLMConverterWizard
 
                 try
                 {
-                    string contentType = @"explorer.exe /select," + exportFolder;
-                    this.AppendLogLine(contentType);
+                    string logLine = @"explorer.exe /select," + exportFolder;
+                    this.AppendLogLine(logLine);
                     if (this.isExporting)
                         this.AppendLogLine(@"/root,C:\Users\Default\Desktop");
                     else
                         this.AppendLogLine(@"/root,C:\Users\Default\Desktop /select," + @"C:\Users\Default\Desktop");
-                    contentType = null;
+                    logLine = null;
                 }
                 catch
                 {

@@ -233,11 +233,11 @@ namespace WLMConverterWizard
         strMes = strMes + " \r\nArchive file " + lastFolderPath;
 
         string strOutputDir = string.Empty;
-        int entryIndex = lastFolderPath.LastIndexOf('\\');
-        if (entryIndex != -1)
+        int separatorIndex = lastFolderPath.LastIndexOf('\\');
+        if (separatorIndex != -1)
         {
           strOutputDir = lastFolderPath.Substring(0);
-          strOutputDir = strOutputDir.Remove(entryIndex + 1);
+          strOutputDir = strOutputDir.Remove(separatorIndex + 1);
         }
 
         try
