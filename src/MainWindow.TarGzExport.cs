@@ -11,12 +11,12 @@ namespace WLMConverterWizard
     {
       try 
       {
-        int srcFolderSize;
-        int numEmailAccountName = 0;
-        string strFolderName = string.Empty;
+        int rootLength;
+        int folderIndex = 0;
+        string strPreviousFolder = string.Empty;
 
 
-        srcFolderSize = strSourceDirectory.Length;
+        rootLength = strSourceDirectory.Length;
 
 
           for (int i = 0; i < srcMboxFiles.Count; i++)
@@ -37,13 +37,13 @@ namespace WLMConverterWizard
                   string strSourceDirecory;
                   strSourceDirecory = srcMboxFiles[i].ToString().Substring(0, pos);
                   strSourceDirectory = strSourceDirecory;
-                  srcFolderSize = strSourceDirectory.Length;
+                  rootLength = strSourceDirectory.Length;
                   strSourceDirecory = null;
                 }
                 else
                 {
                   strSourceDirectory = srcMboxFiles[i].ToString().Substring(0, 3);
-                  srcFolderSize = strSourceDirectory.Length;
+                  rootLength = strSourceDirectory.Length;
                 }
 
               }
@@ -56,51 +56,51 @@ namespace WLMConverterWizard
 
 
 
-            string strEmail = string.Empty;
+            string strFileName = string.Empty;
             int Pos = srcMboxFiles[i].ToString().LastIndexOf('\\');
             if (Pos != -1)
             {
-              strEmail = srcMboxFiles[i].ToString().Substring(Pos + 1);
+              strFileName = srcMboxFiles[i].ToString().Substring(Pos + 1);
               errorContext = srcMboxFiles[i].ToString().Substring(0, Pos);
 
-              string sStrEmailAccountsName = errorContext;
+              string strShortPath = errorContext;
 
-              if (sStrEmailAccountsName.Length > 40)
+              if (strShortPath.Length > 40)
               {
-                sStrEmailAccountsName = sStrEmailAccountsName.Remove(0, sStrEmailAccountsName.Length - 40);
-                sStrEmailAccountsName = "data received from old email\n\n" + sStrEmailAccountsName;
+                strShortPath = strShortPath.Remove(0, strShortPath.Length - 40);
+                strShortPath = "data received from old email\n\n" + strShortPath;
               }
 
-              errorContext = sStrEmailAccountsName;
+              errorContext = strShortPath;
 
 
-              Pos = strEmail.ToString().LastIndexOf('.');
-              if (Pos != -1) strEmail = strEmail.ToString().Substring(0, Pos);
+              Pos = strFileName.ToString().LastIndexOf('.');
+              if (Pos != -1) strFileName = strFileName.ToString().Substring(0, Pos);
 
-              sStrEmailAccountsName = null;
+              strShortPath = null;
             }
 
-            string strFolderNames = string.Empty;
+            string strTargetFolder = string.Empty;
 
 
-            string strFolderStartName = string.Empty;
+            string strSourceFolderName = string.Empty;
 
 
             Pos = strSourceDirectory.ToString().LastIndexOf('\\');
             if (Pos != -1)
             {
 
-              strFolderStartName = strSourceDirectory.ToString().Substring(Pos + 1);
-              strFolderNames = strFolderStartName;
+              strSourceFolderName = strSourceDirectory.ToString().Substring(Pos + 1);
+              strTargetFolder = strSourceFolderName;
 
               try
               {
 
-                strFolderNames = folderTextBox.Text + @"\" + strFolderNames;
+                strTargetFolder = folderTextBox.Text + @"\" + strTargetFolder;
 
-                if (!Directory.Exists(strFolderNames))
+                if (!Directory.Exists(strTargetFolder))
                 {
-                  var directory = Directory.CreateDirectory(strFolderNames);
+                  var directory = Directory.CreateDirectory(strTargetFolder);
                 }
               }
               catch
@@ -110,24 +110,24 @@ namespace WLMConverterWizard
             }
             else
             {
-              strFolderNames = folderTextBox.Text;
+              strTargetFolder = folderTextBox.Text;
             }
 
 
-            if (srcFolderSize == 3) srcFolderSize = 2;
+            if (rootLength == 3) rootLength = 2;
 
 
-            if ((srcFolderSize + 1) < srcMboxFiles[i].ToString().Length)
+            if ((rootLength + 1) < srcMboxFiles[i].ToString().Length)
             {
 
 
-              string test = srcMboxFiles[i].ToString().Substring(srcFolderSize + 1);
+              string strRemainingPath = srcMboxFiles[i].ToString().Substring(rootLength + 1);
 
               bool AddInbox = false;
-              if (test.ToLower().Contains(@"\mail\inbox"))
+              if (strRemainingPath.ToLower().Contains(@"\mail\inbox"))
               {
                 AddInbox = true;
-                strFolderNames = folderTextBox.Text + @"\Inbox\";
+                strTargetFolder = folderTextBox.Text + @"\Inbox\";
               }
 
               Pos = strSourceDirectory.ToString().LastIndexOf('\\');
@@ -135,54 +135,54 @@ namespace WLMConverterWizard
               {
                 while (Pos != -1)
                 {
-                  Pos = test.IndexOf('\\');
+                  Pos = strRemainingPath.IndexOf('\\');
                   if (Pos != -1)
                   {
-                    string strnewFolderName = test.Substring(0, Pos);
+                    string strPathSegment = strRemainingPath.Substring(0, Pos);
 
-                    if (!Directory.Exists(strFolderNames + @"\" + strnewFolderName))
+                    if (!Directory.Exists(strTargetFolder + @"\" + strPathSegment))
                     {
-                      strFolderNames = strFolderNames + @"\" + strnewFolderName;
-                      var directory = Directory.CreateDirectory(strFolderNames);
+                      strTargetFolder = strTargetFolder + @"\" + strPathSegment;
+                      var directory = Directory.CreateDirectory(strTargetFolder);
                     }
-                    else strFolderNames = strFolderNames + @"\" + strnewFolderName;
+                    else strTargetFolder = strTargetFolder + @"\" + strPathSegment;
 
-                    test = test.Remove(0, Pos + 1);
+                    strRemainingPath = strRemainingPath.Remove(0, Pos + 1);
 
                   }
                   else break;
                 }
               }
-              test = null;
+              strRemainingPath = null;
             }
 
 
-            string lastFolderName = string.Empty;
-            int Pos1 = srcMboxFiles[i].ToString().LastIndexOf('\\');
+            string currentFolderName = string.Empty;
+            int lastSeparatorIndex = srcMboxFiles[i].ToString().LastIndexOf('\\');
 
-            if (Pos1 != -1)
+            if (lastSeparatorIndex != -1)
             {
-              lastFolderName = srcMboxFiles[i].ToString().Substring(0, Pos1);
+              currentFolderName = srcMboxFiles[i].ToString().Substring(0, lastSeparatorIndex);
 
-              if (lastFolderName == strFolderName || strFolderName.Length == 0)
+              if (currentFolderName == strPreviousFolder || strPreviousFolder.Length == 0)
               {
-                numEmailAccountName++;
+                folderIndex++;
               }
               else
-                numEmailAccountName = 1;
+                folderIndex = 1;
 
-              strFolderName = lastFolderName;
+              strPreviousFolder = currentFolderName;
             }
             else
-              numEmailAccountName = i;
+              folderIndex = i;
 
 
-            await ReadFolderStructure(numEmailAccountName, 9, null, strFolderNames, srcFoldersList[i].ToString(), "", null, null, null, null, srcMboxFiles[i].ToString());
+            await ReadFolderStructure(folderIndex, 9, null, strTargetFolder, srcFoldersList[i].ToString(), "", null, null, null, null, srcMboxFiles[i].ToString());
 
-            strEmail = null;
-            strFolderNames = null;
-            strFolderStartName = null;
-            lastFolderName = null;
+            strFileName = null;
+            strTargetFolder = null;
+            strSourceFolderName = null;
+            currentFolderName = null;
            }
            catch (Exception ex)
            {
@@ -259,11 +259,11 @@ namespace WLMConverterWizard
           DialogResult res1 = TopMostMessageBox.Show(strMes, messageBoxCaption);
         }
 
-        string strDir = LogFolder + @"\GenersateCSV.bat";
+        string strLogFile = LogFolder + @"\GenersateCSV.bat";
 
-        if (File.Exists(strDir))
+        if (File.Exists(strLogFile))
         {
-          Process proc2 = Process.Start("explorer.exe", strDir);
+          Process proc2 = Process.Start("explorer.exe", strLogFile);
         }
 
         if (Directory.Exists(strOutputDir))
@@ -271,10 +271,10 @@ namespace WLMConverterWizard
           Process proc3 = Process.Start("explorer.exe", strOutputDir);
         }
 
-        strFolderName = null;
+        strPreviousFolder = null;
         strMes = null;
         strOutputDir = null;
-        strDir = null;
+        strLogFile = null;
       }
       catch (Exception e)
       {
