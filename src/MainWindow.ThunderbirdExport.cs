@@ -21,21 +21,21 @@ namespace WLMConverterWizard
                 {
                     try
                     {
-                        int s = 0;
+                        int rootEnd = 0;
                         try
                         {
                             if (isExporting)
                             {
                                 if (rootPath.Length == 0)
                                 {
-                                    s = srcMboxFiles[i].ToString().IndexOf(@"\", 3);
-                                    if (s != -1)
+                                    rootEnd = srcMboxFiles[i].ToString().IndexOf(@"\", 3);
+                                    if (rootEnd != -1)
                                     {
 
-                                        string strDomainName = srcMboxFiles[i].ToString().Substring(0, s);
-                                        strSourceDirectory = strDomainName;
+                                        string rootFolder = srcMboxFiles[i].ToString().Substring(0, rootEnd);
+                                        strSourceDirectory = rootFolder;
                                         sourceLength = strSourceDirectory.Length;
-                                        strDomainName = null;
+                                        rootFolder = null;
 
                                     }
                                     else
@@ -51,35 +51,35 @@ namespace WLMConverterWizard
 
 
                         }
-                        string nsfFilename = string.Empty;
+                        string fileName = string.Empty;
 
-                        int i2 = srcMboxFiles[i].ToString().LastIndexOf('\\');
-                        if (i2 != -1)
+                        int separatorIndex = srcMboxFiles[i].ToString().LastIndexOf('\\');
+                        if (separatorIndex != -1)
                         {
-                            nsfFilename = srcMboxFiles[i].ToString().Substring(i2 + 1);
-                            errorContext = srcMboxFiles[i].ToString().Substring(0, i2);
-                            string subsrcDomino = errorContext;
-                            if (subsrcDomino.Length > 40)
+                            fileName = srcMboxFiles[i].ToString().Substring(separatorIndex + 1);
+                            errorContext = srcMboxFiles[i].ToString().Substring(0, separatorIndex);
+                            string shortPath = errorContext;
+                            if (shortPath.Length > 40)
                             {
-                                subsrcDomino = subsrcDomino.Remove(0, subsrcDomino.Length - 40);
-                                subsrcDomino = @"..\" + subsrcDomino;
+                                shortPath = shortPath.Remove(0, shortPath.Length - 40);
+                                shortPath = @"..\" + shortPath;
                             }
-                            errorContext = subsrcDomino;
+                            errorContext = shortPath;
 
-                            i2 = nsfFilename.ToString().LastIndexOf('.');
-                            if (i2 != -1)
-                                nsfFilename = nsfFilename.ToString().Substring(0, i2);
-                            subsrcDomino = null;
+                            separatorIndex = fileName.ToString().LastIndexOf('.');
+                            if (separatorIndex != -1)
+                                fileName = fileName.ToString().Substring(0, separatorIndex);
+                            shortPath = null;
                         }
 
                         string mboxFolder = string.Empty;
                         string subFolder = string.Empty;
 
                         // Start creating destination folder using the last folder of the source location
-                        i2 = strSourceDirectory.ToString().LastIndexOf('\\');
-                        if (i2 != -1)
+                        separatorIndex = strSourceDirectory.ToString().LastIndexOf('\\');
+                        if (separatorIndex != -1)
                         {
-                            subFolder = strSourceDirectory.ToString().Substring(i2 + 1);
+                            subFolder = strSourceDirectory.ToString().Substring(separatorIndex + 1);
                             mboxFolder = subFolder;
 
                             try
@@ -124,21 +124,21 @@ namespace WLMConverterWizard
                         if (sourceLength + 1 < srcMboxFiles[i].ToString().Length)
                         {
                             string sourceSubFolder = srcMboxFiles[i].ToString().Substring(sourceLength + 1);
-                            i2 = strSourceDirectory.ToString().LastIndexOf('\\');
-                            if (i2 != -1)
+                            separatorIndex = strSourceDirectory.ToString().LastIndexOf('\\');
+                            if (separatorIndex != -1)
                             {
-                                while (i2 != -1)
+                                while (separatorIndex != -1)
                                 {
-                                    i2 = sourceSubFolder.IndexOf('\\');
-                                    if (i2 != -1)
+                                    separatorIndex = sourceSubFolder.IndexOf('\\');
+                                    if (separatorIndex != -1)
                                     {
-                                        string sourceFolderName = sourceSubFolder.Substring(0, i2);
+                                        string sourceFolderName = sourceSubFolder.Substring(0, separatorIndex);
                                         if (!Directory.Exists(mboxFolder + @"\" + sourceFolderName + GoogleServices.StringTable.Get(3802)))
                                         {
-                                            string strMboxFile2 = mboxFolder + @"\" + sourceFolderName;
+                                            string mboxFilePath = mboxFolder + @"\" + sourceFolderName;
                                             mboxFolder = mboxFolder + @"\" + sourceFolderName + GoogleServices.StringTable.Get(3802) + @"\";
                                             DirectoryInfo di = Directory.CreateDirectory(mboxFolder);
-                                            exportFilePath = strMboxFile2;
+                                            exportFilePath = mboxFilePath;
                                             if (!File.Exists(exportFilePath))
                                             {
                                                 if (mboxWriter != null)
@@ -148,12 +148,12 @@ namespace WLMConverterWizard
                                                 }
                                                 mboxWriter = new MboxrdStorageWriter(exportFilePath, false);
                                             }
-                                            strMboxFile2 = null;
+                                            mboxFilePath = null;
                                             di = null;
                                         }
                                         else
                                             mboxFolder = mboxFolder + @"\" + sourceFolderName + GoogleServices.StringTable.Get(3802);
-                                        sourceSubFolder = sourceSubFolder.Remove(0, i2 + 1);
+                                        sourceSubFolder = sourceSubFolder.Remove(0, separatorIndex + 1);
                                         sourceFolderName = null;
                                     }
                                     else
@@ -165,10 +165,10 @@ namespace WLMConverterWizard
 
                         string Folder = string.Empty;
 
-                        i2 = srcMboxFiles[i].ToString().LastIndexOf('\\');
-                        if (i2 != -1)
+                        separatorIndex = srcMboxFiles[i].ToString().LastIndexOf('\\');
+                        if (separatorIndex != -1)
                         {
-                            Folder = srcMboxFiles[i].ToString().Substring(0, i2);
+                            Folder = srcMboxFiles[i].ToString().Substring(0, separatorIndex);
                             if (Folder == lastFolder || lastFolder.Length == 0)
                             {
                                 parentFolderCounter = parentFolderCounter + 1;
@@ -194,7 +194,7 @@ namespace WLMConverterWizard
                                         null,
                                         srcMboxFiles[i].ToString());
 
-                        nsfFilename = null;
+                        fileName = null;
                         mboxFolder = null;
                         subFolder = null;
                         Folder = null;
@@ -217,11 +217,11 @@ namespace WLMConverterWizard
                 else
                     message = resourceMan.GetString("mbsgconvertemx");
 
-                string strFilename = folderTextBox.Text.Trim();
+                string destination = folderTextBox.Text.Trim();
                 if (providerIndex == 26)
-                    message = message + "\n\n" + strFilename;
+                    message = message + "\n\n" + destination;
                 else
-                    message = message + " " + strFilename;
+                    message = message + " " + destination;
 
 
 
@@ -268,7 +268,7 @@ namespace WLMConverterWizard
 
                 lastFolder = null;
                 message = null;
-                strFilename = null;
+                destination = null;
                 outputPath = null;
                 sLog = null;
             }
