@@ -16,13 +16,13 @@ namespace WLMConverterWizard
 		private async void ExportToNotesDatabase()
 		{
             string strNSFTemplate = "";
-            string strNSFTemplateTemp = "";
-			string strServer = "";
+            string strTemplateVersion = "";
+			string strContactsDatabase = "";
             string strVersion;
-            string strConfigNotesDirectory;
-            string strConfigOutputDirectoryTemp;
-            NotesDatabase dbLookup;
-            NotesDatabase dbLookupTemp;
+            string strNoClientMessage;
+            string strMailDatabase;
+            NotesDatabase dbTemplate;
+            NotesDatabase dbContactsTemplate;
             String strMessage;
             string conversionMessage;
 			try	
@@ -34,44 +34,44 @@ namespace WLMConverterWizard
                     notesSession.Initialize("");
                     strVersion = notesSession.NotesVersion;
                     strVersion = strVersion.Replace(" 32-Bit","");       //   Normalize the version number, strip off the OS type.
-                    strNSFTemplateTemp = strVersion.Substring(0, 3);
-                    if (strNSFTemplateTemp.Length > 0)
+                    strTemplateVersion = strVersion.Substring(0, 3);
+                    if (strTemplateVersion.Length > 0)
                     {
-                        strNSFTemplateTemp = strNSFTemplateTemp.Replace("/", "");
-                        strNSFTemplateTemp = strNSFTemplateTemp.Replace(" ", "");
+                        strTemplateVersion = strTemplateVersion.Replace("/", "");
+                        strTemplateVersion = strTemplateVersion.Replace(" ", "");
                     }
                     strVersion = null;
                 }
                 catch
                 {
-                    strConfigNotesDirectory = "This conversion to NSF (Notes) requires IBM/Lotus Notes or Domino Designer to be " +
+                    strNoClientMessage = "This conversion to NSF (Notes) requires IBM/Lotus Notes or Domino Designer to be " +
                                              "  installed on this machine rather than a Domino Server. " +
                                              "  Please install either client then try again.";
 
-                    System.Windows.Forms.DialogResult Resulta = TopMostMessageBox.Show(strConfigNotesDirectory, messageBoxCaption, MessageBoxButtons.OK);
+                    System.Windows.Forms.DialogResult Resulta = TopMostMessageBox.Show(strNoClientMessage, messageBoxCaption, MessageBoxButtons.OK);
                     ResetControls();
                     return;
                 }
-                dbLookup = null;
+                dbTemplate = null;
                 try
                 {
                     notesTarget = null;
                     notesArchive = null;
                     mboxFileName = folderTextBox.Text + DBSuffix;
-                    strConfigOutputDirectoryTemp = folderTextBox.Text;
-                    strNSFTemplate = "WLMMailConversion" + strNSFTemplateTemp + ".ntf";
-                    dbLookup = notesSession.GetDatabase("", strNSFTemplate, true);
+                    strMailDatabase = folderTextBox.Text;
+                    strNSFTemplate = "WLMMailConversion" + strTemplateVersion + ".ntf";
+                    dbTemplate = notesSession.GetDatabase("", strNSFTemplate, true);
                     //  Create the new database from the template and copy the ACL from the template.
-                    notesArchive = dbLookup.CreateFromTemplate("", strConfigOutputDirectoryTemp, true, 0);
+                    notesArchive = dbTemplate.CreateFromTemplate("", strMailDatabase, true, 0);
                     notesArchive.GrantAccess("CN=ConversionAdmin/O=ExampleOrg", ACLLEVEL.ACLLEVEL_READER);
-                    dbLookupTemp = notesSession.GetDatabase("", strNSFTemplate, true);
-                    strServer = mboxFileName;
-                    notesTarget = dbLookupTemp.CreateFromTemplate("", strServer, true, 0);
+                    dbContactsTemplate = notesSession.GetDatabase("", strNSFTemplate, true);
+                    strContactsDatabase = mboxFileName;
+                    notesTarget = dbContactsTemplate.CreateFromTemplate("", strContactsDatabase, true, 0);
                     notesTarget.GrantAccess("CN=ConversionAdmin/O=ExampleOrg", ACLLEVEL.ACLLEVEL_READER);
-                    strConfigOutputDirectoryTemp = null;
+                    strMailDatabase = null;
                     strNSFTemplate = null;
-                    dbLookupTemp = null;
-                    strServer = null;
+                    dbContactsTemplate = null;
+                    strContactsDatabase = null;
                 }
                 catch
                 {
@@ -99,8 +99,8 @@ namespace WLMConverterWizard
                 int i;
                 int iPos = 0;
                 string strTemp = "";
-                int iRankInArchive = 0;
-                string strTestRank1 = "";
+                int iFolderIndex = 0;
+                string strPreviousFolder = "";
                 for (i = 0; i < srcMboxFiles.Count; i++)
                 {
                     try
@@ -117,10 +117,10 @@ namespace WLMConverterWizard
                             errorContext = srcMboxFiles[i].ToString().Substring(0, iPos);
 
                             string tempMbxDir = errorContext;
-                            const int MAX_PATH = 40;
-                            if(tempMbxDir.Length > MAX_PATH)
+                            const int MAX_SHOWN_LENGTH = 40;
+                            if(tempMbxDir.Length > MAX_SHOWN_LENGTH)
                             {
-                                tempMbxDir = tempMbxDir.Remove(0, tempMbxDir.Length - MAX_PATH);
+                                tempMbxDir = tempMbxDir.Remove(0, tempMbxDir.Length - MAX_SHOWN_LENGTH);
                                 tempMbxDir = "...." + tempMbxDir;
                             }
 
@@ -132,57 +132,57 @@ namespace WLMConverterWizard
                         try
                         {
                             //   Entering the conversion routine
-                            string testStrDestFolderName = "";
-                            int testInt = strSourceDirectory.Length;
-                            if (testInt + 1 < srcMboxFiles[i].ToString().Length)
+                            string strDestFolderName = "";
+                            int iSourceEnd = strSourceDirectory.Length;
+                            if (iSourceEnd + 1 < srcMboxFiles[i].ToString().Length)
                             {
-                                testInt = strSourceDirectory.LastIndexOf('\\');
-                                if (testInt + 1 < srcMboxFiles[i].ToString().Length)
+                                iSourceEnd = strSourceDirectory.LastIndexOf('\\');
+                                if (iSourceEnd + 1 < srcMboxFiles[i].ToString().Length)
                                 {
-                                    testStrDestFolderName = srcMboxFiles[i].ToString().Substring(testInt + 1);
-                                    iPos = testStrDestFolderName.LastIndexOf('\\');
+                                    strDestFolderName = srcMboxFiles[i].ToString().Substring(iSourceEnd + 1);
+                                    iPos = strDestFolderName.LastIndexOf('\\');
                                     if (iPos != -1)
                                     {
-                                        testStrDestFolderName = testStrDestFolderName.Substring(0, iPos);
+                                        strDestFolderName = strDestFolderName.Substring(0, iPos);
                                     }
                                     else
                                     {
-                                        testStrDestFolderName = "";
+                                        strDestFolderName = "";
                                     }
                                 }
                             }
                             else
                             {
-                                testStrDestFolderName = strTemp;
+                                strDestFolderName = strTemp;
                             }
                             //   This calls the MBox file loader.
-                            string strTestRank3 = "";
-                            int iTestRank3 = srcMboxFiles[i].ToString().LastIndexOf('\\');
-                            if (iTestRank3 != -1)
+                            string strCurrentFolder = "";
+                            int iFolderEnd = srcMboxFiles[i].ToString().LastIndexOf('\\');
+                            if (iFolderEnd != -1)
                             {
-                                strTestRank3 = srcMboxFiles[i].ToString().Substring(0, iTestRank3);
-                                if (strTestRank3 == strTestRank1 || strTestRank1.Length == 0)
+                                strCurrentFolder = srcMboxFiles[i].ToString().Substring(0, iFolderEnd);
+                                if (strCurrentFolder == strPreviousFolder || strPreviousFolder.Length == 0)
                                 {
-                                    iRankInArchive++;
+                                    iFolderIndex++;
                                 }
                                 else
                                 {
-                                    iRankInArchive = 1;
+                                    iFolderIndex = 1;
                                 }
-                                strTestRank1 = strTestRank3;
+                                strPreviousFolder = strCurrentFolder;
                             }
                             else
                             {
-                                iRankInArchive = i;
+                                iFolderIndex = i;
                             }
 
                             await ReadFolderStructure(
-                                iRankInArchive,
+                                iFolderIndex,
                                 10,
                                 null,
                                 "",
                                 srcFoldersList[i].ToString(),
-                                testStrDestFolderName,
+                                strDestFolderName,
                                 null,
                                 null,
                                 null,
@@ -190,8 +190,8 @@ namespace WLMConverterWizard
                                 srcMboxFiles[i].ToString()
                             );
 
-                            testStrDestFolderName = null;
-                            strTestRank3 = null;
+                            strDestFolderName = null;
+                            strCurrentFolder = null;
                         }
                         catch (Exception ex)
                         {
@@ -206,7 +206,7 @@ namespace WLMConverterWizard
                 {
                     notesTarget = null;
                     notesArchive = null;
-                    dbLookup = null;
+                    dbTemplate = null;
                     notesSession = null;
                 }
                 catch
@@ -254,14 +254,14 @@ namespace WLMConverterWizard
                     Result = TopMostMessageBox.Show(conversionMessage, messageBoxCaption);
                 }
 
-                string iniFile = LogFolder + GoogleServices.StringTable.Get(1781);
-                if (File.Exists(iniFile))
-                    System.Diagnostics.Process.Start("explorer.exe", iniFile);
+                string logFile = LogFolder + GoogleServices.StringTable.Get(1781);
+                if (File.Exists(logFile))
+                    System.Diagnostics.Process.Start("explorer.exe", logFile);
 
                 if (Directory.Exists(destinationFolder))
                     System.Diagnostics.Process.Start("explorer.exe", destinationFolder);
 
-                iniFile = null;
+                logFile = null;
 				return;
 			}
 			catch(Exception x)
