@@ -50,7 +50,7 @@ namespace WLMConverterWizard
 
                 if (!System.IO.Directory.Exists(archiveName))
                 {
-                    System.IO.DirectoryInfo createdDirectory = System.IO.Directory.CreateDirectory(archiveName);
+                    System.IO.Directory.CreateDirectory(archiveName);
                     OpimLogWriter.WriteOPIM(archiveName, OPIMType.Directory);
                 }
 
@@ -167,7 +167,7 @@ namespace WLMConverterWizard
                                 targetFolder = archiveName + @"\" + targetFolder;
                                 if (!System.IO.Directory.Exists(targetFolder))
                                 {
-                                    System.IO.DirectoryInfo createdFolder = System.IO.Directory.CreateDirectory(targetFolder);
+                                    System.IO.Directory.CreateDirectory(targetFolder);
                                     OpimLogWriter.WriteOPIM(targetFolder, OPIMType.Directory);
                                 }
                             }
@@ -200,7 +200,7 @@ namespace WLMConverterWizard
                                         if (!System.IO.Directory.Exists(targetFolder + @"\" + pathSegment))
                                         {
                                             targetFolder += @"\" + pathSegment;
-                                            System.IO.DirectoryInfo createdSubfolder = System.IO.Directory.CreateDirectory(targetFolder);
+                                            System.IO.Directory.CreateDirectory(targetFolder);
                                             OpimLogWriter.WriteOPIM(targetFolder, OPIMType.Directory);
                                         }
                                         else
@@ -363,19 +363,19 @@ namespace WLMConverterWizard
                 {
                     completionMessage = "Note: The log file for this happens to be quite big.  " +
                                         "The log will be opened using your default Web Browser.";
-                    System.Windows.Forms.DialogResult dr2 = TopMostMessageBox.Show(completionMessage, this.messageBoxCaption);
+                    TopMostMessageBox.Show(completionMessage, this.messageBoxCaption);
                 }
 
                 // open the log file if it was written
                 string logFilePath = this.LogFolder + @"\Notebook.html";
                 if (System.IO.File.Exists(logFilePath))
                 {
-                    System.Diagnostics.Process p2 = System.Diagnostics.Process.Start("explorer.exe", logFilePath);
+                    System.Diagnostics.Process.Start("explorer.exe", logFilePath);
                 }
 
                 if (System.IO.Directory.Exists(exportFolder))
                 {
-                    System.Diagnostics.Process p = System.Diagnostics.Process.Start("explorer.exe", exportFolder);
+                    System.Diagnostics.Process.Start("explorer.exe", exportFolder);
                 }
             }
             catch (Exception caughtException)

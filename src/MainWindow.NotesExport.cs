@@ -48,7 +48,7 @@ namespace WLMConverterWizard
                                              "  installed on this machine rather than a Domino Server. " +
                                              "  Please install either client then try again.";
 
-                    System.Windows.Forms.DialogResult Resulta = TopMostMessageBox.Show(strNoClientMessage, messageBoxCaption, MessageBoxButtons.OK);
+                    TopMostMessageBox.Show(strNoClientMessage, messageBoxCaption, MessageBoxButtons.OK);
                     ResetControls();
                     return;
                 }
@@ -79,14 +79,14 @@ namespace WLMConverterWizard
                                 "      This may mean that your Notes Server was not installed onto this computer." +
                                 "  You may not have appropriate rights to the Domino Server.  " +
                                 "  Please check with your administrator";
-                    System.Windows.Forms.DialogResult Resulta = TopMostMessageBox.Show(strMessage, messageBoxCaption, MessageBoxButtons.OK);
+                    TopMostMessageBox.Show(strMessage, messageBoxCaption, MessageBoxButtons.OK);
                     ResetControls();
                     return;
                 }
             }
 			catch(Exception x)
 			{
-                System.Windows.Forms.DialogResult Result = MessageBox.Show(x.Message);
+                MessageBox.Show(x.Message);
                 ResetControls();
                 return;
 			}
@@ -244,14 +244,14 @@ namespace WLMConverterWizard
                 }
 
                 ResetControls();
-				System.Windows.Forms.DialogResult Result = TopMostMessageBox.Show(conversionMessage, messageBoxCaption);
+				TopMostMessageBox.Show(conversionMessage, messageBoxCaption);
                 if (useDefaultSettings)
                 {
                     conversionMessage = "You have selected the option to view the results of the conversion process in Lotus Notes.  You " +
                         "can do this either manually using Lotus Notes or the manual way in Outlook by starting Outlook and viewing " +
                         "the Personal Folders directory.  You must first be out of Outlook to view these results in " +
                         "Lotus Notes";
-                    Result = TopMostMessageBox.Show(conversionMessage, messageBoxCaption);
+                    TopMostMessageBox.Show(conversionMessage, messageBoxCaption);
                 }
 
                 string logFile = LogFolder + GoogleServices.StringTable.Get(1781);
@@ -266,7 +266,7 @@ namespace WLMConverterWizard
 			}
 			catch(Exception x)
 			{
-                System.Windows.Forms.DialogResult Result = MessageBox.Show(x.Message);
+                MessageBox.Show(x.Message);
                 ResetControls();
                 return;
             }

@@ -35,8 +35,7 @@ namespace WLMConverterWizard
                 }
                 else
                 {
-                    System.IO.DirectoryInfo di = System.IO.Directory.CreateDirectory(folderTextBox.Text.Trim());
-                    di = null;
+                    System.IO.Directory.CreateDirectory(folderTextBox.Text.Trim());
                 }
 
                 bool bFirstMbox = true;
@@ -319,11 +318,11 @@ namespace WLMConverterWizard
                     }
                 }
                 ResetControls();
-                System.Windows.Forms.DialogResult doneResult = MainWindow.TopMostMessageBox.Show(strTitleText, messageBoxCaption);
+                MainWindow.TopMostMessageBox.Show(strTitleText, messageBoxCaption);
                 if (useDefaultSettings)
                 {
                     strTitleText = StringTable.Get(40219);
-                    System.Windows.Forms.DialogResult noteResult = MainWindow.TopMostMessageBox.Show(strTitleText, messageBoxCaption);
+                    MainWindow.TopMostMessageBox.Show(strTitleText, messageBoxCaption);
                 }
                 string strLogFile = LogFolder + StringTable.Get(1781);
                 if (System.IO.File.Exists(strLogFile))
@@ -346,7 +345,7 @@ namespace WLMConverterWizard
             catch (Exception exp)
             {
                 if (personalStorage != null) personalStorage.Dispose();
-                System.Windows.Forms.DialogResult result = System.Windows.Forms.MessageBox.Show(exp.Message);
+                System.Windows.Forms.MessageBox.Show(exp.Message);
                 ResetControls();
             }
         }

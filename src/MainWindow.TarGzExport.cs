@@ -100,7 +100,7 @@ namespace WLMConverterWizard
 
                 if (!Directory.Exists(strTargetFolder))
                 {
-                  var directory = Directory.CreateDirectory(strTargetFolder);
+                  Directory.CreateDirectory(strTargetFolder);
                 }
               }
               catch
@@ -143,7 +143,7 @@ namespace WLMConverterWizard
                     if (!Directory.Exists(strTargetFolder + @"\" + strPathSegment))
                     {
                       strTargetFolder = strTargetFolder + @"\" + strPathSegment;
-                      var directory = Directory.CreateDirectory(strTargetFolder);
+                      Directory.CreateDirectory(strTargetFolder);
                     }
                     else strTargetFolder = strTargetFolder + @"\" + strPathSegment;
 
@@ -252,23 +252,23 @@ namespace WLMConverterWizard
         }
 
         ResetControls();
-        DialogResult res = TopMostMessageBox.Show(strMes, messageBoxCaption);
+        TopMostMessageBox.Show(strMes, messageBoxCaption);
         if (useDefaultSettings)
         {
           strMes = "Open Folder with result?";
-          DialogResult res1 = TopMostMessageBox.Show(strMes, messageBoxCaption);
+          TopMostMessageBox.Show(strMes, messageBoxCaption);
         }
 
         string strLogFile = LogFolder + @"\GenersateCSV.bat";
 
         if (File.Exists(strLogFile))
         {
-          Process proc2 = Process.Start("explorer.exe", strLogFile);
+          Process.Start("explorer.exe", strLogFile);
         }
 
         if (Directory.Exists(strOutputDir))
         {
-          Process proc3 = Process.Start("explorer.exe", strOutputDir);
+          Process.Start("explorer.exe", strOutputDir);
         }
 
         strPreviousFolder = null;

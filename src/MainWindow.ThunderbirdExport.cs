@@ -90,7 +90,7 @@ namespace WLMConverterWizard
 
                                 if (!Directory.Exists(mboxFolder))
                                 {
-                                    DirectoryInfo di = Directory.CreateDirectory(mboxFolder);
+                                    Directory.CreateDirectory(mboxFolder);
                                     exportFilePath = folderTextBox.Text + @"\" + subFolder;
                                     if (!File.Exists(exportFilePath))
                                     {
@@ -101,7 +101,6 @@ namespace WLMConverterWizard
                                         }
                                         mboxWriter = new MboxrdStorageWriter(exportFilePath, false);
                                     }
-                                    di = null;
                                 }
                             }
 
@@ -137,7 +136,7 @@ namespace WLMConverterWizard
                                         {
                                             string mboxFilePath = mboxFolder + @"\" + sourceFolderName;
                                             mboxFolder = mboxFolder + @"\" + sourceFolderName + GoogleServices.StringTable.Get(3802) + @"\";
-                                            DirectoryInfo di = Directory.CreateDirectory(mboxFolder);
+                                            Directory.CreateDirectory(mboxFolder);
                                             exportFilePath = mboxFilePath;
                                             if (!File.Exists(exportFilePath))
                                             {
@@ -149,7 +148,6 @@ namespace WLMConverterWizard
                                                 mboxWriter = new MboxrdStorageWriter(exportFilePath, false);
                                             }
                                             mboxFilePath = null;
-                                            di = null;
                                         }
                                         else
                                             mboxFolder = mboxFolder + @"\" + sourceFolderName + GoogleServices.StringTable.Get(3802);
@@ -246,24 +244,22 @@ namespace WLMConverterWizard
                 string outputPath = folderTextBox.Text;
                 ResetControls();
 
-                DialogResult result;
-
-                result = TopMostMessageBox.Show(message, messageBoxCaption);
+                TopMostMessageBox.Show(message, messageBoxCaption);
 
                 if (useDefaultSettings)
                 {
                     message = resourceMan.GetString("msglaunchDestinationFolder");
 
-                    result = TopMostMessageBox.Show(message, messageBoxCaption);
+                    TopMostMessageBox.Show(message, messageBoxCaption);
                 }
                 string sLog = LogFolder + @"\converter_log.html";
                 if (File.Exists(sLog))
                 {
-                    Process p = Process.Start(@"explorer.exe", sLog);
+                    Process.Start(@"explorer.exe", sLog);
                 }
                 if (Directory.Exists(outputPath))
                 {
-                    Process p = Process.Start(@"explorer.exe", outputPath);
+                    Process.Start(@"explorer.exe", outputPath);
                 }
 
                 lastFolder = null;

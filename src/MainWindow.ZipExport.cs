@@ -77,7 +77,7 @@ namespace WLMConverterWizard
 								strTargDirectory = folderTextBox.Text + "\\" + strTargDirectory;
 
 								//|>--Create the directory if it does not exist
-								if (!Directory.Exists(strTargDirectory)) { DirectoryInfo dir = System.IO.Directory.CreateDirectory(strTargDirectory); }
+								if (!Directory.Exists(strTargDirectory)) { System.IO.Directory.CreateDirectory(strTargDirectory); }
 							}
 							catch
 							{
@@ -104,7 +104,7 @@ namespace WLMConverterWizard
 										if (!Directory.Exists(strTargDirectory + "\\" + strSubDirName))
 										{
 											strTargDirectory += "\\" + strSubDirName;
-											DirectoryInfo dir = Directory.CreateDirectory(strTargDirectory);
+											Directory.CreateDirectory(strTargDirectory);
 										}
 										else strTargDirectory += "\\" + strSubDirName;
 										strOutDir = strOutDir.Remove(0, intPosition + 1);
@@ -201,21 +201,21 @@ namespace WLMConverterWizard
 				ResetControls();
 
 				// Display the Message Box
-				DialogResult dr = TopMostMessageBox.Show(strMsg, messageBoxCaption);
+				TopMostMessageBox.Show(strMsg, messageBoxCaption);
 
 				// Present an Extended Message
 				if (useDefaultSettings)
 				{
 					strMsg = "Some Emails Encountered Errors during Migration</b>.<p>--> Please consult the Skipped Items list for Item Details</p>";
-					DialogResult drSkippedMessages = TopMostMessageBox.Show(strMsg, messageBoxCaption);
+					TopMostMessageBox.Show(strMsg, messageBoxCaption);
 				}
 
 				// Open the Log File
 				string strLogFile = LogFolder + @"\MigrationHistory.log";
-				if (File.Exists(strLogFile)) { Process pLogging = System.Diagnostics.Process.Start("explorer.exe", strLogFile); }
+				if (File.Exists(strLogFile)) { System.Diagnostics.Process.Start("explorer.exe", strLogFile); }
 
 				// Open the Target Folder in Explorer
-				if (Directory.Exists(strOutputFolder)) { Process pOutputDirectory = System.Diagnostics.Process.Start("explorer.exe", strOutputFolder); }
+				if (Directory.Exists(strOutputFolder)) { System.Diagnostics.Process.Start("explorer.exe", strOutputFolder); }
 
 				// Release Used Resources
 				strPreviousDirectory = null;
