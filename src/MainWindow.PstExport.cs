@@ -17,8 +17,6 @@ namespace WLMConverterWizard
         {
             Aspose.Email.Storage.Pst.PersonalStorage personalStorage = null;
             bool bDirectPST = false;
-            string strSourcePath = string.Empty;
-            string strSubjectName = string.Empty;
             string strLastParent = string.Empty;
             int iMboxDirLen = -1;
             string strParentFolder = string.Empty;
@@ -153,7 +151,6 @@ namespace WLMConverterWizard
                                 int iMBIndex = srcMboxFiles[iCount].ToString().LastIndexOf('\\');
                                 if (iMBIndex != -1)
                                 {
-                                    string strTempDirectory = srcMboxFiles[iCount].ToString().Substring(iMBIndex + 1);
                                     errorContext = srcMboxFiles[iCount].ToString().Substring(0, iMBIndex);
                                     string strShortFolder = errorContext;
                                     if (strShortFolder.Length > 40)
@@ -162,7 +159,6 @@ namespace WLMConverterWizard
                                         strShortFolder = StringTable.Get(4265) + strShortFolder;
                                     }
                                     errorContext = strShortFolder;
-                                    strTempDirectory = null;
                                     strShortFolder = null;
                                 }
                                 sDestFolder = strSourceDirectory.ToString().Substring(iDirLen + 1);
@@ -198,7 +194,6 @@ namespace WLMConverterWizard
                                     int iMBIndex = srcMboxFiles[iCount].ToString().LastIndexOf('\\');
                                     if (iMBIndex != -1)
                                     {
-                                        string strTempDirectory = srcMboxFiles[iCount].ToString().Substring(iMBIndex + 1);
                                         errorContext = srcMboxFiles[iCount].ToString().Substring(0, iMBIndex);
                                         string strShortFolder = errorContext;
                                         if (strShortFolder.Length > 40)
@@ -207,7 +202,6 @@ namespace WLMConverterWizard
                                             strShortFolder = StringTable.Get(4265) + strShortFolder;
                                         }
                                         errorContext = strShortFolder;
-                                        strTempDirectory = null;
                                         strShortFolder = null;
                                     }
                                     bool bIsSent = false; bool bIsDeleted = false;
@@ -257,7 +251,7 @@ namespace WLMConverterWizard
                             iParentEnd = srcMboxFiles[iCount].ToString().LastIndexOf('\\');
                             if (iParentEnd != -1)
                             {
-                                strCurrentParent = srcMboxFiles[iCount].ToString().Substring(0, iParentEnd); ;
+                                strCurrentParent = srcMboxFiles[iCount].ToString().Substring(0, iParentEnd);
                                 if (strCurrentParent == strLastParent || strLastParent.Length == 0)
                                 {
                                     iFolderIndex = iFolderIndex + 1;
@@ -332,8 +326,6 @@ namespace WLMConverterWizard
                 if (System.IO.Directory.Exists(strOutputFolder)) System.Diagnostics.Process.Start(StringTable.Get(40495), strOutputFolder);
               
                 personalStorage = null;
-                strSourcePath = null;
-                strSubjectName = null;
                 sRootFolder = null;
                 strPreviousRoot = null;
                 strLastParent = null;

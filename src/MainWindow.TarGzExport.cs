@@ -123,10 +123,8 @@ namespace WLMConverterWizard
 
               string strRemainingPath = srcMboxFiles[i].ToString().Substring(rootLength + 1);
 
-              bool AddInbox = false;
               if (strRemainingPath.ToLower().Contains(@"\mail\inbox"))
               {
-                AddInbox = true;
                 strTargetFolder = folderTextBox.Text + @"\Inbox\";
               }
 
