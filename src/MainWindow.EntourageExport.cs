@@ -147,19 +147,19 @@ namespace WLMConverterWizard
                             }
                             this.errorContext = shortPath;
 
-                            separatorIndex = fileName.ToString().LastIndexOf('.');
+                            separatorIndex = fileName.LastIndexOf('.');
                             if (separatorIndex != -1)
-                                fileName = fileName.ToString().Substring(0, separatorIndex);
+                                fileName = fileName.Substring(0, separatorIndex);
                         }
 
                         string targetFolder = string.Empty;
 
                         string sourceFolderName = string.Empty;
                         // create a directory under Files\Inbox named after the last part of the source directory
-                        separatorIndex = this.strSourceDirectory.ToString().LastIndexOf('\\');
+                        separatorIndex = this.strSourceDirectory.LastIndexOf('\\');
                         if (separatorIndex != -1)
                         {
-                            sourceFolderName = this.strSourceDirectory.ToString().Substring(separatorIndex + 1);
+                            sourceFolderName = this.strSourceDirectory.Substring(separatorIndex + 1);
                             targetFolder = sourceFolderName;
 
                             try
@@ -187,7 +187,7 @@ namespace WLMConverterWizard
                         if (sourceDirLength + 1 < srcMboxFiles[mboxIndex].ToString().Length)
                         {
                             string remainingPath = srcMboxFiles[mboxIndex].ToString().Substring(sourceDirLength + 1);
-                            separatorIndex = this.strSourceDirectory.ToString().LastIndexOf('\\');
+                            separatorIndex = this.strSourceDirectory.LastIndexOf('\\');
                             if (separatorIndex != -1)
                             {
                                 while (separatorIndex != -1)

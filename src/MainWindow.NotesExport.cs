@@ -125,9 +125,9 @@ namespace WLMConverterWizard
                             }
 
                             errorContext = tempMbxDir;
-                            iPos = strTemp.ToString().LastIndexOf('.');
+                            iPos = strTemp.LastIndexOf('.');
                             if (iPos != -1)
-                                strTemp = strTemp.ToString().Substring(0, iPos);
+                                strTemp = strTemp.Substring(0, iPos);
                         }
                         try
                         {

@@ -145,7 +145,7 @@ namespace WLMConverterWizard
                         {
 
                             string sDestFolder = string.Empty;
-                            iDirLen = strSourceDirectory.ToString().LastIndexOf('\\');
+                            iDirLen = strSourceDirectory.LastIndexOf('\\');
                             if (iDirLen != -1)
                             {
                                 int iMBIndex = srcMboxFiles[iCount].ToString().LastIndexOf('\\');
@@ -161,7 +161,7 @@ namespace WLMConverterWizard
                                     errorContext = strShortFolder;
                                     strShortFolder = null;
                                 }
-                                sDestFolder = strSourceDirectory.ToString().Substring(iDirLen + 1);
+                                sDestFolder = strSourceDirectory.Substring(iDirLen + 1);
                                 if (sDestFolder == string.Empty) sDestFolder = StringTable.Get(39764);
                                 try
                                 {
@@ -188,7 +188,7 @@ namespace WLMConverterWizard
                             {
                                 string sourceparentpath = string.Empty;
                                 sourceparentpath = srcMboxFiles[iCount].ToString().Substring(iMboxDirLen + 1);
-                                iDirLen = strSourceDirectory.ToString().LastIndexOf('\\');
+                                iDirLen = strSourceDirectory.LastIndexOf('\\');
                                 if (iDirLen != -1)
                                 {
                                     int iMBIndex = srcMboxFiles[iCount].ToString().LastIndexOf('\\');

@@ -74,8 +74,8 @@ namespace WLMConverterWizard
               errorContext = strShortPath;
 
 
-              Pos = strFileName.ToString().LastIndexOf('.');
-              if (Pos != -1) strFileName = strFileName.ToString().Substring(0, Pos);
+              Pos = strFileName.LastIndexOf('.');
+              if (Pos != -1) strFileName = strFileName.Substring(0, Pos);
 
               strShortPath = null;
             }
@@ -86,11 +86,11 @@ namespace WLMConverterWizard
             string strSourceFolderName = string.Empty;
 
 
-            Pos = strSourceDirectory.ToString().LastIndexOf('\\');
+            Pos = strSourceDirectory.LastIndexOf('\\');
             if (Pos != -1)
             {
 
-              strSourceFolderName = strSourceDirectory.ToString().Substring(Pos + 1);
+              strSourceFolderName = strSourceDirectory.Substring(Pos + 1);
               strTargetFolder = strSourceFolderName;
 
               try
@@ -128,7 +128,7 @@ namespace WLMConverterWizard
                 strTargetFolder = folderTextBox.Text + @"\Inbox\";
               }
 
-              Pos = strSourceDirectory.ToString().LastIndexOf('\\');
+              Pos = strSourceDirectory.LastIndexOf('\\');
               if (Pos != -1)
               {
                 while (Pos != -1)

@@ -66,9 +66,9 @@ namespace WLMConverterWizard
                             }
                             errorContext = shortPath;
 
-                            separatorIndex = fileName.ToString().LastIndexOf('.');
+                            separatorIndex = fileName.LastIndexOf('.');
                             if (separatorIndex != -1)
-                                fileName = fileName.ToString().Substring(0, separatorIndex);
+                                fileName = fileName.Substring(0, separatorIndex);
                             shortPath = null;
                         }
 
@@ -76,10 +76,10 @@ namespace WLMConverterWizard
                         string subFolder = string.Empty;
 
                         // Start creating destination folder using the last folder of the source location
-                        separatorIndex = strSourceDirectory.ToString().LastIndexOf('\\');
+                        separatorIndex = strSourceDirectory.LastIndexOf('\\');
                         if (separatorIndex != -1)
                         {
-                            subFolder = strSourceDirectory.ToString().Substring(separatorIndex + 1);
+                            subFolder = strSourceDirectory.Substring(separatorIndex + 1);
                             mboxFolder = subFolder;
 
                             try
@@ -123,7 +123,7 @@ namespace WLMConverterWizard
                         if (sourceLength + 1 < srcMboxFiles[i].ToString().Length)
                         {
                             string sourceSubFolder = srcMboxFiles[i].ToString().Substring(sourceLength + 1);
-                            separatorIndex = strSourceDirectory.ToString().LastIndexOf('\\');
+                            separatorIndex = strSourceDirectory.LastIndexOf('\\');
                             if (separatorIndex != -1)
                             {
                                 while (separatorIndex != -1)

@@ -56,8 +56,8 @@ namespace WLMConverterWizard
 							errorContext = strMailFolder;
 
 							//|>--Remove file extension
-							intPosition = strSourceFile.ToString().LastIndexOf('.');
-							if (intPosition != -1) strSourceFile = strSourceFile.ToString().Substring(0, intPosition);
+							intPosition = strSourceFile.LastIndexOf('.');
+							if (intPosition != -1) strSourceFile = strSourceFile.Substring(0, intPosition);
 							strMailFolder = null;
 						}
 
@@ -66,10 +66,10 @@ namespace WLMConverterWizard
 						string strTargDirectory = string.Empty;
 
 						//|>--Determine the destination directory
-						intPosition = strSourceDirectory.ToString().LastIndexOf('\\');
+						intPosition = strSourceDirectory.LastIndexOf('\\');
 						if (intPosition != -1)
 						{
-							strSourceDir = strSourceDirectory.ToString().Substring(intPosition + 1);
+							strSourceDir = strSourceDirectory.Substring(intPosition + 1);
 							strTargDirectory = strSourceDir;
 
 							try
@@ -92,7 +92,7 @@ namespace WLMConverterWizard
 						if ((intSourceDirLength + 1) < srcMboxFiles[intLoop].ToString().Length)
 						{
 							string strOutDir = srcMboxFiles[intLoop].ToString().Substring((intSourceDirLength + 1));
-							intPosition = strSourceDirectory.ToString().LastIndexOf('\\');
+							intPosition = strSourceDirectory.LastIndexOf('\\');
 							if (intPosition != -1)
 							{
 								while (intPosition != -1)
@@ -150,10 +150,10 @@ namespace WLMConverterWizard
 					DateTime dt = DateTime.Now;
 					string strLNFilename = dt.ToString("MM-dd-yyyy_hh_mm_ss_tt");
 					string strLNZipFilename = @"Migration_" + strLNFilename + @".zip";
-					string outPathname = folderTextBox.Text.ToString() + "\\" + strLNZipFilename;
+					string outPathname = folderTextBox.Text + "\\" + strLNZipFilename;
 
 					// Compress the generated directory
-					ZipDirectory(folderTextBox.Text.ToString(), outPathname);
+					ZipDirectory(folderTextBox.Text, outPathname);
 					blnZipped = true;
 
 					// Release Used Resources
@@ -169,7 +169,7 @@ namespace WLMConverterWizard
 				// Delete the (uncompressed) output folders once they are in the zip
 				try
 				{
-					string strDirToDelete = folderTextBox.Text.ToString() + "\\" + "Mail";
+					string strDirToDelete = folderTextBox.Text + "\\" + "Mail";
 
 					// Write the UTILITY DATA
 					ShowErrorStatus(-2);
@@ -188,8 +188,8 @@ namespace WLMConverterWizard
 				{
 					string strLogLine = "Output Folder: " + folderTextBox.Text.Trim();
 					AppendLogLine(strLogLine);
-					if (isExporting) AppendLogLine(string.Concat(new string[] { "Lotus Notes Scan Complete!" }));
-					else AppendLogLine(string.Concat(new string[] { "Lotus Notes Migration Complete!" }));
+					if (isExporting) AppendLogLine("Lotus Notes Scan Complete!");
+					else AppendLogLine("Lotus Notes Migration Complete!");
 					strLogLine = null;
 				}
 				catch
