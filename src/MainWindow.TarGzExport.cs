@@ -11,12 +11,12 @@ namespace WLMConverterWizard
     {
       try 
       {
-        int rootLength;
+        int srcFolderSize;
         int folderIndex = 0;
         string strPreviousFolder = string.Empty;
 
 
-        rootLength = strSourceDirectory.Length;
+        srcFolderSize = strSourceDirectory.Length;
 
 
           for (int i = 0; i < srcMboxFiles.Count; i++)
@@ -37,13 +37,13 @@ namespace WLMConverterWizard
                   string strSourceDirecory;
                   strSourceDirecory = srcMboxFiles[i].ToString().Substring(0, pos);
                   strSourceDirectory = strSourceDirecory;
-                  rootLength = strSourceDirectory.Length;
+                  srcFolderSize = strSourceDirectory.Length;
                   strSourceDirecory = null;
                 }
                 else
                 {
                   strSourceDirectory = srcMboxFiles[i].ToString().Substring(0, 3);
-                  rootLength = strSourceDirectory.Length;
+                  srcFolderSize = strSourceDirectory.Length;
                 }
 
               }
@@ -80,27 +80,27 @@ namespace WLMConverterWizard
               strShortPath = null;
             }
 
-            string strTargetFolder = string.Empty;
+            string strFolderNames = string.Empty;
 
 
-            string strSourceFolderName = string.Empty;
+            string strFolderStartName = string.Empty;
 
 
             Pos = strSourceDirectory.LastIndexOf('\\');
             if (Pos != -1)
             {
 
-              strSourceFolderName = strSourceDirectory.Substring(Pos + 1);
-              strTargetFolder = strSourceFolderName;
+              strFolderStartName = strSourceDirectory.Substring(Pos + 1);
+              strFolderNames = strFolderStartName;
 
               try
               {
 
-                strTargetFolder = folderTextBox.Text + @"\" + strTargetFolder;
+                strFolderNames = folderTextBox.Text + @"\" + strFolderNames;
 
-                if (!Directory.Exists(strTargetFolder))
+                if (!Directory.Exists(strFolderNames))
                 {
-                  Directory.CreateDirectory(strTargetFolder);
+                  Directory.CreateDirectory(strFolderNames);
                 }
               }
               catch
@@ -110,22 +110,22 @@ namespace WLMConverterWizard
             }
             else
             {
-              strTargetFolder = folderTextBox.Text;
+              strFolderNames = folderTextBox.Text;
             }
 
 
-            if (rootLength == 3) rootLength = 2;
+            if (srcFolderSize == 3) srcFolderSize = 2;
 
 
-            if ((rootLength + 1) < srcMboxFiles[i].ToString().Length)
+            if ((srcFolderSize + 1) < srcMboxFiles[i].ToString().Length)
             {
 
 
-              string strRemainingPath = srcMboxFiles[i].ToString().Substring(rootLength + 1);
+              string strRemainingPath = srcMboxFiles[i].ToString().Substring(srcFolderSize + 1);
 
               if (strRemainingPath.ToLower().Contains(@"\mail\inbox"))
               {
-                strTargetFolder = folderTextBox.Text + @"\Inbox\";
+                strFolderNames = folderTextBox.Text + @"\Inbox\";
               }
 
               Pos = strSourceDirectory.LastIndexOf('\\');
@@ -136,14 +136,14 @@ namespace WLMConverterWizard
                   Pos = strRemainingPath.IndexOf('\\');
                   if (Pos != -1)
                   {
-                    string strPathSegment = strRemainingPath.Substring(0, Pos);
+                    string strnewFolderName = strRemainingPath.Substring(0, Pos);
 
-                    if (!Directory.Exists(strTargetFolder + @"\" + strPathSegment))
+                    if (!Directory.Exists(strFolderNames + @"\" + strnewFolderName))
                     {
-                      strTargetFolder = strTargetFolder + @"\" + strPathSegment;
-                      Directory.CreateDirectory(strTargetFolder);
+                      strFolderNames = strFolderNames + @"\" + strnewFolderName;
+                      Directory.CreateDirectory(strFolderNames);
                     }
-                    else strTargetFolder = strTargetFolder + @"\" + strPathSegment;
+                    else strFolderNames = strFolderNames + @"\" + strnewFolderName;
 
                     strRemainingPath = strRemainingPath.Remove(0, Pos + 1);
 
@@ -155,32 +155,32 @@ namespace WLMConverterWizard
             }
 
 
-            string currentFolderName = string.Empty;
+            string lastFolderName = string.Empty;
             int lastSeparatorIndex = srcMboxFiles[i].ToString().LastIndexOf('\\');
 
             if (lastSeparatorIndex != -1)
             {
-              currentFolderName = srcMboxFiles[i].ToString().Substring(0, lastSeparatorIndex);
+              lastFolderName = srcMboxFiles[i].ToString().Substring(0, lastSeparatorIndex);
 
-              if (currentFolderName == strPreviousFolder || strPreviousFolder.Length == 0)
+              if (lastFolderName == strPreviousFolder || strPreviousFolder.Length == 0)
               {
                 folderIndex++;
               }
               else
                 folderIndex = 1;
 
-              strPreviousFolder = currentFolderName;
+              strPreviousFolder = lastFolderName;
             }
             else
               folderIndex = i;
 
 
-            await ReadFolderStructure(folderIndex, 9, null, strTargetFolder, srcFoldersList[i].ToString(), "", null, null, null, null, srcMboxFiles[i].ToString());
+            await ReadFolderStructure(folderIndex, 9, null, strFolderNames, srcFoldersList[i].ToString(), "", null, null, null, null, srcMboxFiles[i].ToString());
 
             strFileName = null;
-            strTargetFolder = null;
-            strSourceFolderName = null;
-            currentFolderName = null;
+            strFolderNames = null;
+            strFolderStartName = null;
+            lastFolderName = null;
            }
            catch (Exception ex)
            {
