@@ -109,8 +109,7 @@ namespace WLMConverterWizard
 
                                 if (rootEnd != -1)
                                 {
-                                    string driveRoot = srcMboxFiles[mboxIndex].ToString().Substring(0, rootEnd);
-                                    this.strSourceDirectory = driveRoot;
+                                    this.strSourceDirectory = srcMboxFiles[mboxIndex].ToString().Substring(0, rootEnd);
                                     sourceDirLength = this.strSourceDirectory.Length;
                                 }
                                 else

@@ -34,11 +34,8 @@ namespace WLMConverterWizard
                 pos = srcMboxFiles[i].ToString().IndexOf(@"\", 3);
                 if (pos != -1)
                 {
-                  string strSourceDirecory;
-                  strSourceDirecory = srcMboxFiles[i].ToString().Substring(0, pos);
-                  strSourceDirectory = strSourceDirecory;
+                  strSourceDirectory = srcMboxFiles[i].ToString().Substring(0, pos);
                   srcFolderSize = strSourceDirectory.Length;
-                  strSourceDirecory = null;
                 }
                 else
                 {

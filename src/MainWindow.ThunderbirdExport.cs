@@ -32,10 +32,8 @@ namespace WLMConverterWizard
                                     if (rootEnd != -1)
                                     {
 
-                                        string rootFolder = srcMboxFiles[i].ToString().Substring(0, rootEnd);
-                                        strSourceDirectory = rootFolder;
+                                        strSourceDirectory = srcMboxFiles[i].ToString().Substring(0, rootEnd);
                                         sourceLength = strSourceDirectory.Length;
-                                        rootFolder = null;
 
                                     }
                                     else
