@@ -105,11 +105,11 @@ namespace WLMConverterWizard
                         {
                             if (this.rootPath.Length == 0)
                             {
-                                int rootEnd = srcMboxFiles[mboxIndex].ToString().IndexOf(@"\", 3);
+                                int rootSeparatorIndex = srcMboxFiles[mboxIndex].ToString().IndexOf(@"\", 3);
 
-                                if (rootEnd != -1)
+                                if (rootSeparatorIndex != -1)
                                 {
-                                    this.strSourceDirectory = srcMboxFiles[mboxIndex].ToString().Substring(0, rootEnd);
+                                    this.strSourceDirectory = srcMboxFiles[mboxIndex].ToString().Substring(0, rootSeparatorIndex);
                                     sourceDirLength = this.strSourceDirectory.Length;
                                 }
                                 else
@@ -126,14 +126,14 @@ namespace WLMConverterWizard
                         }
                         // ------------------------------
 
-                        string fileName = string.Empty;
+                        string sourceFileName = string.Empty;
 
                         // get the mail file name without its extension and its folder
                         int separatorIndex = srcMboxFiles[mboxIndex].ToString().LastIndexOf('\\');
                         if (separatorIndex != -1)
                         {
 
-                            fileName = srcMboxFiles[mboxIndex].ToString().Substring(separatorIndex + 1);
+                            sourceFileName = srcMboxFiles[mboxIndex].ToString().Substring(separatorIndex + 1);
 
                             this.errorContext = srcMboxFiles[mboxIndex].ToString().Substring(0, separatorIndex);
 
@@ -146,9 +146,9 @@ namespace WLMConverterWizard
                             }
                             this.errorContext = shortPath;
 
-                            separatorIndex = fileName.LastIndexOf('.');
+                            separatorIndex = sourceFileName.LastIndexOf('.');
                             if (separatorIndex != -1)
-                                fileName = fileName.Substring(0, separatorIndex);
+                                sourceFileName = sourceFileName.Substring(0, separatorIndex);
                         }
 
                         string targetFolder = string.Empty;
@@ -237,7 +237,7 @@ namespace WLMConverterWizard
                         await this.ReadFolderStructure(folderIndex, 22, null, targetFolder, srcFoldersList[mboxIndex].ToString(), String.Empty, null, null, null, null, srcMboxFiles[mboxIndex].ToString());
 
 
-                        fileName = null;
+                        sourceFileName = null;
                         targetFolder = null;
                         sourceFolderName = null;
                         currentFolderName = null;

@@ -21,18 +21,18 @@ namespace WLMConverterWizard
                 {
                     try
                     {
-                        int rootEnd = 0;
+                        int rootSeparatorIndex = 0;
                         try
                         {
                             if (isExporting)
                             {
                                 if (rootPath.Length == 0)
                                 {
-                                    rootEnd = srcMboxFiles[i].ToString().IndexOf(@"\", 3);
-                                    if (rootEnd != -1)
+                                    rootSeparatorIndex = srcMboxFiles[i].ToString().IndexOf(@"\", 3);
+                                    if (rootSeparatorIndex != -1)
                                     {
 
-                                        strSourceDirectory = srcMboxFiles[i].ToString().Substring(0, rootEnd);
+                                        strSourceDirectory = srcMboxFiles[i].ToString().Substring(0, rootSeparatorIndex);
                                         sourceLength = strSourceDirectory.Length;
 
                                     }
@@ -49,12 +49,12 @@ namespace WLMConverterWizard
 
 
                         }
-                        string fileName = string.Empty;
+                        string sourceFileName = string.Empty;
 
                         int separatorIndex = srcMboxFiles[i].ToString().LastIndexOf('\\');
                         if (separatorIndex != -1)
                         {
-                            fileName = srcMboxFiles[i].ToString().Substring(separatorIndex + 1);
+                            sourceFileName = srcMboxFiles[i].ToString().Substring(separatorIndex + 1);
                             errorContext = srcMboxFiles[i].ToString().Substring(0, separatorIndex);
                             string shortPath = errorContext;
                             if (shortPath.Length > 40)
@@ -64,9 +64,9 @@ namespace WLMConverterWizard
                             }
                             errorContext = shortPath;
 
-                            separatorIndex = fileName.LastIndexOf('.');
+                            separatorIndex = sourceFileName.LastIndexOf('.');
                             if (separatorIndex != -1)
-                                fileName = fileName.Substring(0, separatorIndex);
+                                sourceFileName = sourceFileName.Substring(0, separatorIndex);
                             shortPath = null;
                         }
 
@@ -190,7 +190,7 @@ namespace WLMConverterWizard
                                         null,
                                         srcMboxFiles[i].ToString());
 
-                        fileName = null;
+                        sourceFileName = null;
                         mboxFolder = null;
                         subFolder = null;
                         Folder = null;
