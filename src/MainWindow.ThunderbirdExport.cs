@@ -8,7 +8,7 @@ namespace WLMConverterWizard
 {
     public partial class MainWindow : Form
     {
-        private async void RunBackupAsync()
+        private async void ExportToThunderbirdMbox()
         {
 
              try
@@ -21,21 +21,19 @@ namespace WLMConverterWizard
                 {
                     try
                     {
-                        int s = 0;
+                        int rootSeparatorIndex = 0;
                         try
                         {
                             if (isExporting)
                             {
                                 if (rootPath.Length == 0)
                                 {
-                                    s = srcMboxFiles[i].ToString().IndexOf(@"\", 3);
-                                    if (s != -1)
+                                    rootSeparatorIndex = srcMboxFiles[i].ToString().IndexOf(@"\", 3);
+                                    if (rootSeparatorIndex != -1)
                                     {
 
-                                        string strDomainName = srcMboxFiles[i].ToString().Substring(0, s);
-                                        strSourceDirectory = strDomainName;
+                                        strSourceDirectory = srcMboxFiles[i].ToString().Substring(0, rootSeparatorIndex);
                                         sourceLength = strSourceDirectory.Length;
-                                        strDomainName = null;
 
                                     }
                                     else
@@ -51,35 +49,35 @@ namespace WLMConverterWizard
 
 
                         }
-                        string nsfFilename = string.Empty;
+                        string sourceFileName = string.Empty;
 
-                        int i2 = srcMboxFiles[i].ToString().LastIndexOf('\\');
-                        if (i2 != -1)
+                        int separatorIndex = srcMboxFiles[i].ToString().LastIndexOf('\\');
+                        if (separatorIndex != -1)
                         {
-                            nsfFilename = srcMboxFiles[i].ToString().Substring(i2 + 1);
-                            errorContext = srcMboxFiles[i].ToString().Substring(0, i2);
-                            string subsrcDomino = errorContext;
-                            if (subsrcDomino.Length > 40)
+                            sourceFileName = srcMboxFiles[i].ToString().Substring(separatorIndex + 1);
+                            errorContext = srcMboxFiles[i].ToString().Substring(0, separatorIndex);
+                            string shortPath = errorContext;
+                            if (shortPath.Length > 40)
                             {
-                                subsrcDomino = subsrcDomino.Remove(0, subsrcDomino.Length - 40);
-                                subsrcDomino = @"..\" + subsrcDomino;
+                                shortPath = shortPath.Remove(0, shortPath.Length - 40);
+                                shortPath = @"..\" + shortPath;
                             }
-                            errorContext = subsrcDomino;
+                            errorContext = shortPath;
 
-                            i2 = nsfFilename.ToString().LastIndexOf('.');
-                            if (i2 != -1)
-                                nsfFilename = nsfFilename.ToString().Substring(0, i2);
-                            subsrcDomino = null;
+                            separatorIndex = sourceFileName.LastIndexOf('.');
+                            if (separatorIndex != -1)
+                                sourceFileName = sourceFileName.Substring(0, separatorIndex);
+                            shortPath = null;
                         }
 
                         string mboxFolder = string.Empty;
                         string subFolder = string.Empty;
 
                         // Start creating destination folder using the last folder of the source location
-                        i2 = strSourceDirectory.ToString().LastIndexOf('\\');
-                        if (i2 != -1)
+                        separatorIndex = strSourceDirectory.LastIndexOf('\\');
+                        if (separatorIndex != -1)
                         {
-                            subFolder = strSourceDirectory.ToString().Substring(i2 + 1);
+                            subFolder = strSourceDirectory.Substring(separatorIndex + 1);
                             mboxFolder = subFolder;
 
                             try
@@ -90,7 +88,7 @@ namespace WLMConverterWizard
 
                                 if (!Directory.Exists(mboxFolder))
                                 {
-                                    DirectoryInfo di = Directory.CreateDirectory(mboxFolder);
+                                    Directory.CreateDirectory(mboxFolder);
                                     exportFilePath = folderTextBox.Text + @"\" + subFolder;
                                     if (!File.Exists(exportFilePath))
                                     {
@@ -101,7 +99,6 @@ namespace WLMConverterWizard
                                         }
                                         mboxWriter = new MboxrdStorageWriter(exportFilePath, false);
                                     }
-                                    di = null;
                                 }
                             }
 
@@ -124,21 +121,21 @@ namespace WLMConverterWizard
                         if (sourceLength + 1 < srcMboxFiles[i].ToString().Length)
                         {
                             string sourceSubFolder = srcMboxFiles[i].ToString().Substring(sourceLength + 1);
-                            i2 = strSourceDirectory.ToString().LastIndexOf('\\');
-                            if (i2 != -1)
+                            separatorIndex = strSourceDirectory.LastIndexOf('\\');
+                            if (separatorIndex != -1)
                             {
-                                while (i2 != -1)
+                                while (separatorIndex != -1)
                                 {
-                                    i2 = sourceSubFolder.IndexOf('\\');
-                                    if (i2 != -1)
+                                    separatorIndex = sourceSubFolder.IndexOf('\\');
+                                    if (separatorIndex != -1)
                                     {
-                                        string sourceFolderName = sourceSubFolder.Substring(0, i2);
+                                        string sourceFolderName = sourceSubFolder.Substring(0, separatorIndex);
                                         if (!Directory.Exists(mboxFolder + @"\" + sourceFolderName + GoogleServices.StringTable.Get(3802)))
                                         {
-                                            string strMboxFile2 = mboxFolder + @"\" + sourceFolderName;
+                                            string mboxFilePath = mboxFolder + @"\" + sourceFolderName;
                                             mboxFolder = mboxFolder + @"\" + sourceFolderName + GoogleServices.StringTable.Get(3802) + @"\";
-                                            DirectoryInfo di = Directory.CreateDirectory(mboxFolder);
-                                            exportFilePath = strMboxFile2;
+                                            Directory.CreateDirectory(mboxFolder);
+                                            exportFilePath = mboxFilePath;
                                             if (!File.Exists(exportFilePath))
                                             {
                                                 if (mboxWriter != null)
@@ -148,12 +145,11 @@ namespace WLMConverterWizard
                                                 }
                                                 mboxWriter = new MboxrdStorageWriter(exportFilePath, false);
                                             }
-                                            strMboxFile2 = null;
-                                            di = null;
+                                            mboxFilePath = null;
                                         }
                                         else
                                             mboxFolder = mboxFolder + @"\" + sourceFolderName + GoogleServices.StringTable.Get(3802);
-                                        sourceSubFolder = sourceSubFolder.Remove(0, i2 + 1);
+                                        sourceSubFolder = sourceSubFolder.Remove(0, separatorIndex + 1);
                                         sourceFolderName = null;
                                     }
                                     else
@@ -165,10 +161,10 @@ namespace WLMConverterWizard
 
                         string Folder = string.Empty;
 
-                        i2 = srcMboxFiles[i].ToString().LastIndexOf('\\');
-                        if (i2 != -1)
+                        separatorIndex = srcMboxFiles[i].ToString().LastIndexOf('\\');
+                        if (separatorIndex != -1)
                         {
-                            Folder = srcMboxFiles[i].ToString().Substring(0, i2);
+                            Folder = srcMboxFiles[i].ToString().Substring(0, separatorIndex);
                             if (Folder == lastFolder || lastFolder.Length == 0)
                             {
                                 parentFolderCounter = parentFolderCounter + 1;
@@ -194,7 +190,7 @@ namespace WLMConverterWizard
                                         null,
                                         srcMboxFiles[i].ToString());
 
-                        nsfFilename = null;
+                        sourceFileName = null;
                         mboxFolder = null;
                         subFolder = null;
                         Folder = null;
@@ -217,11 +213,11 @@ namespace WLMConverterWizard
                 else
                     message = resourceMan.GetString("mbsgconvertemx");
 
-                string strFilename = folderTextBox.Text.Trim();
+                string destination = folderTextBox.Text.Trim();
                 if (providerIndex == 26)
-                    message = message + "\n\n" + strFilename;
+                    message = message + "\n\n" + destination;
                 else
-                    message = message + " " + strFilename;
+                    message = message + " " + destination;
 
 
 
@@ -246,29 +242,27 @@ namespace WLMConverterWizard
                 string outputPath = folderTextBox.Text;
                 ResetControls();
 
-                DialogResult result;
-
-                result = TopMostMessageBox.Show(message, messageBoxCaption);
+                TopMostMessageBox.Show(message, messageBoxCaption);
 
                 if (useDefaultSettings)
                 {
                     message = resourceMan.GetString("msglaunchDestinationFolder");
 
-                    result = TopMostMessageBox.Show(message, messageBoxCaption);
+                    TopMostMessageBox.Show(message, messageBoxCaption);
                 }
                 string sLog = LogFolder + @"\converter_log.html";
                 if (File.Exists(sLog))
                 {
-                    Process p = Process.Start(@"explorer.exe", sLog);
+                    Process.Start(@"explorer.exe", sLog);
                 }
                 if (Directory.Exists(outputPath))
                 {
-                    Process p = Process.Start(@"explorer.exe", outputPath);
+                    Process.Start(@"explorer.exe", outputPath);
                 }
 
                 lastFolder = null;
                 message = null;
-                strFilename = null;
+                destination = null;
                 outputPath = null;
                 sLog = null;
             }

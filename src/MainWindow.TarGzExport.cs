@@ -7,13 +7,13 @@ namespace WLMConverterWizard
 { 
   public partial class MainWindow : Form
   {
-    public async void ConvertAsync()
+    public async void ExportToTarGz()
     {
       try 
       {
         int srcFolderSize;
-        int numEmailAccountName = 0;
-        string strFolderName = string.Empty;
+        int folderIndex = 0;
+        string strPreviousFolder = string.Empty;
 
 
         srcFolderSize = strSourceDirectory.Length;
@@ -34,11 +34,8 @@ namespace WLMConverterWizard
                 pos = srcMboxFiles[i].ToString().IndexOf(@"\", 3);
                 if (pos != -1)
                 {
-                  string strSourceDirecory;
-                  strSourceDirecory = srcMboxFiles[i].ToString().Substring(0, pos);
-                  strSourceDirectory = strSourceDirecory;
+                  strSourceDirectory = srcMboxFiles[i].ToString().Substring(0, pos);
                   srcFolderSize = strSourceDirectory.Length;
-                  strSourceDirecory = null;
                 }
                 else
                 {
@@ -56,28 +53,28 @@ namespace WLMConverterWizard
 
 
 
-            string strEmail = string.Empty;
+            string strFileName = string.Empty;
             int Pos = srcMboxFiles[i].ToString().LastIndexOf('\\');
             if (Pos != -1)
             {
-              strEmail = srcMboxFiles[i].ToString().Substring(Pos + 1);
+              strFileName = srcMboxFiles[i].ToString().Substring(Pos + 1);
               errorContext = srcMboxFiles[i].ToString().Substring(0, Pos);
 
-              string sStrEmailAccountsName = errorContext;
+              string strShortPath = errorContext;
 
-              if (sStrEmailAccountsName.Length > 40)
+              if (strShortPath.Length > 40)
               {
-                sStrEmailAccountsName = sStrEmailAccountsName.Remove(0, sStrEmailAccountsName.Length - 40);
-                sStrEmailAccountsName = "data received from old email\n\n" + sStrEmailAccountsName;
+                strShortPath = strShortPath.Remove(0, strShortPath.Length - 40);
+                strShortPath = "data received from old email\n\n" + strShortPath;
               }
 
-              errorContext = sStrEmailAccountsName;
+              errorContext = strShortPath;
 
 
-              Pos = strEmail.ToString().LastIndexOf('.');
-              if (Pos != -1) strEmail = strEmail.ToString().Substring(0, Pos);
+              Pos = strFileName.LastIndexOf('.');
+              if (Pos != -1) strFileName = strFileName.Substring(0, Pos);
 
-              sStrEmailAccountsName = null;
+              strShortPath = null;
             }
 
             string strFolderNames = string.Empty;
@@ -86,11 +83,11 @@ namespace WLMConverterWizard
             string strFolderStartName = string.Empty;
 
 
-            Pos = strSourceDirectory.ToString().LastIndexOf('\\');
+            Pos = strSourceDirectory.LastIndexOf('\\');
             if (Pos != -1)
             {
 
-              strFolderStartName = strSourceDirectory.ToString().Substring(Pos + 1);
+              strFolderStartName = strSourceDirectory.Substring(Pos + 1);
               strFolderNames = strFolderStartName;
 
               try
@@ -100,7 +97,7 @@ namespace WLMConverterWizard
 
                 if (!Directory.Exists(strFolderNames))
                 {
-                  var directory = Directory.CreateDirectory(strFolderNames);
+                  Directory.CreateDirectory(strFolderNames);
                 }
               }
               catch
@@ -121,65 +118,63 @@ namespace WLMConverterWizard
             {
 
 
-              string test = srcMboxFiles[i].ToString().Substring(srcFolderSize + 1);
+              string strRemainingPath = srcMboxFiles[i].ToString().Substring(srcFolderSize + 1);
 
-              bool AddInbox = false;
-              if (test.ToLower().Contains(@"\mail\inbox"))
+              if (strRemainingPath.ToLower().Contains(@"\mail\inbox"))
               {
-                AddInbox = true;
                 strFolderNames = folderTextBox.Text + @"\Inbox\";
               }
 
-              Pos = strSourceDirectory.ToString().LastIndexOf('\\');
+              Pos = strSourceDirectory.LastIndexOf('\\');
               if (Pos != -1)
               {
                 while (Pos != -1)
                 {
-                  Pos = test.IndexOf('\\');
+                  Pos = strRemainingPath.IndexOf('\\');
                   if (Pos != -1)
                   {
-                    string strnewFolderName = test.Substring(0, Pos);
+                    string strnewFolderName = strRemainingPath.Substring(0, Pos);
 
                     if (!Directory.Exists(strFolderNames + @"\" + strnewFolderName))
                     {
                       strFolderNames = strFolderNames + @"\" + strnewFolderName;
-                      var directory = Directory.CreateDirectory(strFolderNames);
+                      Directory.CreateDirectory(strFolderNames);
                     }
                     else strFolderNames = strFolderNames + @"\" + strnewFolderName;
 
-                    test = test.Remove(0, Pos + 1);
+                    strRemainingPath = strRemainingPath.Remove(0, Pos + 1);
 
                   }
                   else break;
                 }
               }
-              test = null;
+              strRemainingPath = null;
             }
 
 
             string lastFolderName = string.Empty;
-            int Pos1 = srcMboxFiles[i].ToString().LastIndexOf('\\');
+            int lastSeparatorIndex = srcMboxFiles[i].ToString().LastIndexOf('\\');
 
-            if (Pos1 != -1)
+            if (lastSeparatorIndex != -1)
             {
-              lastFolderName = srcMboxFiles[i].ToString().Substring(0, Pos1);
+              lastFolderName = srcMboxFiles[i].ToString().Substring(0, lastSeparatorIndex);
 
-              if (lastFolderName == strFolderName || strFolderName.Length == 0)
+              if (lastFolderName == strPreviousFolder || strPreviousFolder.Length == 0)
               {
-                numEmailAccountName++;
+                folderIndex++;
               }
               else
-                numEmailAccountName = 1;
+                folderIndex = 1;
 
-              strFolderName = lastFolderName;
+              strPreviousFolder = lastFolderName;
             }
             else
-              numEmailAccountName = i;
+              folderIndex = i;
 
 
-            await ReadFolderStructure(numEmailAccountName, 9, null, strFolderNames, srcFoldersList[i].ToString(), "", null, null, null, null, srcMboxFiles[i].ToString());
+            await ReadFolderStructure(folderIndex, 9, null, strFolderNames, srcFoldersList[i].ToString(), "", null, null, null, null, srcMboxFiles[i].ToString());
 
-            strEmail = null;
+            strFileName = null;
             strFolderNames = null;
             strFolderStartName = null;
             lastFolderName = null;
@@ -233,11 +228,11 @@ namespace WLMConverterWizard
         strMes = strMes + " \r\nArchive file " + lastFolderPath;
 
         string strOutputDir = string.Empty;
-        int entryIndex = lastFolderPath.LastIndexOf('\\');
-        if (entryIndex != -1)
+        int separatorIndex = lastFolderPath.LastIndexOf('\\');
+        if (separatorIndex != -1)
         {
           strOutputDir = lastFolderPath.Substring(0);
-          strOutputDir = strOutputDir.Remove(entryIndex + 1);
+          strOutputDir = strOutputDir.Remove(separatorIndex + 1);
         }
 
         try
@@ -252,29 +247,29 @@ namespace WLMConverterWizard
         }
 
         ResetControls();
-        DialogResult res = TopMostMessageBox.Show(strMes, messageBoxCaption);
+        TopMostMessageBox.Show(strMes, messageBoxCaption);
         if (useDefaultSettings)
         {
           strMes = "Open Folder with result?";
-          DialogResult res1 = TopMostMessageBox.Show(strMes, messageBoxCaption);
+          TopMostMessageBox.Show(strMes, messageBoxCaption);
         }
 
-        string strDir = LogFolder + @"\GenersateCSV.bat";
+        string strLogFile = LogFolder + @"\GenersateCSV.bat";
 
-        if (File.Exists(strDir))
+        if (File.Exists(strLogFile))
         {
-          Process proc2 = Process.Start("explorer.exe", strDir);
+          Process.Start("explorer.exe", strLogFile);
         }
 
         if (Directory.Exists(strOutputDir))
         {
-          Process proc3 = Process.Start("explorer.exe", strOutputDir);
+          Process.Start("explorer.exe", strOutputDir);
         }
 
-        strFolderName = null;
+        strPreviousFolder = null;
         strMes = null;
         strOutputDir = null;
-        strDir = null;
+        strLogFile = null;
       }
       catch (Exception e)
       {
