@@ -236,8 +236,8 @@ namespace WLMConverterWizard
         private List<string> excludedFolders = new List<string>();
         private bool isRunning = false;
         private int imapPort = 993;
-        private string imapHost = string.Empty;
-        private string exchangeUrl = string.Empty;
+        private string imapUserName = string.Empty;
+        private string imapPassword = string.Empty;
         private string host = string.Empty;
         private List<string> addedAccounts = new List<string>();
         private string clientSecret = string.Empty;

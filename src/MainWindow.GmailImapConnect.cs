@@ -96,9 +96,9 @@ namespace WLMConverterWizard
                         int.TryParse(portBox.Text, out imapPort);
                     }
 
-                    imapHost = UserNameBox.Text;
-                    exchangeUrl = PasswordBox.Text;
-                    loginName = imapHost;
+                    imapUserName = UserNameBox.Text;
+                    imapPassword = PasswordBox.Text;
+                    loginName = imapUserName;
 
                     imap = new Imap();
 
@@ -106,13 +106,13 @@ namespace WLMConverterWizard
                     {
                         bool loggedIn = false;
 
-                        if (imapHost.ToLower().Trim().Contains(suffix))
+                        if (imapUserName.ToLower().Trim().Contains(suffix))
                         {
-                            loggedIn = imap.Login(loginName, exchangeUrl);
+                            loggedIn = imap.Login(loginName, imapPassword);
                         }
                         else
                         {
-                            loggedIn = imap.Login(loginName + suffix, exchangeUrl);
+                            loggedIn = imap.Login(loginName + suffix, imapPassword);
                             loginName += suffix;
                         }
 
@@ -142,7 +142,7 @@ namespace WLMConverterWizard
                             }
 
                             if (!connectFailed)
-                                imapHost = loginName;
+                                imapUserName = loginName;
                         }
                         else
                         {
@@ -182,7 +182,7 @@ namespace WLMConverterWizard
                         {
                             bool loggedIn = false;
 
-                            loggedIn = imap.Login(imapHost, exchangeUrl);
+                            loggedIn = imap.Login(imapUserName, imapPassword);
 
                             if (loggedIn)
                             {
@@ -241,7 +241,7 @@ namespace WLMConverterWizard
                         {
                             bool loggedIn = false;
 
-                            loggedIn = imap.Login(imapHost, exchangeUrl);
+                            loggedIn = imap.Login(imapUserName, imapPassword);
 
                             if (loggedIn)
                             {
@@ -338,12 +338,12 @@ namespace WLMConverterWizard
                         if (email.IndexOf('@') == -1)
                         {
                             addedAccounts.Add(UserNameBox.Text + StringTable.Get(21569));
-                            imapHost = UserNameBox.Text + StringTable.Get(21569);
+                            imapUserName = UserNameBox.Text + StringTable.Get(21569);
                         }
                         else
                         {
                             addedAccounts.Add(UserNameBox.Text);
-                            imapHost = UserNameBox.Text;
+                            imapUserName = UserNameBox.Text;
                         }
                     }
                 }
@@ -452,17 +452,17 @@ namespace WLMConverterWizard
                             int.TryParse(portBox.Text, out imapPort);
                         }
 
-                        imapHost = UserNameBox.Text;
-                        exchangeUrl = PasswordBox.Text;
-                        loginName = imapHost;
+                        imapUserName = UserNameBox.Text;
+                        imapPassword = PasswordBox.Text;
+                        loginName = imapUserName;
 
-                        if (imapHost.ToLower().Trim().Contains(suffix))
+                        if (imapUserName.ToLower().Trim().Contains(suffix))
                         {
-                            client = new ImapClient(host, imapPort, loginName, exchangeUrl);
+                            client = new ImapClient(host, imapPort, loginName, imapPassword);
                         }
                         else
                         {
-                            client = new ImapClient(host, imapPort, loginName + suffix, exchangeUrl);
+                            client = new ImapClient(host, imapPort, loginName + suffix, imapPassword);
                             loginName += suffix;
                         }
 
@@ -485,7 +485,7 @@ namespace WLMConverterWizard
                         }
 
                         client.Dispose();
-                        imapHost = loginName;
+                        imapUserName = loginName;
                     }
                     catch (Exception)
                     {
@@ -506,7 +506,7 @@ namespace WLMConverterWizard
 
                             if (client != null)
                                 client.Dispose();
-                            client = new ImapClient(host, imapPort, imapHost, exchangeUrl);
+                            client = new ImapClient(host, imapPort, imapUserName, imapPassword);
                             client.Timeout = 15000;
                             client.GetFolderInfo(StringTable.Get(23522));
 
@@ -553,7 +553,7 @@ namespace WLMConverterWizard
 
                                 if (client != null)
                                     client.Dispose();
-                                client = new ImapClient(host, imapPort, imapHost, exchangeUrl);
+                                client = new ImapClient(host, imapPort, imapUserName, imapPassword);
                                 client.Timeout = 15000;
                                 client.GetFolderInfo(StringTable.Get(23522));
 

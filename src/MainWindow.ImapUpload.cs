@@ -42,7 +42,7 @@ namespace WLMConverterWizard
 					bool success = imap.Connect(host);
 					if (success == true)
 					{
-						chilkatLoggedIn = imap.Login(imapHost, exchangeUrl);
+						chilkatLoggedIn = imap.Login(imapUserName, imapPassword);
 					} else
 					{
 						chilkatLoggedIn = false;
@@ -52,7 +52,7 @@ namespace WLMConverterWizard
 				{
 					if (this.connectionState == 0)
 					{
-						imapClient = new Aspose.Email.Clients.Imap.ImapClient(host, imapPort, imapHost, exchangeUrl);
+						imapClient = new Aspose.Email.Clients.Imap.ImapClient(host, imapPort, imapUserName, imapPassword);
 						imapClient.Timeout = 400000;
 					} else
 					{
@@ -60,7 +60,7 @@ namespace WLMConverterWizard
 							imapMail = new MailBee.ImapMail.Imap();
 							bool imapMailResult = imapMail.Connect(host, imapPort);
 							if(imapMailResult) {
-								imapMailResult = imapMail.Login(imapHost, exchangeUrl);
+								imapMailResult = imapMail.Login(imapUserName, imapPassword);
 								if(imapMailResult) {
 									try {
 										if (autoSave) {

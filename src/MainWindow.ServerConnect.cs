@@ -517,12 +517,12 @@ namespace WLMConverterWizard
                               port;
                }
 
-               imapHost =
+               imapUserName =
                   UserNameBox.Text;
-               exchangeUrl =
+               imapPassword =
                   PasswordBox.Text;
                string loginName =
-                  imapHost;
+                  imapUserName;
                chilkatIMap.Ssl = true;
                chilkatIMap.Port = imapPort;
                bool connected =
@@ -538,7 +538,7 @@ namespace WLMConverterWizard
                   loggedIn =
                      chilkatIMap.Login(
                          loginName,
-                         exchangeUrl
+                         imapPassword
                      );
                   /*
                    * Disconnect the user after the login, also after a refused one.
@@ -566,12 +566,12 @@ namespace WLMConverterWizard
                             21921
                         );
                      imapPort = 993;
-                     imapHost =
+                     imapUserName =
                      UserNameBox.Text;
-                     exchangeUrl =
+                     imapPassword =
                      PasswordBox.Text;
                      loginName =
-                     imapHost;
+                     imapUserName;
                      chilkatIMap.Ssl = true;
                      chilkatIMap.Port = imapPort;
                      connected =
@@ -584,7 +584,7 @@ namespace WLMConverterWizard
                         loggedIn =
                               chilkatIMap.Login(
                                  loginName,
-                                 exchangeUrl
+                                 imapPassword
                               );
                         chilkatIMap.Disconnect();
                      }
@@ -607,12 +607,12 @@ namespace WLMConverterWizard
                                21984
                            );
                         imapPort = 993;
-                        imapHost =
+                        imapUserName =
                         UserNameBox.Text;
-                        exchangeUrl =
+                        imapPassword =
                         PasswordBox.Text;
                         loginName =
-                        imapHost;
+                        imapUserName;
                         chilkatIMap.Ssl = true;
                         chilkatIMap.Port = imapPort;
                         connected =
@@ -625,7 +625,7 @@ namespace WLMConverterWizard
                            loggedIn =
                                  chilkatIMap.Login(
                                     loginName,
-                                    exchangeUrl
+                                    imapPassword
                                  );
                            chilkatIMap.Disconnect();
                         }
@@ -742,7 +742,7 @@ namespace WLMConverterWizard
                }
                else
                {
-                  imapHost =
+                  imapUserName =
                   loginName;
                }
             }
